@@ -1,0 +1,89 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System;
+
+namespace SLGSanGuo.DataClass
+{
+    public class MonthCardGroupPurchaseDatas : ScriptableObject, ISerializationCallbackReceiver, IDatas<MonthCardGroupPurchaseData>
+    {
+        public List<MonthCardGroupPurchaseData> list;
+        public Dictionary<int, MonthCardGroupPurchaseData> dict;
+
+        public List<MonthCardGroupPurchaseData> List
+        {
+            get { return list; }
+            set { list = value; }
+        }
+
+        public void OnBeforeSerialize()
+        {
+        }
+
+        public void OnAfterDeserialize()
+        {
+            dict = new Dictionary<int, MonthCardGroupPurchaseData>(list.Count);
+
+            foreach (MonthCardGroupPurchaseData d in list)
+            {
+                d.Arrange();
+                dict.Add(d.ID, d);
+            }
+        }
+    }
+
+    [Serializable]
+    public class MonthCardGroupPurchaseData
+    {
+        public int ID;
+        public int Number;
+        public int Reward1Type;
+        public int Reward1;
+        public int Reward1Count;
+        public int Reward2Type;
+        public int Reward2;
+        public int Reward2Count;
+        public int Reward3Type;
+        public int Reward3;
+        public int Reward3Count;
+        public int Reward4Type;
+        public int Reward4;
+        public int Reward4Count;
+        public List<int> RewardIdList = new List<int>();
+        public List<int> RewardTypeList = new List<int>();
+        public List<int> RewardCountList = new List<int>();
+
+        public void Arrange()
+        {
+            if (RewardIdList.Count == 0)
+            {
+                if (Reward1 != 0)
+                {
+                    RewardIdList.Add(Reward1);
+                    RewardTypeList.Add(Reward1Type);
+                    RewardCountList.Add(Reward1Count);
+                }
+
+                if (Reward2 != 0)
+                {
+                    RewardIdList.Add(Reward2);
+                    RewardTypeList.Add(Reward2Type);
+                    RewardCountList.Add(Reward2Count);
+                }
+
+                if (Reward3 != 0)
+                {
+                    RewardIdList.Add(Reward3);
+                    RewardTypeList.Add(Reward3Type);
+                    RewardCountList.Add(Reward3Count);
+                }
+
+                if (Reward4 != 0)
+                {
+                    RewardIdList.Add(Reward4);
+                    RewardTypeList.Add(Reward4Type);
+                    RewardCountList.Add(Reward4Count);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using Holoville.HOTween;
+using Holoville.HOTween.Core;
+
+public class CityMapPeople : CityMapObject 
+{
+}

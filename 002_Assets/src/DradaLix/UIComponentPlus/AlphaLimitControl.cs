@@ -1,0 +1,7 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class AlphaLimitControl : MonoBehaviour {
+	
+	public List<UIWidget> widgetList = new List<UIWidget>();
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class CityFireSubVFX : MonoBehaviour {
+
+	public ParticleSystem particle;
+	public NGUISetRenderQueue setRenderQueue;
+}

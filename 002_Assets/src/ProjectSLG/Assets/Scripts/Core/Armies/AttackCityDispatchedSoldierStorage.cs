@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class AttackCityDispatchedSoldierStorage
+{
+
+    public AttackCityDispatchedSoldierStorage(Soldier pSoldier)
+    {
+
+    }
+}

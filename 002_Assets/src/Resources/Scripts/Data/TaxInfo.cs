@@ -1,0 +1,11 @@
+public class TaxInfo
+{
+	public int uid;
+	public int subCityLevel;
+	public string subCityName;
+	
+	public int gold;
+	public int diamond;
+	
+	public bool isDouble;
+}
