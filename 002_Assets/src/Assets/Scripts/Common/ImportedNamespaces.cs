@@ -1,0 +1,2 @@
+// Namespaces that the files import and take nothing from.
+namespace CsvParser { }

@@ -1,0 +1,2 @@
+// Stand-in for HOTween (Holoville.HOTween): tweens over the engine stand-in's frames.
+namespace Holoville.HOTween { }

@@ -1,0 +1,1 @@
+// Stand-in for NGUI: the widgets the game's screens call.

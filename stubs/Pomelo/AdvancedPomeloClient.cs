@@ -1,0 +1,2 @@
+// Stand-in for the Pomelo .NET client (AdvancedPomeloClient).
+namespace Pomelo { }

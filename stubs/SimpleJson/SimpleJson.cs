@@ -1,0 +1,2 @@
+// Stand-in for SimpleJson: JSON objects and arrays.
+namespace SimpleJson { }
