@@ -5,6 +5,10 @@ public enum FamilyRole
 	FamilyRole_Member				= 0,
 	FamilyRole_ViceLeader			= 1,
 	FamilyRole_Leader				= 2,
+	Free							= -1,
+	Member							= FamilyRole_Member,
+	ViceOwner						= FamilyRole_ViceLeader,
+	Owner							= FamilyRole_Leader,
 };
 
 public class FamilyMember

@@ -96,7 +96,7 @@ public class ArtResManager : MonoBehaviour
     /// 加载图集资源
     /// </summary>
     /// <param name="resName">资源名</param>
-    public static void LoadAtlasRes(string resName, LoadBandleFinishedHandler callback)
+    public static void LoadAtlasRes(string resName, LoadBandleFinishedHandler callback, object userData = null)
     {
         LoadAssetBundle(resName, callback);
     }

@@ -353,7 +353,7 @@ public class ArmyInfoItem : MonoBehaviour
 		adjustNumberControl.inputList.Clear();
 		adjustNumberControl.outputList.Clear();
 		adjustNumberControl.Event_Alert = (msg,obj)=>{
-			if(msg == AdjustNumberControl.AlertMsg.AdjustNumberUpgraded || msg == AdjustNumberControl.AlertMsg.AdjustNumberResumed)
+			if(msg == AlertMsg.AdjustNumberUpgraded || msg == AlertMsg.AdjustNumberResumed)
 			{
 				AdjustFactor = Convert.ToInt32(obj);
 			}
@@ -419,22 +419,22 @@ public class ArmyInfoItem : MonoBehaviour
 		}
 	}
 
-	public void AlertMsgHandler(AdjustNumberControl.AlertMsg msg, object eventObject)
+	public void AlertMsgHandler(AlertMsg msg, object eventObject)
 	{
-		if (msg == AdjustNumberControl.AlertMsg.NoEvent)
+		if (msg == AlertMsg.NoEvent)
 		{
 			return;
 		}
-		if (msg == AdjustNumberControl.AlertMsg.AdjustNumberResumed)
+		if (msg == AlertMsg.AdjustNumberResumed)
 		{
 			return;
 		}
-		else if(msg == AdjustNumberControl.AlertMsg.AdjustNumberUpgraded)
+		else if(msg == AlertMsg.AdjustNumberUpgraded)
 		{
 			adjustNumberLabelTween.ResetToBeginning();
 			adjustNumberLabelTween.PlayForward();
 		}
-		else if(msg == AdjustNumberControl.AlertMsg.InputReachLowerLimitAndDoNothing)
+		else if(msg == AlertMsg.InputReachLowerLimitAndDoNothing)
 		{
 			for(int i=0;i<Soldier.requiredResourceId.Count;i++)
 			{
@@ -451,7 +451,7 @@ public class ArmyInfoItem : MonoBehaviour
 				return;
 			}
 		}
-		else if (msg == AdjustNumberControl.AlertMsg.InputReachUpperLimitAndDoNothing)
+		else if (msg == AlertMsg.InputReachUpperLimitAndDoNothing)
 		{
 			if(eventObject == GameSystem.Workers[WorkerId.Civilian])
 			{

@@ -248,7 +248,7 @@ public class ArmyTrainingUI : BaseUI
 
     private void UpdateTitle()
     {
-        titleLabel.text = string.Format(LocalizationTool.GetText("army_train_title_"), GameSystem.Buildings[GOLib.BuildingId.ArmyTrainHouse].Level);
+        titleLabel.text = string.Format(LocalizationTool.GetText("army_train_title_"), GameSystem.Buildings[BuildingId.ArmyTrainHouse].Level);
     }
 
     private void UpdateSoldierImage()
@@ -490,7 +490,7 @@ public class ArmyTrainingUI : BaseUI
                 }
                 else
                 {
-                    UISystem.ShowDialog(LocalizationTool.GetText("diamond_not_enough"), null, GOLib.ConfirmStyle.Yes, XiaoChanStyle.naughty, RechargeUI.JumpToRechargeUI, null, LocalizationTool.GetText("jump_to"), string.Empty, true);
+                    UISystem.ShowDialog(LocalizationTool.GetText("diamond_not_enough"), null, ConfirmStyle.Yes, XiaoChanStyle.naughty, RechargeUI.JumpToRechargeUI, null, LocalizationTool.GetText("jump_to"), string.Empty, true);
                 }
             }
             else

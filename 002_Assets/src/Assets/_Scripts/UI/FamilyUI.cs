@@ -1790,7 +1790,7 @@ public class FamilyUI : BaseUI
         }
     }
 
-    public void JoinTeam(Hero whichHero, Action<SimpleJson.JsonObject, bool> finishCallback)
+    public void JoinTeam(Hero whichHero, Action<SimpleJson.JsonObject, bool> finishCallback = null)
     {
         heroWaitForJoin = whichHero;
         Hero previousHero = GameSystem.MyFamilyTeamStorage.CurrentHero;

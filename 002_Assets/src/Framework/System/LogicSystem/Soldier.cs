@@ -302,7 +302,7 @@ public class Soldier : Population
 	
 	private bool mIsTemp;
 	
-	public Soldier(SoldierId whichId,bool isTemp)
+	public Soldier(SoldierId whichId,bool isTemp = true)
 	{
 		mIsTemp = isTemp;
 		if (whichId != SoldierId.None)
@@ -427,7 +427,7 @@ public class Soldier : Population
 	public virtual void CheckSoldierSkill() {
 	    usedSkillIdList.Clear();
 		for (int i=0; i<researchList.Count; ++i) {
-			if (researchList[i].ResearchType == 2 
+			if ((int)researchList[i].ResearchType == 2 
 				&& researchList[i].SoldierTransfer == ELevel
 				&& ownedSkillIdList.Contains(researchList[i].TargetSoldierSkillId))
 			{	// Push the soldier ids that are valid.
@@ -673,7 +673,7 @@ public class Soldier : Population
 
 	private ArmyAcademyResearch GetResearch(int researchType, int researchValue) {
 		for (int i=0; i<ResearchList.Count; ++i) {
-			if (ResearchList[i].ResearchType == researchType && ResearchList[i].AcademyData.ResearchValue == researchValue) {
+			if ((int)ResearchList[i].ResearchType == researchType && ResearchList[i].AcademyData.ResearchValue == researchValue) {
 				return ResearchList[i];
 			}
 		}

@@ -83,7 +83,7 @@ public class Hero : Population
 
     private IHeroStorage iHeroStorage;
     
-    public Hero(HeroId _id, int _level, bool isTemp)
+    public Hero(HeroId _id, int _level, bool isTemp = true)
     {
         level = SecurityTool.EncryptInt(0);
         eLevel = SecurityTool.EncryptInt(-1);
@@ -483,7 +483,7 @@ public class Hero : Population
     }
 
 
-    public void Gain(int _level, bool needNotify = false)
+    public void Gain(int _level = 1, bool needNotify = false)
     {
         if (!Gained)
         {

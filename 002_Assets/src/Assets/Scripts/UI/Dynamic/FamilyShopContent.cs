@@ -102,7 +102,7 @@ public class FamilyShopContent : MonoBehaviour
 					break;
 				}
 			}
-			ItemHelper.ReceiveItems(data["reward"] as JsonObject, recordItems: true);
+			ItemHelper.ReceiveItems(data["reward"] as JsonObject, needDisplayResourceChange: true);
 		}
 	}
 

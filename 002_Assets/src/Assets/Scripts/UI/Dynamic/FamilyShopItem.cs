@@ -66,7 +66,7 @@ public class FamilyShopItem : MonoBehaviour
 		cutCoverObject.SetActive(mFamilyShopData.isCut);
 		mItemData = null;
 		mItemData = ItemHelper.CreateAdaptedItemData(mFamilyShopData.rid, (ItemType)mFamilyShopData.type);
-		ItemHelper.GetIconItem(mItemData, iconRoot, isFrame: false);
+		ItemHelper.GetIconItem(mItemData, iconRoot);
 		coinSprite.spriteName = GameSystem.Resources[(ResourceId)mFamilyShopData.currency].SpriteNameText;
 		itemCostCountLabel.text = $"{mFamilyShopData.price}";
 		itemNameLabel.text = $"{mItemData.Name}x{mFamilyShopData.num}";

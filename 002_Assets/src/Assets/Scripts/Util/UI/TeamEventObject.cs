@@ -9,11 +9,11 @@ public class TeamEventObject : MonoBehaviour {
 	
 	// 成员方法
 	// 初始化
-	public void Reset(bool hasEvent, UISprite sprite)
+	public void Reset(bool isActive, UISprite sprite)
 	{
-		mHasEvent = hasEvent;
+		mHasEvent = isActive;
 		doneSprite.gameObject.SetActive(false);
-		objectSprite.gameObject.SetActive(hasEvent);
+		objectSprite.gameObject.SetActive(isActive);
 		if( sprite != null )
 		{
 			objectSprite.spriteName = sprite.spriteName;

@@ -14,6 +14,7 @@ public enum WordsType
 	click,
 	idle,
 	rap,
+	count,
 }
 
 

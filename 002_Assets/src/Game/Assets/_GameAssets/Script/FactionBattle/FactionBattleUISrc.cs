@@ -130,7 +130,7 @@ public class FactionBattleUI : BaseUI
 
             FactionBattleBattleFieldPage.ShowArmys(currentPhase == FactionBattlePhase.Fight);
             {
-                SLGSanGuo.DataClass.FactionBattleType factionBattleType = Player.FactionBattleType;
+                FactionBattleType factionBattleType = Player.FactionBattleType;
                 Action<SimpleJson.JsonObject> callBack = delegate(SimpleJson.JsonObject summaryData)
                 {
                     instance.FactionBattleSummaryFinish(summaryData);
@@ -316,7 +316,7 @@ public class FactionBattleUI : BaseUI
 
     void AdjustPagePos()
     {
-        if (Player.FactionBattleType == SLGSanGuo.DataClass.FactionBattleType.commonFaction)
+        if (Player.FactionBattleType == FactionBattleType.commonFaction)
         {
             worldRankButton.SetActive(false);
             shopButton.transform.localPosition = new Vector3(-120, 0, 0);
@@ -353,7 +353,7 @@ public class FactionBattleUI : BaseUI
 
     public void RefreshChpaterItemList()
     {
-        if (Player.FactionBattleType == SLGSanGuo.DataClass.FactionBattleType.commonFaction)
+        if (Player.FactionBattleType == FactionBattleType.commonFaction)
         {
 
             FactionBattleDatas factionBattleDatas = DataManager.GetFactionBattleDatas();
@@ -405,7 +405,7 @@ public class FactionBattleUI : BaseUI
 
     public void ChapterItemOnClick(int roomID, int chapterId)
     {
-        if (Player.FactionBattleType == SLGSanGuo.DataClass.FactionBattleType.worldFaction)
+        if (Player.FactionBattleType == FactionBattleType.worldFaction)
         {
             NetworkManager.FactionEnter(roomID, Player.FactionBattleType, delegate(SimpleJson.JsonObject data)
             {
@@ -447,7 +447,7 @@ public class FactionBattleUI : BaseUI
 
     public void Enter(bool show)
     {
-        Player.FactionBattleType = SLGSanGuo.DataClass.FactionBattleType.commonFaction;
+        Player.FactionBattleType = FactionBattleType.commonFaction;
         NetworkManager.FactionEnter((int)Player.FactionBattleType, Player.FactionBattleType, delegate(SimpleJson.JsonObject data)
         {
             FactionEnterFinish(data);
@@ -497,7 +497,7 @@ public class FactionBattleUI : BaseUI
             UISystem.PopPage(0);
             base.SetPageVisible(mPageVisible, 0, 0);
 
-            if (Player.FactionBattleType == SLGSanGuo.DataClass.FactionBattleType.commonFaction)
+            if (Player.FactionBattleType == FactionBattleType.commonFaction)
             {
                 FctBattleMap.CreateMap();
             }
@@ -795,7 +795,7 @@ public class FactionBattleUI : BaseUI
     {
         SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_button_press);
 
-        SLGSanGuo.DataClass.FactionBattleType factionBattleType = Player.FactionBattleType;
+        FactionBattleType factionBattleType = Player.FactionBattleType;
         Action<SimpleJson.JsonObject> callBack = delegate(SimpleJson.JsonObject summaryData) 
         {
             instance.FactionBattleSummaryFinish(summaryData); 
@@ -1449,7 +1449,7 @@ public class FactionBattleUI : BaseUI
                 acRankingData.playerName = string.Format("{0}{1}",
                                                          jsonData["name"].ToString(), TextManager.GetText("fb_team"));
                 acRankingData.playerIcon = Convert.ToInt32(jsonData["icon"]);
-                if (Player.FactionBattleType == SLGSanGuo.DataClass.FactionBattleType.commonFaction)
+                if (Player.FactionBattleType == FactionBattleType.commonFaction)
                 {
                     acRankingData.teamid = Convert.ToInt32(jsonData["tid"]);
                 }
@@ -1470,7 +1470,7 @@ public class FactionBattleUI : BaseUI
             }
             ACRankingData koRankingData = UISystem.Instance.rankingUI.KoRankingData;
             JsonObject jSelfData = data["self"] as JsonObject;
-            if (Player.FactionBattleType == SLGSanGuo.DataClass.FactionBattleType.commonFaction)
+            if (Player.FactionBattleType == FactionBattleType.commonFaction)
             {
                 koRankingData.koUid = Convert.ToInt32(jSelfData["tid"]);
             }

@@ -1,0 +1,7 @@
+// 启动阶段
+public enum GamePhase
+{
+    InitGameScene = 0,
+    MergeGameScene,
+    InitUI,
+}

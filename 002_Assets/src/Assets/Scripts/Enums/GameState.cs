@@ -1,0 +1,6 @@
+// 游戏状态
+public enum GameState
+{
+    None = 0,
+    Menu,
+}

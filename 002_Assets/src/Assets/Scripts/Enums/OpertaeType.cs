@@ -1,0 +1,5 @@
+// 提交给 SDK 的场景 (sceneValue)
+public enum OpertaeType
+{
+    BaseCityLevel = 4,
+}

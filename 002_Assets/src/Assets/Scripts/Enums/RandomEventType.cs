@@ -1,0 +1,4 @@
+// values = EventData.Event
+public enum RandomEventType
+{
+}

@@ -1,0 +1,5 @@
+// values = SkillData.VFXId
+public enum SkillVFX
+{
+    warMaskSmoke = 1,
+}

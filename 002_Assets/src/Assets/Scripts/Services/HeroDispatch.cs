@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using SimpleJson;
+
+/// <summary>
+/// 武将派驻：判断能否派驻，并把一组武将派到各自的容器（兵种、建筑经服务器；其它容器直接设置）
+/// </summary>
+public static class HeroDispatch
+{
+    /// <summary>武将能否派驻到 target（target 为 null 表示任意容器）</summary>
+    public static int DiapatchPossibility(Hero hero, IHeroStorage target)
+    {
+        if (hero == null)
+        {
+            return HerpDispatchPossibility.undispatchable;
+        }
+        if (hero.State == HeroState.FamilyTeamProcess || hero.State == HeroState.FamilyTeamFinished
+            || hero.State == HeroState.AttackCityDispatched)
+        {
+            return HerpDispatchPossibility.undispatchable;
+        }
+        if (target != null && target.HeroStorageType == HeroStorageType.building
+            && GameSystem.Buildings[(BuildingId)target.Id].BuildingData.CanDispatchHero <= 0)
+        {
+            return HerpDispatchPossibility.undispatchable;
+        }
+        return HerpDispatchPossibility.dispatchable;
+    }
+
+    /// <summary>
+    /// 派驻。onFinish(freeFailList, dispatchFailList)：不能派驻的武将、服务器拒绝派驻的武将
+    /// </summary>
+    public static void DispatchGroup(Dictionary<IHeroStorage, List<Hero>> group, Action<List<Hero>, List<Hero>> onFinish)
+    {
+        List<Hero> freeFailList = new List<Hero>();
+        List<Hero> dispatchFailList = new List<Hero>();
+        int pending = 1;
+        Action oneDone = () =>
+        {
+            pending--;
+            if (pending == 0 && onFinish != null)
+            {
+                onFinish(freeFailList, dispatchFailList);
+            }
+        };
+
+        foreach (KeyValuePair<IHeroStorage, List<Hero>> pair in group)
+        {
+            IHeroStorage storage = pair.Key;
+            List<Hero> heroes = new List<Hero>();
+            foreach (Hero hero in pair.Value)
+            {
+                if (DiapatchPossibility(hero, storage) == HerpDispatchPossibility.undispatchable)
+                {
+                    freeFailList.Add(hero);
+                }
+                else
+                {
+                    heroes.Add(hero);
+                }
+            }
+
+            Action<JsonObject> reply = data =>
+            {
+                if (Convert.ToInt32(data["code"]) == NetworkManager.CODE_OK)
+                {
+                    storage.SetHerosToList(heroes);
+                }
+                else
+                {
+                    dispatchFailList.AddRange(heroes);
+                }
+                oneDone();
+            };
+
+            if (storage.HeroStorageType == HeroStorageType.invadeSoldier)
+            {
+                pending++;
+                NetworkManager.DispatchHeroToSoldier(heroes, (SoldierId)storage.Id, reply);
+            }
+            else if (storage.HeroStorageType == HeroStorageType.building)
+            {
+                pending++;
+                NetworkManager.DispatchHeroToBuilding(heroes, (BuildingId)storage.Id, reply);
+            }
+            else
+            {
+                storage.SetHerosToList(heroes);
+            }
+        }
+        oneDone();
+    }
+}

@@ -1,0 +1,69 @@
+using UnityEngine;
+
+/// <summary>
+/// 工坊仓库里的一种物品：图标、品质框、数量；点击道具弹出使用对话框，其它物品弹出说明
+/// </summary>
+public class PropResourceItem : MonoBehaviour
+{
+    public UISprite iconSprite;
+    public UISprite outlineSprite;
+    public UILabel countLabel;
+
+    private Resource mResource;
+
+    public Resource Resource
+    {
+        get
+        {
+            return mResource;
+        }
+        set
+        {
+            if (mResource != null)
+            {
+                mResource.Event_CountChanged -= OnCountChanged;
+            }
+            mResource = value;
+            if (mResource != null)
+            {
+                mResource.Event_CountChanged += OnCountChanged;
+                iconSprite.spriteName = mResource.SpriteNameText;
+                outlineSprite.spriteName = UISystem.Instance.heroUI.outlineSpriteList[mResource.ResourceData.Quality - 1].spriteName;
+                OnCountChanged(mResource);
+            }
+        }
+    }
+
+    private void OnCountChanged(Resource whichResource)
+    {
+        countLabel.text = whichResource.ResourceCount.ToString();
+    }
+
+    public void ItemOnClick()
+    {
+        if (mResource == null)
+        {
+            return;
+        }
+        if (mResource is ResourceAgentForProp)
+        {
+            Resource prop = mResource;
+            UISystem.ShowPropDialog(prop, delegate(bool flag)
+            {
+                if (flag)
+                {
+                    prop.DoEffect(1);
+                }
+            });
+        }
+        else
+        {
+            UISystem.ShowResourceDescDialog(mResource);
+        }
+    }
+
+    void OnDestroy()
+    {
+        Resource = null;
+    }
+}

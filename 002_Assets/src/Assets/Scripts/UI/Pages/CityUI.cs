@@ -1,0 +1,447 @@
+using System;
+using UnityEngine;
+using SimpleJson;
+
+/// <summary>
+/// 主城界面: 城池(CityContent)、城内功能按钮、盗贼、活动与充值入口、逛街(随机事件)
+/// </summary>
+public class CityUI : BaseUI
+{
+    #region 字段
+    public CityContent cityContent;
+    public CityFireVFX cityFireVFX;
+    public CitySmokeVFX smokeVFX;
+    public IconSliderItem armyTrainSliderItem;
+
+    public UIGrid activityButtonGrid;
+    public GameObject attackRobberButton;
+    public UILabel robberCountLabel;
+    public GameObject robberBossButton;
+    public GameObject heroPayButton;
+    public UISprite heroPayHeadSprite;
+    public GameObject opTotalPayButton;
+    public GameObject opTotalPayRedDot;
+    public GameObject dailyRechargeButton;
+    public GameObject dailyRechargeRedDot;
+    public GameObject growFundButton;
+    public GameObject giftBagButton;
+    public GameObject giftBagRedDot;
+    public GameObject monthCardRedDot;
+    public GameObject familyRedDot;
+    public GameObject taskRedDot;
+    public GameObject exchangeButton;
+    public UILabel onlineRewardLabel;
+
+    // 逛街(老虎机)
+    public GameObject autoTigerMachine;
+    public UILabel strollResultLabel;
+    public UILabel strollCountLabel;
+
+    private int robberCount = 0;
+    private bool needShowRobberBoss = false;
+    private bool familyMessageUnread = false;
+    private bool isStrolling = false;
+    private float onlineRewardTimer = 0f;
+    #endregion
+
+    #region 属性
+    public int RobberCount
+    {
+        get { return robberCount; }
+        set
+        {
+            robberCount = Mathf.Max(0, value);
+            robberCountLabel.text = robberCount.ToString();
+            AttackRobberButtonVisible = robberCount > 0 || GameSystem.HasRobberAlive();
+            RobberBossButtonVisible = needShowRobberBoss && Robber.hasBoss;
+        }
+    }
+
+    public bool NeedShowRobberBoss
+    {
+        get { return needShowRobberBoss; }
+        set
+        {
+            needShowRobberBoss = value;
+            RobberBossButtonVisible = value;
+        }
+    }
+
+    public bool AttackRobberButtonVisible
+    {
+        get { return attackRobberButton.activeSelf; }
+        set
+        {
+            attackRobberButton.SetActive(value);
+            activityButtonGrid.repositionNow = true;
+        }
+    }
+
+    public bool RobberBossButtonVisible
+    {
+        get { return robberBossButton.activeSelf; }
+        set
+        {
+            robberBossButton.SetActive(value);
+            if (!value)
+            {
+                needShowRobberBoss = false;
+            }
+            activityButtonGrid.repositionNow = true;
+        }
+    }
+    #endregion
+
+    #region 方法
+    void Start()
+    {
+        UISystem.Instance.cityUI = this;
+        pageGameObject.SetActive(false);
+    }
+
+    public void Init()
+    {
+        cityContent.Init();
+
+        autoTigerMachine.SetActive(false);
+        heroPayButton.SetActive(Player.HeroPayShow > 0);
+        opTotalPayButton.SetActive(Player.OpTotalPayShow);
+        dailyRechargeButton.SetActive(Player.DailyRechargeShow);
+        growFundButton.SetActive(!Player.BoughtGrowFund);
+        exchangeButton.SetActive(Player.IsExchangeActivityOpen);
+        Player.Instance.Event_ExchangeActivityEndTimeChanged += () => exchangeButton.SetActive(Player.IsExchangeActivityOpen);
+        Player.Instance.Event_StrollCountChanged += UpdateStrollCount;
+        UISystem.Instance.preBattleUI.Event_RobberCountChanged += () => { RobberCount = robberCount; };
+
+        RobberCount = robberCount;
+        UpdateStrollCount();
+        UpdateMonthCardDot();
+        CheckGiftBagButton();
+        CheckFamilyDotVisibility();
+    }
+
+    void Update()
+    {
+        if (!IsVisible)
+        {
+            return;
+        }
+        if (Player.Family != null && Player.Family.ChatNeedUpdate && !familyMessageUnread)
+        {
+            familyMessageUnread = true;
+            CheckFamilyDotVisibility();
+        }
+        onlineRewardTimer -= RealTime.deltaTime;
+        if (onlineRewardTimer <= 0f)
+        {
+            onlineRewardTimer = 1f;
+            string time = CurrentOnlineRewardTime();
+            onlineRewardLabel.gameObject.SetActive(time != string.Empty);
+            onlineRewardLabel.text = time;
+        }
+    }
+
+    public override void SetPageVisible(bool visible, int popStackCount = 0, int changeVisibleCount = 0)
+    {
+        base.SetPageVisible(visible, popStackCount, changeVisibleCount);
+        if (visible)
+        {
+            RobberCount = robberCount;
+            CheckFamilyDotVisibility();
+            cityContent.CheckCityUpgradeNotify();
+            cityContent.CheckProtectedNotify();
+            activityButtonGrid.repositionNow = true;
+        }
+        else
+        {
+            CloseAutoTigerMachineOnClick();
+        }
+    }
+
+    /// <summary>
+    /// 当前在线奖励的剩余时间, 已可领取或无在线奖励时为空
+    /// </summary>
+    public string CurrentOnlineRewardTime()
+    {
+        var onlineRewardData = DataManager.GetOnlineRewardData(Player.OlRwID);
+        if (onlineRewardData == null)
+        {
+            return string.Empty;
+        }
+        long leftMs = Player.OlRwStartTime + onlineRewardData.OnlineSecond * 1000L - GameSystem.GetCurrentServerTimeLong();
+        if (leftMs <= 0)
+        {
+            return string.Empty;
+        }
+        return CommonTools.TimeToFormat2(leftMs, true);
+    }
+
+    public void ShowHeroPayButton(int heroId)
+    {
+        heroPayButton.SetActive(heroId > 0);
+        if (heroId > 0 && GameSystem.Heros.ContainsKey((HeroId)heroId))
+        {
+            heroPayHeadSprite.spriteName = GameSystem.Heros[(HeroId)heroId].HeroData.Image;
+        }
+        activityButtonGrid.repositionNow = true;
+    }
+
+    public void ShowOpTotalPayButton(bool show)
+    {
+        opTotalPayButton.SetActive(show);
+        ShowOpTotalPayButtonRedDot(show);
+        activityButtonGrid.repositionNow = true;
+    }
+
+    public void ShowOpTotalPayButtonRedDot(bool show)
+    {
+        opTotalPayRedDot.SetActive(show);
+    }
+
+    public void ShowDailyRechargeButton(bool show)
+    {
+        dailyRechargeButton.SetActive(show);
+        ShowDailyRechargeButtonRedDot(show);
+        activityButtonGrid.repositionNow = true;
+    }
+
+    public void ShowDailyRechargeButtonRedDot(bool show)
+    {
+        dailyRechargeRedDot.SetActive(show);
+    }
+
+    public void HideGrowFundButton()
+    {
+        growFundButton.SetActive(false);
+        activityButtonGrid.repositionNow = true;
+    }
+
+    /// <summary>
+    /// 月卡/至尊月卡有未领取的元宝时显示红点
+    /// </summary>
+    public void UpdateMonthCardDot()
+    {
+        bool monthCard = Player.MonthCardDays > 0 && !Player.MonthCardRecv;
+        bool superMonthCard = Player.SuperMonthCardDays > 0 && !Player.SuperMonthCardRecv;
+        monthCardRedDot.SetActive(monthCard || superMonthCard);
+    }
+
+    /// <summary>
+    /// 礼包: 有可领或可买的礼包时显示按钮, 可领时显示红点
+    /// </summary>
+    public void CheckGiftBagButton()
+    {
+        bool canGain = Player.CanGainGiftBagRechargeId > 0;
+        giftBagButton.SetActive(canGain || Player.CanBuyGiftBagRechargeId > 0);
+        giftBagRedDot.SetActive(canGain);
+        activityButtonGrid.repositionNow = true;
+    }
+
+    /// <summary>
+    /// 家族红点: 未签到、未读聊天、家族远征或家族战队可领奖
+    /// </summary>
+    public void CheckFamilyDotVisibility()
+    {
+        bool show = Player.FamilyId > 0
+            && (!Player.TodayCheckIn
+                || familyMessageUnread
+                || Player.FamilyTeamState == FamilyTeamState.Finished
+                || Player.FamilyFightTeamState == FamilyFightTeamState.Finished);
+        familyRedDot.SetActive(show);
+    }
+
+    public void MarkAllFamilyMessagedRead()
+    {
+        familyMessageUnread = false;
+        CheckFamilyDotVisibility();
+    }
+
+    private void UpdateStrollCount()
+    {
+        strollCountLabel.text = Player.StrollCount.ToString();
+    }
+    #endregion
+
+    #region 回调函数
+    public void ButtonArmyTrainOnClick()
+    {
+        OpenPage(UISystem.Instance.armyTrainingUI);
+    }
+
+    public void ButtonVassalsOnClick()
+    {
+        OpenPage(UISystem.Instance.vassalsUI);
+    }
+
+    public void ButtonFamilyOnClick()
+    {
+        OpenPage(UISystem.Instance.familyUI);
+    }
+
+    /// <summary>
+    /// 点击主城: 城池详情
+    /// </summary>
+    public void CityComponentHomeTownOnClick()
+    {
+        OpenPage(UISystem.Instance.cityDetailUI);
+    }
+
+    /// <summary>
+    /// 查看下一城级的升级条件与解锁内容
+    /// </summary>
+    public void ButtonCityLevelInfoOnClick()
+    {
+        SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_button_press);
+        UISystem.Instance.cityLevelUpUI.ShowCityLevelUpContent(City.CityLevel + 1, true);
+    }
+
+    public void ButtonTaskOnClick()
+    {
+        OpenPage(UISystem.Instance.taskUI);
+    }
+
+    public void ButtonActivityOnClick()
+    {
+        OpenPage(UISystem.Instance.activityUI);
+    }
+
+    public void ButtonExchangeOnClick()
+    {
+        OpenPage(UISystem.Instance.exchangeUI);
+    }
+
+    public void ButtonGiftBagOnClick()
+    {
+        OpenPage(UISystem.Instance.giftBagUI);
+    }
+
+    public void ButtonMailOnClick()
+    {
+        OpenPage(UISystem.Instance.mailUI);
+    }
+
+    public void ButtonWorldMapOnClick()
+    {
+        OpenPage(UISystem.Instance.worldMapUI);
+    }
+
+    public void ButtonHeroPayOnClick()
+    {
+        SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_button_press);
+        UISystem.Instance.rechargeActivityUI.ShowPage();
+    }
+
+    public void ButtonOpTotalPayOnClick()
+    {
+        SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_button_press);
+        UISystem.Instance.rechargeActivity2UI.ShowOpTotalPayPage();
+    }
+
+    public void ButtonDailyRechargeOnClick()
+    {
+        SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_button_press);
+        UISystem.Instance.rechargeActivity2UI.ShowDailyRechargePage();
+    }
+
+    /// <summary>
+    /// 盗贼/盗贼首领: 进入讨伐盗贼
+    /// </summary>
+    public void ButtonAttackRobberOnClick()
+    {
+        SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_button_press);
+        if (UISystem.PopPageStopAt(UISystem.Instance.mainUI))
+        {
+            UISystem.Instance.armyGroupUI.ShowPage(true, false);
+            UISystem.Instance.armyGroupUI.ButtonAttackRobberOnClick();
+        }
+    }
+
+    /// <summary>
+    /// 逛街: 消耗体力随机触发事件(资源、商店、盗贼)
+    /// </summary>
+    public void ButtonStrollOnClick()
+    {
+        SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_button_press);
+        if (isStrolling)
+        {
+            return;
+        }
+        isStrolling = true;
+        autoTigerMachine.SetActive(true);
+        strollResultLabel.text = string.Empty;
+        NetworkManager.RandomEvent(RandomEventFinish);
+    }
+
+    public void ButtonBuyStrollCountOnClick()
+    {
+        SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_button_press);
+        NetworkManager.BuyStrollCount(BuyStrollCountFinish);
+    }
+
+    public void CloseAutoTigerMachineOnClick()
+    {
+        isStrolling = false;
+        autoTigerMachine.SetActive(false);
+    }
+
+    private void OpenPage(BaseUI page)
+    {
+        SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_button_press);
+        if (UISystem.CurrentPage != page)
+        {
+            page.SetPageVisible(true, 0, 0);
+        }
+    }
+
+    private void RandomEventFinish(JsonObject data)
+    {
+        int code = Convert.ToInt32(data["code"]);
+        Debug.Log(string.Format("RandomEventFinish --------------- with code:{0} data:{1}", code, data));
+        if (NetworkManager.CODE_OK != code)
+        {
+            CloseAutoTigerMachineOnClick();
+            return;
+        }
+        if (data.ContainsKey("ap"))
+        {
+            Player.APFloat = Convert.ToSingle(data["ap"]);
+        }
+        Player.StrollCount = data.ContainsKey("strollTimes") ? Convert.ToInt32(data["strollTimes"]) : Player.StrollCount + 1;
+
+        int eventId = data.ContainsKey("eventID") ? Convert.ToInt32(data["eventID"]) : 0;
+        strollResultLabel.text = LocalizationTool.GetText("random_event_" + eventId);
+        if (data.ContainsKey("reward"))
+        {
+            UISystem.ShowRewardDialog(LocalizationTool.GetText("receive"), LocalizationTool.GetText("confirm"),
+                ItemHelper.ReceiveItems(data["reward"] as JsonObject, true, true));
+        }
+        else if (data.ContainsKey("shop"))
+        {
+            CloseAutoTigerMachineOnClick();
+            UISystem.Instance.marketUI.EnterMeFromRandomEvent();
+        }
+        else if (data.ContainsKey("robber"))
+        {
+            CloseAutoTigerMachineOnClick();
+            UISystem.Instance.preBattleUI.RobberDataDirty = true;
+            UISystem.Instance.preBattleUI.MeetRobberInRandomEvent();
+            RobberCount = robberCount + 1;
+        }
+        isStrolling = false;
+    }
+
+    private void BuyStrollCountFinish(JsonObject data)
+    {
+        int code = Convert.ToInt32(data["code"]);
+        Debug.Log(string.Format("BuyStrollCountFinish --------------- with code:{0} data:{1}", code, data));
+        if (NetworkManager.CODE_OK == code)
+        {
+            if (data.ContainsKey("diamond"))
+            {
+                Player.YuanBao = Convert.ToInt32(data["diamond"]);
+            }
+            Player.StrollCount = Convert.ToInt32(data["strollTimes"]);
+        }
+    }
+    #endregion
+}

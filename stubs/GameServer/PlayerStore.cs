@@ -1,0 +1,121 @@
+// Stand-in for the game's servers: the accounts and players, kept in memory.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+    public class Account
+    {
+        public string Name, Password, Token;
+        public int Uid;
+    }
+
+    /// <summary>A player's state, in the JSON shapes that enterGame hands the client (survey §2.3).</summary>
+    public class PlayerState
+    {
+        public int Uid;
+        public JsonObject Data;
+        public GameSession Session;
+
+        public JsonObject Player { get { return (JsonObject)Data["player"]; } }
+        public JsonObject Daily { get { return (JsonObject)Data["daily"]; } }
+
+        /// <summary>The row of a list (building[], resource[] …) whose key field has this id, made if missing.</summary>
+        public JsonObject Row(string list, string key, int id)
+        {
+            JsonArray rows = (JsonArray)Data[list];
+            foreach (JsonNode row in rows)
+            {
+                if ((int)row[key] == id) return (JsonObject)row;
+            }
+            var added = new JsonObject { [key] = id };
+            rows.Add(added);
+            return added;
+        }
+
+        public int Resource(int rid)
+        {
+            JsonNode num = Row("resource", "rid", rid)["num"];
+            return num == null ? 0 : (int)num;
+        }
+
+        /// <summary>Adds delta to a resource; false (nothing changed) when that would go below zero.</summary>
+        public bool ChangeResource(int rid, int delta)
+        {
+            int now = Resource(rid);
+            if (now + delta < 0) return false;
+            Row("resource", "rid", rid)["num"] = now + delta;
+            return true;
+        }
+    }
+
+    public class PlayerStore
+    {
+        private readonly Dictionary<string, Account> accounts = new Dictionary<string, Account>();
+        private readonly Dictionary<int, PlayerState> players = new Dictionary<int, PlayerState>();
+        private int nextUid = 10001;
+
+        public static string TemplatePath = Path.Combine(AppContext.BaseDirectory, "newplayer.json");
+
+        public Account FindAccount(string name)
+        {
+            lock (this)
+            {
+                Account account;
+                return accounts.TryGetValue(name, out account) ? account : null;
+            }
+        }
+
+        public Account Register(string name, string password)
+        {
+            lock (this)
+            {
+                var account = new Account { Name = name, Password = password };
+                accounts[name] = account;
+                return account;
+            }
+        }
+
+        /// <summary>The account's player on this server, created from the new-player template on first use.</summary>
+        public PlayerState EnsurePlayer(Account account)
+        {
+            lock (this)
+            {
+                if (account.Uid == 0)
+                {
+                    var player = new PlayerState { Uid = nextUid++, Data = (JsonObject)JsonNode.Parse(File.ReadAllText(TemplatePath)) };
+                    long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+                    player.Player["nick"] = account.Name;
+                    player.Player["regTime"] = now;
+                    player.Player["lastSync"] = now;
+                    players[player.Uid] = player;
+                    account.Uid = player.Uid;
+                }
+                return players[account.Uid];
+            }
+        }
+
+        public PlayerState FindPlayer(int uid)
+        {
+            lock (this)
+            {
+                PlayerState player;
+                return players.TryGetValue(uid, out player) ? player : null;
+            }
+        }
+
+        public Account FindAccountByUid(int uid)
+        {
+            lock (this)
+            {
+                foreach (Account account in accounts.Values)
+                {
+                    if (account.Uid == uid) return account;
+                }
+                return null;
+            }
+        }
+    }
+}

@@ -1,0 +1,23 @@
+// Stand-in for the game's servers: starts the account server and the game server on loopback.
+// Usage: dotnet run --project stubs/GameServer -- [--http-port 4001] [--game-port 3010]
+using System;
+using System.Threading;
+
+namespace GameServer
+{
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            int httpPort = 4001, gamePort = 3010;
+            for (int i = 0; i + 1 < args.Length; i++)
+            {
+                if (args[i] == "--http-port") httpPort = int.Parse(args[i + 1]);
+                if (args[i] == "--game-port") gamePort = int.Parse(args[i + 1]);
+            }
+            var server = StandInServer.Start(httpPort, gamePort);
+            Console.WriteLine("account server on http://127.0.0.1:{0}/, game server on 127.0.0.1:{1}", server.HttpPort, server.GamePort);
+            Thread.Sleep(Timeout.Infinite);
+        }
+    }
+}

@@ -1,1 +1,0 @@
-// Stand-in for NGUI: the widgets the game's screens call.

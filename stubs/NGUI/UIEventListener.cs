@@ -1,0 +1,40 @@
+// Stand-in for NGUI's UIEventListener: delegates called with the object when it is clicked, pressed or
+// dragged (the "OnClick", "OnPress" and "OnDrag" messages).
+using UnityEngine;
+
+public class UIEventListener : MonoBehaviour
+{
+    public delegate void VoidDelegate(GameObject go);
+    public delegate void BoolDelegate(GameObject go, bool state);
+    public delegate void VectorDelegate(GameObject go, Vector2 delta);
+
+    public object parameter;
+    public VoidDelegate onClick;
+    public BoolDelegate onPress;
+    public VectorDelegate onDrag;
+
+    void OnClick()
+    {
+        if (onClick != null) onClick(gameObject);
+    }
+
+    void OnPress(bool isPressed)
+    {
+        if (onPress != null) onPress(gameObject, isPressed);
+    }
+
+    void OnDrag(Vector2 delta)
+    {
+        if (onDrag != null) onDrag(gameObject, delta);
+    }
+
+    /// <summary>
+    /// The listener of go, added if it has none.
+    /// </summary>
+    public static UIEventListener Get(GameObject go)
+    {
+        UIEventListener listener = go.GetComponent<UIEventListener>();
+        if (listener == null) listener = go.AddComponent<UIEventListener>();
+        return listener;
+    }
+}

@@ -1,0 +1,52 @@
+// Stand-in for the Unity engine (UnityEngine.dll): colours (floats 0..1) and 32-bit colours (bytes).
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Color
+    {
+        public float r, g, b, a;
+
+        public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+        public Color(float r, float g, float b) : this(r, g, b, 1f) { }
+
+        public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
+        public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
+        public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
+        public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
+        public static Color grey { get { return gray; } }
+        public static Color yellow { get { return new Color(1f, 0.921568632f, 0.0156862754f, 1f); } }
+
+        public static Color Lerp(Color a, Color b, float t)
+        {
+            t = Mathf.Clamp01(t);
+            return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
+        }
+
+        public static bool operator ==(Color x, Color y) { return x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a; }
+        public static bool operator !=(Color x, Color y) { return !(x == y); }
+        public override bool Equals(object o) { return o is Color && (Color)o == this; }
+        public override int GetHashCode() { return r.GetHashCode() ^ (g.GetHashCode() << 2) ^ (b.GetHashCode() >> 2) ^ (a.GetHashCode() >> 1); }
+        public override string ToString() { return string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
+    }
+
+    [Serializable]
+    public struct Color32
+    {
+        public byte r, g, b, a;
+
+        public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+
+        public static implicit operator Color(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
+
+        public static implicit operator Color32(Color c)
+        {
+            return new Color32(B(c.r), B(c.g), B(c.b), B(c.a));
+        }
+
+        static byte B(float v) { return (byte)Math.Round(Mathf.Clamp01(v) * 255f); }
+
+        public override string ToString() { return string.Format("RGBA({0}, {1}, {2}, {3})", r, g, b, a); }
+    }
+}

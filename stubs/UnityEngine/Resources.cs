@@ -1,0 +1,138 @@
+// Stand-in for the Unity engine (UnityEngine.dll): Resources, the assets shipped with the game, read from
+// <Application.dataPath>/Resources/:
+//   - a prefab ("Prefab/HeroItem", GameObject or component request): an asset GameObject named after the path's last
+//     segment carrying the component(s) named on the line "path=Type1,Type2" of Resources/prefabs.txt, else the
+//     component named by the last segment (plus the requested component type), filled as a scene object would be;
+//     Engine.RegisterPrefab(path, go) overrides;
+//   - a TextAsset: the text of Resources/<path>.txt (or .json, .bytes, or the exact name);
+//   - any other type: Resources/<path>.json filled into it when present (see AssetBundle), else a blank placeholder
+//     of that type named after the last segment (atlases, textures, shaders, fonts, effects).
+// Each path is loaded once; later loads give the same asset.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+    public class TextAsset : Object
+    {
+        internal string m_Text = "";
+        internal byte[] m_Bytes;
+
+        public TextAsset() { }
+
+        public string text { get { return m_Text; } }
+        public byte[] bytes { get { return m_Bytes ?? System.Text.Encoding.UTF8.GetBytes(m_Text); } }
+    }
+
+    public static class Resources
+    {
+        static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+        static Dictionary<string, string> prefabList;
+
+        static string Folder { get { return Path.Combine(Application.dataPath, "Resources"); } }
+
+        public static Object Load(string path)
+        {
+            return Load(path, null);
+        }
+
+        public static T Load<T>(string path) where T : Object
+        {
+            return Load(path, typeof(T)) as T;
+        }
+
+        public static Object Load(string path, Type type)
+        {
+            string key = path + "|" + (type == null ? "" : type.FullName);
+            Object asset;
+            if (loaded.TryGetValue(key, out asset) && asset != null) return asset;
+            asset = Make(path, type);
+            if (asset != null) loaded[key] = asset;
+            return asset;
+        }
+
+        static Object Make(string path, Type type)
+        {
+            string name = path.Substring(path.LastIndexOf('/') + 1);
+            string text = TextFile(path), json = Path.Combine(Folder, path + ".json");
+            if (type == null || type == typeof(Object))
+            {
+                if (text != null && !File.Exists(json)) type = typeof(TextAsset);
+                else if (File.Exists(json)) return AssetBundle.FromJson(File.ReadAllText(json), name, typeof(Object));
+                else type = typeof(GameObject);
+            }
+            if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+            {
+                GameObject go = Engine.RegisteredPrefab(path) ?? Prefab(name, PrefabTypes(path, name), type);
+                return type == typeof(GameObject) ? go : go.GetComponent(type);
+            }
+            if (type == typeof(TextAsset))
+            {
+                if (text == null) Debug.LogWarning("Resources: no text file for '" + path + "' in " + Folder);
+                return new TextAsset { name = name, m_Text = text ?? "" };
+            }
+            if (File.Exists(json)) return AssetBundle.FromJson(File.ReadAllText(json), name, type);
+            return AssetBundle.Placeholder(name, type);
+        }
+
+        /// <summary>An asset GameObject (never in the scene) carrying the components, filled as in a scene.</summary>
+        internal static GameObject Prefab(string name, List<Type> types, Type requested)
+        {
+            if (requested != null && typeof(Component).IsAssignableFrom(requested) && !requested.IsAbstract && !types.Contains(requested)) types.Add(requested);
+            GameObject go = new GameObject(name, true);
+            SceneFill.AddAndFill(go, types.ToArray());
+            return go;
+        }
+
+        static List<Type> PrefabTypes(string path, string name)
+        {
+            if (prefabList == null)
+            {
+                prefabList = new Dictionary<string, string>();
+                string file = Path.Combine(Folder, "prefabs.txt");
+                if (File.Exists(file))
+                {
+                    foreach (string line in File.ReadAllLines(file))
+                    {
+                        int eq = line.IndexOf('=');
+                        if (eq > 0 && !line.TrimStart().StartsWith("#")) prefabList[line.Substring(0, eq).Trim()] = line.Substring(eq + 1).Trim();
+                    }
+                }
+            }
+            List<Type> types = new List<Type>();
+            string names;
+            foreach (string typeName in prefabList.TryGetValue(path, out names) ? names.Split(',') : new[] { name })
+            {
+                Type t = TypeFinder.Find(typeName.Trim(), typeof(Component));
+                if (t != null) types.Add(t);
+                else if (names != null) Debug.LogWarning("Resources: no component type '" + typeName + "' for " + path);
+            }
+            return types;
+        }
+
+        static string TextFile(string path)
+        {
+            foreach (string ext in new[] { ".txt", ".json", ".bytes", "" })
+            {
+                string file = Path.Combine(Folder, path + ext);
+                if (File.Exists(file)) return File.ReadAllText(file);
+            }
+            return null;
+        }
+
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object
+        {
+            List<T> list = new List<T>();
+            foreach (Object o in Engine.FindAll(typeof(T), true, true)) list.Add((T)o);
+            return list.ToArray();
+        }
+
+        /// <summary>Forgets loaded assets that nothing in the scene holds: here, every cached asset (they reload on demand).</summary>
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            loaded.Clear();
+            return new AsyncOperation { done = true };
+        }
+    }
+}

@@ -1,0 +1,154 @@
+// Stand-in for the Unity engine (UnityEngine.dll): what a scene or prefab file would have set. Scenes are not written:
+// a component created "in a scene" (Engine.CreateSceneObject, a Resources/asset-bundle prefab, a loaded scene) gets
+// each null serialized field filled:
+//   - GameObject field: a new child named after the field; Transform field: that child's transform;
+//   - Component field: the scene's only instance of that type when the type is a singleton (one live instance on a
+//     root object, or a class with a static field/property of its own type), else a new child named after the field
+//     carrying that component (itself filled); abstract types, types already on the fill path and depth > 6 stay null;
+//   - List<T>/T[] become empty and strings "" (as Unity's deserialization does).
+// Engine.FillField chooses the reference fields filled (default: those declared in the game's own classes, not in the
+// engine or in the NGUI/HOTween stand-ins, which set up their own).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    internal static class SceneFill
+    {
+        const int MaxDepth = 6;
+
+        internal static bool IsGameField(FieldInfo f)
+        {
+            string asm = f.DeclaringType.Assembly.GetName().Name;
+            return asm != "UnityEngine" && asm != "NGUI" && asm != "HOTween";
+        }
+
+        /// <summary>Instance fields Unity serializes: public or [SerializeField], not [NonSerialized], const, readonly or delegates.</summary>
+        internal static IEnumerable<FieldInfo> SerializedFields(Type type)
+        {
+            for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (IsSerialized(f)) yield return f;
+                }
+            }
+        }
+
+        internal static bool IsSerialized(FieldInfo f)
+        {
+            if (f.IsInitOnly || f.IsLiteral || (f.Attributes & FieldAttributes.NotSerialized) != 0 || typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
+            return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
+        }
+
+        internal static void AddAndFill(GameObject go, params Type[] types)
+        {
+            bool active = go.activeSelfValue;
+            go.activeSelfValue = false;
+            List<Component> added = new List<Component>();
+            foreach (Type t in types) added.Add(go.GetComponent(t) ?? go.AddComponent(t));
+            foreach (Component c in added) Fill(c, new List<Type>(), 0);
+            if (active)
+            {
+                go.activeSelfValue = true;
+                List<GameObject> tree = Lifecycle.Subtree(go);
+                bool[] before = new bool[tree.Count];
+                Lifecycle.ApplyActivation(tree, before);
+            }
+        }
+
+        internal static void Fill(Component c, List<Type> path, int depth)
+        {
+            path.Add(c.GetType());
+            foreach (FieldInfo f in SerializedFields(c.GetType()))
+            {
+                if (f.GetValue(c) != null) continue;
+                Type ft = f.FieldType;
+                if (ft == typeof(string)) f.SetValue(c, "");
+                else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
+                else if ((ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)) && Engine.FillField(f))
+                {
+                    object value = Reference(c, f.Name, ft, path, depth);
+                    if (value != null) f.SetValue(c, value);
+                }
+            }
+            path.RemoveAt(path.Count - 1);
+        }
+
+        static object Reference(Component owner, string name, Type type, List<Type> path, int depth)
+        {
+            if (type == typeof(GameObject) || type == typeof(Transform))
+            {
+                GameObject child = NewChild(owner, name);
+                return type == typeof(GameObject) ? (object)child : child.transform;
+            }
+            if (type.IsAbstract || type.ContainsGenericParameters || path.Contains(type)) return null;
+            Component single = Singleton(type);
+            if (single != null) return single;
+            if (IsSingletonClass(type) || depth >= MaxDepth) return null;
+            GameObject go = NewChild(owner, name);
+            Component c = go.AddComponent(type);
+            Fill(c, path, depth + 1);
+            return c;
+        }
+
+        static GameObject NewChild(Component owner, string name)
+        {
+            GameObject child = new GameObject(name, owner.gameObject.isAsset);
+            child.layer = owner.gameObject.layer;
+            child.transform.SetParent(owner.transform, false);
+            return child;
+        }
+
+        static Component Singleton(Type type)
+        {
+            Component found = null;
+            foreach (Object o in Engine.FindAll(type, true, false))
+            {
+                if (o.GetType() != type) continue;
+                if (found != null) return null;
+                found = (Component)o;
+            }
+            if (found == null) return null;
+            return found.transform.parent == null || IsSingletonClass(type) ? found : null;
+        }
+
+        static bool IsSingletonClass(Type type)
+        {
+            const BindingFlags flags = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            foreach (FieldInfo f in type.GetFields(flags)) if (f.FieldType == type) return true;
+            foreach (PropertyInfo p in type.GetProperties(flags)) if (p.PropertyType == type) return true;
+            return false;
+        }
+    }
+
+    /// <summary>Finds the game's classes by name in the loaded assemblies.</summary>
+    internal static class TypeFinder
+    {
+        static readonly Dictionary<string, Type> cache = new Dictionary<string, Type>();
+
+        internal static Type Find(string name, Type baseType)
+        {
+            if (string.IsNullOrEmpty(name)) return null;
+            string key = name + "|" + baseType.FullName;
+            Type found;
+            if (cache.TryGetValue(key, out found)) return found;
+            foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type[] types;
+                try { types = asm.GetTypes(); }
+                catch (ReflectionTypeLoadException ex) { types = ex.Types; }
+                foreach (Type t in types)
+                {
+                    if (t != null && (t.Name == name || t.FullName == name) && baseType.IsAssignableFrom(t) && !t.IsAbstract) { found = t; break; }
+                }
+                if (found != null) break;
+            }
+            cache[key] = found;
+            return found;
+        }
+    }
+}
