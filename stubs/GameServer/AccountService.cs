@@ -135,6 +135,13 @@ namespace GameServer
                     order.Cancelled = true;
                     return Ok();
                 }
+                case "slgRechargeData":
+                {
+                    // the recharge table the shop shows (DataManager.RequestNewRechargeDatas): the shipped RechargeDatas rows
+                    var reply = Ok();
+                    reply["RechargeData"] = ServerTables.Rows("RechargeDatas.unity3d", "RechargeDatas").DeepClone();
+                    return reply;
+                }
                 default:
                     return Fail(500, "unknown command " + command);
             }

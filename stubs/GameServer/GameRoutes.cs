@@ -63,31 +63,10 @@ namespace GameServer
             PlayerState player = server.Players.FindPlayer(uid);
             session.Player = player;
             player.Session = session;
+            SocialEnterGame(player);
             JsonObject reply = (JsonObject)player.Data.DeepClone();
             reply["code"] = 200;
             reply["serverTime"] = Now();
-            return reply;
-        }
-
-        #endregion
-
-        #region game.buildingHandler.resourceSync
-
-        [Route("game.buildingHandler.resourceSync")]
-        private JsonObject ResourceSync(GameSession session, JsonObject body)
-        {
-            PlayerState player = session.Player;
-            long now = Now();
-            player.Player["lastSync"] = now;
-            JsonObject reply = Ok();
-            reply["lastSync"] = now;
-            reply["res"] = player.Data["resource"].DeepClone();
-            var workers = new JsonArray();
-            foreach (JsonNode w in (JsonArray)player.Data["worker"])
-            {
-                workers.Add(new JsonObject { ["wid"] = w["wid"].DeepClone(), ["hungry"] = 0 });
-            }
-            reply["worker"] = workers;
             return reply;
         }
 
@@ -104,6 +83,7 @@ namespace GameServer
                 p["diamond"] = (int)p["diamond"] + money * 10;
                 p["vipExp"] = (int)p["vipExp"] + money * 10;
                 p["payTotal"] = (int)p["payTotal"] + money;
+                SocialPaid(player, order.PayId);
                 if (player.Session == null) return;
                 player.Session.Push(new JsonObject
                 {

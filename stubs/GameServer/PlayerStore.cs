@@ -106,6 +106,15 @@ namespace GameServer
             }
         }
 
+        /// <summary>Every player of this server (rankings, world chat pushes).</summary>
+        public List<PlayerState> AllPlayers()
+        {
+            lock (this)
+            {
+                return new List<PlayerState>(players.Values);
+            }
+        }
+
         public Account FindAccountByUid(int uid)
         {
             lock (this)

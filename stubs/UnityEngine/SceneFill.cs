@@ -5,7 +5,9 @@
 //   - Component field: the scene's only instance of that type when the type is a singleton (one live instance on a
 //     root object, or a class with a static field/property of its own type), else a new child named after the field
 //     carrying that component (itself filled); abstract types, types already on the fill path and depth > 6 stay null;
-//   - List<T>/T[] become empty and strings "" (as Unity's deserialization does).
+//   - List<T>/T[] become empty and strings "" (as Unity's deserialization does); a list of GameObjects or components
+//     that the inspector had set gets as many filled elements (children "field_0", "field_1"…) as the plain list
+//     <DataPath>/Resources/inspector.txt names for it, one "Type.field=length" a line.
 // Engine.FillField chooses the reference fields filled (default: those declared in the game's own classes, not in the
 // engine or in the NGUI/HOTween stand-ins, which set up their own).
 using System;
@@ -64,11 +66,13 @@ namespace UnityEngine
             path.Add(c.GetType());
             foreach (FieldInfo f in SerializedFields(c.GetType()))
             {
-                if (f.GetValue(c) != null) continue;
                 Type ft = f.FieldType;
+                object now = f.GetValue(c);
+                bool isList = ft.IsArray || (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>));
+                // a list the code initialises empty, or sized with no elements (new UILabel[4]), still gets the inspector's
+                if (now != null && !(isList && Blank(ft, (IList)now))) continue;
                 if (ft == typeof(string)) f.SetValue(c, "");
-                else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
-                else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
+                else if (isList) f.SetValue(c, FilledList(c, f, path, depth));
                 else if ((ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)) && Engine.FillField(f))
                 {
                     object value = Reference(c, f.Name, ft, path, depth);
@@ -76,6 +80,55 @@ namespace UnityEngine
                 }
             }
             path.RemoveAt(path.Count - 1);
+        }
+
+        static bool Blank(Type ft, IList list)
+        {
+            Type et = ft.IsArray ? ft.GetElementType() : ft.GetGenericArguments()[0];
+            if (list.Count > 0 && et != typeof(GameObject) && !typeof(Component).IsAssignableFrom(et)) return false;
+            foreach (object o in list) if (o != null) return false;
+            return true;
+        }
+
+        static Dictionary<string, int> inspectorLengths;
+
+        /// <summary>An empty list, or one with the inspector's elements when inspector.txt names its length.</summary>
+        static object FilledList(Component c, FieldInfo f, List<Type> path, int depth)
+        {
+            Type ft = f.FieldType, et = ft.IsArray ? ft.GetElementType() : ft.GetGenericArguments()[0];
+            int n = 0;
+            if ((et == typeof(GameObject) || typeof(Component).IsAssignableFrom(et)) && Engine.FillField(f))
+            {
+                InspectorLengths().TryGetValue(c.GetType().Name + "." + f.Name, out n);
+                if (n == 0) InspectorLengths().TryGetValue(f.DeclaringType.Name + "." + f.Name, out n);
+            }
+            IList sized = (IList)f.GetValue(c);
+            if (n == 0 && sized != null && (et == typeof(GameObject) || typeof(Component).IsAssignableFrom(et)) && Engine.FillField(f)) n = sized.Count;
+            IList list = ft.IsArray ? (IList)Array.CreateInstance(et, n) : (IList)Activator.CreateInstance(ft);
+            for (int i = 0; i < n; i++)
+            {
+                object element = Reference(c, f.Name + "_" + i, et, path, depth);
+                if (ft.IsArray) list[i] = element;
+                else list.Add(element);
+            }
+            return list;
+        }
+
+        static Dictionary<string, int> InspectorLengths()
+        {
+            if (inspectorLengths != null) return inspectorLengths;
+            inspectorLengths = new Dictionary<string, int>();
+            string file = System.IO.Path.Combine(Engine.DataPath ?? "", "Resources", "inspector.txt");
+            if (System.IO.File.Exists(file))
+            {
+                foreach (string line in System.IO.File.ReadAllLines(file))
+                {
+                    int eq = line.IndexOf('=');
+                    int n;
+                    if (eq > 0 && !line.StartsWith("#") && int.TryParse(line.Substring(eq + 1).Trim(), out n)) inspectorLengths[line.Substring(0, eq).Trim()] = n;
+                }
+            }
+            return inspectorLengths;
         }
 
         static object Reference(Component owner, string name, Type type, List<Type> path, int depth)
@@ -88,7 +141,7 @@ namespace UnityEngine
             if (type.IsAbstract || type.ContainsGenericParameters || path.Contains(type)) return null;
             Component single = Singleton(type);
             if (single != null) return single;
-            if (IsSingletonClass(type) || depth >= MaxDepth) return null;
+            if (depth >= MaxDepth) return null;   // a singleton class with no instance yet gets its scene object (a page's own content)
             GameObject go = NewChild(owner, name);
             Component c = go.AddComponent(type);
             Fill(c, path, depth + 1);
@@ -119,7 +172,7 @@ namespace UnityEngine
         static bool IsSingletonClass(Type type)
         {
             const BindingFlags flags = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-            foreach (FieldInfo f in type.GetFields(flags)) if (f.FieldType == type) return true;
+            foreach (FieldInfo f in type.GetFields(flags)) if (f.FieldType == type && f.Name != "current") return true;   // NGUI's "current" (the widget whose event runs) is no singleton
             foreach (PropertyInfo p in type.GetProperties(flags)) if (p.PropertyType == type) return true;
             return false;
         }

@@ -218,6 +218,10 @@ public class GameManager : MonoBehaviour
         {
             GameSystem.InitSyncPropData(data["prop"] as JsonArray);
         }
+        if (data.ContainsKey("task"))
+        {
+            GameSystem.InitSyncTaskData(data["task"] as JsonArray);
+        }
 
         GameSystem.ComputeTotalPopulation();
         GameSystem.Instance.ComputeRealProduceRate();

@@ -98,7 +98,7 @@ public class Prop
     }
 
     /// <summary>
-    /// 道具使用的回调: propNum为剩余道具数, res为变化后的资源, reward为获得的物品.
+    /// 道具使用的回调: propNum为剩余道具数, res为变化后的资源, reward为获得的物品, outPkTime为免战结束时间.
     /// </summary>
     private void HandleUsePropFinish(JsonObject data)
     {
@@ -116,5 +116,7 @@ public class Prop
         }
         if (data.TryGetValue("reward", out value))
         { ItemHelper.ReceiveItems(value as JsonObject, true, true); }
+        if (data.TryGetValue("outPkTime", out value))
+        { Player.SetOutPKTime(Convert.ToInt64(value)); }
     }
 }

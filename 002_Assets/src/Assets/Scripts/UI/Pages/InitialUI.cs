@@ -17,6 +17,7 @@ public class InitialUI : BaseUI
     public UIInput passwordInput;
     public UIButton registerButton;
     public UIButton loginButton;
+    public UIButton privacyButton;
     public UIGrid areaGrid;
     public UIGrid serverGrid;
 
@@ -59,6 +60,7 @@ public class InitialUI : BaseUI
     {
         EventDelegate.Add(registerButton.onClick, RegisterButtonOnClick);
         EventDelegate.Add(loginButton.onClick, LoginButtonOnClick);
+        EventDelegate.Add(privacyButton.onClick, UISystem.ShowProvicyDialog);
         versionLabel.text = NetworkManager.GetVersion();
         accountInput.value = PlayerPrefs.GetString(KEY_ACCOUNT, string.Empty);
     }
@@ -81,9 +83,15 @@ public class InitialUI : BaseUI
         }
     }
 
+    /// <summary>
+    /// 读输入的账号密码；重新登录前清掉上一个账号的服务器列表
+    /// </summary>
     private bool ReadInputs()
     {
         SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_button_press);
+        loggedIn = false;
+        ClearChildren(areaGrid.transform);
+        ClearChildren(serverGrid.transform);
         account = accountInput.value.Trim();
         password = passwordInput.value;
         if (account.Length == 0 || password.Length == 0)

@@ -1,0 +1,324 @@
+// Stand-in for the game's game server: the city's routes (survey §4 J02-J06): production over time, collecting,
+// strolling, building upgrades and their speed-up, the city level, workers and the workshop.
+using System;
+using System.Collections.Generic;
+using System.Text.Json.Nodes;
+using CR = GameServer.CityRules;
+
+namespace GameServer
+{
+    public partial class GameRoutes
+    {
+        private const int StrollAP = 1;             // action points a stroll costs
+        private const int StrollDailyTimes = 10;    // strolls a day, 5 more each bought batch
+        private const int StrollBuyTimes = 5;
+        private const int StrollBuyPrice = 20;      // diamonds a batch
+        private static readonly int[] CollectableRes = { 1004, 1002, 1005 };   // CityContent: forest, farm, mine
+
+        #region game.buildingHandler
+
+        /// <summary>The resources produced since the last sync, and the hungry workers (GameSystem.HandleResourceSyncFinish).</summary>
+        [Route("game.buildingHandler.resourceSync")]
+        private JsonObject ResourceSync(GameSession session, JsonObject body)
+        {
+            PlayerState p = session.Player;
+            CR.Produce(p, Now());
+            JsonObject reply = Ok();
+            reply["lastSync"] = p.Player["lastSync"].DeepClone();
+            reply["res"] = p.Data["resource"].DeepClone();
+            var workers = new JsonArray();
+            foreach (JsonNode w in (JsonArray)p.Data["worker"])
+            {
+                workers.Add(new JsonObject { ["wid"] = CR.Int(w["wid"]), ["hungry"] = CR.Int(w["hungry"]) });
+            }
+            reply["worker"] = workers;
+            return reply;
+        }
+
+        /// <summary>Starts building/upgrading bid: the row of its level holds the cost, the needed building and the CD (minutes) to the next level.</summary>
+        [Route("game.buildingHandler.upgrade")]
+        private JsonObject BuildingUpgrade(GameSession session, JsonObject body)
+        {
+            PlayerState p = session.Player;
+            int bid = Int(body, "bid");
+            JsonObject b = CR.Building(p, bid);
+            int level = CR.Int(b["Level"]);
+            JsonObject row = CR.BuildingLevelRow(bid, level);
+            if (row == null || CR.BuildingLevelRow(bid, level + 1) == null) return Fail(500, "building is at its top level");
+            foreach (JsonNode other in (JsonArray)p.Data["building"])
+            {
+                if ((long)CR.Num(other["tBegin"]) > 0) return Fail(500, "another building is under construction");
+            }
+            if (level == 0 && !CityBuildingUnlocked(p, bid)) return Fail(500, "building not unlocked");
+            int need = CR.Int(row["NeedBuilding"]);
+            if (need != 0 && CR.Level(p, need) < CR.Int(row["NeedBuildingLevel"])) return Fail(500, "required building level not reached");
+            List<KeyValuePair<int, int>> costs = CR.Costs(row);
+            foreach (var c in costs)
+            {
+                if (p.Resource(c.Key) < c.Value) return c.Key == 1000 ? Fail(4065, "gold not enough") : Fail(500, "resource not enough");
+            }
+            CR.Produce(p, Now());
+            var rids = new List<int>();
+            foreach (var c in costs)
+            {
+                p.ChangeResource(c.Key, -c.Value);
+                rids.Add(c.Key);
+            }
+            long now = Now();
+            b["tBegin"] = now;
+            b["CD"] = CR.Int(row["CD"]);
+            JsonObject reply = Ok();
+            reply["res"] = CR.ResList(p, rids);
+            reply["tBegin"] = now;
+            return reply;
+        }
+
+        /// <summary>Finishes the construction when its time is up, or at once for diamonds (isInstant: a diamond a minute left).</summary>
+        [Route("game.buildingHandler.finishCD")]
+        private JsonObject BuildingFinishCD(GameSession session, JsonObject body)
+        {
+            PlayerState p = session.Player;
+            JsonObject b = CR.Building(p, Int(body, "bid"));
+            long begin = (long)CR.Num(b["tBegin"]), now = Now();
+            JsonObject reply = Ok();
+            if (begin > 0)
+            {
+                long end = begin + CR.Int(CR.BuildingLevelRow(CR.Int(b["bid"]), CR.Int(b["Level"]))?["CD"]) * 60000L;
+                int left = (int)Math.Max(0, (end - now + 999) / 1000);
+                if (Int(body, "isInstant") == 1)
+                {
+                    int cost = (left + 59) / 60;
+                    if (CR.Diamond(p) < cost) return Fail(4051, "diamond not enough");
+                    CR.SetDiamond(p, CR.Diamond(p) - cost);
+                }
+                else if (left > 0)
+                {
+                    reply["leftTime"] = left;
+                    return reply;
+                }
+                CR.Produce(p, now);
+                b["Level"] = CR.Int(b["Level"]) + 1;
+                b["tBegin"] = 0L;
+                b["CD"] = 0;
+            }
+            reply["leftTime"] = 0;
+            reply["diamond"] = CR.Diamond(p);
+            reply["Level"] = CR.Int(b["Level"]);
+            reply["exSpeed"] = CR.Int(b["exSpeed"]);
+            return reply;
+        }
+
+        /// <summary>Sets the workers of each kind (absolute numbers) from the idle civilians, within the buildings' worker limits.</summary>
+        [Route("game.buildingHandler.dispatchPeople")]
+        private JsonObject DispatchPeople(GameSession session, JsonObject body)
+        {
+            PlayerState p = session.Player;
+            JsonArray people = body["people"] as JsonArray;
+            if (people == null || people.Count == 0) return Fail(500, "no people");
+            int delta = 0;
+            foreach (JsonNode o in people)
+            {
+                int wid = CR.Int(o["wid"]), num = CR.Int(o["num"]), bid = CR.BuildingOfWorker(wid);
+                JsonObject row = bid == 0 || wid == 1001 ? null : CR.BuildingLevelRow(bid, CR.Level(p, bid));
+                if (row == null || num < 0 || num > CR.Int(row["WorkerLimit"])) return Fail(500, "worker limit");
+                delta += num - CR.Int(p.Row("worker", "wid", wid)["num"]);
+            }
+            if (p.Resource(1001) < delta) return Fail(500, "civilian not enough");
+            CR.Produce(p, Now());
+            p.ChangeResource(1001, -delta);
+            var changed = new JsonArray();
+            foreach (JsonNode o in people)
+            {
+                JsonObject w = p.Row("worker", "wid", CR.Int(o["wid"]));
+                w["num"] = CR.Int(o["num"]);
+                w["hungry"] = Math.Min(CR.Int(w["hungry"]), CR.Int(o["num"]));
+                changed.Add(new JsonObject { ["wid"] = CR.Int(o["wid"]), ["num"] = CR.Int(o["num"]) });
+            }
+            JsonObject reply = Ok();
+            reply["lastSync"] = p.Player["lastSync"].DeepClone();
+            reply["people"] = changed;
+            reply["civilian"] = p.Resource(1001);
+            return reply;
+        }
+
+        private static bool CityBuildingUnlocked(PlayerState p, int bid)
+        {
+            int cityLevel = CR.Int(p.Player["cityLevel"]);
+            foreach (JsonNode row in ServerTables.Rows("CityLevelDatas.unity3d", "CityLevelDatas"))
+            {
+                if (CR.Int(row["Level"]) > cityLevel) continue;
+                if (Array.IndexOf(((string)row["UnlockBuilding"] ?? "").Split(','), bid.ToString()) >= 0) return true;
+            }
+            return false;
+        }
+
+        #endregion
+
+        #region game.cityHandler
+
+        /// <summary>Adds what the player collected by hand (or with the crazy collect) to wood, wheat and stone, up to the storehouse.</summary>
+        [Route("game.cityHandler.resourceCollect")]
+        private JsonObject ResourceCollect(GameSession session, JsonObject body)
+        {
+            PlayerState p = session.Player;
+            JsonArray rids = body["rids"] as JsonArray, nums = body["nums"] as JsonArray;
+            if (rids == null || nums == null || rids.Count != nums.Count) return Fail(500, "bad collect");
+            CR.Produce(p, Now());
+            int limit = CR.StoreLimit(p);
+            var newNums = new JsonArray();
+            for (int i = 0; i < rids.Count; i++)
+            {
+                int rid = CR.Int(rids[i]), num = CR.Int(nums[i]);
+                if (Array.IndexOf(CollectableRes, rid) < 0 || num < 0) return Fail(500, "bad collect");
+                int now = p.Resource(rid);
+                p.Row("resource", "rid", rid)["num"] = Math.Max(now, (int)Math.Min((long)now + num, limit));
+                newNums.Add(p.Resource(rid));
+            }
+            JsonObject reply = Ok();
+            reply["newNums"] = newNums;
+            return reply;
+        }
+
+        /// <summary>A stroll: costs action points, counts against today's strolls, and meets a random event of EventDatas
+        /// (Event 1: resources by ResourceDatas.PickupWeight/PickupNum, 2: the travelling shop, 3: a robber).</summary>
+        [Route("game.cityHandler.stroll")]
+        private JsonObject Stroll(GameSession session, JsonObject body)
+        {
+            PlayerState p = session.Player;
+            JsonObject player = p.Player, daily = p.Daily;
+            if (CR.Int(daily["strollNum"]) >= StrollDailyTimes + StrollBuyTimes * CR.Int(daily["strollBuy"])) return Fail(500, "no strolls left today");
+            RefreshAP(session, body);
+            double ap = CR.Num(player["apValue"]);
+            if (ap < StrollAP) return Fail(4010, "AP not enough");
+            int cityLevel = CR.Int(player["cityLevel"]);
+            JsonObject ev = CR.PickWeighted(ServerTables.Rows("EventDatas.unity3d", "EventDatas"), "Weight", r => CR.Int(r["CityLevel"]) <= cityLevel);
+            if (ev == null) return Fail(500, "no event");
+            player["apValue"] = ap - StrollAP;
+            daily["strollNum"] = CR.Int(daily["strollNum"]) + 1;
+            player["strollTimes"] = CR.Int(player["strollTimes"]) + 1;
+            JsonObject reply = Ok();
+            reply["ap"] = ap - StrollAP;
+            reply["strollTimes"] = CR.Int(player["strollTimes"]);
+            reply["eventID"] = CR.Int(ev["ID"]);
+            switch (CR.Int(ev["Event"]))
+            {
+                case 1:
+                    JsonObject res = CR.PickWeighted(ServerTables.Rows("ResourceDatas.unity3d", "ResourceDatas"), "PickupWeight", r => CR.Int(r["CityLevel"]) <= cityLevel);
+                    int num = res == null ? 0 : CR.Roll((string)res["PickupNum"]);
+                    if (num <= 0) break;
+                    p.ChangeResource(CR.Int(res["ID"]), num);
+                    reply["reward"] = CR.Reward(1, CR.Int(res["ID"]), num);
+                    break;
+                case 2:
+                    reply["shop"] = 1;
+                    break;
+                case 3:
+                    reply["robber"] = 1;
+                    break;
+            }
+            return reply;
+        }
+
+        /// <summary>Buys more strolls for today with diamonds.</summary>
+        [Route("game.cityHandler.buyStrollCount")]
+        private JsonObject BuyStrollCount(GameSession session, JsonObject body)
+        {
+            PlayerState p = session.Player;
+            if (CR.Diamond(p) < StrollBuyPrice) return Fail(4051, "diamond not enough");
+            CR.SetDiamond(p, CR.Diamond(p) - StrollBuyPrice);
+            p.Daily["strollBuy"] = CR.Int(p.Daily["strollBuy"]) + 1;
+            JsonObject reply = Ok();
+            reply["diamond"] = CR.Diamond(p);
+            reply["strollTimes"] = CR.Int(p.Player["strollTimes"]);
+            return reply;
+        }
+
+        #endregion
+
+        #region game.playerHandler.cityLevelUp
+
+        /// <summary>Raises the city a level when the buildings its current level row names are high enough (City.CheckUpgrade).</summary>
+        [Route("game.playerHandler.cityLevelUp")]
+        private JsonObject CityLevelUp(GameSession session, JsonObject body)
+        {
+            PlayerState p = session.Player;
+            int level = CR.Int(p.Player["cityLevel"]);
+            JsonObject row = CR.CityLevelRow(level), next = CR.CityLevelRow(level + 1);
+            if (row == null || next == null) return Fail(500, "city is at its top level");
+            for (int i = 1; i <= 3; i++)
+            {
+                int need = CR.Int(row["NeedBuilding" + i]);
+                if (need != 0 && CR.Level(p, need) < CR.Int(row["NeedBuildingLevel" + i])) return Fail(500, "city_levelup_condition_not_fit");
+            }
+            p.Player["cityLevel"] = level + 1;
+            p.Player["class"] = CR.Int(next["Class"]);
+            JsonObject upper = p.Data["upper"] as JsonObject;
+            JsonObject reply = Ok();
+            reply["class"] = CR.Int(next["Class"]);
+            reply["cityLevel"] = level + 1;
+            reply["upper"] = upper != null ? upper.DeepClone() : new JsonObject { ["upperID"] = 0, ["upperNick"] = "", ["upperClass"] = 0 };
+            reply["newSoldier"] = (string)next["UnlockSoldier"] ?? "0";
+            return reply;
+        }
+
+        #endregion
+
+        #region game.workshopHandler
+
+        /// <summary>Makes equipment (ResourceDatas type 2, or 6 made of something) unlocked at the city level, from its raw goods.</summary>
+        [Route("game.workshopHandler.makeEquipment")]
+        private JsonObject MakeEquipment(GameSession session, JsonObject body)
+        {
+            PlayerState p = session.Player;
+            JsonArray equips = body["equipments"] as JsonArray;
+            if (equips == null || equips.Count == 0) return Fail(500, "nothing to make");
+            var need = new Dictionary<int, int>();
+            foreach (JsonNode e in equips)
+            {
+                JsonObject res = CR.ResourceRow(CR.Int(e["eid"]));
+                int num = CR.Int(e["num"]), type = CR.Int(res?["ResourceType"]);
+                if (res == null || num <= 0 || (type != 2 && type != 6) || !CityEquipUnlocked(p, CR.Int(e["eid"]))) return Fail(500, "cannot make that");
+                foreach (var c in CR.Costs(res))
+                {
+                    int had;
+                    need.TryGetValue(c.Key, out had);
+                    need[c.Key] = had + c.Value * num;
+                }
+            }
+            CR.Produce(p, Now());
+            foreach (var n in need)
+            {
+                if (p.Resource(n.Key) < n.Value) return Fail(500, "resource not enough");
+            }
+            var newResources = new JsonObject();
+            foreach (var n in need)
+            {
+                p.ChangeResource(n.Key, -n.Value);
+                newResources[n.Key.ToString()] = p.Resource(n.Key);
+            }
+            var made = new JsonArray();
+            foreach (JsonNode e in equips)
+            {
+                p.ChangeResource(CR.Int(e["eid"]), CR.Int(e["num"]));
+                made.Add(new JsonObject { ["eid"] = CR.Int(e["eid"]), ["num"] = p.Resource(CR.Int(e["eid"])) });
+            }
+            JsonObject reply = Ok();
+            reply["equipments"] = made;
+            reply["newResources"] = newResources;
+            return reply;
+        }
+
+        /// <summary>Equipment is unlocked by the city level naming it (CityLevelDatas.UnlockResource); others by their own CityLevel.</summary>
+        private static bool CityEquipUnlocked(PlayerState p, int eid)
+        {
+            int cityLevel = CR.Int(p.Player["cityLevel"]);
+            foreach (JsonNode row in ServerTables.Rows("CityLevelDatas.unity3d", "CityLevelDatas"))
+            {
+                if (Array.IndexOf(((string)row["UnlockResource"] ?? "").Split(','), eid.ToString()) >= 0) return CR.Int(row["Level"]) <= cityLevel;
+            }
+            return CR.Int(CR.ResourceRow(eid)["CityLevel"]) <= cityLevel;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,194 @@
+// Stand-in for the game's game server: buying action points, naming the lord, and using props (survey §4 J19).
+using System;
+using System.Text.Json.Nodes;
+using CR = GameServer.CityRules;
+
+namespace GameServer
+{
+    public partial class GameRoutes
+    {
+        private const int ApBuyPrice = 20;          // Constant.BUY_AP_PRICE_PARAM: the n-th buy of a day costs n × 20 diamonds
+        private const int ApBuyAmount = 50;         // action points a buy gives
+        private const int ApBuyDailyTimes = 3;      // buys a day, plus VipDatas.ApBuyPlus
+        private const int NickMaxLength = 12;
+        private static readonly string[] NickFamilies = { "Zhao", "Qian", "Sun", "Li", "Zhou", "Wu", "Zheng", "Wang", "Ma", "Huang" };
+        private static readonly string[] NickGivens = { "Yun", "Fei", "Chao", "Meng", "Ping", "Zhong", "Xuan", "Kang", "Bo", "Lin" };
+
+        #region game.playerHandler
+
+        /// <summary>Buys action points with diamonds (Player.BuyAP).</summary>
+        [Route("game.playerHandler.restoreAP")]
+        private JsonObject RestoreAP(GameSession session, JsonObject body)
+        {
+            PlayerState p = session.Player;
+            int times = CR.Int(p.Daily["apBuyTimes"]);
+            JsonObject vip = ServerTables.Row("VipDatas.unity3d", "VipDatas", "VIP", CR.Int(p.Player["vip"]));
+            if (times >= ApBuyDailyTimes + CR.Int(vip?["ApBuyPlus"])) return Fail(4003, "no more buys today");
+            int cost = (times + 1) * ApBuyPrice;
+            if (CR.Diamond(p) < cost) return Fail(4051, "diamond not enough");
+            RefreshAP(session, body);
+            CR.SetDiamond(p, CR.Diamond(p) - cost);
+            p.Daily["apBuyTimes"] = times + 1;
+            p.Player["apValue"] = CR.Num(p.Player["apValue"]) + ApBuyAmount;
+            JsonObject reply = Ok();
+            reply["newAPValue"] = CR.Num(p.Player["apValue"]);
+            reply["newAPTime"] = (long)CR.Num(p.Player["apTime"]);
+            reply["buyTimes"] = times + 1;
+            reply["newDiamond"] = CR.Diamond(p);
+            return reply;
+        }
+
+        /// <summary>The free naming (the tutorial's, before any rename); later names need a rename card.</summary>
+        [Route("game.playerHandler.rename")]
+        private JsonObject Rename(GameSession session, JsonObject body)
+        {
+            PlayerState p = session.Player;
+            if (CR.Int(p.Player["renameNum"]) > 0) return Fail(500, "a rename card is needed");
+            return SetNick(p, (string)body["name"]) ?? Ok();
+        }
+
+        [Route("game.playerHandler.randomName")]
+        private JsonObject RandomName(GameSession session, JsonObject body)
+        {
+            JsonObject reply = Ok();
+            reply["name"] = NickFamilies[CR.Rand.Next(NickFamilies.Length)] + " " + NickGivens[CR.Rand.Next(NickGivens.Length)];
+            return reply;
+        }
+
+        /// <summary>Sets the nick; a refusal, or null when done.</summary>
+        private static JsonObject SetNick(PlayerState p, string nick)
+        {
+            nick = (nick ?? "").Trim();
+            if (nick.Length == 0 || nick.Length > NickMaxLength) return Fail(7020, "name not allowed");
+            p.Player["nick"] = nick;
+            p.Player["renameNum"] = CR.Int(p.Player["renameNum"]) + 1;
+            return null;
+        }
+
+        #endregion
+
+        #region game.propHandler
+
+        /// <summary>Takes useNum props of the effect (PropDatas.Effect) from the player; a refusal, or null when taken.</summary>
+        private static JsonObject TakeProp(PlayerState p, JsonObject body, int effect, out JsonObject row, out int useNum)
+        {
+            int pid = Int(body, "propID");
+            useNum = body["useNum"] == null ? 1 : Int(body, "useNum");
+            row = CR.PropRow(pid);
+            if (row == null || CR.Int(row["Effect"]) != effect || useNum <= 0) return Fail(4050, "invalid prop");
+            if (CR.PropCount(p, pid) < useNum) return Fail(4057, "prop not enough");
+            CR.SetPropCount(p, pid, CR.PropCount(p, pid) - useNum);
+            return null;
+        }
+
+        private static JsonObject PropReply(PlayerState p, JsonObject body)
+        {
+            JsonObject reply = Ok();
+            reply["propNum"] = CR.PropCount(p, Int(body, "propID"));
+            return reply;
+        }
+
+        /// <summary>Ham: action points, Value each.</summary>
+        [Route("game.propHandler.useHam")]
+        private JsonObject UseHam(GameSession session, JsonObject body)
+        {
+            PlayerState p = session.Player;
+            JsonObject row; int useNum;
+            JsonObject refused = TakeProp(p, body, 1, out row, out useNum);
+            if (refused != null) return refused;
+            RefreshAP(session, body);
+            int ap = CR.Int(row["Value"]) * useNum;
+            p.Player["apValue"] = CR.Num(p.Player["apValue"]) + ap;
+            JsonObject reply = PropReply(p, body);
+            reply["reward"] = CR.Reward(5, 0, ap);
+            return reply;
+        }
+
+        /// <summary>Recruit order: civilians, Value each.</summary>
+        [Route("game.propHandler.useRecruitOrder")]
+        private JsonObject UseRecruitOrder(GameSession session, JsonObject body)
+        {
+            PlayerState p = session.Player;
+            JsonObject row; int useNum;
+            JsonObject refused = TakeProp(p, body, 2, out row, out useNum);
+            if (refused != null) return refused;
+            p.ChangeResource(1001, CR.Int(row["Value"]) * useNum);
+            JsonObject reply = PropReply(p, body);
+            reply["res"] = CR.ResList(p, new[] { 1001 });
+            return reply;
+        }
+
+        /// <summary>No-war card: protection from attack for Value hours each (plus VipDatas.ProtectHourPlus), from now or the current end.</summary>
+        [Route("game.propHandler.useNowarCard")]
+        private JsonObject UseNowarCard(GameSession session, JsonObject body)
+        {
+            PlayerState p = session.Player;
+            JsonObject row; int useNum;
+            JsonObject refused = TakeProp(p, body, 3, out row, out useNum);
+            if (refused != null) return refused;
+            JsonObject vip = ServerTables.Row("VipDatas.unity3d", "VipDatas", "VIP", CR.Int(p.Player["vip"]));
+            long from = Math.Max(Now(), (long)CR.Num(p.Player["outPkTime"]));
+            long end = from + (CR.Int(row["Value"]) + CR.Int(vip?["ProtectHourPlus"])) * useNum * 3600000L;
+            p.Player["outPkTime"] = end;
+            JsonObject reply = PropReply(p, body);
+            reply["outPkTime"] = end;
+            return reply;
+        }
+
+        /// <summary>Resource box: a resource picked by ResourceDatas.PickupWeight (unlocked at the city level), PickupNum × Value.</summary>
+        [Route("game.propHandler.openResBox")]
+        private JsonObject OpenResBox(GameSession session, JsonObject body)
+        {
+            PlayerState p = session.Player;
+            int cityLevel = CR.Int(p.Player["cityLevel"]);
+            JsonObject res = CR.PickWeighted(ServerTables.Rows("ResourceDatas.unity3d", "ResourceDatas"), "PickupWeight", r => CR.Int(r["CityLevel"]) <= cityLevel);
+            if (res == null) return Fail(500, "empty box");
+            body["useNum"] = 1;
+            JsonObject row; int useNum;
+            JsonObject refused = TakeProp(p, body, 5, out row, out useNum);
+            if (refused != null) return refused;
+            int num = Math.Max(1, CR.Roll((string)res["PickupNum"])) * Math.Max(1, CR.Int(row["Value"]));
+            p.ChangeResource(CR.Int(res["ID"]), num);
+            JsonObject reply = PropReply(p, body);
+            reply["reward"] = CR.Reward(1, CR.Int(res["ID"]), num);
+            return reply;
+        }
+
+        /// <summary>Rename card: a new nick for one card (InputNameUI reads the cards left as "num").</summary>
+        [Route("game.propHandler.useRenameCard")]
+        private JsonObject UseRenameCard(GameSession session, JsonObject body)
+        {
+            PlayerState p = session.Player;
+            string nick = ((string)body["newNick"] ?? "").Trim();
+            if (nick.Length == 0 || nick.Length > NickMaxLength) return Fail(7020, "name not allowed");
+            JsonObject row; int useNum;
+            body["useNum"] = 1;
+            JsonObject refused = TakeProp(p, body, 6, out row, out useNum);
+            if (refused != null) return refused;
+            SetNick(p, nick);
+            JsonObject reply = Ok();
+            reply["num"] = CR.PropCount(p, Int(body, "propID"));
+            return reply;
+        }
+
+        /// <summary>Transfer order (Effect 7): moves the city to another NPC city of the world map.</summary>
+        [Route("game.propHandler.useTransferOrder")]
+        private JsonObject UseTransferOrder(GameSession session, JsonObject body)
+        {
+            PlayerState p = session.Player;
+            int cityID = Int(body, "cityID");
+            if (ServerTables.Row("NPCCityDatas.unity3d", "NPCCityDatas", "ID", cityID) == null || cityID == CR.Int(p.Player["cityNO"]))
+                return Fail(500, "cannot move there");
+            JsonObject row; int useNum;
+            body["useNum"] = 1;
+            JsonObject refused = TakeProp(p, body, 7, out row, out useNum);
+            if (refused != null) return refused;
+            p.Player["cityNO"] = cityID;
+            JsonObject reply = PropReply(p, body);
+            reply["cityID"] = cityID;
+            return reply;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,303 @@
+// Stand-in for the game's game server: the siege of the world map's cities (NPCCityDatas). One shared world for the
+// server: each city's owner family, the families that declared war on it and the troops sent to its four gates.
+// The siege runs in a repeating cycle from the server's start: declare war and send troops (24 h), prepare (1 h),
+// war (30 one-minute rounds), result (1 h). When the war is over each city goes to the strongest side: the owner's
+// troops (or the NPC garrison of its SpecialSoldier) against each attacking family's troops, gate by gate.
+using System;
+using System.Collections.Generic;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+    public partial class GameRoutes
+    {
+        private const long WarSendSpan = 24 * 3600 * 1000L, WarPrepareSpan = 3600 * 1000L, WarWarSpan = 30 * 60 * 1000L, WarResultSpan = 3600 * 1000L;
+        private const int WarGarrisonPerGate = 50, WarServerId = 1;
+
+        private readonly long warStart = Now();
+        private readonly JsonObject warCities = new JsonObject();
+        private long warResolvedCycle = -1;
+
+        #region world
+
+        private long WarCycleStart()
+        {
+            long span = WarSendSpan + WarPrepareSpan + WarWarSpan + WarResultSpan;
+            long cycle = (Now() - warStart) / span;
+            return warStart + cycle * span;
+        }
+
+        /// <summary>AttackCityState: 1 declare and send, 2 prepare, 3 war, 4 result; the war is resolved once a cycle.</summary>
+        private int WarPhase()
+        {
+            long start = WarCycleStart(), t = Now() - start;
+            if (t < WarSendSpan) return 1;
+            if (t < WarSendSpan + WarPrepareSpan) return 2;
+            if (t < WarSendSpan + WarPrepareSpan + WarWarSpan) return 3;
+            if (warResolvedCycle != start)
+            {
+                warResolvedCycle = start;
+                foreach (var kv in warCities) WarResolve(int.Parse(kv.Key), (JsonObject)kv.Value);
+            }
+            return 4;
+        }
+
+        private static JsonArray WarNpcCities()
+        {
+            return ServerTables.Rows("NPCCityDatas.unity3d", "NPCCityDatas");
+        }
+
+        private JsonObject WarCity(int cityId)
+        {
+            JsonObject city = warCities[cityId.ToString()] as JsonObject;
+            if (city == null)
+            {
+                city = new JsonObject
+                {
+                    ["teamid"] = 0, ["teamName"] = string.Empty, ["attackTeams"] = new JsonArray(), ["troops"] = new JsonArray(),
+                    ["logs"] = new JsonArray(), ["pkround"] = 0, ["winside"] = 0,
+                };
+                warCities[cityId.ToString()] = city;
+            }
+            return city;
+        }
+
+        /// <summary>The family (GameRoutes.Family's state) of an id, or null.</summary>
+        private FamilyState WarFamily(int teamid)
+        {
+            FamilyState f;
+            return Families.TryGetValue(teamid, out f) ? f : null;
+        }
+
+        private string WarTeamName(int teamid)
+        {
+            FamilyState f = WarFamily(teamid);
+            return f != null ? f.Name : "#" + teamid;
+        }
+
+        /// <summary>Each attacking family against the defenders: the NPC garrison (SpecialSoldier, 50 a gate) or the owner's troops.</summary>
+        private static void WarResolve(int cityId, JsonObject city)
+        {
+            JsonArray troops = (JsonArray)city["troops"];
+            JsonArray logs = (JsonArray)city["logs"];
+            logs.Clear();
+            int owner = WarI(city["teamid"]);
+            var defArmys = new List<JsonNode>();
+            foreach (JsonNode t in troops)
+            {
+                if (WarI(t["teamid"]) == owner && owner > 0) foreach (JsonNode a in (JsonArray)t["armys"]) defArmys.Add(a.DeepClone());
+            }
+            if (defArmys.Count == 0)
+            {
+                JsonObject npc = ServerTables.Row("NPCCityDatas.unity3d", "NPCCityDatas", "ID", cityId);
+                int sid = npc != null && WarSoldierRow(WarI(npc["SpecialSoldier"])) != null ? WarI(npc["SpecialSoldier"]) : 1001;
+                defArmys.Add(new JsonObject { ["sid"] = sid, ["num"] = 4 * WarGarrisonPerGate, ["pos"] = 1, ["trainLv"] = 1 });
+            }
+            int round = 0;
+            foreach (JsonNode team in (JsonArray)city["attackTeams"])
+            {
+                var atkArmys = new List<JsonNode>();
+                foreach (JsonNode t in troops)
+                {
+                    if (WarI(t["teamid"]) == WarI(team["teamid"])) foreach (JsonNode a in (JsonArray)t["armys"]) atkArmys.Add(a.DeepClone());
+                }
+                JsonObject fight = WarFight(WarSide(atkArmys, null), WarSide(defArmys, null));
+                bool won = WarI(fight["result"]) == 1;
+                logs.Add(new JsonObject
+                {
+                    ["type"] = 1, ["side"] = won ? 1 : 2, ["round"] = round++,
+                    ["event"] = string.Format("{0} {1} ({2})", (string)team["teamName"], won ? "took the city" : "was driven back", ((JsonArray)fight["rounds"]).Count),
+                });
+                if (won)
+                {
+                    city["teamid"] = WarI(team["teamid"]);
+                    city["teamName"] = (string)team["teamName"];
+                    break;
+                }
+            }
+            city["pkround"] = round;
+            city["winside"] = WarI(city["teamid"]) != owner ? 1 : 2;
+            ((JsonArray)city["attackTeams"]).Clear();
+            troops.Clear();
+        }
+
+        #endregion
+
+        #region game.atkcityHandler / game.battleHandler.ac*
+
+        [Route("game.atkcityHandler.getMyFamilyCityData")]
+        private JsonObject WarMyFamilyCityData(GameSession session, JsonObject body)
+        {
+            PlayerState p = session.Player;
+            int phase = WarPhase(), teamid = WarI(p.Player["teamid"]);
+            var mine = new JsonArray();
+            int pkCity = 0;
+            foreach (var kv in warCities)
+            {
+                if (teamid > 0 && WarI(kv.Value["teamid"]) == teamid) mine.Add(int.Parse(kv.Key));
+                if (teamid > 0 && WarFind((JsonArray)kv.Value["attackTeams"], "teamid", teamid) != null) pkCity = int.Parse(kv.Key);
+            }
+            var open = new JsonArray();
+            foreach (JsonNode c in WarNpcCities()) open.Add(WarI(c["ID"]));
+            long start = WarCycleStart();
+            JsonObject reply = Ok();
+            reply["myCityIDs"] = mine;
+            reply["phase"] = phase;
+            reply["tSendEnd"] = start + WarSendSpan;
+            reply["tSiegeStart"] = start + WarSendSpan + WarPrepareSpan;
+            reply["pkCityID"] = pkCity;
+            reply["openCityIDs"] = open;
+            return reply;
+        }
+
+        [Route("game.atkcityHandler.getStateCityData")]
+        private JsonObject WarStateCityData(GameSession session, JsonObject body)
+        {
+            WarPhase();
+            var data = new JsonArray();
+            foreach (JsonNode c in WarNpcCities())
+            {
+                JsonObject city = warCities[WarI(c["ID"]).ToString()] as JsonObject;
+                if (WarI(c["State"]) != Int(body, "state") || city == null || WarI(city["teamid"]) == 0) continue;
+                data.Add(new JsonObject { ["cityid"] = WarI(c["ID"]), ["teamid"] = WarI(city["teamid"]), ["teamName"] = (string)city["teamName"] });
+            }
+            JsonObject reply = Ok();
+            reply["data"] = data;
+            return reply;
+        }
+
+        [Route("game.atkcityHandler.getCitySummery")]
+        private JsonObject WarCitySummery(GameSession session, JsonObject body)
+        {
+            int cityId = Int(body, "cityid");
+            if (ServerTables.Row("NPCCityDatas.unity3d", "NPCCityDatas", "ID", cityId) == null) return Fail(500, "no such city");
+            WarPhase();
+            JsonObject city = WarCity(cityId);
+            int owner = WarI(city["teamid"]);
+            var gates = new JsonArray();
+            int recall = 0;
+            for (int gate = 1; gate <= 4; gate++)
+            {
+                int num = 0;
+                foreach (JsonNode t in (JsonArray)city["troops"])
+                {
+                    if (WarI(t["gate"]) == gate) num++;
+                }
+                gates.Add(new JsonObject { ["gate"] = gate, ["num"] = num });
+            }
+            foreach (JsonNode t in (JsonArray)city["troops"])
+            {
+                if (WarI(t["uid"]) == session.Player.Uid) recall++;
+            }
+            var attackTeams = new JsonArray();
+            foreach (JsonNode t in (JsonArray)city["attackTeams"]) attackTeams.Add(t.DeepClone());
+            JsonObject reply = Ok();
+            FamilyState of = WarFamily(owner);
+            reply["cityOwner"] = owner == 0 ? new JsonObject { ["teamid"] = 0 } : new JsonObject
+            {
+                ["teamid"] = owner, ["serverid"] = WarServerId, ["teamName"] = WarTeamName(owner), ["icon"] = of != null ? of.Icon : 0,
+                ["outline"] = of != null ? of.Outline : 0, ["iconStr"] = of != null ? of.IconStr : string.Empty,
+            };
+            reply["attackTeams"] = attackTeams;
+            reply["logs"] = city["logs"].DeepClone();
+            reply["gateArmys"] = gates;
+            reply["pkround"] = WarI(city["pkround"]);
+            reply["winside"] = WarI(city["winside"]);
+            reply["nRecall"] = recall;
+            reply["nRank"] = 0;
+            return reply;
+        }
+
+        [Route("game.battleHandler.acDeclareWar")]
+        private JsonObject WarAcDeclareWar(GameSession session, JsonObject body)
+        {
+            PlayerState p = session.Player;
+            int teamid = WarI(p.Player["teamid"]), cityId = Int(body, "cityid");
+            if (teamid <= 0) return Fail(500, "no family");
+            if (WarPhase() != 1) return Fail(500, "not the time to declare war");
+            if (ServerTables.Row("NPCCityDatas.unity3d", "NPCCityDatas", "ID", cityId) == null) return Fail(500, "no such city");
+            foreach (var kv in warCities)
+            {
+                if (WarFind((JsonArray)kv.Value["attackTeams"], "teamid", teamid) != null) return Fail(500, "already declared war");
+            }
+            JsonObject city = WarCity(cityId);
+            if (WarI(city["teamid"]) == teamid) return Fail(500, "own city");
+            ((JsonArray)city["attackTeams"]).Add(new JsonObject { ["serverid"] = WarServerId, ["teamid"] = teamid, ["teamName"] = WarTeamName(teamid) });
+            return Ok();
+        }
+
+        /// <summary>The siege troop (type 1): [{sid, num, pos, heros:[heroId]}].</summary>
+        [Route("game.battleHandler.getPreTroop")]
+        private JsonObject WarGetPreTroop(GameSession session, JsonObject body)
+        {
+            JsonObject reply = Ok();
+            reply["troop"] = WarList(session.Player.Data, "preTroop").DeepClone();
+            return reply;
+        }
+
+        [Route("game.battleHandler.setPreTroop")]
+        private JsonObject WarSetPreTroop(GameSession session, JsonObject body)
+        {
+            PlayerState p = session.Player;
+            var troop = new JsonArray();
+            foreach (JsonNode t in body["troop"] as JsonArray ?? new JsonArray())
+            {
+                JsonObject own = WarFind((JsonArray)p.Data["army"], "sid", WarI(t["sid"]));
+                if (own == null || WarI(t["num"]) > WarI(own["num"]) || WarI(t["num"]) < 0) return Fail(500, "not enough soldiers");
+                var heros = new JsonArray();
+                foreach (JsonNode h in t["heros"] as JsonArray ?? new JsonArray())
+                {
+                    if (WarFind((JsonArray)p.Data["heros"], "heroid", WarI(h)) == null) return Fail(500, "no such hero");
+                    heros.Add(WarI(h));
+                }
+                troop.Add(new JsonObject { ["sid"] = WarI(t["sid"]), ["num"] = WarI(t["num"]), ["pos"] = WarI(t["pos"]), ["heros"] = heros });
+            }
+            p.Data["preTroop"] = troop;
+            return Ok();
+        }
+
+        /// <summary>Sends the siege troop to a gate: attackers only to a city their family declared war on, defenders to their own.</summary>
+        [Route("game.battleHandler.acSendTroop")]
+        private JsonObject WarAcSendTroop(GameSession session, JsonObject body)
+        {
+            PlayerState p = session.Player;
+            int teamid = WarI(p.Player["teamid"]), cityId = Int(body, "cityid"), gate = Int(body, "gate");
+            if (WarPhase() != 1) return Fail(500, "not the time to send troops");
+            if (teamid <= 0 || gate < 1 || gate > 4) return Fail(500, "can not send troops");
+            JsonObject city = WarCity(cityId);
+            bool defender = WarI(city["teamid"]) == teamid;
+            if (!defender && WarFind((JsonArray)city["attackTeams"], "teamid", teamid) == null) return Fail(500, "no war declared on this city");
+            JsonArray pre = WarList(p.Data, "preTroop");
+            if (pre.Count == 0) return Fail(500, "no siege troop");
+            foreach (JsonNode t in (JsonArray)city["troops"])
+            {
+                if (WarI(t["uid"]) == p.Uid) return Fail(500, "troop already sent");
+            }
+            var armys = new JsonArray();
+            foreach (JsonNode t in pre)
+            {
+                JsonObject own = WarFind((JsonArray)p.Data["army"], "sid", WarI(t["sid"]));
+                armys.Add(new JsonObject { ["sid"] = WarI(t["sid"]), ["num"] = WarI(t["num"]), ["pos"] = WarI(t["pos"]), ["trainLv"] = WarI(own?["trainLv"]) });
+            }
+            ((JsonArray)city["troops"]).Add(new JsonObject
+            {
+                ["uid"] = p.Uid, ["teamid"] = teamid, ["gate"] = gate, ["side"] = defender ? 2 : 1, ["power"] = Int(body, "power"), ["armys"] = armys,
+            });
+            return Ok();
+        }
+
+        [Route("game.battleHandler.acRecallTroop")]
+        private JsonObject WarAcRecallTroop(GameSession session, JsonObject body)
+        {
+            int phase = WarPhase();
+            if (phase == 2 || phase == 3) return Fail(500, "can not recall during the war");
+            JsonArray troops = (JsonArray)WarCity(Int(body, "cityid"))["troops"];
+            JsonObject mine = WarFind(troops, "uid", session.Player.Uid);
+            if (mine == null) return Fail(500, "no troop to recall");
+            troops.Remove(mine);
+            return Ok();
+        }
+
+        #endregion
+    }
+}

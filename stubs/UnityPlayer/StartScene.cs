@@ -1,0 +1,335 @@
+// Stand-in for the Unity player: what the player and the start scene file do. It sets the folders (the shipped Data
+// folder as dataPath/streamingAssetsPath, a copy of it as persistentDataPath, where PlayerPrefs live too), points the
+// HTTP proxy at the stand-in account server (the code's address http://account.example:4001/ reaches it), creates the
+// start scene's objects as the scene holds them (GameSystem, SceneManager, GameLaunchUI, the UI camera, UISystem with
+// the login page and dialogs, NetworkWaitingMask, GameManager), builds the 44 UI scenes the game loads additively,
+// runs frames, prints the screen as text and sends clicks and typed text to objects found by path.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+
+namespace UnityPlayer
+{
+    public static class StartScene
+    {
+        public const float FrameSeconds = 1f / 30f;
+
+        static readonly HashSet<Type> scenePageTypes = new HashSet<Type>();
+        static GameObject uiSystemObject;
+
+        #region 设置
+        /// <summary>The shipped Data folder: the nearest "Data" holding TextDatas.unity3d above the start folder or the program.</summary>
+        public static string FindDataFolder()
+        {
+            foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+            {
+                for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent)
+                {
+                    string data = Path.Combine(d.FullName, "Data");
+                    if (File.Exists(Path.Combine(data, "TextDatas.unity3d"))) return data;
+                }
+            }
+            throw new DirectoryNotFoundException("no Data folder (with TextDatas.unity3d) above " + Directory.GetCurrentDirectory());
+        }
+
+        /// <summary>
+        /// Folders and proxy. dataFolder: the shipped data (Resources, streaming assets); persistentFolder: the device's
+        /// own folder, filled with a copy of the data (as the first update would) and holding PlayerPrefs;
+        /// accountServer: "host:port" of the stand-in account server.
+        /// </summary>
+        public static void Setup(string dataFolder, string persistentFolder, string accountServer)
+        {
+            Engine.DataPath = dataFolder;
+            Engine.StreamingAssetsPath = dataFolder;
+            Engine.PersistentDataPath = persistentFolder;
+            CopyFolder(dataFolder, persistentFolder);
+
+            WebProxy proxy = new WebProxy("http://" + accountServer);
+            WebRequest.DefaultWebProxy = proxy;
+            HttpClient.DefaultProxy = proxy;
+
+            Engine.FillField = FillField;
+            Engine.LoadScene = LoadPageScene;
+        }
+
+        static void CopyFolder(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            {
+                string target = Path.Combine(to, Path.GetRelativePath(from, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target, true);
+            }
+        }
+        #endregion
+
+        #region 场景
+        /// <summary>Creates the start scene's objects; the game starts on the next frame (GameManager.Start).</summary>
+        public static void Build()
+        {
+            Engine.CreateSceneObject("GameSystem", typeof(GameSystem));
+            SceneManager sceneManager = Engine.CreateSceneObject("SceneManager", typeof(SceneManager)).GetComponent<SceneManager>();
+            foreach (string scene in SceneNames(sceneManager))
+            {
+                Type page = PageType(scene);
+                if (page != null) scenePageTypes.Add(page);
+                else Debug.LogWarning("UnityPlayer: no page class for " + scene);
+            }
+            Engine.CreateSceneObject("GameLaunchUI", typeof(GameLaunchUI));
+            GameObject uiCamera = Engine.CreateSceneObject("UICamera", typeof(UICamera));
+            uiSystemObject = Engine.CreateSceneObject("UISystem", typeof(UISystem));
+            UISystem uiSystem = uiSystemObject.GetComponent<UISystem>();
+            uiSystem.uiRoot = uiSystemObject;
+            sceneManager.uiSystem = uiSystemObject;
+            sceneManager.uiCamera = uiCamera;
+            Engine.CreateSceneObject("NetworkWaitingMask", typeof(NetworkWaitingMask));
+            Engine.CreateSceneObject("GameManager", typeof(GameManager));
+            foreach (GameObject root in Engine.RootObjects()) AddSceneComponents(root);
+            WireDialogs(uiSystem);
+        }
+
+        /// <summary>
+        /// The dialogs' buttons as the scene wires them: a tap on a dialog closes it (AutoDialog.CloseButtonOnClick), its
+        /// yes/no buttons (holding their labels) answer; the fixed dialogs and the privacy dialog start hidden, the latter
+        /// with a close button.
+        /// </summary>
+        static void WireDialogs(UISystem uiSystem)
+        {
+            foreach (AutoDialog dialog in uiSystem.GetComponentsInChildren<AutoDialog>(true))
+            {
+                AutoDialog d = dialog;
+                UIEventListener.Get(d.gameObject).onClick = go => d.CloseButtonOnClick();
+                if (d.yesButton != null) UIEventListener.Get(d.yesButton).onClick = go => d.YesButtonOnClick();
+                if (d.noButton != null) UIEventListener.Get(d.noButton).onClick = go => d.NoButtonOnClick();
+                if (d.yesButton != null && d.yesButtonLabel != null) d.yesButtonLabel.transform.SetParent(d.yesButton.transform, false);
+                if (d.noButton != null && d.noButtonLabel != null) d.noButtonLabel.transform.SetParent(d.noButton.transform, false);
+            }
+            foreach (FixedDialog dialog in uiSystem.GetComponentsInChildren<FixedDialog>(true)) dialog.pageGameObject.SetActive(false);
+            ProvicyDialog privacy = uiSystem.provicyDialog;
+            privacy.pageGameObject.SetActive(false);
+            GameObject close = new GameObject("closeButton");
+            close.transform.SetParent(privacy.pageGameObject.transform, false);
+            UIEventListener.Get(close).onClick = privacy.OnCloseButtonClick;
+        }
+
+        /// <summary>
+        /// The components the scenes put beside a field's object (Data/Resources/scene.txt, "Type.field=Comp1,Comp2"; with
+        /// "Type.field/..=Comp" on its parent): what the code reaches with field.GetComponent or transform.parent.GetComponent.
+        /// </summary>
+        static void AddSceneComponents(GameObject root)
+        {
+            if (sceneComponents == null)
+            {
+                sceneComponents = new List<string[]>();
+                string file = Path.Combine(Engine.DataPath, "Resources", "scene.txt");
+                foreach (string line in File.Exists(file) ? File.ReadAllLines(file) : new string[0])
+                {
+                    int eq = line.IndexOf('='), dot = line.IndexOf('.');
+                    if (eq > dot && dot > 0 && !line.StartsWith("#")) sceneComponents.Add(new[] { line.Substring(0, dot), line.Substring(dot + 1, eq - dot - 1).Trim(), line.Substring(eq + 1) });
+                }
+            }
+            foreach (MonoBehaviour mb in root.GetComponentsInChildren<MonoBehaviour>(true))
+            {
+                foreach (string[] entry in sceneComponents)
+                {
+                    if (mb.GetType().Name != entry[0]) continue;
+                    bool parent = entry[1].EndsWith("/..");
+                    FieldInfo f = mb.GetType().GetField(parent ? entry[1].Substring(0, entry[1].Length - 3) : entry[1]);
+                    object value = f == null ? null : f.GetValue(mb);
+                    GameObject target = value is Component ? ((Component)value).gameObject : value as GameObject;
+                    if (target != null && parent) target = target.transform.parent.gameObject;
+                    if (target == null) continue;
+                    foreach (string typeName in entry[2].Split(','))
+                    {
+                        Type t = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName.Trim())).FirstOrDefault(x => x != null);
+                        if (t != null && target.GetComponent(t) == null) Engine.Fill(target.AddComponent(t));
+                    }
+                }
+            }
+        }
+
+        static List<string[]> sceneComponents;
+
+        /// <summary>The UI scenes SceneManager.LoadScenes loads (its private list).</summary>
+        static string[] SceneNames(SceneManager sceneManager)
+        {
+            FieldInfo f = typeof(SceneManager).GetField("sceneNameList", BindingFlags.Instance | BindingFlags.NonPublic);
+            return (string[])f.GetValue(sceneManager);
+        }
+
+        /// <summary>The page class of "XxxUIScene"/"XxxScene": Xxx or XxxUI, any case (WorkshopUIScene → WorkShopUI).</summary>
+        static Type PageType(string scene)
+        {
+            string page = scene.EndsWith("Scene") ? scene.Substring(0, scene.Length - 5) : scene;
+            return typeof(GameManager).Assembly.GetTypes().FirstOrDefault(t => typeof(Component).IsAssignableFrom(t) && !t.IsAbstract
+                && (string.Equals(t.Name, page, StringComparison.OrdinalIgnoreCase) || string.Equals(t.Name, page + "UI", StringComparison.OrdinalIgnoreCase)));
+        }
+
+        /// <summary>A UI scene: a root named like the start UISystem object, holding the page object with its class.</summary>
+        static GameObject LoadPageScene(string scene)
+        {
+            GameObject root = new GameObject(uiSystemObject != null ? uiSystemObject.name : "UISystem");
+            Type page = PageType(scene);
+            if (page != null)
+            {
+                GameObject go = Engine.CreateSceneObject(page.Name, page);
+                go.transform.SetParent(root.transform, false);
+                AddSceneComponents(go);
+            }
+            return root;
+        }
+
+        /// <summary>
+        /// The scene fill, as the start scene's inspector: the game's own fields, except UISystem's pages that the UI scenes
+        /// bring (they register themselves), and the references this class sets (SceneManager.uiSystem/uiCamera, UISystem.uiRoot).
+        /// </summary>
+        static bool FillField(FieldInfo f)
+        {
+            string asm = f.DeclaringType.Assembly.GetName().Name;
+            if (asm == "UnityEngine" || asm == "NGUI" || asm == "HOTween") return false;
+            if (f.DeclaringType == typeof(UISystem)) return !scenePageTypes.Contains(f.FieldType) && f.Name != "uiRoot";
+            if (f.DeclaringType == typeof(SceneManager)) return f.Name != "uiSystem" && f.Name != "uiCamera";
+            return true;
+        }
+        #endregion
+
+        #region 帧
+        /// <summary>Runs n frames, each taking FrameSeconds of real time (network replies arrive meanwhile).</summary>
+        public static void Frames(int n)
+        {
+            for (int i = 0; i < n && !Engine.QuitRequested; i++)
+            {
+                DateTime start = DateTime.UtcNow;
+                Engine.Frame(FrameSeconds);
+                int rest = (int)(FrameSeconds * 1000 - (DateTime.UtcNow - start).TotalMilliseconds);
+                if (rest > 0) Thread.Sleep(rest);
+            }
+        }
+
+        public static void Seconds(float seconds)
+        {
+            Frames(Mathf.Max(1, Mathf.RoundToInt(seconds / FrameSeconds)));
+        }
+
+        /// <summary>Runs frames until the condition holds (true) or the time is up (false).</summary>
+        public static bool RunUntil(Func<bool> condition, float timeoutSeconds)
+        {
+            for (int i = 0; i * FrameSeconds < timeoutSeconds; i++)
+            {
+                if (condition()) return true;
+                Frames(1);
+            }
+            return condition();
+        }
+        #endregion
+
+        #region 屏幕
+        /// <summary>
+        /// The screen as text: one line an active object that shows something (label text, sprite, texture, input) or
+        /// takes a click, as "path: what". A page or dialog whose pageGameObject is hidden is skipped with all it holds.
+        /// </summary>
+        public static string Screen()
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (GameObject root in Engine.RootObjects())
+            {
+                Print(root, root.name, sb);
+            }
+            return sb.ToString();
+        }
+
+        static void Print(GameObject go, string path, StringBuilder sb)
+        {
+            if (!go.activeInHierarchy) return;
+            foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+            {
+                FieldInfo pageField = mb.GetType().GetField("pageGameObject");
+                GameObject pageObject = pageField == null ? null : pageField.GetValue(mb) as GameObject;
+                if (pageObject != null && !pageObject.activeSelf) return;
+            }
+            string shown = Shown(go);
+            if (shown.Length > 0) sb.Append(path).Append(':').Append(shown).Append('\n');
+            for (int i = 0; i < go.transform.childCount; i++)
+            {
+                GameObject child = go.transform.GetChild(i).gameObject;
+                Print(child, path + "/" + child.name, sb);
+            }
+        }
+
+        static string Shown(GameObject go)
+        {
+            StringBuilder sb = new StringBuilder();
+            UILabel label = go.GetComponent<UILabel>();
+            if (label != null && !string.IsNullOrEmpty(label.text)) sb.Append(" \"").Append(label.text.Replace("\n", "\\n")).Append('"');
+            UISprite sprite = go.GetComponent<UISprite>();
+            if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName)) sb.Append(" [").Append(sprite.spriteName).Append(']');
+            UITexture texture = go.GetComponent<UITexture>();
+            if (texture != null && texture.mainTexture != null) sb.Append(" [texture ").Append(texture.mainTexture.name).Append(']');
+            UIInput input = go.GetComponent<UIInput>();
+            if (input != null) sb.Append(" [input \"").Append(input.value).Append("\"]");
+            if (Clickable(go)) sb.Append(" (click)");
+            return sb.ToString();
+        }
+
+        static bool Clickable(GameObject go)
+        {
+            foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+            {
+                if (mb is UIInput) continue;
+                if (mb.GetType().GetMethod("OnClick", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null) return true;
+            }
+            return false;
+        }
+        #endregion
+
+        #region 输入
+        /// <summary>The active object at "Root/child/…" (names as printed), or null.</summary>
+        public static GameObject Find(string path)
+        {
+            string[] names = path.Trim('/').Split('/');
+            foreach (GameObject root in Engine.RootObjects())
+            {
+                if (root.name != names[0] || !root.activeInHierarchy) continue;
+                GameObject go = root;
+                for (int i = 1; i < names.Length && go != null; i++)
+                {
+                    GameObject next = null;
+                    for (int c = 0; c < go.transform.childCount; c++)
+                    {
+                        GameObject child = go.transform.GetChild(c).gameObject;
+                        if (child.name == names[i] && child.activeInHierarchy) { next = child; break; }
+                    }
+                    go = next;
+                }
+                if (go != null) return go;
+            }
+            return null;
+        }
+
+        /// <summary>A click on the object: the "OnClick" message its button or handler receives.</summary>
+        public static void Click(string path)
+        {
+            GameObject go = Find(path);
+            if (go == null) throw new ArgumentException("no active object " + path);
+            go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+        }
+
+        /// <summary>Text typed into the UIInput at the path.</summary>
+        public static void TypeInto(string path, string text)
+        {
+            GameObject go = Find(path);
+            UIInput input = go == null ? null : go.GetComponent<UIInput>();
+            if (input == null) throw new ArgumentException("no active input " + path);
+            input.value = text;
+        }
+        #endregion
+    }
+}
