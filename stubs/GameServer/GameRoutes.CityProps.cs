@@ -73,7 +73,7 @@ namespace GameServer
         private static JsonObject TakeProp(PlayerState p, JsonObject body, int effect, out JsonObject row, out int useNum)
         {
             int pid = Int(body, "propID");
-            useNum = body["useNum"] == null ? 1 : Int(body, "useNum");
+            useNum = body["useNum"] == null ? 1 : CR.Int(body["useNum"]);
             row = CR.PropRow(pid);
             if (row == null || CR.Int(row["Effect"]) != effect || useNum <= 0) return Fail(4050, "invalid prop");
             if (CR.PropCount(p, pid) < useNum) return Fail(4057, "prop not enough");

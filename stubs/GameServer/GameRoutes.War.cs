@@ -326,7 +326,7 @@ namespace GameServer
                     list.Add(new JsonObject
                     {
                         ["robberID"] = id, ["isBoss"] = 0, ["isWin"] = 0, ["Quality"] = id,
-                        ["reward"] = new JsonArray { new JsonObject { ["id"] = 4004, ["num"] = 1 } },
+                        ["reward"] = new JsonArray { new JsonObject { ["id"] = 4004, ["num"] = 1 }, new JsonObject { ["id"] = 4002, ["num"] = id } },
                         ["heros"] = army["heros"].DeepClone(), ["armys"] = army["armys"].DeepClone(),
                         ["ress"] = new JsonArray
                         {

@@ -105,7 +105,15 @@ namespace GameServer
                 return new JsonObject { ["code"] = 1002, ["msg"] = "not in game" };
             lock (server.Players)
             {
-                return (JsonObject)handler.Invoke(routes, new object[] { session, body });
+                try
+                {
+                    return (JsonObject)handler.Invoke(routes, new object[] { session, body });
+                }
+                catch (TargetInvocationException e)
+                {
+                    Console.Error.WriteLine("route " + route + ": " + e.InnerException);
+                    return new JsonObject { ["code"] = 500, ["msg"] = "server error in " + route };
+                }
             }
         }
 

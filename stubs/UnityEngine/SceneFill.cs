@@ -5,14 +5,17 @@
 //   - Component field: the scene's only instance of that type when the type is a singleton (one live instance on a
 //     root object, or a class with a static field/property of its own type), else a new child named after the field
 //     carrying that component (itself filled); abstract types, types already on the fill path and depth > 6 stay null;
+//     a tween (UITweener) that a script holds starts disabled, as scenes keep them until the script plays them;
 //   - List<T>/T[] become empty and strings "" (as Unity's deserialization does); a list of GameObjects or components
 //     that the inspector had set gets as many filled elements (children "field_0", "field_1"…) as the plain list
-//     <DataPath>/Resources/inspector.txt names for it, one "Type.field=length" a line.
+//     <DataPath>/Resources/inspector.txt names for it, one "Type.field=length" a line ("Type.field=length,Comp1,Comp2":
+//     each element also carries those components, as the prefab's slots did).
 // Engine.FillField chooses the reference fields filled (default: those declared in the game's own classes, not in the
 // engine or in the NGUI/HOTween stand-ins, which set up their own).
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -77,6 +80,7 @@ namespace UnityEngine
                 {
                     object value = Reference(c, f.Name, ft, path, depth);
                     if (value != null) f.SetValue(c, value);
+                    if (value != null) AddInspectorComponents(c, f, value);
                 }
             }
             path.RemoveAt(path.Count - 1);
@@ -91,6 +95,7 @@ namespace UnityEngine
         }
 
         static Dictionary<string, int> inspectorLengths;
+        static readonly Dictionary<string, string[]> inspectorComponents = new Dictionary<string, string[]>();
 
         /// <summary>An empty list, or one with the inspector's elements when inspector.txt names its length.</summary>
         static object FilledList(Component c, FieldInfo f, List<Type> path, int depth)
@@ -105,13 +110,35 @@ namespace UnityEngine
             IList sized = (IList)f.GetValue(c);
             if (n == 0 && sized != null && (et == typeof(GameObject) || typeof(Component).IsAssignableFrom(et)) && Engine.FillField(f)) n = sized.Count;
             IList list = ft.IsArray ? (IList)Array.CreateInstance(et, n) : (IList)Activator.CreateInstance(ft);
+            string[] comps;
+            if (!inspectorComponents.TryGetValue(c.GetType().Name + "." + f.Name, out comps)) inspectorComponents.TryGetValue(f.DeclaringType.Name + "." + f.Name, out comps);
             for (int i = 0; i < n; i++)
             {
                 object element = Reference(c, f.Name + "_" + i, et, path, depth);
+                GameObject go = element is Component ? ((Component)element).gameObject : element as GameObject;
+                AddInspectorComponents(c, f, element);
+                // "Type.field=5,..": each element sits in a slot object of its own (code reaching element.transform.parent)
+                if (go != null && comps != null && Array.Exists(comps, s => s.Trim() == "..")) go.transform.SetParent(NewChild(c, f.Name + "Slot_" + i).transform, false);
                 if (ft.IsArray) list[i] = element;
                 else list.Add(element);
             }
             return list;
+        }
+
+        /// <summary>"Type.field=4,Comp" (a list: each element) or "Type.field=1,Comp" (one reference): the field's object
+        /// carries Comp too, as the prefab's object did.</summary>
+        static void AddInspectorComponents(Component c, FieldInfo f, object element)
+        {
+            string[] comps;
+            InspectorLengths();
+            if (!inspectorComponents.TryGetValue(c.GetType().Name + "." + f.Name, out comps)) inspectorComponents.TryGetValue(f.DeclaringType.Name + "." + f.Name, out comps);
+            GameObject go = element is Component ? ((Component)element).gameObject : element as GameObject;
+            foreach (string typeName in go == null || comps == null ? new string[0] : comps)
+            {
+                Type t = null;
+                foreach (System.Reflection.Assembly a in AppDomain.CurrentDomain.GetAssemblies()) t = t ?? a.GetType(typeName.Trim());
+                if (t != null && go.GetComponent(t) == null) Engine.Fill(go.AddComponent(t));
+            }
         }
 
         static Dictionary<string, int> InspectorLengths()
@@ -125,7 +152,9 @@ namespace UnityEngine
                 {
                     int eq = line.IndexOf('=');
                     int n;
-                    if (eq > 0 && !line.StartsWith("#") && int.TryParse(line.Substring(eq + 1).Trim(), out n)) inspectorLengths[line.Substring(0, eq).Trim()] = n;
+                    string[] value = eq > 0 ? line.Substring(eq + 1).Split(',') : null;
+                    if (eq > 0 && !line.StartsWith("#") && int.TryParse(value[0].Trim(), out n)) inspectorLengths[line.Substring(0, eq).Trim()] = n;
+                    if (eq > 0 && !line.StartsWith("#") && value.Length > 1) inspectorComponents[line.Substring(0, eq).Trim()] = value.Skip(1).ToArray();
                 }
             }
             return inspectorLengths;
@@ -144,8 +173,15 @@ namespace UnityEngine
             if (depth >= MaxDepth) return null;   // a singleton class with no instance yet gets its scene object (a page's own content)
             GameObject go = NewChild(owner, name);
             Component c = go.AddComponent(type);
+            if (IsTweener(type)) ((Behaviour)c).enabled = false;   // tweens a script holds wait, disabled, until it plays them
             Fill(c, path, depth + 1);
             return c;
+        }
+
+        static bool IsTweener(Type type)
+        {
+            for (Type t = type; t != null; t = t.BaseType) if (t.Name == "UITweener") return true;
+            return false;
         }
 
         static GameObject NewChild(Component owner, string name)

@@ -32,6 +32,7 @@ namespace UnityPlayer
             if (!verbose) Engine.LogWriter = new StreamWriter(Path.Combine(home, "player.log"), false) { AutoFlush = true };
             Console.WriteLine("SLG SanGuo: account server {0}, log {1}", accountServer, verbose ? "stderr" : Path.Combine(home, "player.log"));
             StartScene.Build();
+            StartScene.Frames(1);
 
             BlockingCollection<string> lines = new BlockingCollection<string>();
             new Thread(() =>

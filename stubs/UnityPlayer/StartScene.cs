@@ -123,6 +123,9 @@ namespace UnityPlayer
         /// <summary>
         /// The components the scenes put beside a field's object (Data/Resources/scene.txt, "Type.field=Comp1,Comp2"; with
         /// "Type.field/..=Comp" on its parent): what the code reaches with field.GetComponent or transform.parent.GetComponent.
+        /// The scene's shape where the code needs it: "Type.field=@other" the field's component sits on the other field's
+        /// object (a wrap content on its table); "Type.field/..=@other" the field's object sits under the other's (a table in
+        /// its scroll view); "Type.field.member=Value" a value the inspector set on the field's component.
         /// </summary>
         static void AddSceneComponents(GameObject root)
         {
@@ -142,9 +145,15 @@ namespace UnityPlayer
                 {
                     if (mb.GetType().Name != entry[0]) continue;
                     bool parent = entry[1].EndsWith("/..");
-                    FieldInfo f = mb.GetType().GetField(parent ? entry[1].Substring(0, entry[1].Length - 3) : entry[1]);
+                    string[] names = (parent ? entry[1].Substring(0, entry[1].Length - 3) : entry[1]).Split('.');
+                    FieldInfo f = mb.GetType().GetField(names[0]);
                     object value = f == null ? null : f.GetValue(mb);
                     GameObject target = value is Component ? ((Component)value).gameObject : value as GameObject;
+                    if (target != null && (names.Length > 1 || entry[2].StartsWith("@")))
+                    {
+                        SceneShape(mb, f, target, parent, names, entry[2].Trim());
+                        continue;
+                    }
                     if (target != null && parent) target = target.transform.parent.gameObject;
                     if (target == null) continue;
                     foreach (string typeName in entry[2].Split(','))
@@ -154,6 +163,34 @@ namespace UnityPlayer
                     }
                 }
             }
+        }
+
+        static void SceneShape(MonoBehaviour mb, FieldInfo f, GameObject target, bool parent, string[] names, string value)
+        {
+            if (names.Length > 1)
+            {
+                MemberInfo m = target.GetComponent(f.FieldType).GetType().GetMember(names[1]).FirstOrDefault();
+                Type mt = m is FieldInfo ? ((FieldInfo)m).FieldType : ((PropertyInfo)m).PropertyType;
+                object v = mt.IsEnum ? Enum.Parse(mt, value) : Convert.ChangeType(value, mt, System.Globalization.CultureInfo.InvariantCulture);
+                if (m is FieldInfo) ((FieldInfo)m).SetValue(f.GetValue(mb), v);
+                else ((PropertyInfo)m).SetValue(f.GetValue(mb), v);
+                return;
+            }
+            object other = mb.GetType().GetField(value.Substring(1)).GetValue(mb);
+            GameObject otherObject = other is Component ? ((Component)other).gameObject : other as GameObject;
+            if (parent)
+            {
+                target.transform.SetParent(otherObject.transform, false);
+                return;
+            }
+            Component moved = otherObject.GetComponent(f.FieldType);
+            if (moved == null)
+            {
+                moved = otherObject.AddComponent(f.FieldType);
+                Engine.Fill(moved);
+            }
+            f.SetValue(mb, moved);
+            UnityEngine.Object.Destroy(target);
         }
 
         static List<string[]> sceneComponents;

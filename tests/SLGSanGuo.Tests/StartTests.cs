@@ -1,14 +1,15 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Text;
+using System.Threading;
 using GameServer;
-using UnityEngine;
-using UnityPlayer;
 using Xunit;
 
 namespace SLGSanGuo.Tests
 {
-    // J01: launch, log in, pick a server, enter the city — the start scene as the player builds it, against the
-    // stand-in servers. One run of the scene a process: the engine and the game keep their state in statics.
+    // J01: launch, log in, pick a server, enter the city. The program itself (stubs/UnityPlayer, its own process, so that
+    // its scene is its own) is typed to as the README says, against the stand-in servers started here.
     public class StartTests
     {
         const string Login = "UISystem/initialUI/";
@@ -18,55 +19,102 @@ namespace SLGSanGuo.Tests
         {
             StandInServer server = StandInServer.Start(0, 0);
             string home = Path.Combine(Path.GetTempPath(), "SLGSanGuo-start-" + Guid.NewGuid().ToString("N"));
-            try
+            using (PlayerProcess player = new PlayerProcess("--account-server 127.0.0.1:" + server.HttpPort + " --home " + home))
             {
-                StartScene.Setup(StartScene.FindDataFolder(), home, "127.0.0.1:" + server.HttpPort);
-                Engine.LogWriter = null;
-                StartScene.Build();
-                Assert.True(StartScene.RunUntil(() => UISystem.CurrentPage == UISystem.Instance.initialUI, 10));
-
-                // register: the account is made and the server list shown
-                StartScene.TypeInto(Login + "accountInput", "zhaoyun");
-                StartScene.TypeInto(Login + "passwordInput", "changban");
-                StartScene.Click(Login + "registerButton");
-                Assert.True(StartScene.RunUntil(() => StartScene.Find(Login + "serverGrid/server_1") != null, 10));
-
-                // a wrong password: the server's code shown as the login page's message, no server list, no city
-                StartScene.TypeInto(Login + "passwordInput", "wrong");
-                StartScene.Click(Login + "loginButton");
-                StartScene.Frames(3);
-                Assert.Contains("commonDlg/contentLabel: \"Wrong password.\"", StartScene.Screen());
-                Assert.Null(StartScene.Find(Login + "serverGrid/server_1"));
-                Assert.Equal(GameManager.State.Login, GameManager.GameState);
-                Assert.Same(UISystem.Instance.initialUI, UISystem.CurrentPage);
-                StartScene.Click("UISystem/commonDlg");
-
-                // the right password, the server, and the city
-                StartScene.TypeInto(Login + "passwordInput", "changban");
-                StartScene.Click(Login + "loginButton");
-                Assert.True(StartScene.RunUntil(() => StartScene.Find(Login + "serverGrid/server_1") != null, 10));
-                StartScene.Click(Login + "serverGrid/server_1");
-                Assert.True(StartScene.RunUntil(() => UISystem.Instance.cityUI != null && UISystem.CurrentPage == UISystem.Instance.cityUI, 60));
-
-                Assert.Equal(GameManager.State.EnterGame, GameManager.GameState);
-                Assert.False(NetworkManager.Instance.neverEnterGame);
-                Assert.False(UISystem.Instance.initialUI.IsVisible);
-                PlayerState player = server.Players.FindPlayer(Player.UID);
-                Assert.Equal("zhaoyun", (string)player.Player["nick"]);
-                string screen = StartScene.Screen();
-                foreach (var res in new[] { (ResourceId.Wheat, "Wheat"), (ResourceId.Wood, "Wood"), (ResourceId.Stone, "Stone"), (ResourceId.Gold, "Gold") })
+                try
                 {
-                    int count = player.Resource((int)res.Item1);
-                    Assert.True(count > 0);
-                    Assert.Equal(count, GameSystem.Resources[res.Item1].ResourceCount);
-                    Assert.Contains("StoreHouseResourceItem/resName: \"" + res.Item2 + "\"\nUISystem/MainUI/expand/StoreHouseResourceItem/count: \"" + count + "\"", screen);
+                    Assert.True(player.WaitFor(s => s.Contains(Login + "loginButton: (click)"), 30));
+
+                    // register: the account is made and the server list shown
+                    player.Send("type " + Login + "accountInput zhaoyun");
+                    player.Send("type " + Login + "passwordInput changban");
+                    player.Send("click " + Login + "registerButton");
+                    Assert.True(player.WaitFor(s => s.Contains(Login + "serverGrid/server_1: (click)"), 10));
+
+                    // a wrong password: the server's refusal shown, the server list gone, no city
+                    player.Send("type " + Login + "passwordInput wrong");
+                    player.Send("click " + Login + "loginButton");
+                    Assert.True(player.WaitFor(s => s.Contains("UISystem/commonDlg/contentLabel: \"Wrong password.\""), 10));
+                    string refused = player.Screen();
+                    Assert.DoesNotContain("serverGrid/server_1", refused);
+                    Assert.DoesNotContain("UISystem/MainUI", refused);
+                    Assert.Contains(Login + "loginButton", refused);
+                    player.Send("click UISystem/commonDlg");
+
+                    // the right password, the server, and the city with the numbers the server sent
+                    player.Send("type " + Login + "passwordInput changban");
+                    player.Send("click " + Login + "loginButton");
+                    Assert.True(player.WaitFor(s => s.Contains(Login + "serverGrid/server_1: (click)"), 10));
+                    player.Send("click " + Login + "serverGrid/server_1");
+                    Assert.True(player.WaitFor(s => s.Contains("UISystem/CityUI/") && s.Contains("StoreHouseResourceItem/count"), 60));
+                    string city = player.Screen();
+                    Assert.DoesNotContain(Login, city);
+                    PlayerState state = server.Players.FindPlayer(server.Players.FindAccount("zhaoyun").Uid);
+                    foreach (var res in new[] { (1002, "Wheat"), (1004, "Wood"), (1005, "Stone"), (1000, "Gold") })
+                    {
+                        Assert.True(state.Resource(res.Item1) > 0);
+                        Assert.Contains("StoreHouseResourceItem/resName: \"" + res.Item2 + "\"\nUISystem/MainUI/expand/StoreHouseResourceItem/count: \"" + state.Resource(res.Item1) + "\"", city);
+                    }
+                }
+                finally
+                {
+                    server.Stop();
+                    try { Directory.Delete(home, true); } catch (IOException) { }
                 }
             }
-            finally
+        }
+
+        /// <summary>The program, typed to on its standard input; Screen() is what "show" prints.</summary>
+        sealed class PlayerProcess : IDisposable
+        {
+            readonly Process process;
+
+            public PlayerProcess(string args)
             {
-                server.Stop();
-                NetworkManager.Instance.Close();
-                try { Directory.Delete(home, true); } catch (IOException) { }
+                process = Process.Start(new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "UnityPlayer.dll") + "\" " + args)
+                {
+                    RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false,
+                    StandardOutputEncoding = Encoding.UTF8,
+                });
+                process.ErrorDataReceived += (s, e) => { };
+                process.BeginErrorReadLine();
+            }
+
+            public void Send(string line)
+            {
+                process.StandardInput.WriteLine(line);
+                process.StandardInput.Flush();
+            }
+
+            public string Screen()
+            {
+                Send("show");
+                StringBuilder sb = new StringBuilder();
+                string line;
+                while ((line = process.StandardOutput.ReadLine()) != null && line != "--")
+                {
+                    if (!line.StartsWith("SLG SanGuo:")) sb.Append(line).Append('\n');
+                }
+                return sb.ToString();
+            }
+
+            public bool WaitFor(Func<string, bool> condition, float seconds)
+            {
+                DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+                do
+                {
+                    if (condition(Screen())) return true;
+                    Thread.Sleep(200);
+                }
+                while (DateTime.UtcNow < end && !process.HasExited);
+                return false;
+            }
+
+            public void Dispose()
+            {
+                process.StandardInput.Close();
+                if (!process.WaitForExit(5000)) process.Kill();
+                process.Dispose();
             }
         }
     }

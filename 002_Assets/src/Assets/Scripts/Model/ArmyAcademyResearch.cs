@@ -190,6 +190,8 @@ public class ArmyAcademyResearch
         for (int i = 0; cutRidList != null && i < cutRidList.Count; ++i)
         { GameSystem.SetResourceCount((ResourceId)Convert.ToInt32(cutRidList[i]), Convert.ToInt32(newNumList[i])); }
         ContinueResearch(Convert.ToInt64(data["cdEnd"]));
+        // 书院界面显示正在进行的研究(进度、加速)
+        UISystem.Instance.armyAcademyUI.CurrentResearch = this;
         if (Event_ResearchStarted != null)
         { Event_ResearchStarted(); }
     }

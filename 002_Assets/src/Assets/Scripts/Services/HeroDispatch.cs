@@ -65,6 +65,7 @@ public static class HeroDispatch
                 if (Convert.ToInt32(data["code"]) == NetworkManager.CODE_OK)
                 {
                     storage.SetHerosToList(heroes);
+                    RenewHeroImpact(storage, data);
                 }
                 else
                 {
@@ -89,5 +90,22 @@ public static class HeroDispatch
             }
         }
         oneDone();
+    }
+
+    /// <summary>派驻回复中的建筑加成: 本建筑 exSpeed, 以及武将离开的建筑 affectedBuilding [{bid, exSpeed}]</summary>
+    private static void RenewHeroImpact(IHeroStorage storage, JsonObject data)
+    {
+        object value;
+        if (storage.HeroStorageType == HeroStorageType.building && data.TryGetValue("exSpeed", out value))
+        {
+            GameSystem.Buildings[(BuildingId)storage.Id].HeroImpact = Convert.ToInt32(value);
+        }
+        if (data.TryGetValue("affectedBuilding", out value) && value is JsonArray)
+        {
+            foreach (JsonObject affected in (JsonArray)value)
+            {
+                GameSystem.Buildings[(BuildingId)Convert.ToInt32(affected["bid"])].HeroImpact = Convert.ToInt32(affected["exSpeed"]);
+            }
+        }
     }
 }
