@@ -30,7 +30,7 @@ namespace GameServer
             var shelves = new JsonArray();
             for (int pos = 1; pos <= WarShelves && goods.Count > 0; pos++)
             {
-                int[] g = goods[(pos + gen * 5) % goods.Count];
+                int[] g = goods[(pos - 1 + (gen - 1) * WarShelves) % goods.Count];
                 bool cut = (pos + gen) % 5 == 0;
                 int num = g[0] == 6 ? 1 : 100 * level / g[2];
                 int price = currency == 1000 ? 50 * g[2] * g[2] : (currency == 4001 ? 5 * g[2] : 10 * g[2]);

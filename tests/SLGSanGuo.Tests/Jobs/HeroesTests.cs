@@ -1,0 +1,407 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Text.Json.Nodes;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+namespace SLGSanGuo.Tests
+{
+    /// <summary>Jobs J07-J15: heroes (roster, dispatch, training, altar, souls, lineups) and armies (soldiers, training, academy).</summary>
+    [Collection("Game")]
+    public class HeroesTests
+    {
+        readonly GameFixture game;
+        public HeroesTests(GameFixture game) { this.game = game; }
+
+        #region given: the same state on the server and in the client (what earlier play would have left)
+
+        PlayerState P { get { return game.ServerPlayer; } }
+
+        void Server(Action<PlayerState> change)
+        {
+            lock (game.Server.Players) change(P);
+        }
+
+        void GiveResource(ResourceId rid, int num)
+        {
+            Server(p => p.Row("resource", "rid", (int)rid)["num"] = num);
+            GameSystem.SetResourceCount(rid, num);
+        }
+
+        void GiveDiamonds(int num)
+        {
+            Server(p => p.Player["diamond"] = num);
+            Player.YuanBao = num;
+        }
+
+        void GiveBuilding(BuildingId bid, int level)
+        {
+            Server(p => CityRules.Building(p, (int)bid)["Level"] = level);
+            GameSystem.Buildings[bid].Level = level;
+        }
+
+        void GiveHeroLevel(HeroId id, int level)
+        {
+            Server(p => HeroRow(id)["herolv"] = level);
+            GameSystem.Heros[id].Level = level;
+        }
+
+        void GiveSouls(HeroId id, int num)
+        {
+            Server(p =>
+            {
+                JsonObject row = (JsonObject)((JsonArray)p.Data["heroSoul"]).FirstOrDefault(r => (int)r["sid"] == (int)id);
+                if (row == null) ((JsonArray)p.Data["heroSoul"]).Add(row = new JsonObject { ["sid"] = (int)id });
+                row["num"] = num;
+            });
+            GameSystem.HeroSouls[id].Count = num;
+        }
+
+        void GiveSoldierLevel(SoldierId id, int level)
+        {
+            Server(p => Army(id)["trainLv"] = level);
+            GameSystem.Soldiers[id].Level = level;
+        }
+
+        JsonObject HeroRow(HeroId id)
+        {
+            return (JsonObject)((JsonArray)P.Data["heros"]).FirstOrDefault(r => (int)r["heroid"] == (int)id);
+        }
+
+        JsonObject Army(SoldierId id)
+        {
+            return (JsonObject)((JsonArray)P.Data["army"]).First(r => (int)r["sid"] == (int)id);
+        }
+
+        int ServerInt(JsonNode node)
+        {
+            return (int)CityRules.Num(node);
+        }
+
+        /// <summary>Picks a hero on the hero-choosing page, as a tap on its token.</summary>
+        void ChooseHero(HeroId id)
+        {
+            game.Require(() => UISystem.Instance.heroChoosingUI.IsVisible, 5, "the hero-choosing page");
+            HeroChoosingItem item = UISystem.Instance.heroChoosingUI.usedHeroChoosingItems.First(i => i.HeroChoosingIntermediate != null && i.HeroChoosingIntermediate.Hero.Id == id);
+            game.Send(item, "TokenOnClick");
+        }
+
+        static T Field<T>(object target, string name)
+        {
+            return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+        }
+
+        #endregion
+
+        #region J07 hero roster
+
+        [Fact]
+        public void J07_LevelingUpAHeroSpendsGoldAndRaisesItsLevel()
+        {
+            game.BackToCity();
+            Hero hero = GameSystem.Heros[HeroId.GuanYu];
+            GiveHeroLevel(HeroId.GuanYu, 3);
+            GiveResource(ResourceId.Gold, 5000);
+            game.Send(UISystem.Instance.mainUI, "ButtonHeroOnClick");
+            game.Require(() => UISystem.Instance.heroUI.IsVisible, 5, "the hero page");
+            game.Send(UISystem.Instance.heroUI, "ButtonOnClick_S");
+            HeroItem item = UISystem.Instance.heroUI.grid.GetComponentsInChildren<HeroItem>().First(i => i.Hero == hero);
+            game.Send(item, "HeroItemOnClick");
+            game.Require(() => UISystem.Instance.heroDetailUI.IsVisible, 5, "the hero detail page");
+            HeroDetailItem detail = UISystem.Instance.heroDetailUI.HeroDetailItemList[0];
+            int cost = hero.UpgradeConsumeResourceCount;
+
+            game.Send(detail, "ButtonUpgradeOnClick");
+
+            game.Require(() => hero.Level == 4, 5, "the level-up reply");
+            Assert.Equal("Level 4", detail.levelLabel.text);
+            Assert.Equal(4, ServerInt(HeroRow(HeroId.GuanYu)["herolv"]));
+            Assert.Equal(5000 - cost, P.Resource((int)ResourceId.Gold));
+            Assert.Equal(5000 - cost, GameSystem.GetResourceCount(ResourceId.Gold));
+        }
+
+        [Fact]
+        public void J07_LevelUpWithoutEnoughGoldIsRefused()
+        {
+            game.BackToCity();
+            Hero hero = GameSystem.Heros[HeroId.GuanYu];
+            GiveHeroLevel(HeroId.GuanYu, 3);
+            GiveResource(ResourceId.Gold, hero.UpgradeConsumeResourceCount - 1);
+            game.Send(UISystem.Instance.mainUI, "ButtonHeroOnClick");
+            game.Send(UISystem.Instance.heroUI, "ButtonOnClick_S");
+            game.Send(UISystem.Instance.heroUI.grid.GetComponentsInChildren<HeroItem>().First(i => i.Hero == hero), "HeroItemOnClick");
+
+            game.Send(UISystem.Instance.heroDetailUI.HeroDetailItemList[0], "ButtonUpgradeOnClick");
+
+            game.Require(() => UISystem.Instance.commonDlg.IsVisible, 5, "the refusal");
+            Assert.StartsWith("Not enough", UISystem.Instance.commonDlg.contentLabel.text);
+            game.Frames(10);
+            Assert.Equal(3, hero.Level);
+            Assert.Equal(3, ServerInt(HeroRow(HeroId.GuanYu)["herolv"]));
+            game.Send(UISystem.Instance.commonDlg, "CloseButtonOnClick");
+        }
+
+        [Fact]
+        public void J07_EnoughSoulsSummonAHeroNotYetGained()
+        {
+            game.BackToCity();
+            Hero hero = GameSystem.Heros[HeroId.ZhangFei];
+            Assert.False(hero.Gained);
+            GiveSouls(HeroId.ZhangFei, 12);
+            game.Send(UISystem.Instance.mainUI, "ButtonHeroOnClick");
+            game.Send(UISystem.Instance.heroUI, "ButtonOnClick_A");
+            HeroItem item = UISystem.Instance.heroUI.grid.GetComponentsInChildren<HeroItem>().First(i => i.Hero == hero);
+            game.Send(item, "HeroItemOnClick");
+            HeroDetailItem detail = UISystem.Instance.heroDetailUI.HeroDetailItemList[0];
+            Assert.Equal("12/10", detail.soulSummaryLabel.text);
+
+            game.Send(detail, "ButtonEvolveOnClick");
+            game.Send(UISystem.Instance.goldCostDialog, "YesButtonOnClick");
+
+            game.Require(() => hero.Gained, 5, "the summon reply");
+            Assert.Equal(0, hero.ELevel);
+            Assert.Equal(2, hero.HeroSoul.Count);
+            Assert.Equal(0, ServerInt(HeroRow(HeroId.ZhangFei)["star"]));
+            Assert.Equal("2/20", detail.soulSummaryLabel.text);
+        }
+
+        #endregion
+
+        #region J08 assign heroes
+
+        [Fact]
+        public void J08_AHeroChosenForABuildingServesThereAndRaisesItsOutput()
+        {
+            game.BackToCity();
+            Building house = GameSystem.Buildings[BuildingId.House];
+            Hero hero = GameSystem.Heros[HeroId.GuanYu];
+            game.Send(UISystem.Instance.mainUI, "ButtonBuildingOnClick");
+            game.Require(() => UISystem.Instance.buildingUI.IsVisible, 5, "the building page");
+            UISystem.Instance.buildingUI.CenterOnBuildingItem(house);
+            game.Send(UISystem.Instance.buildingUI, "HeroSlotOnClock");
+            ChooseHero(HeroId.GuanYu);
+            game.Require(() => UISystem.Instance.saveDialog.IsVisible, 5, "the save dialog");
+
+            game.Send(UISystem.Instance.saveDialog, "YesButtonOnClick");
+
+            game.Require(() => house.Heros.Contains(hero), 5, "the dispatch reply");
+            Assert.Equal(house, hero.IHeroStorage);
+            Assert.Equal(1001, ServerInt(HeroRow(HeroId.GuanYu)["bid"]));
+            Assert.Equal(hero.HeroData.Leadership + hero.TrainLeadership, house.HeroImpact);
+            Assert.Equal(house.HeroImpact, ServerInt(CityRules.Building(P, 1001)["exSpeed"]));
+        }
+
+        #endregion
+
+        #region J09 hero training, J10 altar
+
+        [Fact]
+        public void J09_TrainingAHeroSpendsTheCostAndShowsTheTrainedValue()
+        {
+            game.BackToCity();
+            GiveBuilding(BuildingId.HeroTrainHouse, 1);
+            Hero.UpdateHeroTrainData(GameSystem.Buildings[BuildingId.HeroTrainHouse]);
+            GiveHeroLevel(HeroId.GuanYu, 10);
+            GiveResource(ResourceId.Gold, 1000);
+            HeroTrainingUI page = UISystem.Instance.heroTrainingUI;
+            page.SetPageVisible(true);
+            game.Send(page, "HeroImageOnClick");
+            ChooseHero(HeroId.GuanYu);
+            game.Require(() => page.IsVisible && page.CurrentHero == GameSystem.Heros[HeroId.GuanYu], 5, "the hero chosen for training");
+            game.Send(page, "ButtonForceOnClick");
+
+            game.Send(page, "ButtonUpgradeOnClick");
+
+            game.Require(() => GameSystem.GetResourceCount(ResourceId.Gold) == 800, 5, "the training reply");
+            Assert.Equal(800, P.Resource((int)ResourceId.Gold));
+            int trained = ServerInt(HeroRow(HeroId.GuanYu)["sForce"]);
+            Assert.Equal(trained, GameSystem.Heros[HeroId.GuanYu].TrainForce);
+            Assert.Equal("+" + trained, page.changeForceLabel.text);
+        }
+
+        [Fact]
+        public void J10_SacrificingSoulsAtTheAltarUsesTenSouls()
+        {
+            game.BackToCity();
+            GiveBuilding(BuildingId.HeroTrainHouse, 1);
+            GiveBuilding(BuildingId.Altar, 1);
+            GiveSouls(HeroId.GuanYu, 15);
+            Server(p => HeroRow(HeroId.GuanYu)["tAltar"] = 0L);
+            UISystem.Instance.heroTrainingUI.SetPageVisible(true);
+            game.Send(UISystem.Instance.heroTrainingUI, "ButtonGoAltarOnClick");
+            AltarUI altar = UISystem.Instance.altarUI;
+            game.Require(() => altar.IsVisible, 5, "the altar page");
+            game.Send(altar, "HeroOnClick");
+            ChooseHero(HeroId.GuanYu);
+            game.Require(() => altar.IsVisible, 5, "back on the altar page");
+
+            game.Send(altar, "SacrificeOnClick");
+
+            Hero hero = GameSystem.Heros[HeroId.GuanYu];
+            game.Require(() => hero.HeroSoul.Count == 5, 5, "the sacrifice reply");
+            Assert.Equal(5, HeroesSouls(HeroId.GuanYu));
+            Assert.Equal((long)CityRules.Num(HeroRow(HeroId.GuanYu)["tAltar"]) > 0, hero.HasSacrificeBuff);
+        }
+
+        int HeroesSouls(HeroId id)
+        {
+            return ServerInt(((JsonArray)P.Data["heroSoul"]).First(r => (int)r["sid"] == (int)id)["num"]);
+        }
+
+        #endregion
+
+        #region J11 hero souls
+
+        [Fact]
+        public void J11_ResolvingSoulsTurnsThemIntoSoulEssence()
+        {
+            game.BackToCity();
+            GiveSouls(HeroId.CaoCao, 6);
+            GiveResource(ResourceId.SoulEssence, 0);
+            game.Send(UISystem.Instance.mainUI, "ButtonWorkshopOnClick");
+            ResolveHeroSoulDialog dialog = UISystem.Instance.workshopUI.resolveHeroSoulDialog;
+            dialog.ShowResolveHeroSoulDialog(HeroId.CaoCao);
+            game.Require(() => dialog.IsVisible, 5, "the resolve dialog");
+            dialog.adjustNumberControl.AdjustNumber = 4;
+            game.Send(dialog.adjustNumberControl, "IncreaseButtonOnClick");
+            Assert.Equal("x2", dialog.heroSoulCountLabel.text);
+
+            game.Send(dialog, "ConfirmOnClick");
+
+            game.Require(() => GameSystem.HeroSouls[HeroId.CaoCao].Count == 2, 5, "the resolve reply");
+            Assert.Equal(40, GameSystem.GetResourceCount(ResourceId.SoulEssence));
+            Assert.Equal(40, P.Resource((int)ResourceId.SoulEssence));
+            Assert.Equal(2, HeroesSouls(HeroId.CaoCao));
+        }
+
+        #endregion
+
+        #region J12 lineups, J13 armies
+
+        [Fact]
+        public void J12_ALineupIsSavedAndDispatchesItsHeroes()
+        {
+            game.BackToCity();
+            Hero hero = GameSystem.Heros[HeroId.GuanYu];
+            Soldier militia = GameSystem.Soldiers[SoldierId.MinBing];
+            game.Send(UISystem.Instance.mainUI, "ButtonArmyOnClick");
+            UISystem.Instance.armyGroupUI.ArmyItemList.First(i => i.Soldier == militia).gameObject.SendMessage("OnClick");
+            game.Send(UISystem.Instance.armyInfoUI, "ButtonHeroGroupOnClick");
+            HeroGroupUI page = UISystem.Instance.heroGroupUI;
+            game.Require(() => page.IsVisible && page.groupGrid.GetComponentsInChildren<HeroGroupItem>().Length > 0, 5, "the lineups");
+            HeroGroupItem group = page.groupGrid.GetComponentsInChildren<HeroGroupItem>().First(i => Field<HeroGroup>(i, "mHeroGroup").storageId == (int)SoldierId.MinBing);
+            game.Send(group, "ItemOnClick");
+            ChooseHero(HeroId.GuanYu);
+
+            game.Send(UISystem.Instance.saveDialog, "YesButtonOnClick");
+
+            game.Require(() => { lock (game.Server.Players) return P.Data["lineups"] is JsonArray lineups && lineups.Count > 0; }, 5, "the saved lineup");
+            JsonNode saved = ((JsonArray)P.Data["lineups"]).First(l => (int)l["lineid"] == 0)["data"]["groups"].AsArray().First(g => (int)g["sid"] == 1001);
+            Assert.Equal(new[] { 4000 }, saved["heros"].AsArray().Select(h => (int)h).ToArray());
+
+            game.Send(page, "ButtonApplyOnClick");
+
+            game.Require(() => militia.InvadeSoldierStorage.Heros.Contains(hero), 5, "the lineup's dispatch");
+            Assert.Equal(1001, ServerInt(HeroRow(HeroId.GuanYu)["armyid"]));
+        }
+
+        [Fact]
+        public void J13_SoldiersAddedToAnArmyAreSavedWithTheirCivilians()
+        {
+            game.BackToCity();
+            Soldier militia = GameSystem.Soldiers[SoldierId.MinBing];
+            GiveResource(ResourceId.Civilian, 50);
+            GameSystem.Workers[WorkerId.Civilian].PopulationCount = 50;
+            GiveResource(ResourceId.Food, 100);
+            int before = ServerInt(Army(SoldierId.MinBing)["num"]);
+            game.Send(UISystem.Instance.mainUI, "ButtonArmyOnClick");
+            UISystem.Instance.armyGroupUI.ArmyItemList.First(i => i.Soldier == militia).gameObject.SendMessage("OnClick");
+            game.Require(() => UISystem.Instance.armyInfoUI.IsVisible, 5, "the army page");
+            ArmyInfoItem item = militia.InvadeSoldierStorage.ArmyInfoItem;
+            item.adjustNumberControl.AdjustNumber = 5;
+            game.Send(item.adjustNumberControl, "IncreaseButtonOnClick");
+            Assert.Equal(before + 5, militia.PopulationCount);
+            game.Require(() => UISystem.Instance.saveDialog.IsVisible, 5, "the save dialog");
+
+            game.Send(UISystem.Instance.saveDialog, "YesButtonOnClick");
+
+            game.Require(() => UISystem.Instance.armyInfoUI.changedSoldierDict.Count == 0, 5, "the soldier dispatch reply");
+            Assert.Equal(before + 5, ServerInt(Army(SoldierId.MinBing)["num"]));
+            Assert.Equal(45, P.Resource((int)ResourceId.Civilian));
+            Assert.Equal(95, P.Resource((int)ResourceId.Food));
+            Assert.Equal((before + 5).ToString(), item.soldierNumberLabel.text);
+        }
+
+        #endregion
+
+        #region J14 army training, J15 academy
+
+        [Fact]
+        public void J14_TrainingAnArmyFinishedNowForDiamondsRaisesItsLevel()
+        {
+            game.BackToCity();
+            Soldier militia = GameSystem.Soldiers[SoldierId.MinBing];
+            GiveBuilding(BuildingId.ArmyTrainHouse, 3);
+            GiveSoldierLevel(SoldierId.MinBing, 1);
+            GiveResource(ResourceId.Gold, 1000);
+            GiveResource(ResourceId.Food, 500);
+            GiveDiamonds(100);
+            game.Send(UISystem.Instance.cityUI, "ButtonArmyTrainOnClick");
+            ArmyTrainingUI page = UISystem.Instance.armyTrainingUI;
+            game.Require(() => page.IsVisible, 5, "the army training page");
+            game.Send(page, "SoldierImageOnClick");
+            ArmyTrainChoosingUI choosing = UISystem.Instance.armyTrainChoosingUI;
+            game.Require(() => choosing.IsVisible, 5, "the army choosing page");
+            game.Send(choosing.GetComponentsInChildren<ArmyTrainChoosingItem>().First(i => i.Soldier == militia), "ItemOnClick");
+            Assert.Equal(militia, page.CurrentSoldier);
+
+            game.Send(page, "ButtonUpgradeOnClick");
+
+            game.Require(() => militia.IsTraining, 5, "the training start reply");
+            Assert.Equal(800, P.Resource((int)ResourceId.Gold));
+            Assert.Equal(400, GameSystem.GetResourceCount(ResourceId.Food));
+            int cost = militia.InstantFinishDiamondCost;
+
+            game.Send(page, "ButtonUpgradeOnClick");
+
+            game.Require(() => militia.Level == 2 && !militia.IsTraining, 5, "the training finish reply");
+            Assert.Equal(2, ServerInt(Army(SoldierId.MinBing)["trainLv"]));
+            Assert.Equal(100 - cost, CityRules.Diamond(P));
+            Assert.Equal(100 - cost, Player.YuanBao);
+        }
+
+        [Fact]
+        public void J15_AcademyResearchEvolvesAnArmy()
+        {
+            game.BackToCity();
+            Soldier militia = GameSystem.Soldiers[SoldierId.MinBing];
+            GiveBuilding(BuildingId.ArmyAcademy, 1);
+            GiveSoldierLevel(SoldierId.MinBing, 3);
+            GiveResource(ResourceId.Gold, 1000);
+            GiveDiamonds(100);
+            ArmyAcademyResearch research = militia.ResearchList.First(r => r.ResearchType == ArmyAcademyResearchType.upgrade);
+            Assert.Equal(ArmyAcademyResearchType.available, research.State);
+            ArmyAcademyUI page = UISystem.Instance.armyAcademyUI;
+            page.SetPageVisible(true);
+            ArmyAcademyResearchItem item = page.GetComponentsInChildren<ArmyAcademyResearchItem>(true).First(i => Field<ArmyAcademyResearch>(i, "mArmyAcademyResearch") == research);
+
+            game.Send(item, "ButtonResearchOnClick");
+
+            game.Require(() => research.IsResearching, 5, "the research start reply");
+            Assert.Equal(500, P.Resource((int)ResourceId.Gold));
+            Assert.Equal(research, page.CurrentResearch);
+            int cost = research.InstantFinishDiamondCost;
+
+            game.Send(page, "ButtonInstantFinishOnClick");
+
+            game.Require(() => militia.ELevel == 1, 5, "the research finish reply");
+            Assert.Equal(ArmyAcademyResearchType.finished, research.State);
+            Assert.Equal(1, ServerInt(((JsonArray)P.Data["soldierEvolve"]).First(e => (int)e["sid"] == 1001)["elv"]));
+            Assert.Equal(100 - cost, Player.YuanBao);
+        }
+
+        #endregion
+    }
+}
