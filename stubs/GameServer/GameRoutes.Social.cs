@@ -43,6 +43,7 @@ namespace GameServer
                 }
                 player.Data["task"] = tasks;
             }
+            ActivityEnterGame(player);
         }
 
         /// <summary>A reward {type:[], id:[], num:[]} from a table row: Reward{n}Type/Reward{n}ID/Reward{n}Num (GiftDatas) or Reward{n}Type/Reward{n}/Reward{n}Count (activity tables).</summary>

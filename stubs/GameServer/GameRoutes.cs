@@ -84,6 +84,7 @@ namespace GameServer
                 p["vipExp"] = (int)p["vipExp"] + money * 10;
                 p["payTotal"] = (int)p["payTotal"] + money;
                 SocialPaid(player, order.PayId);
+                ActivityPaid(player, money);
                 if (player.Session == null) return;
                 player.Session.Push(new JsonObject
                 {

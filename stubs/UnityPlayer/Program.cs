@@ -1,6 +1,7 @@
 // Stand-in for the Unity player: the start program. Builds the start scene, runs the frame loop (30 frames a second)
 // and takes typed lines on standard input:
 //   click <path>          the "OnClick" message to the object at the path (as printed by show), as a tap on it
+//   send <path> <Method>  the handler a button wired in the scene calls, on the object at the path (a tap on that button)
 //   type <path> <text>    the text into the UIInput at the path
 //   wait <frames>         let frames pass;  sleep <seconds>  let seconds pass
 //   show                  print the screen;  quit
@@ -79,6 +80,9 @@ namespace UnityPlayer
                     case "click":
                         StartScene.Click(parts[1]);
                         return 1;
+                    case "send":
+                        StartScene.Send(parts[1], parts.Length > 2 ? parts[2].Trim() : string.Empty);
+                        return 1;
                     case "type":
                         StartScene.TypeInto(parts[1], parts.Length > 2 ? parts[2] : string.Empty);
                         return 1;
@@ -94,7 +98,7 @@ namespace UnityPlayer
                         Engine.QuitRequested = true;
                         return 0;
                     default:
-                        Console.WriteLine("? click <path> | type <path> <text> | wait <frames> | sleep <seconds> | show | quit");
+                        Console.WriteLine("? click <path> | send <path> <Method> | type <path> <text> | wait <frames> | sleep <seconds> | show | quit");
                         return 0;
                 }
             }

@@ -359,6 +359,33 @@ namespace UnityPlayer
             go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
         }
 
+        /// <summary>
+        /// The message a button wired in the scene sends: the handler method (no argument) called on the component of the
+        /// object at the path that has it — "send UISystem/MainUI ButtonHeroOnClick" is a tap on the hero button.
+        /// </summary>
+        public static void Send(string path, string method)
+        {
+            GameObject go = Find(path);
+            if (go == null) throw new ArgumentException("no active object " + path);
+            foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+            {
+                MethodInfo m = mb.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+                if (m != null)
+                {
+                    try
+                    {
+                        m.Invoke(mb, null);
+                    }
+                    catch (TargetInvocationException e)
+                    {
+                        Debug.LogException(e.InnerException);
+                    }
+                    return;
+                }
+            }
+            throw new ArgumentException("no " + method + "() on " + path);
+        }
+
         /// <summary>Text typed into the UIInput at the path.</summary>
         public static void TypeInto(string path, string text)
         {

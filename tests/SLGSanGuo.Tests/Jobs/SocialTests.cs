@@ -125,6 +125,49 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
+        public void J22_AnExchangeTakesItsSourcesAndGivesItsReward()
+        {
+            game.BackToCity();
+            game.Send(UISystem.Instance.cityUI, "ButtonExchangeOnClick");
+            ExchangeUI exchangeUI = UISystem.Instance.exchangeUI;
+            game.Require(() => exchangeUI.IsVisible && exchangeUI.GetComponentsInChildren<ActivityExchangeItem>().Length == 2, 5, "the exchange offers");
+            ActivityExchangeItem first = exchangeUI.GetComponentsInChildren<ActivityExchangeItem>().First(i => i.nameLabel.text == "Gold for a token");
+            int gold = game.ServerPlayer.Resource(1000), token = GameSystem.Props[(PropId)1002].PropCount;
+            string done = first.exchangeCountLabel.text;
+
+            game.Send(first, "ExchangeOnClick");
+            game.Require(() => first.exchangeCountLabel.text != done, 5, "the exchange done");
+            Assert.Equal(gold - 100, game.ServerPlayer.Resource(1000));
+            Assert.Equal(gold - 100, GameSystem.Resources[ResourceId.Gold].ResourceCount);
+            Assert.Equal(token + 1, GameSystem.Props[(PropId)1002].PropCount);
+            Assert.Equal(token + 1, N(game.ServerPlayer.Row("prop", "pid", 1002)["num"]));
+        }
+
+        [Fact]
+        public void J23_TheRechargeActivitiesCountOnlyPaidOrders()
+        {
+            game.BackToCity();
+            RechargeUI.JumpToRechargeUI(true);
+            game.Require(() => UISystem.Instance.rechargeUI.IsVisible, 5, "recharge page");
+            game.Send(UISystem.Instance.rechargeUI.itemList[0], "ItemOnClick");   // 1001: 6 yuan, not paid yet
+            game.Require(() => game.Server.Orders.Values.Any(o => o.Uid == Player.UID && o.PayId == 1001 && !o.Paid), 5, "the order");
+            PayOrder order = game.Server.Orders.Values.First(o => o.Uid == Player.UID && o.PayId == 1001 && !o.Paid);
+            RechargeActivity2UI page = UISystem.Instance.rechargeActivity2UI;
+            game.BackToCity();
+            game.Send(UISystem.Instance.cityUI, "ButtonDailyRechargeOnClick");
+            game.Require(() => page.IsVisible && page.dailyRechargeItemTable.GetComponentsInChildren<ActivityItem>().Length == 2, 5, "the daily recharge tiers");
+            ActivityItem six = page.dailyRechargeItemTable.GetComponentsInChildren<ActivityItem>()[0];
+            int paidToday = int.Parse(six.progressLabel.text.Split('/')[0]);
+            Assert.Equal("Recharge 6 today", six.titleLabel.text);
+
+            Assert.True(game.Server.MarkOrderPaid(order.OrderGo));
+            game.Send(page, "CloseOnClick");
+            game.Send(UISystem.Instance.cityUI, "ButtonDailyRechargeOnClick");
+            game.Require(() => six.progressLabel.text == (paidToday + 6) + "/6", 5, "today's total after the payment");
+            game.Send(page, "CloseOnClick");
+        }
+
+        [Fact]
         public void J24_AMailIsReadForItsAttachmentAndAWrongCdkeyIsRefused()
         {
             game.BackToCity();

@@ -83,6 +83,7 @@ namespace SLGSanGuo.Tests
             VassalsUI page = UISystem.Instance.vassalsUI;
             game.Require(() => page.IsVisible && City.SubCityCount == 1, 10, "the vassal list");
             Assert.Contains(" 1/", page.title.text);
+            Assert.Contains("vassalNameLabel: \"Zhang Fei\"", StartScene.Screen());
             game.Send(page, "TaxOnClick");
             game.Require(() => GameSystem.Resources[ResourceId.Gold].ResourceCount > gold, 10, "the tax");
 

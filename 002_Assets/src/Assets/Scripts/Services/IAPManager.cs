@@ -4,8 +4,7 @@ using SimpleJson;
 using UnityEngine;
 
 /// <summary>
-/// App Store 内购。此平台没有 App Store：购买请求只记录下来，回答“未付款”；
-/// 只有测试自己调用 CompletePurchaseForTest 才会把一笔购买当作完成（程序里没有任何地方调用它）
+/// App Store 内购。此平台没有 App Store：购买请求只记录下来，回答“未付款”，永远不会自己付款
 /// </summary>
 public class IAPManager
 {
@@ -47,18 +46,5 @@ public class IAPManager
         PendingPurchases.Add(rechargeData);
         LastResult = "unpaid";
         Debug.Log(string.Format("IAPManager.StartPurchase {0} ({1}) : no App Store on this platform, nothing paid", rechargeData.ID, rechargeData.Name));
-    }
-
-    /// <summary>仅供测试：把一笔等待中的购买当作已付款，并把凭据交给账号服务器</summary>
-    internal void CompletePurchaseForTest(int rechargeId, string transactionID, string receipt, Action<JsonObject> callback)
-    {
-        NewRechargeData data = PendingPurchases.Find(d => d.ID == rechargeId);
-        if (data == null)
-        {
-            return;
-        }
-        PendingPurchases.Remove(data);
-        LastResult = "paid";
-        NetworkManager.Instance.PayAppstoreDone(transactionID, receipt, callback);
     }
 }

@@ -124,8 +124,19 @@ public class BattleUI : BaseUI
         {
             item.gameObject.SetActive(false);
         }
+        // 我方出战军队及其开战时的兵力（战斗管理器据此算血条）
+        List<Soldier> myArmys = UISystem.Instance.preBattleUI.CurrentMyArmys, originArmys = UISystem.Instance.preBattleUI.CurrentOriginMyArmys;
+        myArmys.Clear();
+        originArmys.Clear();
         foreach (var pair in GameSystem.normalPkSoldiers)
         {
+            Soldier soldier = GameSystem.Soldiers[pair.Key];
+            Soldier origin = new Soldier(pair.Key, true);
+            origin.ELevel = soldier.ELevel;
+            origin.Level = soldier.Level;
+            origin.PopulationCount = soldier.PopulationCount;
+            myArmys.Add(soldier);
+            originArmys.Add(origin);
             ShowArmy(true, pair.Key, true, pair.Value);
         }
         myArmyGrid.repositionNow = true;
