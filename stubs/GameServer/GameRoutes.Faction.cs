@@ -2,6 +2,9 @@
 // (the world battle is a room of the same shape), and the faction shop (game.shopHandler.faction*) (J33).
 // One battle, server-wide: sites from FactionMapCellData_{id} (Side = the faction holding it), terrain from
 // FactionMapData_{id}/FactionTerrainDatas; teams move along a route and fight the enemy teams at the site they reach.
+// The phases follow the battle's row of FactionBattleDatas (hours): JoinHours, then Cycles × (OperateHours, FightHours,
+// RestHours), then RewardHours; then the next battle begins. They run on the faction clock (real time plus an offset a
+// test moves with StandInServer.AdvanceFactionClock); a phase change is pushed to the players (factionPhaseChange).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,7 +28,7 @@ namespace GameServer
         public class FbState
         {
             public int BattleId, Phase, Cycle = 1;
-            public long PhaseEnd;
+            public long Start, PhaseEnd;   // Start on the faction clock; PhaseEnd in real (client) time
             public readonly int[] Buff = new int[3];
             public readonly Dictionary<int, int> Faction = new Dictionary<int, int>(), Power = new Dictionary<int, int>();
             public readonly Dictionary<int, int> SiteFaction = new Dictionary<int, int>();
@@ -38,15 +41,49 @@ namespace GameServer
 
         private FbState fb;
         private int nextTroopIndex = 1;
+        private long fbClock;
 
-        /// <summary>The battle, made on first use from the first row of FactionBattleDatas.</summary>
+        /// <summary>Moves the faction clock on; a phase change is pushed to the players.</summary>
+        public void AdvanceFactionClock(long ms)
+        {
+            lock (server.Players)
+            {
+                Fb();
+                fbClock += ms;
+                Fb();
+            }
+        }
+
+        /// <summary>The battle of the first row of FactionBattleDatas, brought up to the faction clock: made on first use and
+        /// again when the last one's reward phase is over; its phase, the phase's end and the cycle from the row's hours.</summary>
         private FbState Fb()
         {
-            if (fb != null) return fb;
             JsonArray battles = ServerTables.Rows("Faction/FactionBattleDatas.unity3d", "FactionBattleDatas");
-            fb = new FbState { BattleId = battles.Count > 0 ? FamI(battles[0]["ID"]) : 0, PhaseEnd = (Now() / 3600000L + 1) * 3600000L };
-            foreach (JsonNode cell in ServerTables.Rows("Faction/FactionMapCellData_" + fb.BattleId + ".unity3d", "FactionMapCellData_" + fb.BattleId))
-                fb.SiteFaction[FamI(cell["ID"])] = FamI(cell["Side"]);
+            JsonNode row = battles.Count > 0 ? battles[0] : new JsonObject();
+            const long hour = 3600000L;
+            long join = FamI(row["JoinHours"]) * hour, operate = FamI(row["OperateHours"]) * hour, fight = FamI(row["FightHours"]) * hour;
+            long day = operate + fight + FamI(row["RestHours"]) * hour;
+            int cycles = Math.Max(1, FamI(row["Cycles"]));
+            long total = Math.Max(hour, join + cycles * day + FamI(row["RewardHours"]) * hour), now = Now() + fbClock;
+            int before = fb == null ? -1 : fb.Phase;
+            if (fb == null || now - fb.Start >= total)
+            {
+                fb = new FbState { BattleId = FamI(row["ID"]), Start = fb == null ? now : fb.Start + (now - fb.Start) / total * total };
+                foreach (JsonNode cell in ServerTables.Rows("Faction/FactionMapCellData_" + fb.BattleId + ".unity3d", "FactionMapCellData_" + fb.BattleId))
+                    fb.SiteFaction[FamI(cell["ID"])] = FamI(cell["Side"]);
+            }
+            long t = now - fb.Start, end;
+            long c = Math.Max(0, t - join) / Math.Max(1, day), inDay = Math.Max(0, t - join) - c * day;
+            if (t < join) { fb.Phase = 0; end = join; }
+            else if (c >= cycles) { fb.Phase = 4; fb.Cycle = cycles; end = total; }
+            else
+            {
+                fb.Cycle = (int)c + 1;
+                fb.Phase = inDay < operate ? 1 : inDay < operate + fight ? 2 : 3;
+                end = join + c * day + (fb.Phase == 1 ? operate : fb.Phase == 2 ? operate + fight : day);
+            }
+            fb.PhaseEnd = fb.Start + end - fbClock;
+            if (before >= 0 && fb.Phase != before) PushAll(new JsonObject { ["event"] = "factionPhaseChange", ["code"] = 200, ["phase"] = fb.Phase });
             return fb;
         }
 

@@ -3,6 +3,8 @@
 // The siege runs in a repeating cycle from the server's start: declare war and send troops (24 h), prepare (1 h),
 // war (30 one-minute rounds), result (1 h). When the war is over each city goes to the strongest side: the owner's
 // troops (or the NPC garrison of its SpecialSoldier) against each attacking family's troops, gate by gate.
+// The cycle runs on the siege clock (real time plus an offset a test moves with StandInServer.AdvanceSiegeClock);
+// a phase change is pushed to the players on line (siegePhaseChanged).
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
@@ -16,21 +18,46 @@ namespace GameServer
 
         private readonly long warStart = Now();
         private readonly JsonObject warCities = new JsonObject();
-        private long warResolvedCycle = -1;
+        private long warResolvedCycle = -1, warClock;
 
         #region world
+
+        private long WarNow()
+        {
+            return Now() + warClock;
+        }
+
+        /// <summary>Moves the siege clock on; when the phase changes the players are told (siegePhaseChanged).</summary>
+        public void AdvanceSiegeClock(long ms)
+        {
+            lock (server.Players)
+            {
+                int before = WarPhase();
+                warClock += ms;
+                int phase = WarPhase();
+                if (phase != before) PushAll(new JsonObject { ["event"] = "siegePhaseChanged", ["code"] = 200, ["phase"] = phase });
+            }
+        }
+
+        private void PushAll(JsonObject push)
+        {
+            foreach (PlayerState p in server.Players.AllPlayers())
+            {
+                if (p.Session != null) p.Session.Push((JsonObject)push.DeepClone());
+            }
+        }
 
         private long WarCycleStart()
         {
             long span = WarSendSpan + WarPrepareSpan + WarWarSpan + WarResultSpan;
-            long cycle = (Now() - warStart) / span;
+            long cycle = (WarNow() - warStart) / span;
             return warStart + cycle * span;
         }
 
         /// <summary>AttackCityState: 1 declare and send, 2 prepare, 3 war, 4 result; the war is resolved once a cycle.</summary>
         private int WarPhase()
         {
-            long start = WarCycleStart(), t = Now() - start;
+            long start = WarCycleStart(), t = WarNow() - start;
             if (t < WarSendSpan) return 1;
             if (t < WarSendSpan + WarPrepareSpan) return 2;
             if (t < WarSendSpan + WarPrepareSpan + WarWarSpan) return 3;
@@ -139,7 +166,7 @@ namespace GameServer
             }
             var open = new JsonArray();
             foreach (JsonNode c in WarNpcCities()) open.Add(WarI(c["ID"]));
-            long start = WarCycleStart();
+            long start = WarCycleStart() - warClock;   // the client's (real) time
             JsonObject reply = Ok();
             reply["myCityIDs"] = mine;
             reply["phase"] = phase;
@@ -242,8 +269,10 @@ namespace GameServer
             var troop = new JsonArray();
             foreach (JsonNode t in body["troop"] as JsonArray ?? new JsonArray())
             {
+                // the client sends every soldier kind; the troop is the ones placed in a battle position
+                if (WarI(t["pos"]) <= 0 || WarI(t["num"]) <= 0) continue;
                 JsonObject own = WarFind((JsonArray)p.Data["army"], "sid", WarI(t["sid"]));
-                if (own == null || WarI(t["num"]) > WarI(own["num"]) || WarI(t["num"]) < 0) return Fail(500, "not enough soldiers");
+                if (own == null || WarI(t["num"]) > WarI(own["num"])) return Fail(500, "not enough soldiers");
                 var heros = new JsonArray();
                 foreach (JsonNode h in t["heros"] as JsonArray ?? new JsonArray())
                 {

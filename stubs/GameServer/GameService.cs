@@ -117,6 +117,11 @@ namespace GameServer
             }
         }
 
+        public GameRoutes Routes
+        {
+            get { return routes; }
+        }
+
         public void PayDone(PayOrder order)
         {
             routes.PayDone(order);

@@ -44,6 +44,18 @@ namespace GameServer
             return true;
         }
 
+        /// <summary>A test's own call: moves the siege clock on (ms); a phase change is pushed (siegePhaseChanged).</summary>
+        public void AdvanceSiegeClock(long ms)
+        {
+            game.Routes.AdvanceSiegeClock(ms);
+        }
+
+        /// <summary>A test's own call: moves the faction battle's clock on (ms); a phase change is pushed (factionPhaseChange).</summary>
+        public void AdvanceFactionClock(long ms)
+        {
+            game.Routes.AdvanceFactionClock(ms);
+        }
+
         public void Stop()
         {
             httpListener.Stop();

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.Json.Nodes;
 using GameServer;
 using UnityPlayer;
 using Xunit;
@@ -139,6 +140,33 @@ namespace SLGSanGuo.Tests
             game.Send(ui, "JoinAButtonOnClick");
             game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
             game.Require(() => FactionBattleUI.FBMyInfo.factionId == FactionID.Faction1, 10, "the faction joined");
+            ui.SetPageVisible(false);
+        }
+
+        [Fact]
+        public void TheFactionBattleMovesToDeploymentWhenTheJoinPhaseEnds()
+        {
+            game.BackToCity();
+            FactionBattleUI ui = UISystem.Instance.factionBattleUI;
+            ui.Enter(true);
+            game.Require(() => ui.IsVisible && FactionBattleUI.CurrentChapterID == 1001, 10, "the faction battle page");
+            Assert.Equal(FactionBattlePhase.Join, FactionBattleUI.CurrentPhase);
+            if (FactionBattleUI.FBMyInfo.factionId == FactionID.None)
+            {
+                ui.JoinBattle(1);
+                game.Require(() => FactionBattleUI.FBMyInfo.factionId == FactionID.Faction1, 10, "the faction joined");
+            }
+            // the server's clock past the join phase's end (FactionBattleDatas JoinHours): the phase change is pushed
+            long step = (long)ui.GetCurrentPhaseLeftTime().TotalMilliseconds + 60000;
+            game.Server.AdvanceFactionClock(step);
+            game.Require(() => FactionBattleUI.CurrentPhase == FactionBattlePhase.Operate, 10, "the deployment phase");
+            Assert.Equal("Deployment", ui.mapPhaseLabel.text);
+
+            // on by the rest of the battle's hours: the next battle's join phase, for the other tests
+            JsonNode row = ServerTables.Rows("Faction/FactionBattleDatas.unity3d", "FactionBattleDatas")[0];
+            int hours = (int)row["JoinHours"] + (int)row["Cycles"] * ((int)row["OperateHours"] + (int)row["FightHours"] + (int)row["RestHours"]) + (int)row["RewardHours"];
+            game.Server.AdvanceFactionClock(hours * 3600000L - step);
+            game.Require(() => FactionBattleUI.CurrentPhase == FactionBattlePhase.Join, 10, "the next battle");
             ui.SetPageVisible(false);
         }
     }

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace SLGSanGuo.Tests
 {
-    // J16 robbers, J17 vassals and taxes, J18 shops, J32 siege map, J34 arena — through the pages' own handlers
+    // J16 robbers, J17 vassals and taxes, J18 shops, J32 siege, J34 arena — through the pages' own handlers
     // against the stand-in server's battles, computer-made opponents and shops.
     [Collection("Game")]
     public class WarTests
@@ -165,9 +165,10 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void WorldMapCityOpensTheSiegePageInTheDeclarePhase()
+        public void WorldMapCityIsBesiegedByTheFamilyAndSettledWhenTheWarIsOver()
         {
             FromCity();
+            if (Player.Family == null) JoinAFamily();
             WorldMapUI map = UISystem.Instance.worldMapUI;
             map.EnterFromStateMap(true);
             game.Require(() => Player.OpendACCityId.Count == 3, 10, "the siege cycle");
@@ -184,8 +185,55 @@ namespace SLGSanGuo.Tests
             game.Require(() => siege.IsVisible && siege.ChosenCityNo == 1, 10, "the siege page");
             Assert.Equal(1, CitySummary.Instance.cityId);
             Assert.Equal("0", siege.eastGateLabel.text);
-            siege.CloseOnClick(null);
+
+            game.Send(siege, "ButtonDeclareWarOnClick");
+            game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
+            game.Require(() => siege.buttonSendTroops.activeSelf && siege.declareFamilyLabel.text.Contains(Player.Family.Name), 10, "the war declared");
+            Assert.Equal(1, Player.Family.DeclareWarCityId);
+
+            // the siege troop: MinBing in a battle position, its heroes confirmed on the hero page (setPreTroop)
+            game.Send(siege, "ButtonEditArmysOnClick");
+            Soldier minBing = GameSystem.Soldiers[SoldierId.MinBing];
+            if (!GameSystem.newAttackCityPkSoldiers.ContainsKey(SoldierId.MinBing)) UISystem.Instance.armyGroupUI.ToggleBattlePos(minBing);
+            UISystem.Instance.heroChoosingUI.EnterMeWithStorage(minBing.AttackCityPreparedSoldierStorage);
+            game.Send(UISystem.Instance.heroChoosingUI, "ConfirmDispatchSelectedHeros");
+            game.Require(() => GameSystem.attackCityPkSoldiers.ContainsKey(SoldierId.MinBing), 10, "the siege troop");
+            Assert.Equal(minBing.PopulationCount, Server(p => (int)p.Data["preTroop"][0]["num"]));
+            UISystem.Instance.armyGroupUI.SetPageVisible(false);
+            game.Send(siege, "ButtonEastGateOnClick");
+            game.Require(() => siege.eastGateLabel.text == "1", 10, "the troop at the east gate");
+
+            // the siege clock past the war: the server settles the city, the push refreshes the family's cities
+            game.Server.AdvanceSiegeClock((long)siege.GetLeftPreWarTime().TotalMilliseconds + 31 * 60 * 1000L);
+            game.Require(() => siege.AttackCityState == AttackCityState.Result && !siege.IsVisible && Player.Family.DeclareWarCityId == 0, 10, "the war's result");
+            Assert.DoesNotContain(1, Player.Family.OwnCityList);   // 20 MinBing against the garrison's 200
+            game.Send(city, "ItemOnClick");
+            game.Require(() => siege.IsVisible && siege.cityLogsLabel.text.Contains(Player.Family.Name + " was driven back"), 10, "the war's log");
+            Assert.Equal(2, CitySummary.Instance.warResult);
+            Assert.Equal("0", siege.eastGateLabel.text);
+
+            // on to the next cycle's declare phase, for the other tests
+            game.Server.AdvanceSiegeClock(3600 * 1000L);
+            game.Require(() => siege.AttackCityState == AttackCityState.DeclareAndSendArmy && !siege.IsVisible, 10, "the next cycle");
             map.SetPageVisible(false);
+        }
+
+        /// <summary>Makes a family on the family page, as J27 does.</summary>
+        void JoinAFamily()
+        {
+            FamilyUI page = UISystem.Instance.familyUI;
+            UISystem.Instance.cityUI.ButtonFamilyOnClick();
+            game.Require(() => page.IsVisible, 10, "the family page");
+            if (Player.Family == null)
+            {
+                game.Require(() => page.notInFamilyContent.activeSelf, 10, "the family list");
+                Server(p => p.Player["diamond"] = (int)p.Player["diamond"] + 500);
+                Player.YuanBao += 500;
+                page.familyNameInput.value = "Wolves";
+                game.Send(page, "ButtonConfirmCreateFamilyOnClick");
+                game.Require(() => Player.Family != null, 10, "the new family");
+            }
+            FromCity();
         }
     }
 }

@@ -84,6 +84,21 @@ public static class HeroDispatch
                 pending++;
                 NetworkManager.DispatchHeroToBuilding(heroes, (BuildingId)storage.Id, reply);
             }
+            else if (storage.HeroStorageType == HeroStorageType.attackCityPreparedSoldier)
+            {
+                // 攻城预备军经服务器(setPreTroop)
+                pending++;
+                DispatchTaskChain chain = new DispatchTaskChain();
+                chain.AddDispatchTask(new SingleAttackCitySoldierDispatchTask(new Dictionary<SoldierId, List<Hero>> { { (SoldierId)storage.Id, heroes } }));
+                bool saved = false;
+                Action onSaved = () => saved = true;
+                UISystem.Instance.attackCityUI.Event_SetPreTroopFinish += onSaved;
+                chain.Run(failed =>
+                {
+                    UISystem.Instance.attackCityUI.Event_SetPreTroopFinish -= onSaved;
+                    reply(new JsonObject { { "code", saved ? NetworkManager.CODE_OK : 500 } });
+                });
+            }
             else
             {
                 storage.SetHerosToList(heroes);
