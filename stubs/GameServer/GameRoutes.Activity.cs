@@ -253,11 +253,7 @@ namespace GameServer
                 if (!SocialContains(SocialReceived(player, 1008), SocialRowKey(1008, row))) return Fail(500, "daily jobs not finished");
             }
             player.Daily["jobBoxRecv"] = 1;
-            JsonObject reward = SocialGift(JobBoxGiftId);
-            SocialGive(player, reward);
-            JsonObject reply = Ok();
-            reply["reward"] = reward;
-            return reply;
+            return SocialGiveReply(player, SocialGift(JobBoxGiftId));
         }
 
         /// <summary>A bun while they are served, once a day: action points {ap}.</summary>
@@ -283,11 +279,7 @@ namespace GameServer
             PlayerState player = session.Player;
             if (SocialNum(player.Daily["nShare"]) > 0) return Fail(500, "share reward already gained today");
             player.Daily["nShare"] = 1;
-            JsonObject reward = SocialGift(ShareGiftId);
-            SocialGive(player, reward);
-            JsonObject reply = Ok();
-            reply["reward"] = reward;
-            return reply;
+            return SocialGiveReply(player, SocialGift(ShareGiftId));
         }
 
         #endregion

@@ -203,11 +203,11 @@ namespace GameServer
             int count = Int(body, "buffCount"), faction;
             if (!s.Faction.TryGetValue(p.Uid, out faction)) return Fail(4203, "not joined");
             if (count <= 0 || s.Buff[faction] + count > 10) return Fail(4204, "buff full");   // Constant.factionBuffTotal
-            if (FamDiamond(p) < count * 50) return Fail(4051, "diamond not enough");           // Constant.factionBuffPrice
-            p.Player["diamond"] = FamDiamond(p) - count * 50;
+            if (CityRules.Diamond(p) < count * 50) return Fail(4051, "diamond not enough");           // Constant.factionBuffPrice
+            p.Player["diamond"] = CityRules.Diamond(p) - count * 50;
             s.Buff[faction] += count;
             JsonObject reply = Ok();
-            reply["leftDiamond"] = FamDiamond(p);
+            reply["leftDiamond"] = CityRules.Diamond(p);
             reply["buffNow"] = s.Buff[faction];
             return reply;
         }
@@ -269,14 +269,14 @@ namespace GameServer
             if (s.Phase > 1) return Fail(4205, "not in the operate phase");
             if (FbMyTeam(p.Uid) != null) return Fail(4206, "already in a team");
             if (!s.SiteFaction.TryGetValue(siteId, out holder) || holder != faction) return Fail(4207, "not our site");
-            if (FamDiamond(p) < 100) return Fail(4051, "diamond not enough");   // Constant.factionTroopCreatePrice
-            p.Player["diamond"] = FamDiamond(p) - 100;
+            if (CityRules.Diamond(p) < 100) return Fail(4051, "diamond not enough");   // Constant.factionTroopCreatePrice
+            p.Player["diamond"] = CityRules.Diamond(p) - 100;
             var t = new FbTeam { Tid = p.Uid.ToString(), Faction = faction, Leader = p.Uid, SiteID = siteId, FreeJoin = Int(body, "freeJoin") == 1, TIndex = nextTroopIndex++ };
             t.Members.Add(p.Uid);
             s.Teams.Add(t);
             JsonObject reply = Ok();
             reply["teamInfo"] = FbTeamInfo(t);
-            reply["leftDiamond"] = FamDiamond(p);
+            reply["leftDiamond"] = CityRules.Diamond(p);
             return reply;
         }
 
@@ -506,7 +506,7 @@ namespace GameServer
             if (!Fb().RankRewarded.Add(session.Player.Uid)) return Fail(4213, "reward already received");
             int rank = FbRanked().IndexOf(mine) + 1;
             JsonObject reply = Ok();
-            reply["reward"] = FamGive(session.Player, new List<int[]> { new[] { 1, 4007, Math.Max(10, 110 - rank * 10) } });
+            reply["reward"] = SocialGiveItems(session.Player, new List<int[]> { new[] { 1, 4007, Math.Max(10, 110 - rank * 10) } });
             return reply;
         }
 
@@ -705,7 +705,7 @@ namespace GameServer
             if (g == null) return Fail(500, "no such goods");
             if (!p.ChangeResource(4007, -g[4])) return Fail(4216, "medal not enough");
             JsonObject reply = Ok();
-            reply["reward"] = FamGive(p, new List<int[]> { new[] { g[1], g[2], g[3] } });
+            reply["reward"] = SocialGiveItems(p, new List<int[]> { new[] { g[1], g[2], g[3] } });
             reply["medalNum"] = p.Resource(4007);
             return reply;
         }

@@ -71,32 +71,6 @@ namespace GameServer
             }
         }
 
-        private static int FamDiamond(PlayerState p)
-        {
-            return FamI(p.Player["diamond"]);
-        }
-
-        /// <summary>Gives a reward {type:[], id:[], num:[]} into the player's state (1 resource, 4 YuanBao, 5 AP, 6 prop).</summary>
-        private static JsonObject FamGive(PlayerState p, List<int[]> items)
-        {
-            var reward = new JsonObject { ["type"] = new JsonArray(), ["id"] = new JsonArray(), ["num"] = new JsonArray() };
-            foreach (int[] it in items)
-            {
-                if (it[0] == 4 || it[1] == 4001) p.Player["diamond"] = FamDiamond(p) + it[2];
-                else if (it[0] == 1) p.ChangeResource(it[1], it[2]);
-                else if (it[0] == 5) p.Player["apValue"] = FamI(p.Player["apValue"]) + it[2];
-                else if (it[0] == 6)
-                {
-                    JsonObject row = p.Row("prop", "pid", it[1]);
-                    row["num"] = FamI(row["num"]) + it[2];
-                }
-                ((JsonArray)reward["type"]).Add(it[0]);
-                ((JsonArray)reward["id"]).Add(it[1]);
-                ((JsonArray)reward["num"]).Add(it[2]);
-            }
-            return reward;
-        }
-
         private static JsonObject FamLevelRow(int level)
         {
             return ServerTables.Row(FamilyLevelBundle, "FamilyLevelDatas", "FamilyLevel", level);
@@ -113,8 +87,8 @@ namespace GameServer
             string name = (string)body["name"];
             if (MyFamily(session) != null) return Fail(4102, "already in a family");
             if (string.IsNullOrEmpty(name) || Families.Values.Any(x => x.Name == name)) return Fail(4103, "family name used");
-            if (FamDiamond(p) < 500) return Fail(4051, "diamond not enough");   // Constant.CREATE_FAMILY_COST
-            p.Player["diamond"] = FamDiamond(p) - 500;
+            if (CityRules.Diamond(p) < 500) return Fail(4051, "diamond not enough");   // Constant.CREATE_FAMILY_COST
+            p.Player["diamond"] = CityRules.Diamond(p) - 500;
             var f = new FamilyState { Id = nextFamilyId++, Name = name, Icon = Int(body, "icon") };
             f.Roles[p.Uid] = 2;
             Families[f.Id] = f;
@@ -251,9 +225,9 @@ namespace GameServer
                     case "name":
                         if (f.Roles[p.Uid] != 2) return Fail(4108, "no permission");
                         if (Families.Values.Any(x => x != f && x.Name == val)) return Fail(4103, "family name used");
-                        if (FamDiamond(p) < 200) return Fail(4051, "diamond not enough");   // Constant.CHANGE_FAMILY_NAME_COST
-                        p.Player["diamond"] = FamDiamond(p) - 200;
-                        reply["leftDiamond"] = FamDiamond(p);
+                        if (CityRules.Diamond(p) < 200) return Fail(4051, "diamond not enough");   // Constant.CHANGE_FAMILY_NAME_COST
+                        p.Player["diamond"] = CityRules.Diamond(p) - 200;
+                        reply["leftDiamond"] = CityRules.Diamond(p);
                         f.Name = val;
                         break;
                     case "icon": f.Icon = int.Parse(val); break;
@@ -311,7 +285,7 @@ namespace GameServer
             f.Active += 1;
             FamLog(f, p.Player["nick"] + ",4");
             JsonObject reply = Ok();
-            reply["reward"] = FamGive(p, items);
+            reply["reward"] = SocialGiveItems(p, items);
             return reply;
         }
 
@@ -408,7 +382,7 @@ namespace GameServer
             item["canBuy"] = 0;
             JsonObject reply = Ok();
             reply["pos"] = FamI(item["pos"]);
-            reply["reward"] = FamGive(p, new List<int[]> { new[] { FamI(item["type"]), FamI(item["rid"]), FamI(item["num"]) } });
+            reply["reward"] = SocialGiveItems(p, new List<int[]> { new[] { FamI(item["type"]), FamI(item["rid"]), FamI(item["num"]) } });
             return reply;
         }
 
@@ -419,12 +393,12 @@ namespace GameServer
             if (MyFamily(session) == null) return FamNoFamily();
             int count = FamI(p.Daily["nFamilyShopResetCount"]);
             int cost = 20 + count * 10;   // Constant.FAMILY_SHOP_REFRESH_COST + count * FAMILY_SHOP_REFRESH_COST_ADD
-            if (FamDiamond(p) < cost) return Fail(4051, "diamond not enough");
-            p.Player["diamond"] = FamDiamond(p) - cost;
+            if (CityRules.Diamond(p) < cost) return Fail(4051, "diamond not enough");
+            p.Player["diamond"] = CityRules.Diamond(p) - cost;
             p.Daily["nFamilyShopResetCount"] = count + 1;
             JsonObject reply = Ok();
             reply["data"] = FamShop(p, true).DeepClone();
-            reply["diamond"] = FamDiamond(p);
+            reply["diamond"] = CityRules.Diamond(p);
             return reply;
         }
 
@@ -441,8 +415,8 @@ namespace GameServer
             int yb = Int(body, "ybnum"), n = Int(body, "packetnum");
             if (FamI(p.Player["vip"]) < 3) return Fail(4114, "vip level too low");   // Constant.MONEY_PACKET_VIP_LEVEL
             if (yb < n || n <= 0) return Fail(500, "bad packet");
-            if (FamDiamond(p) < yb) return Fail(4051, "diamond not enough");
-            p.Player["diamond"] = FamDiamond(p) - yb;
+            if (CityRules.Diamond(p) < yb) return Fail(4051, "diamond not enough");
+            p.Player["diamond"] = CityRules.Diamond(p) - yb;
             // split into n random shares, each at least one
             var rnd = new Random();
             var shares = new List<int>();
@@ -463,7 +437,7 @@ namespace GameServer
             f.Packets.Add(packet);
             FamPush(f, p.Uid, new JsonObject { ["event"] = "moneyPacketPush", ["teamid"] = f.Id });
             JsonObject reply = Ok();
-            reply["leftDiamond"] = FamDiamond(p);
+            reply["leftDiamond"] = CityRules.Diamond(p);
             return reply;
         }
 
@@ -503,10 +477,10 @@ namespace GameServer
             if (recv.Count >= FamI(pk["npacket"])) return Fail(4116, "no packet left");
             int num = FamI(pk["shares"][recv.Count]);
             recv.Add(new JsonObject { ["uid"] = p.Uid, ["trecv"] = Now(), ["num"] = num });
-            p.Player["diamond"] = FamDiamond(p) + num;
+            p.Player["diamond"] = CityRules.Diamond(p) + num;
             JsonObject reply = Ok();
             reply["num"] = num;
-            reply["leftDiamond"] = FamDiamond(p);
+            reply["leftDiamond"] = CityRules.Diamond(p);
             return reply;
         }
 
@@ -637,11 +611,6 @@ namespace GameServer
             return FamI(hero["herolv"]) * 100 + FamI(hero["sForce"]) + FamI(hero["sLeader"]) + FamI(hero["sWisdom"]);
         }
 
-        private JsonObject HeroRow(PlayerState p, int heroId)
-        {
-            return ((JsonArray)p.Data["heros"]).OfType<JsonObject>().FirstOrDefault(h => FamI(h["heroid"]) == heroId);
-        }
-
         [Route("game.teamHandler.groupSignup")]
         private JsonObject FamilyGroupSignup(GameSession session, JsonObject body)
         {
@@ -649,7 +618,7 @@ namespace GameServer
             FamilyState f = MyFamily(session);
             if (f == null || f.Id != Int(body, "teamid")) return FamNoFamily();
             int heroId = Int(body, "heroid"), formId = Int(body, "formid");
-            JsonObject hero = HeroRow(p, heroId);
+            JsonObject hero = HeroesKit.Hero(p, heroId);
             if (hero == null) return Fail(500, "no such hero");
             if (FamI(hero["busy"]) != 0) return Fail(4121, "hero busy");
             if (f.Forms.Any(m => FamI(m["uid"]) == p.Uid)) return Fail(4122, "already in a team");
@@ -680,7 +649,7 @@ namespace GameServer
             if (m == null) return Fail(500, "not in a team");
             if (FormStatus(m, Now()) == 1) return Fail(4123, "team has set out");
             f.Forms.Remove(m);
-            JsonObject hero = HeroRow(p, Int(body, "heroid"));
+            JsonObject hero = HeroesKit.Hero(p, Int(body, "heroid"));
             if (hero != null) hero["busy"] = 0;
             JsonObject reply = Ok();
             reply["heroid"] = Int(body, "heroid");
@@ -697,9 +666,9 @@ namespace GameServer
             foreach (JsonObject m in f.Forms)
             {
                 PlayerState mp = server.Players.FindPlayer(FamI(m["uid"]));
-                JsonObject hero = HeroRow(mp, FamI(m["heroid"])) ?? new JsonObject { ["heroid"] = m["heroid"].DeepClone(), ["herolv"] = 1 };
+                JsonObject hero = HeroesKit.Hero(mp, FamI(m["heroid"])) ?? new JsonObject { ["heroid"] = m["heroid"].DeepClone(), ["herolv"] = 1 };
                 int formPower = f.Forms.Where(x => FamI(x["formid"]) == FamI(m["formid"]))
-                    .Sum(x => HeroPower(HeroRow(server.Players.FindPlayer(FamI(x["uid"])), FamI(x["heroid"])) ?? new JsonObject()));
+                    .Sum(x => HeroPower(HeroesKit.Hero(server.Players.FindPlayer(FamI(x["uid"])), FamI(x["heroid"])) ?? new JsonObject()));
                 JsonObject item = (JsonObject)hero.DeepClone();
                 item["uid"] = m["uid"].DeepClone();
                 item["nick"] = mp.Player["nick"]?.DeepClone();
@@ -723,7 +692,7 @@ namespace GameServer
             JsonObject m = f.Forms.FirstOrDefault(x => FamI(x["uid"]) == p.Uid);
             if (m == null || FormStatus(m, Now()) != 2) return Fail(4125, "expedition not finished");
             int score = f.Forms.Where(x => FamI(x["formid"]) == FamI(m["formid"]))
-                .Sum(x => HeroPower(HeroRow(server.Players.FindPlayer(FamI(x["uid"])), FamI(x["heroid"])) ?? new JsonObject()));
+                .Sum(x => HeroPower(HeroesKit.Hero(server.Players.FindPlayer(FamI(x["uid"])), FamI(x["heroid"])) ?? new JsonObject()));
             var items = new List<int[]>();
             foreach (JsonNode row in ServerTables.Rows("Family/TeamRewardDatas.unity3d", "TeamRewardDatas"))
             {
@@ -731,10 +700,10 @@ namespace GameServer
                 if (score >= int.Parse(range[0]) && score <= int.Parse(range[1])) items.Add(new[] { 1, FamI(row["Loot"]), FamI(row["RewardNum"]) });
             }
             f.Forms.Remove(m);
-            JsonObject hero = HeroRow(p, FamI(m["heroid"]));
+            JsonObject hero = HeroesKit.Hero(p, FamI(m["heroid"]));
             if (hero != null) hero["busy"] = 0;
             JsonObject reply = Ok();
-            reply["reward"] = FamGive(p, items);
+            reply["reward"] = SocialGiveItems(p, items);
             return reply;
         }
 
@@ -760,7 +729,7 @@ namespace GameServer
             var heros = new JsonArray();
             foreach (JsonNode id in (JsonArray)entry["heroids"] ?? new JsonArray())
             {
-                JsonObject h = HeroRow(mp, FamI(id));
+                JsonObject h = HeroesKit.Hero(mp, FamI(id));
                 if (h != null) heros.Add(h.DeepClone());
             }
             var army = new JsonObject { ["sid"] = FamI(entry["soldierid"]), ["num"] = FamI(entry["soldierNum"]), ["trainLv"] = 1, ["elv"] = 0, ["heros"] = heros };
@@ -923,7 +892,7 @@ namespace GameServer
             if (wins == 0) return Fail(4127, "no win");
             p.Daily["fightTeamReward"] = 1;
             JsonObject reply = Ok();
-            reply["reward"] = FamGive(p, new List<int[]> { new[] { 1, 4006, wins * 10 } });
+            reply["reward"] = SocialGiveItems(p, new List<int[]> { new[] { 1, 4006, wins * 10 } });
             return reply;
         }
 

@@ -275,9 +275,7 @@ namespace GameServer
         {
             public static JsonArray List(PlayerState p, string key)
             {
-                JsonArray list = p.Data[key] as JsonArray;
-                if (list == null) p.Data[key] = list = new JsonArray();
-                return list;
+                return SocialList(p.Data, key);
             }
 
             public static JsonObject Find(JsonArray rows, string key, int id)

@@ -95,6 +95,29 @@ namespace GameServer
             }
         }
 
+        /// <summary>Gives rewards listed as {type, id, num} and returns them as the client's reward object.</summary>
+        private static JsonObject SocialGiveItems(PlayerState player, List<int[]> items)
+        {
+            var reward = new JsonObject { ["type"] = new JsonArray(), ["id"] = new JsonArray(), ["num"] = new JsonArray() };
+            foreach (int[] it in items)
+            {
+                ((JsonArray)reward["type"]).Add(it[0]);
+                ((JsonArray)reward["id"]).Add(it[1]);
+                ((JsonArray)reward["num"]).Add(it[2]);
+            }
+            SocialGive(player, reward);
+            return reward;
+        }
+
+        /// <summary>Gives a reward and replies {reward}.</summary>
+        private static JsonObject SocialGiveReply(PlayerState player, JsonObject reward)
+        {
+            SocialGive(player, reward);
+            JsonObject reply = Ok();
+            reply["reward"] = reward;
+            return reply;
+        }
+
         private static void SocialAdd(JsonObject row, string key, int delta)
         {
             row[key] = (int)(SocialNum(row[key]) + delta);
@@ -114,6 +137,16 @@ namespace GameServer
         {
             if (!(owner[key] is JsonArray)) owner[key] = new JsonArray();
             return (JsonArray)owner[key];
+        }
+
+        /// <summary>The row of a list in the player's state (made when missing) whose key is id, or null.</summary>
+        private static JsonObject SocialFind(PlayerState player, string list, string key, long id)
+        {
+            foreach (JsonNode row in SocialList(player.Data, list))
+            {
+                if (SocialNum(row[key]) == id) return (JsonObject)row;
+            }
+            return null;
         }
 
         private static bool SocialContains(JsonArray list, long value)
@@ -159,22 +192,13 @@ namespace GameServer
 
         #region game.taskHandler
 
-        private static JsonObject SocialTask(PlayerState player, int tid)
-        {
-            foreach (JsonNode t in SocialList(player.Data, "task"))
-            {
-                if (SocialNum(t["tid"]) == tid) return (JsonObject)t;
-            }
-            return null;
-        }
-
         /// <summary>Hands in a finished task: its reward, resources handed in (target type 4), and the tasks that follow it (push gotNewTask).</summary>
         [Route("game.taskHandler.finishTask")]
         private JsonObject FinishTask(GameSession session, JsonObject body)
         {
             PlayerState player = session.Player;
             int tid = Int(body, "tid");
-            JsonObject task = SocialTask(player, tid);
+            JsonObject task = SocialFind(player, "task", "tid", tid);
             JsonObject data = ServerTables.Row("Task/TaskDatas.unity3d", "TaskDatas", "ID", tid);
             if (task == null || data == null) return Fail(500, "no such task");
             int targetType = (int)SocialNum(data["TargetType"]), targetId = (int)SocialNum(data["TargetID"]), targetValue = (int)SocialNum(data["TargetValue"]);
@@ -209,7 +233,7 @@ namespace GameServer
         private JsonObject ReadTask(GameSession session, JsonObject body)
         {
             int tid = Int(body, "tid");
-            JsonObject task = SocialTask(session.Player, tid);
+            JsonObject task = SocialFind(session.Player, "task", "tid", tid);
             if (task == null) return Fail(500, "no such task");
             task["state"] = 1;
             JsonObject reply = Ok();
@@ -243,11 +267,7 @@ namespace GameServer
                 if (SocialNum(g["vip"]) == vip) return Fail(500, "vip gift already gained");
             }
             gained.Add(new JsonObject { ["vip"] = vip });
-            JsonObject reward = SocialGift(SocialNum(vipData["GiftID"]));
-            SocialGive(player, reward);
-            JsonObject reply = Ok();
-            reply["reward"] = reward;
-            return reply;
+            return SocialGiveReply(player, SocialGift(SocialNum(vipData["GiftID"])));
         }
 
         private const int CodeVipLimit = 4003;   // NetworkManager.CODE_FA_VIP_LIMIT
@@ -266,11 +286,7 @@ namespace GameServer
             if (bag == null) return Fail(500, "gift bag not paid");
             if (SocialNum(bag["isrecv"]) == 1) return Fail(500, "gift bag already received");
             bag["isrecv"] = 1;
-            JsonObject reward = SocialGift(SocialNum(ServerTables.Row("RechargeDatas.unity3d", "RechargeDatas", "ID", payId)?["Gifts"]));
-            SocialGive(player, reward);
-            JsonObject reply = Ok();
-            reply["reward"] = reward;
-            return reply;
+            return SocialGiveReply(player, SocialGift(SocialNum(ServerTables.Row("RechargeDatas.unity3d", "RechargeDatas", "ID", payId)?["Gifts"])));
         }
 
         /// <summary>What a paid order (payDone) gives besides its YuanBao: the month cards' days, a gift bag to receive,
@@ -386,11 +402,7 @@ namespace GameServer
         {
             if (SocialRowState(player, actid, row) != 1) return Fail(500, "reward not available");
             if (actid != 1001) SocialReceived(player, actid).Add(SocialRowKey(actid, row));
-            JsonObject reward = SocialRewardOf((JsonObject)row);
-            SocialGive(player, reward);
-            JsonObject reply = Ok();
-            reply["reward"] = reward;
-            return reply;
+            return SocialGiveReply(player, SocialRewardOf((JsonObject)row));
         }
 
         /// <summary>actid carries the row: its Level for city-level reward (1005) and grow fund (1006), its ID for hero level (1007).</summary>
@@ -450,11 +462,7 @@ namespace GameServer
                     return Fail(500, "guide targets not reached");
             }
             player.Player["newTarget"] = true;
-            JsonObject reward = SocialGift(SocialNum(target["RewardGift"]));
-            SocialGive(player, reward);
-            JsonObject reply = Ok();
-            reply["reward"] = reward;
-            return reply;
+            return SocialGiveReply(player, SocialGift(SocialNum(target["RewardGift"])));
         }
 
         /// <summary>Today's month-card YuanBao (RechargeDatas row 1: Rebate a day) while the card has days left: {diamond}.</summary>
@@ -480,11 +488,7 @@ namespace GameServer
             if (SocialNum(player.Player["nSuperMCard"]) <= 0) return Fail(500, "no super month card");
             if (SocialNum(player.Daily["isSuperMCard"]) == 1) return Fail(500, "super month card already received today");
             player.Daily["isSuperMCard"] = 1;
-            JsonObject reward = SocialGift(SocialNum(ServerTables.Row("RechargeDatas.unity3d", "RechargeDatas", "ID", SuperMonthCardPayId)?["DailyGiftID"]));
-            SocialGive(player, reward);
-            JsonObject reply = Ok();
-            reply["reward"] = reward;
-            return reply;
+            return SocialGiveReply(player, SocialGift(SocialNum(ServerTables.Row("RechargeDatas.unity3d", "RechargeDatas", "ID", SuperMonthCardPayId)?["DailyGiftID"])));
         }
 
         #endregion

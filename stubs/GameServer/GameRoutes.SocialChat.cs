@@ -47,15 +47,6 @@ namespace GameServer
             return mail;
         }
 
-        private static JsonObject SocialMail(PlayerState player, int mid)
-        {
-            foreach (JsonNode m in SocialList(player.Data, "mails"))
-            {
-                if (SocialNum(m["mid"]) == mid) return (JsonObject)m;
-            }
-            return null;
-        }
-
         [Route("game.mailHandler.requestMailList")]
         private JsonObject RequestMailList(GameSession session, JsonObject body)
         {
@@ -75,7 +66,7 @@ namespace GameServer
         [Route("game.mailHandler.readMail")]
         private JsonObject ReadMail(GameSession session, JsonObject body)
         {
-            JsonObject mail = SocialMail(session.Player, Int(body, "mid"));
+            JsonObject mail = SocialFind(session.Player, "mails", "mid", Int(body, "mid"));
             if (mail == null) return Fail(500, "no such mail");
             if (SocialNum(mail["read"]) == 0 && mail["reward"] is JsonObject reward) SocialGive(session.Player, reward);
             mail["read"] = true;
@@ -93,7 +84,7 @@ namespace GameServer
         [Route("game.mailHandler.pvpReplay")]
         private JsonObject PvpReplay(GameSession session, JsonObject body)
         {
-            JsonObject mail = SocialMail(session.Player, Int(body, "mid"));
+            JsonObject mail = SocialFind(session.Player, "mails", "mid", Int(body, "mid"));
             if (mail == null || !(mail["pklog"] is JsonObject log) || SocialNum(mail["pklogid"]) != Int(body, "pklogid"))
                 return Fail(500, "no such battle report");
             JsonObject reply = (JsonObject)log.DeepClone();

@@ -29,13 +29,6 @@ namespace GameServer
             return (int)WarD(n);
         }
 
-        private static JsonArray WarList(JsonObject owner, string key)
-        {
-            JsonArray list = owner[key] as JsonArray;
-            if (list == null) owner[key] = list = new JsonArray();
-            return list;
-        }
-
         private static JsonObject WarObj(JsonObject owner, string key)
         {
             JsonObject obj = owner[key] as JsonObject;
@@ -127,40 +120,6 @@ namespace GameServer
             if (rid == 4001) return Fail(4051, "diamond not enough");
             if (rid == 1000) return Fail(4065, "gold not enough");
             return Fail(500, "resource " + rid + " not enough");
-        }
-
-        /// <summary>Gives rewards {type[], id[], num[]} (ItemType 1/4 resource, 6 prop, 2 hero, 3 soldier) and returns that object.</summary>
-        private static JsonObject WarGive(PlayerState p, List<int[]> items)
-        {
-            var types = new JsonArray();
-            var ids = new JsonArray();
-            var nums = new JsonArray();
-            foreach (int[] it in items)
-            {
-                int type = it[0], id = it[1], num = it[2];
-                if (type == 1 || type == 4) WarChange(p, id, num);
-                else if (type == 6)
-                {
-                    JsonObject prop = p.Row("prop", "pid", id);
-                    prop["num"] = WarI(prop["num"]) + num;
-                }
-                else if (type == 2)
-                {
-                    JsonObject hero = p.Row("heros", "heroid", id);
-                    if (hero["herolv"] == null)
-                    {
-                        hero["herolv"] = 1; hero["armyid"] = 0; hero["bid"] = 0; hero["busy"] = 0;
-                        hero["sForce"] = 0; hero["sLeader"] = 0; hero["sWisdom"] = 0;
-                    }
-                }
-                else if (type == 3)
-                {
-                    JsonObject army = p.Row("army", "sid", id);
-                    army["num"] = WarI(army["num"]) + num;
-                }
-                types.Add(type); ids.Add(id); nums.Add(num);
-            }
-            return new JsonObject { ["type"] = types, ["id"] = ids, ["num"] = nums };
         }
 
         /// <summary>Action points; false when short.</summary>
@@ -384,7 +343,7 @@ namespace GameServer
             {
                 robber["isWin"] = 1;
                 p.Player["nRobberWin"] = WarI(p.Player["nRobberWin"]) + 1;
-                reply["reward"] = WarGive(p, WarRobberSpoils(robber));
+                reply["reward"] = SocialGiveItems(p, WarRobberSpoils(robber));
             }
             return reply;
         }
@@ -472,7 +431,7 @@ namespace GameServer
                 p.Player["nInvadeWin"] = WarI(p.Player["nInvadeWin"]) + 1;
                 var items = new List<int[]>();
                 foreach (JsonNode r in (JsonArray)target["ress"]) items.Add(new[] { 1, WarI(r["rid"]), WarI(r["num"]) });
-                reply["reward"] = WarGive(p, items);
+                reply["reward"] = SocialGiveItems(p, items);
                 WarAddVassal(p, target);
             }
             return reply;

@@ -68,7 +68,7 @@ namespace GameServer
             if (!WarChange(p, currency, -WarI(shelf["price"]))) return WarPayFail(currency);
             shelf["canBuy"] = false;
             JsonObject reply = Ok();
-            reply["reward"] = WarGive(p, new List<int[]> { new[] { WarI(shelf["type"]), WarI(shelf["rid"]), WarI(shelf["num"]) } });
+            reply["reward"] = SocialGiveItems(p, new List<int[]> { new[] { WarI(shelf["type"]), WarI(shelf["rid"]), WarI(shelf["num"]) } });
             return reply;
         }
 
@@ -143,7 +143,7 @@ namespace GameServer
             if (!WarChange(p, 4001, -WarI(row["price"]))) return WarPayFail(4001);
             p.Daily[buyKey] = WarI(p.Daily[buyKey]) + 1;
             JsonObject reply = Ok();
-            reply["reward"] = WarGive(p, new List<int[]> { new[] { WarI(row["Type"]), WarI(row["Goods"]), WarI(row["num"]) } });
+            reply["reward"] = SocialGiveItems(p, new List<int[]> { new[] { WarI(row["Type"]), WarI(row["Goods"]), WarI(row["num"]) } });
             reply["diamond"] = WarI(p.Player["diamond"]);
             reply[buyKey] = WarI(p.Daily[buyKey]);
             return reply;

@@ -258,7 +258,7 @@ namespace GameServer
         private JsonObject WarGetPreTroop(GameSession session, JsonObject body)
         {
             JsonObject reply = Ok();
-            reply["troop"] = WarList(session.Player.Data, "preTroop").DeepClone();
+            reply["troop"] = SocialList(session.Player.Data, "preTroop").DeepClone();
             return reply;
         }
 
@@ -296,7 +296,7 @@ namespace GameServer
             JsonObject city = WarCity(cityId);
             bool defender = WarI(city["teamid"]) == teamid;
             if (!defender && WarFind((JsonArray)city["attackTeams"], "teamid", teamid) == null) return Fail(500, "no war declared on this city");
-            JsonArray pre = WarList(p.Data, "preTroop");
+            JsonArray pre = SocialList(p.Data, "preTroop");
             if (pre.Count == 0) return Fail(500, "no siege troop");
             foreach (JsonNode t in (JsonArray)city["troops"])
             {

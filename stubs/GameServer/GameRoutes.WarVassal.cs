@@ -17,7 +17,7 @@ namespace GameServer
         /// <summary>An invaded city becomes a vassal when the city level's SubcityLimit (+ VIP SubPlus) has room.</summary>
         private static void WarAddVassal(PlayerState p, JsonObject target)
         {
-            JsonArray subs = WarList(p.Data, "subs");
+            JsonArray subs = SocialList(p.Data, "subs");
             int limit = WarI(WarCityLevel(WarI(p.Player["cityLevel"]))["SubcityLimit"]) + WarI(WarVip(p)["SubPlus"]);
             int uid = WarI(target["player"]["peerUid"]);
             if (subs.Count >= limit || WarFind(subs, "subID", uid) != null) return;
@@ -38,7 +38,7 @@ namespace GameServer
         /// <summary>Robbers gather on a vassal, one every two hours, up to five.</summary>
         private static JsonArray WarVassals(PlayerState p)
         {
-            JsonArray subs = WarList(p.Data, "subs");
+            JsonArray subs = SocialList(p.Data, "subs");
             long now = Now();
             foreach (JsonNode s in subs)
             {
@@ -127,7 +127,7 @@ namespace GameServer
         private JsonObject WarSubKick(GameSession session, JsonObject body)
         {
             PlayerState p = session.Player;
-            JsonArray subs = WarList(p.Data, "subs");
+            JsonArray subs = SocialList(p.Data, "subs");
             JsonObject sub = WarFind(subs, "tbid", Int(body, "tbid"));
             if (sub == null || WarI(sub["subID"]) != Int(body, "subid")) return Fail(500, "no such vassal");
             subs.Remove(sub);
@@ -147,7 +147,7 @@ namespace GameServer
             sub["robberNum"] = 0;
             JsonObject reply = Ok();
             reply["robberNum"] = 0;
-            reply["reward"] = WarGive(p, new List<int[]> { new[] { 1, 1000, 20 * killed * Math.Max(1, WarI(sub["subLevel"])) } });
+            reply["reward"] = SocialGiveItems(p, new List<int[]> { new[] { 1, 1000, 20 * killed * Math.Max(1, WarI(sub["subLevel"])) } });
             return reply;
         }
 
@@ -172,7 +172,7 @@ namespace GameServer
             }
             else
             {
-                JsonObject sub = WarFind(WarList(session.Player.Data, "subs"), "subID", uid);
+                JsonObject sub = WarFind(SocialList(session.Player.Data, "subs"), "subID", uid);
                 if (sub == null) return Fail(4001, "no such player");
                 info = new JsonObject
                 {
@@ -271,7 +271,7 @@ namespace GameServer
             p.Daily["arenaBoxRecv"] = box;
             JsonObject reply = Ok();
             reply["arenaBoxRecv"] = box;
-            reply["reward"] = WarGive(p, new List<int[]> { new[] { 1, 4005, WarArenaBoxMedal * box } });
+            reply["reward"] = SocialGiveItems(p, new List<int[]> { new[] { 1, 4005, WarArenaBoxMedal * box } });
             return reply;
         }
 

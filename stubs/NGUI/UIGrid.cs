@@ -58,7 +58,14 @@ public class UIGrid : UIWidgetContainer
     /// </summary>
     public List<Transform> GetChildList()
     {
-        Transform myTrans = transform;
+        return ChildList(transform, hideInactive, sorting, onCustomSort);
+    }
+
+    /// <summary>
+    /// The children of myTrans that take a cell, sorted (UITable's too: its Sorting has the same values).
+    /// </summary>
+    internal static List<Transform> ChildList(Transform myTrans, bool hideInactive, Sorting sorting, System.Comparison<Transform> onCustomSort)
+    {
         List<Transform> list = new List<Transform>();
         for (int i = 0; i < myTrans.childCount; ++i)
         {
@@ -120,14 +127,22 @@ public class UIGrid : UIWidgetContainer
                 fx = Mathf.Lerp(0f, maxY * cellWidth, po.x);
                 fy = Mathf.Lerp(-maxX * cellHeight, 0f, po.y);
             }
-            foreach (Transform t in list)
-            {
-                Vector3 pos = t.localPosition;
-                pos.x -= fx;
-                pos.y -= fy;
-                t.localPosition = pos;
-            }
+            Shift(list, fx, fy);
         }
         if (onReposition != null) onReposition();
+    }
+
+    /// <summary>
+    /// Moves the laid-out children back by the pivot's offset (UITable's too).
+    /// </summary>
+    internal static void Shift(List<Transform> list, float fx, float fy)
+    {
+        foreach (Transform t in list)
+        {
+            Vector3 pos = t.localPosition;
+            pos.x -= fx;
+            pos.y -= fy;
+            t.localPosition = pos;
+        }
     }
 }

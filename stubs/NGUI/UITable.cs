@@ -50,18 +50,7 @@ public class UITable : UIWidgetContainer
 
     public List<Transform> GetChildList()
     {
-        Transform myTrans = transform;
-        List<Transform> list = new List<Transform>();
-        for (int i = 0; i < myTrans.childCount; ++i)
-        {
-            Transform t = myTrans.GetChild(i);
-            if (!hideInactive || (t != null && NGUITools.GetActive(t.gameObject))) list.Add(t);
-        }
-        if (sorting == Sorting.Alphabetic) list.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
-        else if (sorting == Sorting.Horizontal) list.Sort((a, b) => a.localPosition.x.CompareTo(b.localPosition.x));
-        else if (sorting == Sorting.Vertical) list.Sort((a, b) => b.localPosition.y.CompareTo(a.localPosition.y));
-        else if (sorting == Sorting.Custom && onCustomSort != null) list.Sort(onCustomSort);
-        return list;
+        return UIGrid.ChildList(transform, hideInactive, (UIGrid.Sorting)sorting, onCustomSort);
     }
 
     protected virtual void Start()
@@ -120,13 +109,7 @@ public class UITable : UIWidgetContainer
             Bounds all = NGUIMath.CalculateRelativeWidgetBounds(transform);
             float fx = Mathf.Lerp(0f, all.size.x, po.x);
             float fy = Mathf.Lerp(-all.size.y, 0f, po.y);
-            foreach (Transform t in children)
-            {
-                Vector3 pos = t.localPosition;
-                pos.x -= fx;
-                pos.y -= fy;
-                t.localPosition = pos;
-            }
+            UIGrid.Shift(children, fx, fy);
         }
         if (onReposition != null) onReposition();
     }

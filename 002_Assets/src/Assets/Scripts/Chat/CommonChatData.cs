@@ -1,3 +1,6 @@
+using System;
+using SimpleJson;
+
 /// <summary>
 /// 一条聊天(世界/家族/私聊/海外), 由 CommonChatItem 显示
 /// </summary>
@@ -12,4 +15,18 @@ public class CommonChatData
     public int vip;
     public string words;
     public long time;                   // 服务器时间(毫秒)
+
+    /// <summary>服务器发来的一条世界/家族聊天 {uid, nick, words, time, headIcon, vip}</summary>
+    public static CommonChatData FromJson(JsonObject item)
+    {
+        CommonChatData chat = new CommonChatData();
+        chat.chatType = ChatType.world;
+        chat.uid = Convert.ToInt32(item["uid"]);
+        chat.playerName = Convert.ToString(item["nick"]);
+        chat.words = Convert.ToString(item["words"]);
+        chat.time = Convert.ToInt64(item["time"]);
+        chat.headIconId = item.ContainsKey("headIcon") ? Convert.ToInt32(item["headIcon"]) : 0;
+        chat.vip = item.ContainsKey("vip") ? Convert.ToInt32(item["vip"]) : 0;
+        return chat;
+    }
 }

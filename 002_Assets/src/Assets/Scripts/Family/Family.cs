@@ -222,14 +222,7 @@ public class Family
         CommonChatData last = LastFamilyChatInList;
         foreach (JsonObject item in chats)
         {
-            CommonChatData chat = new CommonChatData();
-            chat.chatType = ChatType.world;
-            chat.uid = Convert.ToInt32(item["uid"]);
-            chat.playerName = Convert.ToString(item["nick"]);
-            chat.words = Convert.ToString(item["words"]);
-            chat.time = Convert.ToInt64(item["time"]);
-            chat.headIconId = GetInt(item, "headIcon", 0);
-            chat.vip = GetInt(item, "vip", 0);
+            CommonChatData chat = CommonChatData.FromJson(item);
 
             // 已经在列表里的不再加入
             if (last != null && chat.time <= last.time)

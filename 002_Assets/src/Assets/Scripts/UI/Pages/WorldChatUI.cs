@@ -352,14 +352,7 @@ public class WorldChatUI : BaseUI
         }
         foreach (JsonObject item in data["chats"] as JsonArray)
         {
-            CommonChatData chat = new CommonChatData();
-            chat.chatType = ChatType.world;
-            chat.uid = Convert.ToInt32(item["uid"]);
-            chat.playerName = Convert.ToString(item["nick"]);
-            chat.words = Convert.ToString(item["words"]);
-            chat.time = Convert.ToInt64(item["time"]);
-            chat.headIconId = item.ContainsKey("headIcon") ? Convert.ToInt32(item["headIcon"]) : 0;
-            chat.vip = item.ContainsKey("vip") ? Convert.ToInt32(item["vip"]) : 0;
+            CommonChatData chat = CommonChatData.FromJson(item);
             AddChat(worldChatList, chat);
         }
         if (!isPrivatePage)
