@@ -597,8 +597,33 @@ namespace GameServer
 
         private const int FormSize = 5;
         private const long FormHours = 8;   // Constant.FAMILY_TEAM_DURATION_HOURS
+        private long formClock;
 
-        /// <summary>Expedition state: Ready until the next whole hour after the team's creation, Process for eight hours, then Finished.</summary>
+        /// <summary>The expedition clock: real time plus an offset a test moves with StandInServer.AdvanceExpeditionClock.</summary>
+        private long FormNow()
+        {
+            return Now() + formClock;
+        }
+
+        /// <summary>Moves the expedition clock on; the members whose team changed state are told (teamGroup).</summary>
+        public void AdvanceExpeditionClock(long ms)
+        {
+            lock (server.Players)
+            {
+                long before = FormNow();
+                formClock += ms;
+                foreach (FamilyState f in Families.Values)
+                {
+                    foreach (JsonObject m in f.Forms.Where(x => FormStatus(x, before) != FormStatus(x, FormNow())))
+                    {
+                        PlayerState mp = server.Players.FindPlayer(FamI(m["uid"]));
+                        if (mp != null && mp.Session != null) mp.Session.Push(new JsonObject { ["event"] = "teamGroup", ["teamid"] = f.Id });
+                    }
+                }
+            }
+        }
+
+        /// <summary>Expedition state at now (the expedition clock): Ready until the next whole hour after the team's creation, Process for eight hours, then Finished.</summary>
         private static int FormStatus(JsonObject m, long now)
         {
             long created = (long)double.Parse(m["tCreate"].ToString(), CultureInfo.InvariantCulture);
@@ -622,7 +647,7 @@ namespace GameServer
             if (hero == null) return Fail(500, "no such hero");
             if (FamI(hero["busy"]) != 0) return Fail(4121, "hero busy");
             if (f.Forms.Any(m => FamI(m["uid"]) == p.Uid)) return Fail(4122, "already in a team");
-            long now = Now(), created = now;
+            long now = FormNow(), created = now;
             if (formId != 0)
             {
                 List<JsonObject> form = f.Forms.Where(m => FamI(m["formid"]) == formId).ToList();
@@ -647,7 +672,7 @@ namespace GameServer
             if (f == null) return FamNoFamily();
             JsonObject m = f.Forms.FirstOrDefault(x => FamI(x["uid"]) == p.Uid && FamI(x["heroid"]) == Int(body, "heroid"));
             if (m == null) return Fail(500, "not in a team");
-            if (FormStatus(m, Now()) == 1) return Fail(4123, "team has set out");
+            if (FormStatus(m, FormNow()) == 1) return Fail(4123, "team has set out");
             f.Forms.Remove(m);
             JsonObject hero = HeroesKit.Hero(p, Int(body, "heroid"));
             if (hero != null) hero["busy"] = 0;
@@ -661,7 +686,7 @@ namespace GameServer
         {
             FamilyState f = MyFamily(session);
             if (f == null) return FamNoFamily();
-            long now = Now();
+            long now = FormNow();
             var list = new JsonArray();
             foreach (JsonObject m in f.Forms)
             {
@@ -690,7 +715,7 @@ namespace GameServer
             FamilyState f = MyFamily(session);
             if (f == null) return FamNoFamily();
             JsonObject m = f.Forms.FirstOrDefault(x => FamI(x["uid"]) == p.Uid);
-            if (m == null || FormStatus(m, Now()) != 2) return Fail(4125, "expedition not finished");
+            if (m == null || FormStatus(m, FormNow()) != 2) return Fail(4125, "expedition not finished");
             int score = f.Forms.Where(x => FamI(x["formid"]) == FamI(m["formid"]))
                 .Sum(x => HeroPower(HeroesKit.Hero(server.Players.FindPlayer(FamI(x["uid"])), FamI(x["heroid"])) ?? new JsonObject()));
             var items = new List<int[]>();

@@ -56,6 +56,12 @@ namespace GameServer
             game.Routes.AdvanceFactionClock(ms);
         }
 
+        /// <summary>A test's own call: moves the family expeditions' clock on (ms); a team's state change is pushed (teamGroup).</summary>
+        public void AdvanceExpeditionClock(long ms)
+        {
+            game.Routes.AdvanceExpeditionClock(ms);
+        }
+
         public void Stop()
         {
             httpListener.Stop();

@@ -165,5 +165,32 @@ namespace SLGSanGuo.Tests
             UISystem.CloseDialog();
             input.ButtonCloseOnClick();
         }
+
+        [Fact]
+        public void J19_TheTransferOrderMovesTheCityToTheOnePickedOnTheWorldMap()
+        {
+            FromCity();
+            game.ServerPlayer.Row("prop", "pid", 1007)["num"] = 1;   // one transfer order (Effect 7)
+            GameSystem.Props[(PropId)1007].PropCount = 1;
+            UISystem.Instance.mainUI.ButtonWorkshopOnClick();
+            UISystem.Instance.workshopUI.SwitchTab(ItemTab.Stock_Prop);
+            PropResourceItem item = UISystem.Instance.workshopUI.stockPropGrid.GetComponentsInChildren<PropResourceItem>().First(i => (int)i.Resource.Id == 61007);
+            item.ItemOnClick();
+            game.Send(UISystem.Instance.resourceDialog, "YesButtonOnClick");
+            WorldMapUI map = UISystem.Instance.worldMapUI;
+            game.Require(() => map.IsVisible && map.PropUsingMode, 5, "the world map to pick a city");
+
+            map.stateItems[0].stateId = 1; // as the scene's inspector set it
+            map.StateItemOnClick(map.stateItems[0].gameObject);
+            game.Require(() => map.citiesObj.activeSelf, 5, "the state's cities");
+            StateCityItem city = map.stateCityItems.First(c => c.cityNo != 0 && c.cityNo != Player.CityNo);
+            game.Send(city, "ItemOnClick");
+            game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
+            game.Require(() => Player.CityNo == city.cityNo, 5, "the move");
+            Assert.Equal(city.cityNo, (int)game.ServerPlayer.Player["cityNO"]);
+            Assert.Equal(0, GameSystem.Props[(PropId)1007].PropCount);
+            UISystem.CloseDialog();   // the success dialog closed: back to the props
+            game.Require(() => !map.IsVisible && !map.PropUsingMode, 5, "back in the workshop");
+        }
     }
 }

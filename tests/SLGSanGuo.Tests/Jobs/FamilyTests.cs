@@ -130,6 +130,38 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
+        public void AHeroOnTheFamilyExpeditionBringsTheRewardWhenItIsOverAndIsFreeAgain()
+        {
+            OpenFamily();
+            game.Send(Page, "FamilyTeamTabOnClick");
+            game.Require(() => Page.familyTeamTable.GetComponentsInChildren<FamilyTeamItem>().Length > 0, 10, "the expedition teams");
+            Assert.Equal(FamilyTeamState.Ready, Player.FamilyTeamState);
+            Hero hero = GameSystem.Heros.Values.FirstOrDefault(h => h.Gained && h.State == HeroState.Free);
+            if (hero == null)   // every hero busy: one more, on the server and in the model
+            {
+                hero = GameSystem.Heros.Values.Last(h => !h.Gained);
+                game.ServerPlayer.Data["heros"].AsArray().Add(new JsonObject { ["heroid"] = (int)hero.Id, ["herolv"] = 1, ["busy"] = 0 });
+                hero.Gained = true;
+            }
+            game.Send(Page, "JoinFamilyTeamOnClick");
+            game.Require(() => UISystem.Instance.heroChoosingUI.IsVisible, 10, "the hero chooser");
+            UISystem.Instance.heroChoosingUI.SelectHeroForFamilyTeam(hero);
+            game.Require(() => GameSystem.MyFamilyTeamStorage.CurrentHero == hero && hero.State == HeroState.FamilyTeamIdle, 10, "the hero signed up");
+
+            // the expedition clock past the set-out hour and the eight hours away: the state change is pushed (teamGroup)
+            int coins = game.ServerPlayer.Resource(4006);
+            game.Server.AdvanceExpeditionClock(9 * 3600000L);
+            game.Require(() => Player.FamilyTeamState == FamilyTeamState.Finished && hero.State == HeroState.FamilyTeamFinished, 10, "the expedition over");
+            game.Send(Page, "JoinFamilyTeamOnClick");
+            game.Send(Page.familyTeamSummaryContent, "RewardOnClick");
+            game.Require(() => GameSystem.MyFamilyTeamStorage.CurrentHero == null && hero.State == HeroState.Free, 10, "the reward received");
+            Assert.True(game.ServerPlayer.Resource(4006) > coins);
+            Assert.Equal(game.ServerPlayer.Resource(4006), GameSystem.Resources[(ResourceId)4006].ResourceCount);
+            Assert.Equal(0, (int)game.ServerPlayer.Data["heros"].AsArray().First(h => (int)h["heroid"] == (int)hero.Id)["busy"]);
+            UISystem.CloseRewardDialog();
+        }
+
+        [Fact]
         public void JoiningAFactionRegistersThePlayerOnItsSide()
         {
             game.BackToCity();

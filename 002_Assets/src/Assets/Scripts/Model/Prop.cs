@@ -15,6 +15,7 @@ public class Prop
     public const int EFFECT_HERO_SOUL_CHEST = 4;    // 随机英魂宝箱
     public const int EFFECT_RESOURCE_BOX = 5;       // 随机资源宝箱
     public const int EFFECT_RENAME = 6;             // 改名卡
+    public const int EFFECT_TRANSFER = 7;           // 迁城令: 在世界地图上选择目标城
 
     public Action<Prop> Event_Count_Changed;
 
@@ -90,6 +91,12 @@ public class Prop
                 break;
             case EFFECT_RENAME:
                 UISystem.ShowRenameDialog(RenameType.NewName, id);
+                break;
+            case EFFECT_TRANSFER:
+                // 世界地图进入使用道具模式, 点击州里的城市(StateCityItem)后迁城
+                UISystem.Instance.worldMapUI.MigrationPropId = id;
+                UISystem.Instance.worldMapUI.PropUsingMode = true;
+                UISystem.Instance.worldMapUI.EnterFromStateMap(true);
                 break;
             default:
                 Debug.LogWarning(string.Format("Prop.DoEffect : prop {0} has no usable effect {1}", (int)id, propData.Effect));
