@@ -285,20 +285,41 @@ namespace UnityPlayer
 
         static void Print(GameObject go, string path, StringBuilder sb)
         {
-            if (!go.activeInHierarchy) return;
+            if (!go.activeInHierarchy || PageHidden(go)) return;
+            string shown = Shown(go);
+            if (shown.Length > 0) sb.Append(path).Append(':').Append(shown).Append('\n');
+            Dictionary<string, int> seen = new Dictionary<string, int>();
+            for (int i = 0; i < go.transform.childCount; i++)
+            {
+                GameObject child = go.transform.GetChild(i).gameObject;
+                if (!child.activeInHierarchy || PageHidden(child)) continue;
+                int n;
+                seen[child.name] = n = seen.TryGetValue(child.name, out n) ? n + 1 : 1;
+                Print(child, path + "/" + child.name + (n > 1 ? "#" + n : ""), sb);
+            }
+        }
+
+        /// <summary>The object is a page or dialog whose pageGameObject is hidden.</summary>
+        static bool PageHidden(GameObject go)
+        {
             foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
             {
                 FieldInfo pageField = mb.GetType().GetField("pageGameObject");
                 GameObject pageObject = pageField == null ? null : pageField.GetValue(mb) as GameObject;
-                if (pageObject != null && !pageObject.activeSelf) return;
+                if (pageObject != null && !pageObject.activeSelf) return true;
             }
-            string shown = Shown(go);
-            if (shown.Length > 0) sb.Append(path).Append(':').Append(shown).Append('\n');
-            for (int i = 0; i < go.transform.childCount; i++)
+            return false;
+        }
+
+        /// <summary>What a tap can reach, by the rule show prints by: active, and on no hidden page or dialog.</summary>
+        public static bool IsShown(GameObject go)
+        {
+            if (go == null || !go.activeInHierarchy) return false;
+            for (Transform t = go.transform; t != null; t = t.parent)
             {
-                GameObject child = go.transform.GetChild(i).gameObject;
-                Print(child, path + "/" + child.name, sb);
+                if (PageHidden(t.gameObject)) return false;
             }
+            return true;
         }
 
         static string Shown(GameObject go)
@@ -328,21 +349,27 @@ namespace UnityPlayer
         #endregion
 
         #region 输入
-        /// <summary>The active object at "Root/child/…" (names as printed), or null.</summary>
+        /// <summary>
+        /// The shown object at "Root/child/…" (names as printed; "name#N" is the N-th shown sibling of that name), or null.
+        /// </summary>
         public static GameObject Find(string path)
         {
             string[] names = path.Trim('/').Split('/');
             foreach (GameObject root in Engine.RootObjects())
             {
-                if (root.name != names[0] || !root.activeInHierarchy) continue;
+                if (root.name != names[0] || !IsShown(root)) continue;
                 GameObject go = root;
                 for (int i = 1; i < names.Length && go != null; i++)
                 {
+                    int hash = names[i].LastIndexOf('#'), nth = 1;
+                    string name = names[i];
+                    if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth)) name = name.Substring(0, hash);
+                    else nth = 1;
                     GameObject next = null;
-                    for (int c = 0; c < go.transform.childCount; c++)
+                    for (int c = 0; c < go.transform.childCount && next == null; c++)
                     {
                         GameObject child = go.transform.GetChild(c).gameObject;
-                        if (child.name == names[i] && child.activeInHierarchy) { next = child; break; }
+                        if (child.name == name && IsShown(child) && --nth == 0) next = child;
                     }
                     go = next;
                 }
@@ -351,11 +378,17 @@ namespace UnityPlayer
             return null;
         }
 
+        static GameObject Reach(string path)
+        {
+            GameObject go = Find(path);
+            if (go == null) throw new ArgumentException("not shown: " + path);
+            return go;
+        }
+
         /// <summary>A click on the object: the "OnClick" message its button or handler receives.</summary>
         public static void Click(string path)
         {
-            GameObject go = Find(path);
-            if (go == null) throw new ArgumentException("no active object " + path);
+            GameObject go = Reach(path);
             go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
         }
 
@@ -365,8 +398,7 @@ namespace UnityPlayer
         /// </summary>
         public static void Send(string path, string method)
         {
-            GameObject go = Find(path);
-            if (go == null) throw new ArgumentException("no active object " + path);
+            GameObject go = Reach(path);
             foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
             {
                 MethodInfo m = mb.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
@@ -389,9 +421,8 @@ namespace UnityPlayer
         /// <summary>Text typed into the UIInput at the path.</summary>
         public static void TypeInto(string path, string text)
         {
-            GameObject go = Find(path);
-            UIInput input = go == null ? null : go.GetComponent<UIInput>();
-            if (input == null) throw new ArgumentException("no active input " + path);
+            UIInput input = Reach(path).GetComponent<UIInput>();
+            if (input == null) throw new ArgumentException("no input " + path);
             input.value = text;
         }
         #endregion

@@ -19,8 +19,13 @@ namespace SLGSanGuo.Tests
         public readonly string Home;
         const string Login = "UISystem/initialUI/";
 
+        /// <summary>The running fixture, for the log check around each test.</summary>
+        public static GameFixture Current;
+        long logMark;
+
         public GameFixture()
         {
+            Current = this;
             Server = StandInServer.Start(0, 0);
             Home = Path.Combine(Path.GetTempPath(), "SLGSanGuo-tests-" + Guid.NewGuid().ToString("N"));
             StartScene.Setup(StartScene.FindDataFolder(), Home, "127.0.0.1:" + Server.HttpPort);
@@ -55,9 +60,13 @@ namespace SLGSanGuo.Tests
             StartScene.Frames(n);
         }
 
-        /// <summary>What a button wired in the scene does: the handler method called on the component, then a frame.</summary>
+        /// <summary>
+        /// What a button wired in the scene does: the handler method called on the component, then a frame. As a tap, it
+        /// reaches only what is shown (StartScene's rule).
+        /// </summary>
         public object Send(Component target, string method, params object[] args)
         {
+            if (!StartScene.IsShown(target.gameObject)) throw new Xunit.Sdk.XunitException("not shown: " + target.name + " (" + method + ")\n" + StartScene.Screen());
             MethodInfo m = target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Array.ConvertAll(args, a => a.GetType()), null)
                 ?? target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             object result = m.Invoke(target, args);
@@ -85,10 +94,47 @@ namespace SLGSanGuo.Tests
             }
         }
 
+        public void MarkLog()
+        {
+            logMark = new FileInfo(Path.Combine(Home, "player.log")).Length;
+        }
+
+        /// <summary>Fails the test whose steps wrote an exception, or asked for a text with no row, to the game's log.</summary>
+        public void CheckLog()
+        {
+            string log;
+            using (FileStream f = new FileStream(Path.Combine(Home, "player.log"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            {
+                f.Seek(logMark, SeekOrigin.Begin);
+                log = new StreamReader(f).ReadToEnd();
+            }
+            foreach (string line in log.Split('\n'))
+            {
+                if (line.StartsWith("Exception") || line.Contains(LocalizationTool.MissingKeyWarning))
+                {
+                    throw new Xunit.Sdk.XunitException("the game's log: " + line + "\n" + (log.Length > 3000 ? log.Substring(0, 3000) : log));
+                }
+            }
+        }
+
         public void Dispose()
         {
             Server.Stop();
             NetworkManager.Instance.Close();
+        }
+    }
+
+    /// <summary>The game's log checked around each test of a class that carries it.</summary>
+    public class CleanLogAttribute : Xunit.Sdk.BeforeAfterTestAttribute
+    {
+        public override void Before(MethodInfo methodUnderTest)
+        {
+            if (GameFixture.Current != null) GameFixture.Current.MarkLog();
+        }
+
+        public override void After(MethodInfo methodUnderTest)
+        {
+            if (GameFixture.Current != null) GameFixture.Current.CheckLog();
         }
     }
 

@@ -4,7 +4,7 @@ using Xunit;
 namespace SLGSanGuo.Tests
 {
     // The page stack and the dialogs every screen rests on, driven as the player drives them.
-    [Collection("Game")]
+    [Collection("Game"), CleanLog]
     public class PageStackTests
     {
         readonly GameFixture game;

@@ -53,7 +53,7 @@ namespace SLGSanGuo.Tests
                     foreach (var res in new[] { (1002, "Wheat"), (1004, "Wood"), (1005, "Stone"), (1000, "Gold") })
                     {
                         Assert.True(state.Resource(res.Item1) > 0);
-                        Assert.Contains("StoreHouseResourceItem/resName: \"" + res.Item2 + "\"\nUISystem/MainUI/expand/StoreHouseResourceItem/count: \"" + state.Resource(res.Item1) + "\"", city);
+                        Assert.Matches("StoreHouseResourceItem(#\\d)?/resName: \"" + res.Item2 + "\"\nUISystem/MainUI/expand/StoreHouseResourceItem(#\\d)?/count: \"" + state.Resource(res.Item1) + "\"", city);
                     }
                 }
                 finally

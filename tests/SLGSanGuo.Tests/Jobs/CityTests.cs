@@ -8,7 +8,7 @@ namespace SLGSanGuo.Tests
 {
     // J02-J06, J19: the city screen, buildings, the city level, workers, the workshop and props, through the pages'
     // own handlers against the stand-in server.
-    [Collection("Game")]
+    [Collection("Game"), CleanLog]
     public class CityTests
     {
         readonly GameFixture game;

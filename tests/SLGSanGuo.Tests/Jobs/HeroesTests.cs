@@ -9,7 +9,7 @@ using Xunit;
 namespace SLGSanGuo.Tests
 {
     /// <summary>Jobs J07-J15: heroes (roster, dispatch, training, altar, souls, lineups) and armies (soldiers, training, academy).</summary>
-    [Collection("Game")]
+    [Collection("Game"), CleanLog]
     public class HeroesTests
     {
         readonly GameFixture game;

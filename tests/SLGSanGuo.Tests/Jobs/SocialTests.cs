@@ -9,7 +9,7 @@ using Xunit;
 namespace SLGSanGuo.Tests
 {
     // J20-J26: story tasks, guide targets, activities, recharge and VIP, mail, chat, profile and ranking.
-    [Collection("Game")]
+    [Collection("Game"), CleanLog]
     public class SocialTests
     {
         readonly GameFixture game;

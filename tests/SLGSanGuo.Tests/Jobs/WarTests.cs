@@ -9,7 +9,7 @@ namespace SLGSanGuo.Tests
 {
     // J16 robbers, J17 vassals and taxes, J18 shops, J32 siege, J34 arena — through the pages' own handlers
     // against the stand-in server's battles, computer-made opponents and shops.
-    [Collection("Game")]
+    [Collection("Game"), CleanLog]
     public class WarTests
     {
         readonly GameFixture game;

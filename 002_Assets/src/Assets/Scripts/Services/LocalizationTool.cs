@@ -5,6 +5,8 @@ using SLGSanGuo.DataClass;
 /// </summary>
 public static class LocalizationTool
 {
+    public const string MissingKeyWarning = "LocalizationTool: no text for key ";
+
     public static string GetText(string key)
     {
         if (string.IsNullOrEmpty(key))
@@ -12,7 +14,12 @@ public static class LocalizationTool
             return string.Empty;
         }
         TextData data = DataManager.GetTextData(key);
-        return data != null && data.text != null ? data.text : key;
+        if (data == null || data.text == null)
+        {
+            UnityEngine.Debug.LogWarning(MissingKeyWarning + key);
+            return key;
+        }
+        return data.text;
     }
 
     public static bool HasKey(string key)
