@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using GameServer;
 using UnityEngine;
@@ -108,13 +109,8 @@ namespace SLGSanGuo.Tests
                 f.Seek(logMark, SeekOrigin.Begin);
                 log = new StreamReader(f).ReadToEnd();
             }
-            foreach (string line in log.Split('\n'))
-            {
-                if (line.StartsWith("Exception") || line.Contains(LocalizationTool.MissingKeyWarning))
-                {
-                    throw new Xunit.Sdk.XunitException("the game's log: " + line + "\n" + (log.Length > 3000 ? log.Substring(0, 3000) : log));
-                }
-            }
+            string[] found = log.Split('\n').Where(l => l.StartsWith("Exception") || l.Contains(LocalizationTool.MissingKeyWarning)).Distinct().ToArray();
+            if (found.Length > 0) throw new Xunit.Sdk.XunitException("the game's log:\n" + string.Join("\n", found) + "\n--\n" + (log.Length > 3000 ? log.Substring(0, 3000) : log));
         }
 
         public void Dispose()
