@@ -2,15 +2,18 @@
 // <Application.dataPath>/Resources/:
 //   - a prefab ("Prefab/HeroItem", GameObject or component request): an asset GameObject named after the path's last
 //     segment carrying the component(s) named on the line "path=Type1,Type2" of Resources/prefabs.txt, else the
-//     component named by the last segment (plus the requested component type), filled as a scene object would be;
+//     component named by the last segment (plus the requested component type), filled as a scene object would be,
+//     with the events wired on lines "path Comp.list=Target.Method" (a button's onClick calling the row's handler);
 //     Engine.RegisterPrefab(path, go) overrides;
 //   - a TextAsset: the text of Resources/<path>.txt (or .json, .bytes, or the exact name);
 //   - any other type: Resources/<path>.json filled into it when present (see AssetBundle), else a blank placeholder
 //     of that type named after the last segment (atlases, textures, shaders, fonts, effects).
 // Each path is loaded once; later loads give the same asset.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -64,7 +67,12 @@ namespace UnityEngine
             }
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
-                GameObject go = Engine.RegisteredPrefab(path) ?? Prefab(name, PrefabTypes(path, name), type);
+                GameObject go = Engine.RegisteredPrefab(path);
+                if (go == null)
+                {
+                    go = Prefab(name, PrefabTypes(path, name), type);
+                    WireEvents(go, path);
+                }
                 return type == typeof(GameObject) ? go : go.GetComponent(type);
             }
             if (type == typeof(TextAsset))
@@ -109,6 +117,23 @@ namespace UnityEngine
                 else if (names != null) Debug.LogWarning("Resources: no component type '" + typeName + "' for " + path);
             }
             return types;
+        }
+
+        /// <summary>
+        /// The events the inspector wired on the prefab, "path Comp.list=Target.Method" in prefabs.txt: the prefab's Comp
+        /// (a button) gets in its list (onClick) a delegate to Method of its component Target (the row's handler).
+        /// </summary>
+        static void WireEvents(GameObject go, string path)
+        {
+            foreach (KeyValuePair<string, string> line in prefabList)
+            {
+                if (!line.Key.StartsWith(path + " ")) continue;
+                string[] member = line.Key.Substring(path.Length + 1).Trim().Split('.'), call = line.Value.Split('.');
+                Component source = go.GetComponent(TypeFinder.Find(member[0], typeof(Component)));
+                Component target = go.GetComponent(TypeFinder.Find(call[0], typeof(Component)));
+                FieldInfo list = source.GetType().GetField(member[1]);
+                ((IList)list.GetValue(source)).Add(Activator.CreateInstance(list.FieldType.GetGenericArguments()[0], target, call[1]));
+            }
         }
 
         static string TextFile(string path)

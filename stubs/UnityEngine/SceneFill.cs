@@ -1,7 +1,9 @@
 // Stand-in for the Unity engine (UnityEngine.dll): what a scene or prefab file would have set. Scenes are not written:
 // a component created "in a scene" (Engine.CreateSceneObject, a Resources/asset-bundle prefab, a loaded scene) gets
 // each null serialized field filled:
-//   - GameObject field: a new child named after the field; Transform field: that child's transform;
+//   - GameObject field: a new child named after the field; Transform field: that child's transform; a prefab field
+//     (its name holds "prefab", any case) gets an asset object in place of the child: not in the scene, not shown,
+//     its Instantiate clones are; a "recycle…" field (the holder of rows not in use) gets a hidden child;
 //   - Component field: the scene's only instance of that type when the type is a singleton (one live instance on a
 //     root object, or a class with a static field/property of its own type), else a new child named after the field
 //     carrying that component (itself filled); abstract types, types already on the fill path and depth > 6 stay null;
@@ -184,11 +186,18 @@ namespace UnityEngine
             return false;
         }
 
+        /// <summary>
+        /// The field's object: a child of the owner; for a prefab field ("…Prefab…") an asset of its own, as a prefab field
+        /// points at an asset and not at a scene object (never shown; its clones are); a "recycle…" holder, where rows not
+        /// in use wait, is a hidden child.
+        /// </summary>
         static GameObject NewChild(Component owner, string name)
         {
-            GameObject child = new GameObject(name, owner.gameObject.isAsset);
+            bool prefab = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+            GameObject child = new GameObject(name, owner.gameObject.isAsset || prefab);
             child.layer = owner.gameObject.layer;
-            child.transform.SetParent(owner.transform, false);
+            child.activeSelfValue = !name.StartsWith("recycle", StringComparison.OrdinalIgnoreCase);
+            if (!prefab) child.transform.SetParent(owner.transform, false);
             return child;
         }
 

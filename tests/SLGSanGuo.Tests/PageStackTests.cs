@@ -1,4 +1,7 @@
+using System;
+using System.Text.RegularExpressions;
 using UnityEngine;
+using UnityPlayer;
 using Xunit;
 
 namespace SLGSanGuo.Tests
@@ -30,6 +33,23 @@ namespace SLGSanGuo.Tests
             Assert.Equal(cityDepth, UISystem.PageCount);
             Assert.False(UISystem.Instance.heroUI.IsVisible);
             Assert.False(UISystem.Instance.marketUI.IsVisible);
+        }
+
+        [Fact]
+        public void ATapReachesNoHiddenPageAndTheSecondOfTwoSameNamedRows()
+        {
+            game.BackToCity();
+            ArgumentException refused = Assert.Throws<ArgumentException>(() => StartScene.Send("UISystem/HeroUI", "ButtonOnClick_A"));
+            Assert.Equal("not shown: UISystem/HeroUI", refused.Message);
+
+            game.Send(UISystem.Instance.mainUI, "ButtonHeroOnClick");
+            game.Require(() => UISystem.CurrentPage == UISystem.Instance.heroUI, 5, "the hero page");
+            Match second = Regex.Match(StartScene.Screen(), "UISystem/HeroUI/grid/HeroItem#2/nameLabel1: (\".*\")");
+            Assert.True(second.Success, StartScene.Screen());
+
+            StartScene.Click("UISystem/HeroUI/grid/HeroItem#2");
+            game.Require(() => UISystem.Instance.heroDetailUI.IsVisible, 5, "the hero's detail page");
+            Assert.Contains("HeroDetailItem/heroNameLabel: " + second.Groups[1].Value, StartScene.Screen());
         }
 
         [Fact]
