@@ -1,5 +1,6 @@
 // Stand-in for the game's game server: the city's routes (survey §4 J02-J06): production over time, collecting,
-// strolling, building upgrades and their speed-up, the city level, workers and the workshop.
+// strolling, building upgrades and their speed-up, the city level, workers and the workshop; the broadcasts of the
+// city's and the buildings' new levels.
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
@@ -25,7 +26,9 @@ namespace GameServer
             CR.Produce(p, Now());
             JsonObject reply = Ok();
             reply["lastSync"] = p.Player["lastSync"].DeepClone();
-            reply["res"] = p.Data["resource"].DeepClone();
+            var rids = new List<int>();
+            foreach (JsonNode r in (JsonArray)p.Data["resource"]) rids.Add(CR.Int(r["rid"]));
+            reply["res"] = CR.ResList(p, rids);
             var workers = new JsonArray();
             foreach (JsonNode w in (JsonArray)p.Data["worker"])
             {
@@ -100,6 +103,7 @@ namespace GameServer
                 b["Level"] = CR.Int(b["Level"]) + 1;
                 b["tBegin"] = 0L;
                 b["CD"] = 0;
+                Broadcast(3, p, CR.Int(b["bid"]).ToString(), CR.Int(b["Level"]));
             }
             reply["leftTime"] = 0;
             reply["diamond"] = CR.Diamond(p);
@@ -139,6 +143,17 @@ namespace GameServer
             reply["people"] = changed;
             reply["civilian"] = p.Resource(1001);
             return reply;
+        }
+
+        /// <summary>The rollMsg push to every player in the game (MainUI.AddNewBroadcast): the event's type as MainUI.BroadcastText
+        /// names it (2: the city's new level, 3: a building and its new level), the player's nick and the event's values.</summary>
+        private void Broadcast(int type, PlayerState who, string value1, int value2)
+        {
+            var msg = new JsonObject { ["event"] = "rollMsg", ["type"] = type, ["nick"] = (string)who.Player["nick"], ["value1"] = value1, ["value2"] = value2.ToString() };
+            foreach (PlayerState other in server.Players.AllPlayers())
+            {
+                if (other.Session != null) other.Session.Push((JsonObject)msg.DeepClone());
+            }
         }
 
         private static bool CityBuildingUnlocked(PlayerState p, int bid)
@@ -258,6 +273,7 @@ namespace GameServer
             reply["cityLevel"] = level + 1;
             reply["upper"] = upper != null ? upper.DeepClone() : new JsonObject { ["upperID"] = 0, ["upperNick"] = "", ["upperClass"] = 0 };
             reply["newSoldier"] = (string)next["UnlockSoldier"] ?? "0";
+            Broadcast(2, p, (level + 1).ToString(), 0);
             return reply;
         }
 

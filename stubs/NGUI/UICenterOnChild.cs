@@ -1,5 +1,5 @@
 // Stand-in for NGUI's UICenterOnChild: springs its scroll view so that a child (the nearest, or a given one)
-// sits at the panel's centre, and tells onCenter.
+// sits at the panel's centre, and tells onCenter; recentres when enabled again (a page shown), not without children.
 using UnityEngine;
 
 public class UICenterOnChild : MonoBehaviour
@@ -18,6 +18,11 @@ public class UICenterOnChild : MonoBehaviour
     void Start()
     {
         Recenter();
+    }
+
+    void OnEnable()
+    {
+        if (mScrollView != null) Recenter();
     }
 
     void OnDragFinished()
@@ -40,7 +45,7 @@ public class UICenterOnChild : MonoBehaviour
     /// </summary>
     public void Recenter()
     {
-        if (!FindScrollView()) return;
+        if (!FindScrollView() || transform.childCount == 0) return;
         Vector3[] corners = mScrollView.panel.worldCorners;
         Vector3 panelCenter = (corners[2] + corners[0]) * 0.5f;
         Transform trans = transform, closest = null;

@@ -1,6 +1,9 @@
+using System;
 using System.Linq;
 using System.Text.Json.Nodes;
+using System.Threading;
 using GameServer;
+using UnityEngine;
 using UnityPlayer;
 using Xunit;
 
@@ -17,28 +20,61 @@ namespace SLGSanGuo.Tests
         void FromCity()
         {
             game.BackToCity();
-            UISystem.CloseDialog();
-            UISystem.CloseRewardDialog();
+            if (UISystem.Instance.commonDlg.IsVisible) game.Send(UISystem.Instance.commonDlg, "CloseButtonOnClick");
+            if (UISystem.Instance.rewardDlg.IsVisible) game.Send(UISystem.Instance.rewardDlg, "CloseButtonOnClick");
             game.Frames(2);
+        }
+
+        /// <summary>
+        /// The player waits (at most the game's seconds given) until the condition holds: the engine's frames run ten times
+        /// faster than real time, the servers' clocks and the network keep theirs.
+        /// </summary>
+        bool Waited(Func<bool> condition, float seconds)
+        {
+            for (float t = 0; t < seconds; t += 0.1f)
+            {
+                if (condition()) return true;
+                Engine.Frame(0.1f);
+                Thread.Sleep(10);
+            }
+            return condition();
+        }
+
+        /// <summary>At least these resources, as earlier play would have gathered them: the server's store, then its minute's sync.</summary>
+        void Stock(params (ResourceId id, int num)[] needs)
+        {
+            if (needs.All(n => GameSystem.Resources[n.id].ResourceCount >= n.num)) return;
+            lock (game.Server.Players)
+            {
+                foreach (var n in needs) game.ServerPlayer.Row("resource", "rid", (int)n.id)["num"] = Math.Max(n.num, game.ServerPlayer.Resource((int)n.id));
+            }
+            Assert.True(Waited(() => needs.All(n => GameSystem.Resources[n.id].ResourceCount >= n.num), 65), "the minute's sync");
         }
 
         int ServerLevel(BuildingId id)
         {
-            return (int)game.ServerPlayer.Data["building"].AsArray().First(b => (int)b["bid"] == (int)id)["Level"];
+            return CityRules.Level(game.ServerPlayer, (int)id);
         }
 
-        /// <summary>The building page: the building centred, upgrade started, then finished at once for diamonds.</summary>
+        /// <summary>The building page, the building picked in its quick bar.</summary>
+        void PickBuilding(BuildingId id)
+        {
+            if (UISystem.CurrentPage != UISystem.Instance.buildingUI) game.Send(UISystem.Instance.mainUI, "ButtonBuildingOnClick");
+            game.Require(() => UISystem.CurrentPage == UISystem.Instance.buildingUI, 5, "the building page");
+            QuickBuildingItem quick = UISystem.Instance.buildingUI.quickBuildingGrid.GetComponentsInChildren<QuickBuildingItem>().First(q => q.Building.Id == id);
+            game.Send(quick, "QuickBuildingItemOnClick");
+            game.Frames(2);
+        }
+
+        /// <summary>The building upgraded, then finished at once for diamonds.</summary>
         void UpgradeNow(BuildingId id)
         {
             Building building = GameSystem.Buildings[id];
             int level = building.Level, diamond = Player.YuanBao;
-            UISystem.Instance.mainUI.ButtonBuildingOnClick();
-            game.Require(() => UISystem.CurrentPage == UISystem.Instance.buildingUI, 5, "the building page");
-            UISystem.Instance.buildingUI.CenterOnBuildingItem(building);
-            game.Frames(2);
-            UISystem.Instance.buildingUI.UpgradeBuildingOnClick();
+            PickBuilding(id);
+            game.Send(UISystem.Instance.buildingUI, "UpgradeBuildingOnClick");
             game.Require(() => building.BuildState == BuildState.InConstruction, 5, "construction started");
-            UISystem.Instance.buildingUI.UpgradeBuildingOnClick();
+            game.Send(UISystem.Instance.buildingUI, "UpgradeBuildingOnClick");
             game.Require(() => building.Level == level + 1 && building.BuildState == BuildState.Built, 5, "construction finished");
             Assert.Equal(level + 1, ServerLevel(id));
             Assert.True(Player.YuanBao < diamond);
@@ -46,84 +82,106 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J02_CollectingWoodAndStrollingAreKeptByTheServer()
+        public void J02_CollectedWoodAndTheBuildingsProduceAreSavedEachMinute()
         {
             FromCity();
-            CityContent city = UISystem.Instance.cityUI.cityContent;
-            int wood = GameSystem.Resources[ResourceId.Wood].ResourceCount;
-            city.ButtonForestOnClick();
-            Assert.Equal(wood + 1, GameSystem.Resources[ResourceId.Wood].ResourceCount);
-            city.SyncManualCollectedResource();
-            game.Require(() => game.ServerPlayer.Resource((int)ResourceId.Wood) >= wood + 1, 5, "the collected wood saved");
-            Assert.Equal(game.ServerPlayer.Resource((int)ResourceId.Wood), GameSystem.Resources[ResourceId.Wood].ResourceCount);
-
             int strolls = Player.StrollCount;
             game.Send(UISystem.Instance.cityUI, "ButtonStrollOnClick");
             game.Require(() => Player.StrollCount == strolls + 1, 5, "the stroll counted");
             Assert.Equal(strolls + 1, (int)game.ServerPlayer.Player["strollTimes"]);
             Assert.Contains("strollCountLabel: \"" + (strolls + 1) + "\"", StartScene.Screen());
-        }
-
-        [Fact]
-        public void J02_ResourceSyncProducesWhatTheClientsRatesSay()
-        {
             FromCity();
+
             PlayerState p = game.ServerPlayer;
-            p.Row("resource", "rid", (int)ResourceId.Food)["num"] = 1000;
-            p.Player["lastSync"] = (long)CityRules.Num(p.Player["lastSync"]) - 3 * 60000;
-            GameSystem.Instance.ComputeRealProduceRate();
+            int wood, food = 1000;
+            long settled;
+            lock (game.Server.Players)
+            {
+                p.Row("resource", "rid", (int)ResourceId.Food)["num"] = food;
+                settled = (long)CityRules.Num(p.Player["lastSync"]) - 3 * 60000;   // three minutes (or more) since the server settled
+                p.Player["lastSync"] = settled;
+                wood = p.Resource((int)ResourceId.Wood);
+            }
+            Func<int> minutes = () => (int)(((long)CityRules.Num(p.Player["lastSync"]) - settled) / 60000);
             int foodRate = GameSystem.Resources[ResourceId.Food].ProduceRate, woodRate = GameSystem.Resources[ResourceId.Wood].ProduceRate;
-            int wood = p.Resource((int)ResourceId.Wood);
-            NetworkManager.ResourceSync(GameSystem.Instance.HandleResourceSyncFinish);
-            game.Require(() => GameSystem.Resources[ResourceId.Food].ResourceCount == p.Resource((int)ResourceId.Food), 5, "the synced food");
-            Assert.Equal(1000 + 3 * foodRate, p.Resource((int)ResourceId.Food));
-            Assert.Equal(wood + 3 * woodRate, GameSystem.Resources[ResourceId.Wood].ResourceCount);
+            int shown = GameSystem.Resources[ResourceId.Wood].ResourceCount;
+            game.Send(UISystem.Instance.cityUI.cityContent, "ButtonForestOnClick");
+            Assert.Equal(shown + 1, GameSystem.Resources[ResourceId.Wood].ResourceCount);
+
+            Assert.True(Waited(() => minutes() >= 3 && p.Resource((int)ResourceId.Wood) == wood + minutes() * woodRate + 1, 65), "the minute's sync");
+            game.Require(() => GameSystem.Resources[ResourceId.Wood].ResourceCount == p.Resource((int)ResourceId.Wood), 5, "the saved wood shown");
+            Assert.Equal(food + minutes() * foodRate, p.Resource((int)ResourceId.Food));
+            Assert.Equal(p.Resource((int)ResourceId.Food), GameSystem.Resources[ResourceId.Food].ResourceCount);
         }
 
         [Fact]
-        public void J03_UpgradingTheHouseAndSpeedingItUp()
+        public void J03_AWaitingBuildingStartsOnceTheOneInConstructionIsSpedUp()
         {
             FromCity();
-            int wood = GameSystem.Resources[ResourceId.Wood].ResourceCount;
-            UpgradeNow(BuildingId.House);
+            Stock((ResourceId.Wood, 200), (ResourceId.Stone, 100));
+            Building mill = GameSystem.Buildings[BuildingId.Mill], yard = GameSystem.Buildings[BuildingId.WoodField];
+            int millLevel = mill.Level, yardLevel = yard.Level, wood = GameSystem.Resources[ResourceId.Wood].ResourceCount;
+            PickBuilding(BuildingId.Mill);
+            game.Send(UISystem.Instance.buildingUI, "UpgradeBuildingOnClick");
+            game.Require(() => mill.BuildState == BuildState.InConstruction, 5, "the mill under construction");
             Assert.True(GameSystem.Resources[ResourceId.Wood].ResourceCount < wood);
-            Assert.Equal(game.ServerPlayer.Resource((int)ResourceId.Wood), GameSystem.Resources[ResourceId.Wood].ResourceCount);
+
+            PickBuilding(BuildingId.WoodField);
+            game.Send(UISystem.Instance.buildingUI, "UpgradeBuildingOnClick");
+            game.Require(() => UISystem.Instance.diamondCostDialog.IsVisible, 2, "the building limit");
+            Assert.Contains("Mill is under construction", StartScene.Screen());
+            StartScene.Click("UISystem/diamondCostDialog/yesButton");
+            game.Require(() => mill.Level == millLevel + 1 && yard.BuildState == BuildState.InConstruction, 5, "the mill finished, the lumber yard started");
+            Assert.Equal(millLevel + 1, ServerLevel(BuildingId.Mill));
+            Assert.True((long)CityRules.Num(CityRules.Building(game.ServerPlayer, (int)BuildingId.WoodField)["tBegin"]) > 0);
+
+            game.Send(UISystem.Instance.buildingUI, "UpgradeBuildingOnClick");
+            game.Require(() => yard.Level == yardLevel + 1 && yard.BuildState == BuildState.Built, 5, "the lumber yard finished");
+            Assert.Equal(yardLevel + 1, ServerLevel(BuildingId.WoodField));
+            Assert.Equal(Player.YuanBao, (int)game.ServerPlayer.Player["diamond"]);
+            Assert.Contains("BuildingItem_1004/levelLabel: \"Level " + (yardLevel + 1) + "\"", StartScene.Screen());
         }
 
         [Fact]
-        public void J04_TheCityLevelNeedsItsBuildingsThenRises()
+        public void J04_TheCityLevelNeedsItsBuildingsThenRisesForAllToSee()
         {
             FromCity();
             CityContent city = UISystem.Instance.cityUI.cityContent;
-            if (GameSystem.Buildings[BuildingId.Field].Level < 2)
+            if (GameSystem.Buildings[BuildingId.House].Level < 2 || GameSystem.Buildings[BuildingId.Field].Level < 2)
             {
-                city.ButtonLevelUpOnClick();
+                game.Send(city, "ButtonLevelUpOnClick");
                 game.Require(() => StartScene.Screen().Contains("Your buildings are not high enough"), 2, "the refusal");
-                UISystem.CloseDialog();
+                game.Send(UISystem.Instance.commonDlg, "CloseButtonOnClick");
+                Stock((ResourceId.Wood, 200), (ResourceId.Stone, 100));
                 foreach (BuildingId id in new[] { BuildingId.House, BuildingId.Field })
                 {
                     if (GameSystem.Buildings[id].Level < 2) UpgradeNow(id);
                 }
                 FromCity();
             }
-            Assert.True(City.CheckUpgrade());
-            city.ButtonLevelUpOnClick();
-            UISystem.Instance.commonDlg.YesButtonOnClick();
+            game.Send(city, "ButtonLevelUpOnClick");
+            StartScene.Click("UISystem/commonDlg/yesButton");
             game.Require(() => City.CityLevel == 2, 5, "the city level");
             Assert.Equal(2, (int)game.ServerPlayer.Player["cityLevel"]);
             game.Require(() => UISystem.Instance.cityLevelUpUI.IsVisible, 5, "the level-up page");
             Assert.Contains("cityLevelLabel: \"Town\"", StartScene.Screen());
+
+            // J02: the server broadcasts it; the bar shows it after the broadcasts before it
+            UILabel bar = UISystem.Instance.broadcastLabel;
+            Assert.True(Waited(() => bar.gameObject.activeInHierarchy && bar.text.Contains("Town[-]"), 90), "the broadcast\n" + StartScene.Screen());
+            Assert.Contains("broadcastLabel: \"" + bar.text + "\"", StartScene.Screen());
+            Assert.Contains(Player.PlayerName, bar.text);
         }
 
         [Fact]
         public void J05_AWorkerMoreOnTheFieldTakesACivilian()
         {
             FromCity();
-            UISystem.Instance.mainUI.ButtonPopulationOnClick();
-            Assert.NotNull(UISystem.Instance.populationUI.WorkerItemList);
+            game.Send(UISystem.Instance.mainUI, "ButtonPopulationOnClick");
+            game.Require(() => UISystem.Instance.populationUI.WorkerItemList != null, 2, "the workers");
             WorkerItem field = UISystem.Instance.populationUI.WorkerItemList.First(w => w.Worker.Id == (WorkerId)1002);
             int workers = field.Worker.PopulationCount, civilians = GameSystem.Workers[WorkerId.Civilian].PopulationCount;
-            field.adjustNumberControl.IncreaseButtonOnClick();
+            game.Send(field.adjustNumberControl, "IncreaseButtonOnClick");
             game.Send(UISystem.Instance.populationUI, "ButtonSaveOnClick");
             game.Require(() => UISystem.Instance.populationUI.changedWorkers.Count == 0, 5, "the workers saved");
             Assert.Equal(workers + 1, (int)game.ServerPlayer.Row("worker", "wid", 1002)["num"]);
@@ -132,56 +190,74 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J06_TheWorkshopMakesBricksOfStone()
+        public void J06_TheWorkshopWritesAWarBookOfGoldAndWheat()
         {
             FromCity();
-            UISystem.Instance.mainUI.ButtonWorkshopOnClick();
-            EquipmentItem brick = UISystem.Instance.workshopUI.ProduceEquipmentItemList.First(e => e.Equipment.Id == ResourceId.Brick);
-            int bricks = game.ServerPlayer.Resource((int)ResourceId.Brick), stone = game.ServerPlayer.Resource((int)ResourceId.Stone);
-            brick.adjustNumberControl.IncreaseButtonOnClick();
-            game.Send(UISystem.Instance.workshopUI, "ConfirmButtonOnClick");
-            game.Require(() => game.ServerPlayer.Resource((int)ResourceId.Brick) == bricks + 1, 5, "the brick made");
-            Assert.Equal(stone - 2, game.ServerPlayer.Resource((int)ResourceId.Stone));
-            game.Require(() => GameSystem.Resources[ResourceId.Brick].ResourceCount == bricks + 1, 5, "the brick shown");
+            Stock((ResourceId.Gold, 30), (ResourceId.Wheat, 10));
+            game.Send(UISystem.Instance.mainUI, "ButtonWorkshopOnClick");
+            game.Send(UISystem.Instance.workshopUI, "TabProduceBookOnClick");
+            EquipmentItem book = UISystem.Instance.workshopUI.produceBookGrid.GetComponentsInChildren<EquipmentItem>().First(e => (int)e.Equipment.Id == 3001);
+            PlayerState p = game.ServerPlayer;
+            int books = p.Resource(3001), gold = p.Resource((int)ResourceId.Gold), wheat = p.Resource((int)ResourceId.Wheat);
+            game.Send(book.adjustNumberControl, "IncreaseButtonOnClick");
+            game.Send(UISystem.Instance.saveDialog, "YesButtonOnClick");
+            game.Require(() => p.Resource(3001) == books + 1, 5, "the book written");
+            Assert.Equal(gold - 30, p.Resource((int)ResourceId.Gold));
+            Assert.Equal(wheat - 10, p.Resource((int)ResourceId.Wheat));
+            game.Require(() => book.numberLabel.text.EndsWith(" " + (books + 1)), 5, "the book shown");
+            Assert.Contains("3001/numberLabel: \"" + book.numberLabel.text + "\"", StartScene.Screen());
+        }
+
+        /// <summary>The workshop's stock of props, and the row of one.</summary>
+        PropResourceItem PropRow(int pid)
+        {
+            game.Send(UISystem.Instance.mainUI, "ButtonWorkshopOnClick");
+            game.Send(UISystem.Instance.workshopUI, "ButtonStockOnClick");
+            game.Send(UISystem.Instance.workshopUI, "TabStockPropOnClick");
+            return UISystem.Instance.workshopUI.stockPropGrid.GetComponentsInChildren<PropResourceItem>().First(i => (int)i.Resource.Id == 60000 + pid);
+        }
+
+        /// <summary>One prop on the server and in the client, whatever other tests used (props come only from shops and rewards).</summary>
+        void GiveProp(int pid)
+        {
+            lock (game.Server.Players) game.ServerPlayer.Row("prop", "pid", pid)["num"] = 1;
+            GameSystem.Props[(PropId)pid].PropCount = 1;
         }
 
         [Fact]
-        public void J19_TheRenameCardRenamesOnceThenIsMissing()
+        public void J19_TheRenameCardUsedInTheWorkshopRenamesTheLord()
         {
             FromCity();
-            game.ServerPlayer.Row("prop", "pid", (int)PropId.RenamingProp)["num"] = 1;   // one card, whatever other tests gave
-            GameSystem.Props[PropId.RenamingProp].PropCount = 1;
-            InputNameUI input = UISystem.ShowRenameDialog(RenameType.City, PropId.RenamingProp);
-            game.Require(() => input.nameInput.value != Player.PlayerName, 5, "a random name");
+            GiveProp((int)PropId.RenamingProp);
+            PropResourceItem card = PropRow((int)PropId.RenamingProp);
+            game.Send(card, "ItemOnClick");
+            game.Send(UISystem.Instance.resourceDialog, "YesButtonOnClick");
+            InputNameUI input = UISystem.Instance.inputNameUI;
+            game.Require(() => input.IsVisible, 2, "the name page");
+            string old = Player.PlayerName;
+            game.Send(input, "ButtonRandomNameOnClick");
+            game.Require(() => input.nameInput.value != old, 5, "a random name");
             string name = input.nameInput.value;
             game.Send(input, "ButtonConfirmOnClick");
-            game.Require(() => Player.PlayerName == name, 5, "the new name");
+            game.Require(() => Player.PlayerName == name && !input.IsVisible, 5, "the new name");
             Assert.Equal(name, (string)game.ServerPlayer.Player["nick"]);
-            Assert.Equal(0, GameSystem.Props[PropId.RenamingProp].PropCount);
-
-            UISystem.ShowRenameDialog(RenameType.City, PropId.RenamingProp);
-            game.Send(input, "ButtonConfirmOnClick");
-            game.Require(() => StartScene.Screen().Contains("You have no such prop."), 2, "no card left");
-            UISystem.CloseDialog();
-            input.ButtonCloseOnClick();
+            Assert.Equal(0, CityRules.PropCount(game.ServerPlayer, (int)PropId.RenamingProp));
+            Assert.Equal("0", card.countLabel.text);
         }
 
         [Fact]
         public void J19_TheTransferOrderMovesTheCityToTheOnePickedOnTheWorldMap()
         {
             FromCity();
-            game.ServerPlayer.Row("prop", "pid", 1007)["num"] = 1;   // one transfer order (Effect 7)
-            GameSystem.Props[(PropId)1007].PropCount = 1;
-            UISystem.Instance.mainUI.ButtonWorkshopOnClick();
-            UISystem.Instance.workshopUI.SwitchTab(ItemTab.Stock_Prop);
-            PropResourceItem item = UISystem.Instance.workshopUI.stockPropGrid.GetComponentsInChildren<PropResourceItem>().First(i => (int)i.Resource.Id == 61007);
-            item.ItemOnClick();
+            GiveProp(1007);   // a transfer order (Effect 7)
+            PropResourceItem item = PropRow(1007);
+            game.Send(item, "ItemOnClick");
             game.Send(UISystem.Instance.resourceDialog, "YesButtonOnClick");
             WorldMapUI map = UISystem.Instance.worldMapUI;
             game.Require(() => map.IsVisible && map.PropUsingMode, 5, "the world map to pick a city");
 
             map.stateItems[0].stateId = 1; // as the scene's inspector set it
-            map.StateItemOnClick(map.stateItems[0].gameObject);
+            game.Send(map, "StateItemOnClick", map.stateItems[0].gameObject);
             game.Require(() => map.citiesObj.activeSelf, 5, "the state's cities");
             StateCityItem city = map.stateCityItems.First(c => c.cityNo != 0 && c.cityNo != Player.CityNo);
             game.Send(city, "ItemOnClick");
@@ -189,7 +265,7 @@ namespace SLGSanGuo.Tests
             game.Require(() => Player.CityNo == city.cityNo, 5, "the move");
             Assert.Equal(city.cityNo, (int)game.ServerPlayer.Player["cityNO"]);
             Assert.Equal(0, GameSystem.Props[(PropId)1007].PropCount);
-            UISystem.CloseDialog();   // the success dialog closed: back to the props
+            game.Send(UISystem.Instance.commonDlg, "CloseButtonOnClick");   // the success dialog closed: back to the props
             game.Require(() => !map.IsVisible && !map.PropUsingMode, 5, "back in the workshop");
         }
     }

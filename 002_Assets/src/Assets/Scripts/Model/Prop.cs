@@ -16,6 +16,7 @@ public class Prop
     public const int EFFECT_RESOURCE_BOX = 5;       // 随机资源宝箱
     public const int EFFECT_RENAME = 6;             // 改名卡
     public const int EFFECT_TRANSFER = 7;           // 迁城令: 在世界地图上选择目标城
+    public const int EFFECT_MARCH = 8;              // 行军令: 每个缩短行军Value秒, 在行军部队的加速(SpeedUpDialog)里使用
 
     public Action<Prop> Event_Count_Changed;
 

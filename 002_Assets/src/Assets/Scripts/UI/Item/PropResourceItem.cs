@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// 工坊仓库里的一种物品：图标、品质框、数量；点击道具弹出使用对话框，其它物品弹出说明
+/// 工坊仓库里的一种物品：图标、品质框、数量；点击道具弹出使用对话框，其它物品（及行军中才能用的行军令）弹出说明
 /// </summary>
 public class PropResourceItem : MonoBehaviour
 {
@@ -45,7 +45,7 @@ public class PropResourceItem : MonoBehaviour
         {
             return;
         }
-        if (mResource is ResourceAgentForProp)
+        if (mResource is ResourceAgentForProp && ((ResourceAgentForProp)mResource).Prop.PropData.Effect != Prop.EFFECT_MARCH)
         {
             Resource prop = mResource;
             UISystem.ShowPropDialog(prop, delegate(bool flag)

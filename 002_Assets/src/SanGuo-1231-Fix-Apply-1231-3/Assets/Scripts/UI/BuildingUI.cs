@@ -163,6 +163,7 @@ public class BuildingUI : BaseUI
                 {
                     building.Event_BuildStart += OnBuildingBuildStart;
                     building.Event_BuildFinish += OnBuildingBuildFinish;
+                    building.Event_LevelChanged += BuildingLevelChanged;
                     building.Event_Heros_Changed += UpdateHeroSlot;
                     building.Event_ProduceImpact_Changed += UpdateHeroProductionImpactNumber;
                     building.Event_BuildStart +=
