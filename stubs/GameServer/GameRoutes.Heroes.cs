@@ -220,7 +220,8 @@ namespace GameServer
             return reply;
         }
 
-        /// <summary>Opens a hero-soul chest: PropData.Value souls of a recruitable hero picked at random.</summary>
+        /// <summary>Opens a hero-soul chest: PropData.Value souls of a recruitable hero (HeroDatas Type 1 or 3) picked at
+        /// random, among those the player has not gained yet while there are any.</summary>
         [Route("game.propHandler.useChest")]
         private JsonObject UseChest(GameSession session, JsonObject body)
         {
@@ -233,6 +234,8 @@ namespace GameServer
             JsonNode[] heroes = ServerTables.Rows("Hero/HeroDatas.unity3d", "HeroDatas")
                 .Where(h => CityRules.Int(h["Type"]) == 1 || CityRules.Int(h["Type"]) == 3).ToArray();
             if (heroes.Length == 0) return Fail(500, "no hero");
+            JsonNode[] notGained = heroes.Where(h => HeroesKit.Hero(p, CityRules.Int(h["ID"])) == null).ToArray();
+            if (notGained.Length > 0) heroes = notGained;
             int heroid = CityRules.Int(heroes[CityRules.Rand.Next(heroes.Length)]["ID"]), num = CityRules.Int(prop["Value"]);
             CityRules.SetPropCount(p, pid, count - 1);
             HeroesKit.SetSouls(p, heroid, HeroesKit.Souls(p, heroid) + num);

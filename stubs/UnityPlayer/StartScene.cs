@@ -113,6 +113,7 @@ namespace UnityPlayer
                 if (d.noButton != null && d.noButtonLabel != null) d.noButtonLabel.transform.SetParent(d.noButton.transform, false);
             }
             foreach (FixedDialog dialog in uiSystem.GetComponentsInChildren<FixedDialog>(true)) dialog.pageGameObject.SetActive(false);
+            uiSystem.rewardHeroSoulDialog.pageGameObject.SetActive(false);   // a page that hides itself only when closed
             ProvicyDialog privacy = uiSystem.provicyDialog;
             privacy.pageGameObject.SetActive(false);
             GameObject close = new GameObject("closeButton");

@@ -97,74 +97,103 @@ namespace SLGSanGuo.Tests
 
         #region J07 hero roster
 
+        /// <summary>The hero's detail page, as a tap on its row in the roster's tab of its quality (C, B, A, S).</summary>
+        HeroDetailItem OpenHeroDetail(Hero hero)
+        {
+            game.Send(UISystem.Instance.mainUI, "ButtonHeroOnClick");
+            game.Require(() => UISystem.Instance.heroUI.IsVisible, 5, "the hero page");
+            game.Send(UISystem.Instance.heroUI, "ButtonOnClick_" + " CBAS"[hero.HeroData.Quality]);
+            game.Send(UISystem.Instance.heroUI.grid.GetComponentsInChildren<HeroItem>().First(i => i.Hero == hero), "HeroItemOnClick");
+            game.Require(() => UISystem.Instance.heroDetailUI.IsVisible, 5, "the hero detail page");
+            return UISystem.Instance.heroDetailUI.HeroDetailItemList[0];
+        }
+
         [Fact]
-        public void J07_LevelingUpAHeroSpendsGoldAndRaisesItsLevel()
+        public void J07_LevelingUpAHeroSpendsGouYuAndRaisesItsLevel()
         {
             game.BackToCity();
             Hero hero = GameSystem.Heros[HeroId.GuanYu];
             GiveHeroLevel(HeroId.GuanYu, 3);
-            GiveResource(ResourceId.Gold, 5000);
-            game.Send(UISystem.Instance.mainUI, "ButtonHeroOnClick");
-            game.Require(() => UISystem.Instance.heroUI.IsVisible, 5, "the hero page");
-            game.Send(UISystem.Instance.heroUI, "ButtonOnClick_S");
-            HeroItem item = UISystem.Instance.heroUI.grid.GetComponentsInChildren<HeroItem>().First(i => i.Hero == hero);
-            game.Send(item, "HeroItemOnClick");
-            game.Require(() => UISystem.Instance.heroDetailUI.IsVisible, 5, "the hero detail page");
-            HeroDetailItem detail = UISystem.Instance.heroDetailUI.HeroDetailItemList[0];
+            GiveResource(ResourceId.GouYu, 50);
+            HeroDetailItem detail = OpenHeroDetail(hero);
             int cost = hero.UpgradeConsumeResourceCount;
+            Assert.Equal(cost.ToString(), detail.consumeResourceCountLabel.text);
 
             game.Send(detail, "ButtonUpgradeOnClick");
 
             game.Require(() => hero.Level == 4, 5, "the level-up reply");
             Assert.Equal("Level 4", detail.levelLabel.text);
             Assert.Equal(4, ServerInt(HeroRow(HeroId.GuanYu)["herolv"]));
-            Assert.Equal(5000 - cost, P.Resource((int)ResourceId.Gold));
-            Assert.Equal(5000 - cost, GameSystem.GetResourceCount(ResourceId.Gold));
+            Assert.Equal(50 - cost, P.Resource((int)ResourceId.GouYu));
+            Assert.Equal(50 - cost, GameSystem.GetResourceCount(ResourceId.GouYu));
         }
 
         [Fact]
-        public void J07_LevelUpWithoutEnoughGoldIsRefused()
+        public void J07_LevelUpWithoutEnoughGouYuIsRefusedNamingGouYu()
         {
             game.BackToCity();
             Hero hero = GameSystem.Heros[HeroId.GuanYu];
             GiveHeroLevel(HeroId.GuanYu, 3);
-            GiveResource(ResourceId.Gold, hero.UpgradeConsumeResourceCount - 1);
-            game.Send(UISystem.Instance.mainUI, "ButtonHeroOnClick");
-            game.Send(UISystem.Instance.heroUI, "ButtonOnClick_S");
-            game.Send(UISystem.Instance.heroUI.grid.GetComponentsInChildren<HeroItem>().First(i => i.Hero == hero), "HeroItemOnClick");
+            GiveResource(ResourceId.Gold, 100000);
+            GiveResource(ResourceId.GouYu, hero.UpgradeConsumeResourceCount - 1);
+            HeroDetailItem detail = OpenHeroDetail(hero);
 
-            game.Send(UISystem.Instance.heroDetailUI.HeroDetailItemList[0], "ButtonUpgradeOnClick");
+            game.Send(detail, "ButtonUpgradeOnClick");
 
             game.Require(() => UISystem.Instance.commonDlg.IsVisible, 5, "the refusal");
-            Assert.StartsWith("Not enough", UISystem.Instance.commonDlg.contentLabel.text);
+            Assert.Equal("Not enough GouYu", UISystem.Instance.commonDlg.contentLabel.text);
             game.Frames(10);
             Assert.Equal(3, hero.Level);
             Assert.Equal(3, ServerInt(HeroRow(HeroId.GuanYu)["herolv"]));
+            Assert.Equal(100000, P.Resource((int)ResourceId.Gold));
             game.Send(UISystem.Instance.commonDlg, "CloseButtonOnClick");
         }
 
+        /// <summary>Task 1004's reward is a soul chest (and GouYu); used from the workshop's stock it gives 20 souls of a hero
+        /// not yet gained (shown in the soul reward dialog), enough to summon it.</summary>
         [Fact]
-        public void J07_EnoughSoulsSummonAHeroNotYetGained()
+        public void J07_SoulsFromTheTasksChestSummonAHero()
         {
             game.BackToCity();
-            Hero hero = GameSystem.Heros[HeroId.ZhangFei];
-            Assert.False(hero.Gained);
-            GiveSouls(HeroId.ZhangFei, 12);
-            game.Send(UISystem.Instance.mainUI, "ButtonHeroOnClick");
-            game.Send(UISystem.Instance.heroUI, "ButtonOnClick_A");
-            HeroItem item = UISystem.Instance.heroUI.grid.GetComponentsInChildren<HeroItem>().First(i => i.Hero == hero);
-            game.Send(item, "HeroItemOnClick");
-            HeroDetailItem detail = UISystem.Instance.heroDetailUI.HeroDetailItemList[0];
-            Assert.Equal("12/10", detail.soulSummaryLabel.text);
+            const int chest = 1008;
+            game.Send(UISystem.Instance.cityUI, "ButtonTaskOnClick");
+            TaskUI tasks = UISystem.Instance.taskUI;
+            game.Require(() => tasks.IsVisible && tasks.TaskDict.ContainsKey(1004), 5, "task 1004 listed");
+            game.Send(tasks.taskGrid.GetComponentsInChildren<TaskItem>().First(i => i.Task.taskId == 1004), "ItemOnClick");
+            int gouyu = P.Resource((int)ResourceId.GouYu);
+            game.Send(tasks, "ActionButtonOnClick");
+            game.Require(() => GameSystem.Props[(PropId)chest].PropCount == 1, 5, "the chest rewarded");
+            Assert.Equal(1, ServerInt(P.Row("prop", "pid", chest)["num"]));
+            Assert.Equal(gouyu + 40, P.Resource((int)ResourceId.GouYu));
+            game.Send(UISystem.Instance.rewardDlg, "CloseButtonOnClick");
+            var before = GameSystem.HeroSouls.ToDictionary(h => h.Key, h => h.Value.Count);
 
+            game.Send(UISystem.Instance.mainUI, "ButtonWorkshopOnClick");
+            game.Send(UISystem.Instance.workshopUI, "ButtonStockOnClick");
+            game.Send(UISystem.Instance.workshopUI, "TabStockPropOnClick");
+            game.Send(UISystem.Instance.workshopUI.stockPropGrid.GetComponentsInChildren<PropResourceItem>().First(i => (int)i.Resource.Id == 60000 + chest), "ItemOnClick");
+            game.Send(UISystem.Instance.resourceDialog, "YesButtonOnClick");
+
+            game.Require(() => GameSystem.Props[(PropId)chest].PropCount == 0, 5, "the chest opened");
+            RewardHeroSoulDialog shown = UISystem.Instance.rewardHeroSoulDialog;
+            Hero hero = GameSystem.HeroSouls.Values.Single(h => h.Count != before[h.Hero.Id]).Hero;
+            Assert.False(hero.Gained);
+            Assert.Equal(20, HeroesSouls(hero.Id));
+            Assert.True(shown.IsVisible);
+            Assert.Equal(hero.NameText, shown.heroNameLabel.text);
+            Assert.Equal("Received 20 " + hero.HeroSoul.NameText, shown.gainLabel.text);
+            game.Send(shown, "CloseOnClick");
+
+            HeroDetailItem detail = OpenHeroDetail(hero);
+            Assert.Equal("20/10", detail.soulSummaryLabel.text);
             game.Send(detail, "ButtonEvolveOnClick");
             game.Send(UISystem.Instance.goldCostDialog, "YesButtonOnClick");
 
             game.Require(() => hero.Gained, 5, "the summon reply");
             Assert.Equal(0, hero.ELevel);
-            Assert.Equal(2, hero.HeroSoul.Count);
-            Assert.Equal(0, ServerInt(HeroRow(HeroId.ZhangFei)["star"]));
-            Assert.Equal("2/20", detail.soulSummaryLabel.text);
+            Assert.Equal("10/20", detail.soulSummaryLabel.text);
+            Assert.Equal(0, ServerInt(HeroRow(hero.Id)["star"]));
+            Assert.Equal(10, HeroesSouls(hero.Id));
         }
 
         #endregion
@@ -179,7 +208,7 @@ namespace SLGSanGuo.Tests
             Hero hero = GameSystem.Heros[HeroId.GuanYu];
             game.Send(UISystem.Instance.mainUI, "ButtonBuildingOnClick");
             game.Require(() => UISystem.Instance.buildingUI.IsVisible, 5, "the building page");
-            UISystem.Instance.buildingUI.CenterOnBuildingItem(house);
+            game.Send(UISystem.Instance.buildingUI.GetComponentsInChildren<QuickBuildingItem>().First(i => i.Building == house), "QuickBuildingItemOnClick");
             game.Send(UISystem.Instance.buildingUI, "HeroSlotOnClock");
             ChooseHero(HeroId.GuanYu);
             game.Require(() => UISystem.Instance.saveDialog.IsVisible, 5, "the save dialog");
@@ -202,14 +231,15 @@ namespace SLGSanGuo.Tests
         {
             game.BackToCity();
             GiveBuilding(BuildingId.HeroTrainHouse, 1);
-            Hero.UpdateHeroTrainData(GameSystem.Buildings[BuildingId.HeroTrainHouse]);
             GiveHeroLevel(HeroId.GuanYu, 10);
             GiveResource(ResourceId.Gold, 1000);
             HeroTrainingUI page = UISystem.Instance.heroTrainingUI;
-            page.SetPageVisible(true);
+            game.Send(UISystem.Instance.cityUI, "ButtonHeroTrainOnClick");
+            game.Require(() => page.IsVisible, 5, "the hero training page");
             game.Send(page, "HeroImageOnClick");
             ChooseHero(HeroId.GuanYu);
             game.Require(() => page.IsVisible && page.CurrentHero == GameSystem.Heros[HeroId.GuanYu], 5, "the hero chosen for training");
+            Assert.Equal("Current training limit: 10", page.tipLabel2.text);
             game.Send(page, "ButtonForceOnClick");
 
             game.Send(page, "ButtonUpgradeOnClick");
@@ -222,26 +252,54 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J10_SacrificingSoulsAtTheAltarUsesTenSouls()
+        public void J09_TheHeroHallAndTheAltarOpenOnlyOnceBuilt()
         {
             game.BackToCity();
-            GiveBuilding(BuildingId.HeroTrainHouse, 1);
+            int house = GameSystem.Buildings[BuildingId.HeroTrainHouse].Level, altar = GameSystem.Buildings[BuildingId.Altar].Level;
+            GiveBuilding(BuildingId.HeroTrainHouse, 0);
+            GiveBuilding(BuildingId.Altar, 0);
+            try
+            {
+                game.Send(UISystem.Instance.cityUI, "ButtonHeroTrainOnClick");
+                game.Require(() => UISystem.Instance.commonDlg.IsVisible, 5, "the refusal");
+                Assert.Equal("Build the Hero Hall first.", UISystem.Instance.commonDlg.contentLabel.text);
+                game.Send(UISystem.Instance.commonDlg, "CloseButtonOnClick");
+                game.Send(UISystem.Instance.cityUI, "ButtonAltarOnClick");
+                game.Require(() => UISystem.Instance.commonDlg.IsVisible, 5, "the refusal");
+                Assert.Equal("Build the Altar first.", UISystem.Instance.commonDlg.contentLabel.text);
+                game.Send(UISystem.Instance.commonDlg, "CloseButtonOnClick");
+
+                Assert.False(UISystem.Instance.heroTrainingUI.IsVisible);
+                Assert.False(UISystem.Instance.altarUI.IsVisible);
+            }
+            finally
+            {
+                GiveBuilding(BuildingId.HeroTrainHouse, house);   // buildings are never torn down in play
+                GiveBuilding(BuildingId.Altar, altar);
+            }
+        }
+
+        [Fact]
+        public void J10_SacrificingSoulsAtTheAltarUsesTenSoulsAndShowsTheRest()
+        {
+            game.BackToCity();
             GiveBuilding(BuildingId.Altar, 1);
             GiveSouls(HeroId.GuanYu, 15);
             Server(p => HeroRow(HeroId.GuanYu)["tAltar"] = 0L);
-            UISystem.Instance.heroTrainingUI.SetPageVisible(true);
-            game.Send(UISystem.Instance.heroTrainingUI, "ButtonGoAltarOnClick");
             AltarUI altar = UISystem.Instance.altarUI;
+            game.Send(UISystem.Instance.cityUI, "ButtonAltarOnClick");
             game.Require(() => altar.IsVisible, 5, "the altar page");
             game.Send(altar, "HeroOnClick");
             ChooseHero(HeroId.GuanYu);
             game.Require(() => altar.IsVisible, 5, "back on the altar page");
+            Hero hero = GameSystem.Heros[HeroId.GuanYu];
+            Assert.Equal(hero.HeroSoul.NameText + ":15", altar.heroSoulInfoLabel.text);
 
             game.Send(altar, "SacrificeOnClick");
 
-            Hero hero = GameSystem.Heros[HeroId.GuanYu];
             game.Require(() => hero.HeroSoul.Count == 5, 5, "the sacrifice reply");
             Assert.Equal(5, HeroesSouls(HeroId.GuanYu));
+            Assert.Equal(hero.HeroSoul.NameText + ":5", altar.heroSoulInfoLabel.text);
             Assert.Equal((long)CityRules.Num(HeroRow(HeroId.GuanYu)["tAltar"]) > 0, hero.HasSacrificeBuff);
         }
 
@@ -255,18 +313,23 @@ namespace SLGSanGuo.Tests
         #region J11 hero souls
 
         [Fact]
-        public void J11_ResolvingSoulsTurnsThemIntoSoulEssence()
+        public void J11_ResolvingSoulsFromTheStocksSoulRowTurnsThemIntoSoulEssence()
         {
             game.BackToCity();
             GiveSouls(HeroId.CaoCao, 6);
             GiveResource(ResourceId.SoulEssence, 0);
+            WorkShopUI workshop = UISystem.Instance.workshopUI;
             game.Send(UISystem.Instance.mainUI, "ButtonWorkshopOnClick");
-            ResolveHeroSoulDialog dialog = UISystem.Instance.workshopUI.resolveHeroSoulDialog;
-            dialog.ShowResolveHeroSoulDialog(HeroId.CaoCao);
+            game.Send(workshop, "ButtonStockOnClick");
+            game.Send(workshop, "TabStockHeroSoulsOnClick");
+            PropResourceItem row = workshop.stockHeroSoulGrid.GetComponentsInChildren<PropResourceItem>().First(i => (int)i.Resource.Id == 50000 + (int)HeroId.CaoCao);
+            Assert.Equal("6", row.countLabel.text);
+            game.Send(row, "ItemOnClick");
+            ResolveHeroSoulDialog dialog = workshop.resolveHeroSoulDialog;
             game.Require(() => dialog.IsVisible, 5, "the resolve dialog");
-            dialog.adjustNumberControl.AdjustNumber = 4;
-            game.Send(dialog.adjustNumberControl, "IncreaseButtonOnClick");
+            for (int i = 0; i < 4; i++) game.Send(dialog.adjustNumberControl, "IncreaseButtonOnClick");
             Assert.Equal("x2", dialog.heroSoulCountLabel.text);
+            Assert.Equal("40", dialog.gainedSoulEssenceCountLabel.text);
 
             game.Send(dialog, "ConfirmOnClick");
 
@@ -274,6 +337,7 @@ namespace SLGSanGuo.Tests
             Assert.Equal(40, GameSystem.GetResourceCount(ResourceId.SoulEssence));
             Assert.Equal(40, P.Resource((int)ResourceId.SoulEssence));
             Assert.Equal(2, HeroesSouls(HeroId.CaoCao));
+            Assert.Equal("2", row.countLabel.text);
         }
 
         #endregion
@@ -384,7 +448,8 @@ namespace SLGSanGuo.Tests
             ArmyAcademyResearch research = militia.ResearchList.First(r => r.ResearchType == ArmyAcademyResearchType.upgrade);
             Assert.Equal(ArmyAcademyResearchType.available, research.State);
             ArmyAcademyUI page = UISystem.Instance.armyAcademyUI;
-            page.SetPageVisible(true);
+            game.Send(UISystem.Instance.cityUI, "ButtonArmyAcademyOnClick");
+            game.Require(() => page.IsVisible, 5, "the academy page");
             ArmyAcademyResearchItem item = page.GetComponentsInChildren<ArmyAcademyResearchItem>(true).First(i => Field<ArmyAcademyResearch>(i, "mArmyAcademyResearch") == research);
 
             game.Send(item, "ButtonResearchOnClick");

@@ -69,6 +69,8 @@ public class Building : IHeroStorage
             }
             if (oldWorkerLimit != WorkerLimit && Event_WorkerLimitChanged != null)
             { Event_WorkerLimitChanged(this); }
+            if (id == BuildingId.HeroTrainHouse)
+            { Hero.UpdateHeroTrainData(this); }
             if (Event_LevelChanged != null)
             { Event_LevelChanged(this); }
         }

@@ -122,7 +122,15 @@ public class Prop
             { GameSystem.SetResourceCount((ResourceId)Convert.ToInt32(json["rid"]), Convert.ToInt32(json["num"])); }
         }
         if (data.TryGetValue("reward", out value))
-        { ItemHelper.ReceiveItems(value as JsonObject, true, true); }
+        {
+            RewardDataObject received = ItemHelper.ReceiveItems(value as JsonObject, true, true);
+            // 英魂宝箱: 显示获得的英魂
+            foreach (RewardData reward in received.rewardList)
+            {
+                if (reward.type == ItemType.HeroSoul && propData.Effect == EFFECT_HERO_SOUL_CHEST)
+                { UISystem.Instance.rewardHeroSoulDialog.SetContent((HeroId)reward.id, reward.num); }
+            }
+        }
         if (data.TryGetValue("outPkTime", out value))
         { Player.SetOutPKTime(Convert.ToInt64(value)); }
     }

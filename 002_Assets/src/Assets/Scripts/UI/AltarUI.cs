@@ -223,6 +223,7 @@ public class AltarUI : BaseUI
 
     void OnHeroSacrifice(bool success)
     {
+        UpdateCost();
 		if (IsVisible) 
 		{
 			if (success) 

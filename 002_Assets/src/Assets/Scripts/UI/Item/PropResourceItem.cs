@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// 工坊仓库里的一种物品：图标、品质框、数量；点击道具弹出使用对话框，其它物品弹出说明
+/// 工坊仓库里的一种物品：图标、品质框、数量；点击道具弹出使用对话框，英魂弹出分解对话框，其它物品弹出说明
 /// </summary>
 public class PropResourceItem : MonoBehaviour
 {
@@ -55,6 +55,10 @@ public class PropResourceItem : MonoBehaviour
                     prop.DoEffect(1);
                 }
             });
+        }
+        else if (mResource is ResourceAgentForHeroSoul)
+        {
+            UISystem.Instance.workshopUI.resolveHeroSoulDialog.ShowResolveHeroSoulDialog(((ResourceAgentForHeroSoul)mResource).HeroSoul.Hero.Id);
         }
         else
         {

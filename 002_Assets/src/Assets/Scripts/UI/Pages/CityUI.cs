@@ -268,6 +268,45 @@ public class CityUI : BaseUI
         OpenPage(UISystem.Instance.armyTrainingUI);
     }
 
+    /// <summary>
+    /// 武将养成: 训练场建成后打开, 否则提示(同 AltarUI.GoHeroTrainOnClick)
+    /// </summary>
+    public void ButtonHeroTrainOnClick()
+    {
+        Building house = GameSystem.Buildings[BuildingId.HeroTrainHouse];
+        if (house.Level > 0 && house.BuildState != BuildingState.Construction)
+        {
+            OpenPage(UISystem.Instance.heroTrainingUI);
+        }
+        else
+        {
+            SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_button_press);
+            UISystem.ShowDialog(LocalizationTool.GetText(house.BuildState == BuildingState.Construction ? "hero_train_in_construction" : "hero_train_unavailable"), null, ConfirmStyle.NoButton, XiaoChanStyle.normal);
+        }
+    }
+
+    /// <summary>
+    /// 祭坛: 祭坛建成后打开, 否则提示(同 HeroTrainingUI.ButtonGoAltarOnClick)
+    /// </summary>
+    public void ButtonAltarOnClick()
+    {
+        Building altar = GameSystem.Buildings[BuildingId.Altar];
+        if (altar.Level > 0 && altar.BuildState != BuildingState.building)
+        {
+            OpenPage(UISystem.Instance.altarUI);
+        }
+        else
+        {
+            SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_button_press);
+            UISystem.ShowDialog(LocalizationTool.GetText(altar.BuildState == BuildingState.building ? "altar_in_construction" : "altar_in_unavailable"));
+        }
+    }
+
+    public void ButtonArmyAcademyOnClick()
+    {
+        OpenPage(UISystem.Instance.armyAcademyUI);
+    }
+
     public void ButtonVassalsOnClick()
     {
         OpenPage(UISystem.Instance.vassalsUI);
