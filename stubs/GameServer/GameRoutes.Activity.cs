@@ -1,5 +1,5 @@
 // Stand-in for the game's game server: the exchange activity, the recharge activities (hero pay ranking, opening and
-// daily recharge totals), the daily jobs' box, eating buns and the share reward. The offers, tiers and rewards come
+// daily recharge totals), the daily jobs' counts and box, eating buns and the share reward. The offers, tiers and rewards come
 // from the server's activity tables in Data/Activity (SwapDatas, HeroPayDatas, PayTotalDatas) and GiftDatas; the pay
 // totals only from paid orders (ActivityPaid, called by payDone); the player's own counts are kept in player.Data.
 using System;
@@ -15,6 +15,9 @@ namespace GameServer
         private const int EatBreadAP = 50;                            // action points a bun gives
         private const int HeroPayRankCount = 5;                       // RechargeActivityUI.rankItemList
         private const int OpTotalPayKind = 1, DailyPayKind = 2;       // PayTotalDatas.Kind
+
+        // The act a daily job counts, by DailyJobDatas.JobType: 1 a stroll, 2 a world chat, 3 an invasion fight
+        private static readonly string[] DailyJobActs = { null, "game.cityHandler.stroll", "game.playerHandler.chatSend", "game.battleHandler.invadeFight" };
 
         #region 公共
 
@@ -240,7 +243,22 @@ namespace GameServer
 
         #endregion
 
-        #region game.activityHandler (daily box, buns, share)
+        #region game.activityHandler (daily jobs, buns, share)
+
+        /// <summary>An act the player did (a route answered 200; called by GameService): each daily job that counts it
+        /// advances today, up to its JobNum, and the client is told with dailyJobUpdate {jobid, num}.</summary>
+        public static void ActivityAct(GameSession session, string route)
+        {
+            PlayerState player = session.Player;
+            foreach (JsonNode row in SocialActivityRows(1008))
+            {
+                long type = SocialNum(row["JobType"]), jobId = SocialRowKey(1008, row), num = SocialJobNum(player, jobId);
+                if (type <= 0 || type >= DailyJobActs.Length || DailyJobActs[type] != route || num >= SocialNum(row["JobNum"])) continue;
+                if (!(player.Daily["jobs"] is JsonObject)) player.Daily["jobs"] = new JsonObject();
+                player.Daily["jobs"][jobId.ToString()] = num + 1;
+                session.Push(new JsonObject { ["event"] = "dailyJobUpdate", ["code"] = 200, ["jobid"] = jobId, ["num"] = num + 1 });
+            }
+        }
 
         /// <summary>The daily jobs' box once every job's reward was received today: {reward}.</summary>
         [Route("game.activityHandler.jobBoxReward")]

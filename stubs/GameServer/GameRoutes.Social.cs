@@ -13,6 +13,7 @@ namespace GameServer
     {
         private const int CodeSilent = 600;           // NetworkManager.CODE_Silent: refused, the page shows its own message
         private const int MonthCardPayId = 1, SuperMonthCardPayId = 2;   // Constant.MONTH_CARD_RECHARGE_ID / ID2
+        private const int GrowFundActivity = 1006, GrowFundVip = 3, GrowFundPrice = 500;   // the grow fund: bought with YuanBao from VIP 3
 
         #region 公共
 
@@ -358,7 +359,7 @@ namespace GameServer
             switch (actid)
             {
                 case 1005: done = SocialNum(p["cityLevel"]) >= key; break;
-                case 1006: done = SocialNum(p["buyGrowFund"]) == 1 && SocialNum(p["cityLevel"]) >= key; break;
+                case GrowFundActivity: done = SocialNum(p["buyGrowFund"]) == 1 && SocialNum(p["cityLevel"]) >= key; break;
                 case 1007:   // a combo of heroes ("2001,2003"), all gained and at Level
                     done = true;
                     foreach (string h in ((string)row["Hero"] ?? string.Empty).Split(','))
@@ -405,19 +406,38 @@ namespace GameServer
             return SocialGiveReply(player, SocialRewardOf((JsonObject)row));
         }
 
-        /// <summary>actid carries the row: its Level for city-level reward (1005) and grow fund (1006), its ID for hero level (1007).</summary>
+        /// <summary>actid carries the row: its Level for city-level reward (1005), its ID for hero level (1007); the grow fund's
+        /// activity id (1006) takes its lowest level reached, the fund's levels being those of the city-level reward.</summary>
         [Route("game.activityHandler.activityReward")]
         private JsonObject ActivityReward(GameSession session, JsonObject body)
         {
             int key = Int(body, "actid");
-            foreach (int actid in new[] { 1006, 1005, 1007 })
+            foreach (int actid in key == GrowFundActivity ? new[] { GrowFundActivity } : new[] { 1005, 1007 })
             {
                 foreach (JsonNode row in SocialActivityRows(actid))
                 {
-                    if (SocialRowKey(actid, row) == key && SocialRowState(session.Player, actid, row) == 1) return SocialActivityGive(session.Player, actid, row);
+                    if ((actid == GrowFundActivity || SocialRowKey(actid, row) == key) && SocialRowState(session.Player, actid, row) == 1)
+                        return SocialActivityGive(session.Player, actid, row);
                 }
             }
             return Fail(500, "reward not available");
+        }
+
+        /// <summary>The grow fund, once, for GrowFundPrice YuanBao at VIP GrowFundVip or above; then each GrowFundDatas level the
+        /// city reaches can be received: {diamond, buyGrowFund}.</summary>
+        [Route("game.activityHandler.buyGrowFund")]
+        private JsonObject BuyGrowFund(GameSession session, JsonObject body)
+        {
+            JsonObject p = session.Player.Player;
+            if (SocialNum(p["buyGrowFund"]) == 1) return Fail(500, "The grow fund is already bought.");
+            if (SocialNum(p["vip"]) < GrowFundVip) return Fail(CodeVipLimit, "The grow fund needs VIP " + GrowFundVip + ".");
+            if (SocialNum(p["diamond"]) < GrowFundPrice) return Fail(4051, "The grow fund costs " + GrowFundPrice + " YuanBao.");
+            p["diamond"] = (int)SocialNum(p["diamond"]) - GrowFundPrice;
+            p["buyGrowFund"] = 1;
+            JsonObject reply = Ok();
+            reply["diamond"] = (int)SocialNum(p["diamond"]);
+            reply["buyGrowFund"] = 1;
+            return reply;
         }
 
         /// <summary>The next online reward once its time has passed; the count starts again from now: {reward, olRwID (the next one), olRwTime}.</summary>

@@ -47,6 +47,24 @@ namespace GameServer
             return mail;
         }
 
+        /// <summary>The battle report of an invasion fight (called by invadeFight), mailed to the player with the fight as its
+        /// log: {result, rounds} and the two sides. The invaded cities are the server's own (invadeFind), so no one else gets it.</summary>
+        private static void SocialBattleMail(PlayerState player, JsonObject target, JsonObject fight)
+        {
+            JsonObject peer = (JsonObject)target["player"];
+            JsonArray heros = (JsonArray)target["heros"];
+            long peerIcon = SocialNum(peer["headIcon"]);   // a city of the server's own shows its lord, the first hero (PreBattleUI)
+            if (peerIcon == 0) peerIcon = heros.Count > 0 ? 2 * 10000 + SocialNum(heros[0]["heroid"]) : 1 * 10000 + 1001;
+            var log = new JsonObject
+            {
+                ["result"] = fight["result"].DeepClone(), ["rounds"] = fight["rounds"].DeepClone(), ["peerUid"] = peer["peerUid"].DeepClone(),
+                ["myIcon"] = (int)SocialNum(player.Player["headIcon"]), ["peerIcon"] = peerIcon,
+                ["myNick"] = (string)player.Player["nick"], ["peerNick"] = (string)peer["nick"],
+            };
+            string result = SocialNum(fight["result"]) == 1 ? ": victory." : ": defeat.";
+            SendMail(player, 2, "Battle report", "You invaded " + (string)peer["nick"] + result, "System", null, log);
+        }
+
         [Route("game.mailHandler.requestMailList")]
         private JsonObject RequestMailList(GameSession session, JsonObject body)
         {
@@ -73,10 +91,23 @@ namespace GameServer
             return Ok();
         }
 
-        /// <summary>The stand-in ships no CDKeys: every key is refused silently (the mail page shows cdkey_invalid).</summary>
+        /// <summary>A CDKey of the shipped table (Activity/CDKeyDatas: Key and its reward), once a player: {reward}; any other
+        /// key, or one already used, is refused silently (the mail page shows cdkey_invalid).</summary>
         [Route("game.mailHandler.cdkeyExchange")]
         private JsonObject CdkeyExchange(GameSession session, JsonObject body)
         {
+            string key = (string)body["cdkey"];
+            JsonArray used = SocialList(session.Player.Data, "cdkeys");
+            foreach (JsonNode row in ServerTables.Rows("Activity/CDKeyDatas.unity3d", "CDKeyDatas"))
+            {
+                if ((string)row["Key"] != key) continue;
+                foreach (JsonNode u in used)
+                {
+                    if ((string)u == key) return Fail(CodeSilent, "cdkey already used");
+                }
+                used.Add(key);
+                return SocialGiveReply(session.Player, SocialRewardOf((JsonObject)row));
+            }
             return Fail(CodeSilent, "invalid cdkey");
         }
 

@@ -434,6 +434,7 @@ namespace GameServer
                 reply["reward"] = SocialGiveItems(p, items);
                 WarAddVassal(p, target);
             }
+            SocialBattleMail(p, target, reply);
             return reply;
         }
 

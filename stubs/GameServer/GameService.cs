@@ -107,7 +107,9 @@ namespace GameServer
             {
                 try
                 {
-                    return (JsonObject)handler.Invoke(routes, new object[] { session, body });
+                    JsonObject reply = (JsonObject)handler.Invoke(routes, new object[] { session, body });
+                    if (session.Player != null && reply["code"]?.ToJsonString() == "200") GameRoutes.ActivityAct(session, route);
+                    return reply;
                 }
                 catch (TargetInvocationException e)
                 {

@@ -8,7 +8,8 @@ using Xunit;
 
 namespace SLGSanGuo.Tests
 {
-    // J20-J26: story tasks, guide targets, activities, recharge and VIP, mail, chat, profile and ranking.
+    // J20-J26: story tasks, guide targets, activities, recharge and VIP, mail, chat, profile and ranking: each page opened
+    // by the city's button for it, billing paid only by the test's own MarkOrderPaid.
     [Collection("Game"), CleanLog]
     public class SocialTests
     {
@@ -17,7 +18,7 @@ namespace SLGSanGuo.Tests
 
         static long N(JsonNode n)
         {
-            return (long)double.Parse(n.ToJsonString().Trim('"'), CultureInfo.InvariantCulture);
+            return n == null ? 0 : (long)double.Parse(n.ToJsonString().Trim('"'), CultureInfo.InvariantCulture);
         }
 
         long ServerDiamond
@@ -25,15 +26,54 @@ namespace SLGSanGuo.Tests
             get { return N(game.ServerPlayer.Player["diamond"]); }
         }
 
+        long ServerVip
+        {
+            get { return N(game.ServerPlayer.Player["vip"]); }
+        }
+
+        void FromCity()
+        {
+            game.BackToCity();
+            UISystem.CloseDialog();
+            UISystem.CloseRewardDialog();
+            game.Frames(2);
+        }
+
+        /// <summary>The order the last tap started, paid by the test (the billing stand-in answers unpaid otherwise).</summary>
+        void PayOrder(int payId)
+        {
+            game.Require(() => game.Server.Orders.Values.Any(o => o.Uid == Player.UID && o.PayId == payId && !o.Paid), 5, "the order of " + payId);
+            PayOrder order = game.Server.Orders.Values.First(o => o.Uid == Player.UID && o.PayId == payId && !o.Paid);
+            Assert.True(game.Server.MarkOrderPaid(order.OrderGo));
+        }
+
+        /// <summary>The recharge page, as the hero pay's button opens it once its reward gathered so far is taken.</summary>
+        RechargeUI OpenRechargePage()
+        {
+            FromCity();
+            game.Send(UISystem.Instance.cityUI, "ButtonHeroPayOnClick");
+            RechargeActivityUI heroPay = UISystem.Instance.rechargeActivityUI;
+            game.Require(() => heroPay.IsVisible && heroPay.totalRewardLabel.text.StartsWith("x"), 5, "the hero pay page");
+            if (heroPay.totalRewardLabel.text != "x0")
+            {
+                game.Send(heroPay, "GainButtonOnClick");
+                game.Require(() => heroPay.totalRewardLabel.text == "x0", 5, "the hero pay reward taken");
+            }
+            game.Send(heroPay, "GainButtonOnClick");
+            game.Require(() => UISystem.Instance.rechargeUI.IsVisible, 5, "the recharge page");
+            UISystem.CloseRewardDialog();
+            return UISystem.Instance.rechargeUI;
+        }
+
         [Fact]
         public void J20_AFinishedTaskIsHandedInForItsRewardAndTheNextTaskArrives()
         {
-            game.BackToCity();
+            FromCity();
             game.Send(UISystem.Instance.cityUI, "ButtonTaskOnClick");
             TaskUI taskUI = UISystem.Instance.taskUI;
             game.Require(() => taskUI.IsVisible && taskUI.TaskDict.ContainsKey(1001), 5, "task 1001 listed");
             int gold = game.ServerPlayer.Resource(1000);
-            taskUI.CurrentSelectedTask = taskUI.TaskDict[1001];
+            game.Send(taskUI.GetComponentsInChildren<TaskItem>().First(i => i.Task == taskUI.TaskDict[1001]), "ItemOnClick");
             Assert.Equal("Build the farm", taskUI.taskDescLabel.text);
             Assert.Equal(TaskActionButton.State.Submit, taskUI.actionButton.TaskState);
 
@@ -47,12 +87,12 @@ namespace SLGSanGuo.Tests
         [Fact]
         public void J20_AResourceTaskTakesTheResourcesHandedIn()
         {
-            game.BackToCity();
+            FromCity();
             game.Send(UISystem.Instance.cityUI, "ButtonTaskOnClick");
             TaskUI taskUI = UISystem.Instance.taskUI;
             game.Require(() => taskUI.TaskDict.ContainsKey(1003), 5, "task 1003 listed");
             int gold = game.ServerPlayer.Resource(1000), prop = GameSystem.Props[(PropId)1002].PropCount;
-            taskUI.CurrentSelectedTask = taskUI.TaskDict[1003];
+            game.Send(taskUI.GetComponentsInChildren<TaskItem>().First(i => i.Task == taskUI.TaskDict[1003]), "ItemOnClick");
             game.Send(taskUI, "ActionButtonOnClick");
             game.Require(() => !taskUI.TaskDict.ContainsKey(1003), 5, "task 1003 handed in");
             Assert.Equal(gold - 100, game.ServerPlayer.Resource(1000));
@@ -63,7 +103,7 @@ namespace SLGSanGuo.Tests
         [Fact]
         public void J21_GuideTargetsReachedGiveTheirGiftOnce()
         {
-            game.BackToCity();
+            FromCity();
             game.Send(Object.FindObjectOfType<CityContent>(), "ButtonGuideTargetOnClick");
             GuideTargetUI guide = UISystem.Instance.guideTargetUI;
             game.Require(() => guide.IsVisible, 5, "guide target page");
@@ -78,7 +118,7 @@ namespace SLGSanGuo.Tests
         [Fact]
         public void J22_TheCityLevelRewardIsReceivedFromTheActivityPage()
         {
-            game.BackToCity();
+            FromCity();
             game.Send(UISystem.Instance.cityUI, "ButtonActivityOnClick");
             ActivityUI activityUI = UISystem.Instance.activityUI;
             ActivitySummaryItem cityLevel = activityUI.GetComponentsInChildren<ActivitySummaryItem>().First(s => (int)s.ActivityId == 1005);
@@ -97,28 +137,106 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
+        public void J22_ADailyJobIsAdvancedByItsActAndItsRewardTakenTheBoxOnlyWhenAllAre()
+        {
+            FromCity();
+            JsonObject daily = game.ServerPlayer.Daily;
+            long said = N(daily["jobs"]?["2"]);   // job 2: speak twice in the world chat
+            Assert.True(said < 2);
+            game.Send(UISystem.Instance.cityUI, "ButtonWorldChatOnClick");
+            WorldChatUI chat = UISystem.Instance.worldChatUI;
+            game.Require(() => chat.IsVisible, 5, "the chat page");
+            game.Send(chat, "ButtonWorldOnClick");
+            for (long n = said; n < 2; n++)
+            {
+                chat.chatInput.value = "daily " + n;
+                game.Send(chat, "ButtonSendOnClick");
+                game.Require(() => N(daily["jobs"]["2"]) == n + 1, 5, "the job counted");
+            }
+
+            FromCity();
+            game.Send(UISystem.Instance.cityUI, "ButtonActivityOnClick");
+            ActivityUI activityUI = UISystem.Instance.activityUI;
+            game.Send(activityUI.GetComponentsInChildren<ActivitySummaryItem>().First(s => s.ActivityId == ActivityId.DailyTask), "ItemOnClick");
+            ActivityItem job = activityUI.GetComponentsInChildren<ActivityItem>().First(i => i.DailyTaskData != null && i.DailyTaskData.JobId == 2);
+            game.Require(() => job.progressLabel.text == "2/2", 5, "the job's progress");
+            Assert.Equal("Speak twice in the world chat", job.titleLabel.text);
+            long diamond = ServerDiamond;
+            game.Send(job, "OnClick");
+            game.Require(() => Activity.ActivityStatus[ActivityId.DailyTask][job.ItemId].state == ActivityState.Received, 5, "the job's reward");
+            Assert.Equal(diamond + 10, ServerDiamond);
+            Assert.Equal(diamond + 10, Player.YuanBao);
+
+            UISystem.CloseRewardDialog();
+            game.Send(activityUI, "ButtonDailyTaskBoxOnClick");
+            game.Require(() => StartScene.Screen().Contains("\"daily jobs not finished\""), 5, "the box refused");
+            Assert.Equal(0, N(daily["jobBoxRecv"]));
+            Assert.Equal(diamond + 10, ServerDiamond);
+        }
+
+        [Fact]
+        public void J22_TheGrowFundIsBoughtOnlyFromItsVipLevelThenPaysAtEachCityLevel()
+        {
+            FromCity();
+            Assert.True(ServerVip < 3);
+            Assert.True(UISystem.Instance.cityUI.growFundButton.activeSelf);
+            game.Send(UISystem.Instance.cityUI, "ButtonGrowFundOnClick");
+            ActivityUI activityUI = UISystem.Instance.activityUI;
+            game.Require(() => activityUI.IsVisible && activityUI.buyGrowFundButton.activeSelf, 5, "the grow fund");
+            ActivityItem[] levels = activityUI.GetComponentsInChildren<ActivityItem>().Where(i => i.GrowFundData != null).ToArray();
+            Assert.Equal(new[] { "Grow fund: city level 1", "Grow fund: city level 2", "Grow fund: city level 3" }, levels.Select(i => i.titleLabel.text));
+            game.Send(activityUI, "ButtonBuyGrowFundOnClick");
+            game.Require(() => StartScene.Screen().Contains("\"The grow fund needs VIP 3.\""), 5, "refused below VIP 3");
+            Assert.Null(game.ServerPlayer.Player["buyGrowFund"]);
+
+            // VIP 3 from a recharge of 98, paid
+            game.Send(OpenRechargePage().itemList[2], "ItemOnClick");
+            PayOrder(1003);
+            game.Require(() => Player.Vip == 3, 5, "VIP 3");
+            long diamond = ServerDiamond;
+
+            FromCity();
+            game.Send(UISystem.Instance.cityUI, "ButtonGrowFundOnClick");
+            game.Require(() => activityUI.IsVisible, 5, "the grow fund");
+            game.Send(activityUI, "ButtonBuyGrowFundOnClick");
+            game.Require(() => Player.BoughtGrowFund && Activity.ActivityStatus[(ActivityId)1006][0].state == ActivityState.Finish, 5, "bought");
+            Assert.Equal(diamond - 500, ServerDiamond);
+            Assert.Equal(diamond - 500, Player.YuanBao);
+            Assert.False(UISystem.Instance.cityUI.growFundButton.activeSelf);
+            Assert.False(activityUI.buyGrowFundButton.activeSelf);
+            Assert.Equal(ActivityState.Wait, Activity.ActivityStatus[(ActivityId)1006][2].state);
+
+            game.Send(levels[0], "OnClick");
+            game.Require(() => Activity.ActivityStatus[(ActivityId)1006][0].state == ActivityState.Received, 5, "level 1 received");
+            Assert.Equal(diamond - 400, ServerDiamond);
+            Assert.Equal(diamond - 400, Player.YuanBao);
+        }
+
+        [Fact]
         public void J23_ARechargeGivesNothingUntilPaidThenYuanBaoVipAndTheVipGift()
         {
-            game.BackToCity();
-            RechargeUI.JumpToRechargeUI(true);
-            RechargeUI rechargeUI = UISystem.Instance.rechargeUI;
-            game.Require(() => rechargeUI.IsVisible, 5, "recharge page");
-            long diamond = ServerDiamond;
+            RechargeUI rechargeUI = OpenRechargePage();
+            long diamond = ServerDiamond, vipExp = N(game.ServerPlayer.Player["vipExp"]);
+            int vip = Player.Vip;
             RechargeItem item = rechargeUI.itemList[1];   // 1002: 30 yuan, 300 YuanBao
             Assert.Equal(1002, item.RechargeId);
             game.Send(item, "ItemOnClick");
-            PayOrder order = game.Server.Orders.Values.Single(o => o.Uid == Player.UID && o.PayId == 1002 && !o.Paid);
+            game.Require(() => game.Server.Orders.Values.Any(o => o.Uid == Player.UID && o.PayId == 1002 && !o.Paid), 5, "the order");
             game.Frames(10);
             Assert.Equal(diamond, Player.YuanBao);
-            Assert.Equal(0, Player.Vip);
+            Assert.Equal(vip, Player.Vip);
 
-            Assert.True(game.Server.MarkOrderPaid(order.OrderGo));
-            game.Require(() => Player.Vip == 1, 5, "payDone: VIP 1");
+            PayOrder(1002);
+            game.Require(() => Player.VipExp == vipExp + 300, 5, "payDone: VIP experience");
             Assert.Equal(diamond + 300, Player.YuanBao);
+            Assert.True(Player.Vip >= 1);
+            Assert.Equal(ServerVip, Player.Vip);
 
-            rechargeUI.VipInfoOnClick();
+            UISystem.CloseDialog();
+            game.Send(rechargeUI, "VipInfoOnClick");
+            VipInfoItem vip1 = UISystem.Instance.vipUI.GetComponentsInChildren<VipInfoItem>().First(i => i.VipLevel == 1);
             int prop = GameSystem.Props[(PropId)1001].PropCount;
-            game.Send(UISystem.Instance.vipUI, "GainVipGift", 1);
+            game.Send(vip1, "ButtonRewardOnlick");
             game.Require(() => Player.VipGiftDict[1].Gained, 5, "VIP 1 gift gained");
             Assert.Equal(prop + 1, GameSystem.Props[(PropId)1001].PropCount);
             Assert.Equal(diamond + 310, ServerDiamond);
@@ -127,7 +245,7 @@ namespace SLGSanGuo.Tests
         [Fact]
         public void J22_AnExchangeTakesItsSourcesAndGivesItsReward()
         {
-            game.BackToCity();
+            FromCity();
             game.Send(UISystem.Instance.cityUI, "ButtonExchangeOnClick");
             ExchangeUI exchangeUI = UISystem.Instance.exchangeUI;
             game.Require(() => exchangeUI.IsVisible && exchangeUI.GetComponentsInChildren<ActivityExchangeItem>().Length == 2, 5, "the exchange offers");
@@ -146,21 +264,19 @@ namespace SLGSanGuo.Tests
         [Fact]
         public void J23_TheRechargeActivitiesCountOnlyPaidOrders()
         {
-            game.BackToCity();
-            RechargeUI.JumpToRechargeUI(true);
-            game.Require(() => UISystem.Instance.rechargeUI.IsVisible, 5, "recharge page");
-            game.Send(UISystem.Instance.rechargeUI.itemList[0], "ItemOnClick");   // 1001: 6 yuan, not paid yet
+            RechargeUI rechargeUI = OpenRechargePage();
+            game.Send(rechargeUI.itemList[0], "ItemOnClick");   // 1001: 6 yuan, not paid yet
             game.Require(() => game.Server.Orders.Values.Any(o => o.Uid == Player.UID && o.PayId == 1001 && !o.Paid), 5, "the order");
-            PayOrder order = game.Server.Orders.Values.First(o => o.Uid == Player.UID && o.PayId == 1001 && !o.Paid);
             RechargeActivity2UI page = UISystem.Instance.rechargeActivity2UI;
-            game.BackToCity();
+            FromCity();
             game.Send(UISystem.Instance.cityUI, "ButtonDailyRechargeOnClick");
             game.Require(() => page.IsVisible && page.dailyRechargeItemTable.GetComponentsInChildren<ActivityItem>().Length == 2, 5, "the daily recharge tiers");
             ActivityItem six = page.dailyRechargeItemTable.GetComponentsInChildren<ActivityItem>()[0];
+            game.Require(() => six.progressLabel.text.Contains("/"), 5, "today's total");
             int paidToday = int.Parse(six.progressLabel.text.Split('/')[0]);
             Assert.Equal("Recharge 6 today", six.titleLabel.text);
 
-            Assert.True(game.Server.MarkOrderPaid(order.OrderGo));
+            PayOrder(1001);
             game.Send(page, "CloseOnClick");
             game.Send(UISystem.Instance.cityUI, "ButtonDailyRechargeOnClick");
             game.Require(() => six.progressLabel.text == (paidToday + 6) + "/6", 5, "today's total after the payment");
@@ -168,36 +284,124 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J24_AMailIsReadForItsAttachmentAndAWrongCdkeyIsRefused()
+        public void J23_TheMonthCardPaysItsYuanBaoOnceADayOnlyOncePaid()
         {
-            game.BackToCity();
-            var reward = new JsonObject { ["type"] = new JsonArray(4), ["id"] = new JsonArray(4001), ["num"] = new JsonArray(30) };
-            JsonObject sent = GameRoutes.SendMail(game.ServerPlayer, 1, "Welcome", "A gift", "System", reward);
-            MailUI mailUI = UISystem.Instance.mailUI;
-            game.Require(() => mailUI.DataDirty, 5, "newMail push");
-            game.Send(UISystem.Instance.cityUI, "ButtonMailOnClick");
-            game.Require(() => mailUI.MailDataList.Exists(m => m.Id == N(sent["mid"])), 5, "mail listed");
-            long diamond = ServerDiamond;
-            MailItem item = mailUI.GetComponentsInChildren<MailItem>().First(i => i.MailData != null && i.MailData.Id == N(sent["mid"]));
-            game.Send(item, "OnClick");
-            game.Require(() => item.MailData.read, 5, "mail read");
-            Assert.Equal(diamond + 30, ServerDiamond);
-            Assert.Equal(diamond + 30, Player.YuanBao);
-            Assert.Equal("A gift", mailUI.detailContentLabel.text);
+            FromCity();
+            game.Send(UISystem.Instance.cityUI, "ButtonMonthCardOnClick");
+            GiftBagUI page = UISystem.Instance.giftBagUI;
+            game.Require(() => page.IsVisible && page.monthCardPage.activeSelf, 5, "the month card page");
+            Assert.Equal(string.Format(LocalizationTool.GetText("month_card_days"), 0), page.monthCardDaysLabel.text);
+            game.Send(page, "BuyMonthCardOnClick");
+            game.Frames(10);
+            Assert.Equal(0, Player.MonthCardDays);
 
-            mailUI.cdkeyInput.value = "NO-SUCH-KEY";
+            PayOrder(1);
+            game.Require(() => Player.MonthCardDays == 30, 5, "the month card's days");
+            Assert.Equal(string.Format(LocalizationTool.GetText("month_card_days"), 30), page.monthCardDaysLabel.text);
+            Assert.True(UISystem.Instance.cityUI.monthCardRedDot.activeSelf);
+            UISystem.CloseDialog();
+            long diamond = ServerDiamond;
+            game.Send(page, "BuyMonthCardOnClick");
+            game.Require(() => Player.MonthCardRecv, 5, "today's YuanBao");
+            Assert.Equal(diamond + 100, ServerDiamond);
+            Assert.Equal(diamond + 100, Player.YuanBao);
+            Assert.Contains("\"Month card: 100 YuanBao\"", StartScene.Screen());
+        }
+
+        [Fact]
+        public void J23_TheGiftBagIsReceivedOnceItsOrderIsPaid()
+        {
+            FromCity();
+            Assert.True(UISystem.Instance.cityUI.giftBagButton.activeSelf);
+            game.Send(UISystem.Instance.cityUI, "ButtonGiftBagOnClick");
+            GiftBagUI page = UISystem.Instance.giftBagUI;
+            game.Require(() => page.IsVisible && page.giftBagPage.activeSelf, 5, "the gift bag page");
+            Assert.Equal("New player gift bag", page.titleLabel.text);
+            game.Send(page, "BuyOnClick");
+            PayOrder(2001);
+            game.Require(() => Player.PayGiftIds.ContainsKey(2001), 5, "the gift bag paid");
+            UISystem.CloseDialog();
+            long diamond = ServerDiamond;
+            int gold = game.ServerPlayer.Resource(1000);
+
+            game.Send(page, "BuyOnClick");
+            game.Require(() => Player.PayGiftIds[2001], 5, "the gift bag received");
+            Assert.Equal(diamond + 60, ServerDiamond);
+            Assert.Equal(gold + 1000, game.ServerPlayer.Resource(1000));
+            Assert.Equal(gold + 1000, GameSystem.Resources[ResourceId.Gold].ResourceCount);
+            Assert.Equal(2002, Player.CanBuyGiftBagRechargeId);
+        }
+
+        [Fact]
+        public void J24_ABattleReportMailIsReadAndReplayedAfterAnInvasion()
+        {
+            FromCity();
+            game.Send(UISystem.Instance.mainUI, "ButtonArmyOnClick");
+            game.Send(UISystem.Instance.armyGroupUI, "ButtonInvadeOnClick");
+            PreBattleUI pre = UISystem.Instance.preBattleUI;
+            game.Require(() => game.ServerPlayer.Data["invadeTarget"] != null && pre.PeerName == (string)game.ServerPlayer.Data["invadeTarget"]["player"]["nick"], 10, "the city to invade");
+            string peer = pre.PeerName;
+            game.Send(pre, "ButtonAttackOnClick");
+            BattleUI battle = UISystem.Instance.battleUI;
+            game.Send(battle, "ButtonStartFightOnClick");
+            game.Require(() => battle.resultPanel.activeSelf, 60, "the battle's result");
+            int result = BattleManager.battleResult;
+            game.Send(battle, "ButtonCloseOnClick");
+            UISystem.CloseRewardDialog();
+            game.Require(() => UISystem.Instance.cityUI.mailRedDot.activeSelf, 5, "the mail button's dot");
+
+            game.Send(UISystem.Instance.cityUI, "ButtonMailOnClick");
+            MailUI mailUI = UISystem.Instance.mailUI;
+            JsonNode sent = ((JsonArray)game.ServerPlayer.Data["mails"]).Last();
+            game.Require(() => mailUI.MailDataList.Exists(m => m.Id == N(sent["mid"])), 5, "the battle report listed");
+            MailItem item = mailUI.GetComponentsInChildren<MailItem>().First(i => i.MailData.Id == N(sent["mid"]));
+            Assert.Equal("Battle report", item.titleLabel.text);
+            game.Send(item, "OnClick");
+            game.Require(() => item.MailData.read && (bool)sent["read"], 5, "mail read");
+            Assert.Equal("You invaded " + peer + (result == 1 ? ": victory." : ": defeat."), mailUI.detailContentLabel.text);
+
+            int gold = GameSystem.Resources[ResourceId.Gold].ResourceCount;
+            double ap = N(game.ServerPlayer.Player["apValue"]);
+            game.Send(mailUI, "ButtonPvpReplayOnClick");
+            game.Require(() => battle.IsVisible && battle.resultPanel.activeSelf, 60, "the replay's result");
+            Assert.Equal(result, BattleManager.battleResult);
+            Assert.Equal(peer, battle.enemyNameLabel.text);
+            Assert.Equal(gold, GameSystem.Resources[ResourceId.Gold].ResourceCount);
+            Assert.Equal(ap, N(game.ServerPlayer.Player["apValue"]));
+            game.Send(battle, "ButtonCloseOnClick");
+        }
+
+        [Fact]
+        public void J24_ACdkeyIsExchangedOnceAndRefusedTheSecondTime()
+        {
+            FromCity();
+            game.Send(UISystem.Instance.cityUI, "ButtonMailOnClick");
+            MailUI mailUI = UISystem.Instance.mailUI;
+            game.Require(() => mailUI.IsVisible, 5, "the mail page");
+            long diamond = ServerDiamond;
+            int gold = game.ServerPlayer.Resource(1000);
+            mailUI.cdkeyInput.value = "SANGUO-WELCOME";
             game.Send(mailUI, "ButtonCDKeyExchangeOnClick");
-            game.Require(() => StartScene.Screen().Contains("\"Invalid CDKey\""), 5, "cdkey refused");
-            Assert.Equal(diamond + 30, ServerDiamond);
+            game.Require(() => ServerDiamond == diamond + 50, 5, "the key's reward");
+            game.Require(() => Player.YuanBao == diamond + 50, 5, "the key's reward shown");
+            Assert.Equal(gold + 500, game.ServerPlayer.Resource(1000));
+            Assert.Equal("", mailUI.cdkeyInput.value);
+            UISystem.CloseRewardDialog();
+
+            mailUI.cdkeyInput.value = "SANGUO-WELCOME";
+            game.Send(mailUI, "ButtonCDKeyExchangeOnClick");
+            game.Require(() => StartScene.Screen().Contains("\"Invalid CDKey\""), 5, "the key refused");
+            Assert.Equal(diamond + 50, ServerDiamond);
+            Assert.Equal(gold + 500, game.ServerPlayer.Resource(1000));
             StartScene.Click("UISystem/commonDlg");
         }
 
         [Fact]
         public void J25_WorldChatIsSentAndAPrivateChatDoesNotReachWhoBlacklistedTheSender()
         {
-            game.BackToCity();
+            FromCity();
+            game.Send(UISystem.Instance.cityUI, "ButtonWorldChatOnClick");
             WorldChatUI chat = UISystem.Instance.worldChatUI;
-            chat.SetToPageShowState();
             game.Require(() => chat.IsVisible, 5, "chat page");
             game.Send(chat, "ButtonWorldOnClick");
             chat.chatInput.value = "hello all";
@@ -205,11 +409,20 @@ namespace SLGSanGuo.Tests
             game.Require(() => StartScene.Screen().Contains("wordsLabel: \"hello all\""), 5, "world chat shown");
             Assert.Equal("", chat.chatInput.value);
 
-            // a second player who blacklisted us: our private words stay ours
+            // a second player, who blacklisted us: found in the ranking, spoken to from his profile; our words stay ours
             Account other = game.Server.Players.Register("social-peer", "x");
             PlayerState peer = game.Server.Players.EnsurePlayer(other);
             peer.Data["chatBlacklist"] = new JsonArray(Player.UID);
-            chat.PrepareChatToPlayer(peer.Uid, 0, "social-peer", 10001, 0, 1, 0, "", 1);
+            FromCity();
+            game.Send(UISystem.Instance.cityUI, "ButtonPlayerInfoOnClick");
+            game.Send(UISystem.Instance.playerInfoUI, "ButtonRankingOnClick");
+            RankingUI ranking = UISystem.Instance.rankingUI;
+            game.Require(() => ranking.GetComponentsInChildren<RechargeActivityRankItem>().Any(i => i.nameLabel.text == "social-peer"), 5, "the peer ranked");
+            ranking.GetComponentsInChildren<RechargeActivityRankItem>().First(i => i.nameLabel.text == "social-peer").gameObject.SendMessage("OnClick");
+            PlayerInfoUI info = UISystem.Instance.playerInfoUI;
+            game.Require(() => info.IsVisible && info.otherObject.activeSelf && info.otherNameLabel.text == "social-peer", 5, "the peer's profile");
+            game.Send(info, "ButtonChatOnClick");
+            game.Require(() => chat.IsVisible && chat.privateTabSelected.activeSelf, 5, "the private chat");
             chat.chatInput.value = "psst";
             game.Send(chat, "ButtonSendOnClick");
             game.Require(() => StartScene.Screen().Contains("\"psst\""), 5, "private chat shown");
@@ -219,24 +432,28 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J26_HeadIconOfAnOwnedHeroIsTakenAnotherRefusedAndTheRankingListsThePlayer()
+        public void J26_MyProfileTakesTheHeadIconOfAnOwnedHeroAndRanksThePlayer()
         {
-            game.BackToCity();
+            FromCity();
+            game.Send(UISystem.Instance.cityUI, "ButtonPlayerInfoOnClick");
             PlayerInfoUI info = UISystem.Instance.playerInfoUI;
-            info.EnterMeWithPlayerInfoTypeAndPlayerId(PlayerInfoType.mine, Player.UID, PKType.FromRank);
-            game.Require(() => info.IsVisible, 5, "player info page");
+            game.Require(() => info.IsVisible && info.mineObject.activeSelf, 5, "my profile");
+            long levels = ((JsonArray)game.ServerPlayer.Data["building"]).Sum(b => N(b["Level"]));
+            Assert.Equal(levels.ToString(), info.playerInfoContent.buildingInfoLabel.text);
+            Assert.Equal(Player.TotalFightingPower.ToString(), info.playerInfoContent.fightInfoLabel.text);
+
             game.Send(info, "ButtonChangeIconOnClick");
-            info.ChangeMyIcon(2 * 10000 + 4000);
+            HeadIconItem[] icons = info.headIconGrid.GetComponentsInChildren<HeadIconItem>();
+            Assert.Contains(icons, i => i.HeadIconId == 2 * 10000 + 4000);
+            HeroId notGained = GameSystem.Heros.First(h => !h.Value.Gained).Key;
+            Assert.DoesNotContain(icons, i => i.HeadIconId == 2 * 10000 + (int)notGained);
+            game.Send(icons.First(i => i.HeadIconId == 24000), "ButtonOnClick");
             game.Require(() => Player.HeadIconId == 24000, 5, "head icon changed");
             Assert.Equal(24000, N(game.ServerPlayer.Player["headIcon"]));
-            info.ChangeMyIcon(2 * 10000 + 2001);   // a hero the player has not gained
-            game.Frames(10);
-            Assert.Equal(24000, Player.HeadIconId);
-            Assert.Equal(24000, N(game.ServerPlayer.Player["headIcon"]));
+            Assert.False(info.headIconChoosingObject.activeSelf);
 
             game.Send(info, "ButtonRankingOnClick");
             game.Send(UISystem.Instance.rankingUI, "ButtonBuildingRankOnClick");
-            long levels = ((JsonArray)game.ServerPlayer.Data["building"]).Sum(b => N(b["Level"]));
             game.Require(() => StartScene.Screen().Contains("selfRankItem/payLabel: \"" + levels + "\""), 5, "building ranking");
             Assert.Contains("RankingUI/titleLabel: \"Building ranking\"", StartScene.Screen());
         }

@@ -70,8 +70,8 @@ public static class Constant
     #region 充值ID
     public static int MONTH_CARD_RECHARGE_ID = 1;
     public static int MONTH_CARD_RECHARGE_ID2 = 2;
-    public static int NEW_PLAYER_GIFT_BAG_RECHARGE_ID_1 = 101;
-    public static int NEW_PLAYER_GIFT_BAG_RECHARGE_ID_3 = 103;
+    public static int NEW_PLAYER_GIFT_BAG_RECHARGE_ID_1 = 2001;
+    public static int NEW_PLAYER_GIFT_BAG_RECHARGE_ID_3 = 2003;
     #endregion
 
     #region 随机文本数量

@@ -19,6 +19,7 @@ public class ActivityUI : BaseUI
     public UIScrollView activityScrollView;
     public GameObject eatBaoZiButton;
     public GameObject dailyTaskBoxButton;
+    public GameObject buyGrowFundButton;
 
     private GameObject summaryItemPrefab;
     private GameObject activityItemPrefab;
@@ -71,6 +72,18 @@ public class ActivityUI : BaseUI
             RefreshChiBaoZi();
             SwitchActivity(currentActivityId);
         }
+    }
+
+    /// <summary>
+    /// 打开成长基金 (主城成长基金按钮)
+    /// </summary>
+    public void EnterGrowFund()
+    {
+        currentActivityId = (ActivityId)GrowFundActivityId;
+        if (IsVisible)
+            SwitchActivity(currentActivityId);
+        else
+            SetPageVisible(true);
     }
 
     private int RewardCount(ActivityId id)
@@ -153,6 +166,7 @@ public class ActivityUI : BaseUI
         }
         activityGrid.repositionNow = true;
         dailyTaskBoxButton.SetActive(id == ActivityId.DailyTask && !Activity.DailyTaskBoxRecv);
+        buyGrowFundButton.SetActive(id == (ActivityId)GrowFundActivityId && !Player.BoughtGrowFund);
         RefreshSummaryDots();
     }
 
@@ -216,6 +230,11 @@ public class ActivityUI : BaseUI
         {
             activityItemList[index].RefreshProgress(num);
         }
+        else
+        {
+            // 页面未显示时, 下次打开每日任务再取进度
+            Activity.SetDataDirty((int)ActivityId.DailyTask, true);
+        }
         if (summaryItemList.Count > 0)
         {
             RefreshSummaryDots();
@@ -262,7 +281,11 @@ public class ActivityUI : BaseUI
             case ActivityId.DailyTask: NetworkManager.JobReward(item.DailyTaskData.JobId, callback); break;
             case ActivityId.HeroLevelUp: NetworkManager.ActivityReward(item.HeroLevelRewardData.ID, callback); break;
             case (ActivityId)CityLevelUpRewardActivityId: NetworkManager.ActivityReward(item.CityLevelUpRewardData.Level, callback); break;
-            case (ActivityId)GrowFundActivityId: NetworkManager.ActivityReward(item.GrowFundData.Level, callback); break;
+            case (ActivityId)GrowFundActivityId:
+                // 成长基金按等级依次领取: 服务器给最低的一档
+                int first = Activity.ActivityStatus[item.ActId].FindIndex(s => s.state == ActivityState.Finish);
+                NetworkManager.ActivityReward(GrowFundActivityId, data => GainRewardFinish(item.ActId, first, data));
+                break;
         }
     }
 
@@ -300,6 +323,24 @@ public class ActivityUI : BaseUI
                 dailyTaskBoxButton.SetActive(false);
                 UISystem.ShowRewardDialog(LocalizationTool.GetText("receive"), LocalizationTool.GetText("confirm"),
                     ItemHelper.ReceiveItems(data["reward"] as JsonObject, false, true));
+            }
+        });
+    }
+
+    /// <summary>
+    /// 购买成长基金 (元宝, VIP 限制由服务器判定), 之后主城每升一级可领一档
+    /// </summary>
+    public void ButtonBuyGrowFundOnClick()
+    {
+        SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_button_press);
+        NetworkManager.BuyGrowFund((data) =>
+        {
+            if (NetworkManager.CODE_OK == Convert.ToInt32(data["code"]))
+            {
+                Player.YuanBao = Convert.ToInt32(data["diamond"]);
+                Player.BoughtGrowFund = true;
+                Activity.SetDataDirty(GrowFundActivityId, true);
+                SwitchActivity(currentActivityId);
             }
         });
     }

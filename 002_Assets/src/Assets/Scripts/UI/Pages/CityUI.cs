@@ -27,6 +27,8 @@ public class CityUI : BaseUI
     public GameObject giftBagButton;
     public GameObject giftBagRedDot;
     public GameObject monthCardRedDot;
+    public GameObject mailRedDot;
+    public GameObject chatRedDot;
     public GameObject familyRedDot;
     public GameObject taskRedDot;
     public GameObject exchangeButton;
@@ -112,7 +114,13 @@ public class CityUI : BaseUI
         Player.Instance.Event_ExchangeActivityEndTimeChanged += () => exchangeButton.SetActive(Player.IsExchangeActivityOpen);
         Player.Instance.Event_StrollCountChanged += UpdateStrollCount;
         UISystem.Instance.preBattleUI.Event_RobberCountChanged += () => { RobberCount = robberCount; };
+        UISystem.Instance.mailUI.Event_HasUnreadMail += unread => mailRedDot.SetActive(unread);
+        UISystem.Instance.worldChatUI.Event_HasUnreadPrivateChat += unread => chatRedDot.SetActive(unread);
+        Player.Instance.Event_MonthCardDaysChanged += UpdateMonthCardDot;
+        Player.Instance.Event_SuperMonthCardDaysChanged += UpdateMonthCardDot;
 
+        mailRedDot.SetActive(false);
+        chatRedDot.SetActive(false);
         RobberCount = robberCount;
         UpdateStrollCount();
         UpdateMonthCardDot();
@@ -310,9 +318,47 @@ public class CityUI : BaseUI
         OpenPage(UISystem.Instance.exchangeUI);
     }
 
+    /// <summary>
+    /// 礼包: 先领已买的, 否则买下一个
+    /// </summary>
     public void ButtonGiftBagOnClick()
     {
+        int rechargeId = Player.CanGainGiftBagRechargeId;
+        UISystem.Instance.giftBagUI.RechargeId = rechargeId > 0 ? rechargeId : Player.CanBuyGiftBagRechargeId;
         OpenPage(UISystem.Instance.giftBagUI);
+    }
+
+    /// <summary>
+    /// 月卡/至尊月卡: 购买或领取今日奖励
+    /// </summary>
+    public void ButtonMonthCardOnClick()
+    {
+        UISystem.Instance.giftBagUI.RechargeId = Constant.MONTH_CARD_RECHARGE_ID;
+        OpenPage(UISystem.Instance.giftBagUI);
+    }
+
+    /// <summary>
+    /// 成长基金: 活动页的成长基金
+    /// </summary>
+    public void ButtonGrowFundOnClick()
+    {
+        SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_button_press);
+        UISystem.Instance.activityUI.EnterGrowFund();
+    }
+
+    public void ButtonWorldChatOnClick()
+    {
+        SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_button_press);
+        UISystem.Instance.worldChatUI.SetToPageShowState();
+    }
+
+    /// <summary>
+    /// 自己的信息: 换头像、改名、设置、排行榜
+    /// </summary>
+    public void ButtonPlayerInfoOnClick()
+    {
+        SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_button_press);
+        UISystem.Instance.playerInfoUI.EnterMeWithPlayerInfoTypeAndPlayerId(PlayerInfoType.mine, Player.UID, PKType.FromRank);
     }
 
     public void ButtonMailOnClick()

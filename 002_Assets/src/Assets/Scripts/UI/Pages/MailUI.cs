@@ -66,6 +66,8 @@ public class MailUI : BaseUI
 
     public void Init()
     {
+        mailItemPrefab.gameObject.SetActive(false);
+        attachmentItemPrefab.gameObject.SetActive(false);
         UISystem.Instance.battleUI.Event_QuitQueue += page => showPkLog = false;
     }
 
