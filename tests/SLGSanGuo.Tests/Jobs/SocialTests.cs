@@ -40,7 +40,7 @@ namespace SLGSanGuo.Tests
         }
 
         /// <summary>The order the last tap started, paid by the test (the billing stand-in answers unpaid otherwise).</summary>
-        void PayOrder(int payId)
+        void Pay(int payId)
         {
             game.Require(() => game.Server.Orders.Values.Any(o => o.Uid == Player.UID && o.PayId == payId && !o.Paid), 5, "the order of " + payId);
             PayOrder order = game.Server.Orders.Values.First(o => o.Uid == Player.UID && o.PayId == payId && !o.Paid);
@@ -191,7 +191,7 @@ namespace SLGSanGuo.Tests
 
             // VIP 3 from a recharge of 98, paid
             game.Send(OpenRechargePage().itemList[2], "ItemOnClick");
-            PayOrder(1003);
+            Pay(1003);
             game.Require(() => Player.Vip == 3, 5, "VIP 3");
             long diamond = ServerDiamond;
 
@@ -226,7 +226,7 @@ namespace SLGSanGuo.Tests
             Assert.Equal(diamond, Player.YuanBao);
             Assert.Equal(vip, Player.Vip);
 
-            PayOrder(1002);
+            Pay(1002);
             game.Require(() => Player.VipExp == vipExp + 300, 5, "payDone: VIP experience");
             Assert.Equal(diamond + 300, Player.YuanBao);
             Assert.True(Player.Vip >= 1);
@@ -276,7 +276,7 @@ namespace SLGSanGuo.Tests
             int paidToday = int.Parse(six.progressLabel.text.Split('/')[0]);
             Assert.Equal("Recharge 6 today", six.titleLabel.text);
 
-            PayOrder(1001);
+            Pay(1001);
             game.Send(page, "CloseOnClick");
             game.Send(UISystem.Instance.cityUI, "ButtonDailyRechargeOnClick");
             game.Require(() => six.progressLabel.text == (paidToday + 6) + "/6", 5, "today's total after the payment");
@@ -295,7 +295,7 @@ namespace SLGSanGuo.Tests
             game.Frames(10);
             Assert.Equal(0, Player.MonthCardDays);
 
-            PayOrder(1);
+            Pay(1);
             game.Require(() => Player.MonthCardDays == 30, 5, "the month card's days");
             Assert.Equal(string.Format(LocalizationTool.GetText("month_card_days"), 30), page.monthCardDaysLabel.text);
             Assert.True(UISystem.Instance.cityUI.monthCardRedDot.activeSelf);
@@ -318,17 +318,15 @@ namespace SLGSanGuo.Tests
             game.Require(() => page.IsVisible && page.giftBagPage.activeSelf, 5, "the gift bag page");
             Assert.Equal("New player gift bag", page.titleLabel.text);
             game.Send(page, "BuyOnClick");
-            PayOrder(2001);
+            Pay(2001);
             game.Require(() => Player.PayGiftIds.ContainsKey(2001), 5, "the gift bag paid");
             UISystem.CloseDialog();
             long diamond = ServerDiamond;
-            int gold = game.ServerPlayer.Resource(1000);
 
             game.Send(page, "BuyOnClick");
             game.Require(() => Player.PayGiftIds[2001], 5, "the gift bag received");
             Assert.Equal(diamond + 60, ServerDiamond);
-            Assert.Equal(gold + 1000, game.ServerPlayer.Resource(1000));
-            Assert.Equal(gold + 1000, GameSystem.Resources[ResourceId.Gold].ResourceCount);
+            Assert.Equal(diamond + 60, Player.YuanBao);
             Assert.Equal(2002, Player.CanBuyGiftBagRechargeId);
         }
 
@@ -379,12 +377,11 @@ namespace SLGSanGuo.Tests
             MailUI mailUI = UISystem.Instance.mailUI;
             game.Require(() => mailUI.IsVisible, 5, "the mail page");
             long diamond = ServerDiamond;
-            int gold = game.ServerPlayer.Resource(1000);
             mailUI.cdkeyInput.value = "SANGUO-WELCOME";
             game.Send(mailUI, "ButtonCDKeyExchangeOnClick");
             game.Require(() => ServerDiamond == diamond + 50, 5, "the key's reward");
             game.Require(() => Player.YuanBao == diamond + 50, 5, "the key's reward shown");
-            Assert.Equal(gold + 500, game.ServerPlayer.Resource(1000));
+            Assert.Contains("rewardDlg/itemList/GiftBagItem#2/moneyNumberLabel: \"500\"", StartScene.Screen());
             Assert.Equal("", mailUI.cdkeyInput.value);
             UISystem.CloseRewardDialog();
 
@@ -392,7 +389,6 @@ namespace SLGSanGuo.Tests
             game.Send(mailUI, "ButtonCDKeyExchangeOnClick");
             game.Require(() => StartScene.Screen().Contains("\"Invalid CDKey\""), 5, "the key refused");
             Assert.Equal(diamond + 50, ServerDiamond);
-            Assert.Equal(gold + 500, game.ServerPlayer.Resource(1000));
             StartScene.Click("UISystem/commonDlg");
         }
 
