@@ -1,7 +1,8 @@
 // Stand-in for the game's game server: the faction battle routes, game.factionHandler.* and game.wfactionHandler.*
 // (the world battle is a room of the same shape), and the faction shop (game.shopHandler.faction*) (J33).
 // One battle, server-wide: sites from FactionMapCellData_{id} (Side = the faction holding it), terrain from
-// FactionMapData_{id}/FactionTerrainDatas; teams move along a route and fight the enemy teams at the site they reach.
+// FactionMapData_{id}/FactionTerrainDatas; teams move along a route, and when a cycle's fight phase begins they fight the
+// enemy teams at the site they reached. The idle families' owners sign up for the second faction.
 // The phases follow the battle's row of FactionBattleDatas (hours): JoinHours, then Cycles × (OperateHours, FightHours,
 // RestHours), then RewardHours; then the next battle begins. They run on the faction clock (real time plus an offset a
 // test moves with StandInServer.AdvanceFactionClock); a phase change is pushed to the players (factionPhaseChange).
@@ -17,7 +18,7 @@ namespace GameServer
         public class FbTeam
         {
             public string Tid;
-            public int Faction, Leader, SiteID, SiteIDFrom, Kills, Inspire;
+            public int Faction, Leader, SiteID, SiteIDFrom, Kills, Inspire, Arrived;
             public bool FreeJoin;
             public long TIndex;
             public readonly List<int> Members = new List<int>(), Dead = new List<int>(), Applies = new List<int>();
@@ -27,7 +28,7 @@ namespace GameServer
         /// <summary>The faction battle's server state. Phase: Join 0, Operate 1, Fight 2, Rest 3, Reward 4.</summary>
         public class FbState
         {
-            public int BattleId, Phase, Cycle = 1;
+            public int BattleId, Phase, Cycle = 1, Fought;
             public long Start, PhaseEnd;   // Start on the faction clock; PhaseEnd in real (client) time
             public readonly int[] Buff = new int[3];
             public readonly Dictionary<int, int> Faction = new Dictionary<int, int>(), Power = new Dictionary<int, int>();
@@ -71,6 +72,7 @@ namespace GameServer
                 fb = new FbState { BattleId = FamI(row["ID"]), Start = fb == null ? now : fb.Start + (now - fb.Start) / total * total };
                 foreach (JsonNode cell in ServerTables.Rows("Faction/FactionMapCellData_" + fb.BattleId + ".unity3d", "FactionMapCellData_" + fb.BattleId))
                     fb.SiteFaction[FamI(cell["ID"])] = FamI(cell["Side"]);
+                FbIdleJoin(fb);
             }
             long t = now - fb.Start, end;
             long c = Math.Max(0, t - join) / Math.Max(1, day), inDay = Math.Max(0, t - join) - c * day;
@@ -83,6 +85,12 @@ namespace GameServer
                 end = join + c * day + (fb.Phase == 1 ? operate : fb.Phase == 2 ? operate + fight : day);
             }
             fb.PhaseEnd = fb.Start + end - fbClock;
+            int fights = fb.Phase == 0 ? 0 : fb.Phase == 4 ? cycles : fb.Phase == 1 ? fb.Cycle - 1 : fb.Cycle;
+            while (fb.Fought < fights)
+            {
+                fb.Fought++;
+                FbFights(fb);
+            }
             if (before >= 0 && fb.Phase != before) PushAll(new JsonObject { ["event"] = "factionPhaseChange", ["code"] = 200, ["phase"] = fb.Phase });
             return fb;
         }
@@ -187,7 +195,7 @@ namespace GameServer
                 faction = s.Faction.Count(x => x.Value == 1) <= s.Faction.Count(x => x.Value == 2) ? 1 : 2;
             if (faction != 1 && faction != 2) return Fail(500, "bad faction");
             s.Faction[uid] = faction;
-            s.Power[uid] = Int(body, "power");
+            s.Power[uid] = (int)Math.Min(int.MaxValue, WarPower(WarMySide(session.Player, new JsonObject()), 0));
             JsonObject reply = Ok();
             reply["factions"] = FbFactions();
             reply["uinfo"] = new JsonObject { ["faction"] = faction, ["register"] = 1 };
@@ -271,7 +279,7 @@ namespace GameServer
             if (!s.SiteFaction.TryGetValue(siteId, out holder) || holder != faction) return Fail(4207, "not our site");
             if (CityRules.Diamond(p) < 100) return Fail(4051, "diamond not enough");   // Constant.factionTroopCreatePrice
             p.Player["diamond"] = CityRules.Diamond(p) - 100;
-            var t = new FbTeam { Tid = p.Uid.ToString(), Faction = faction, Leader = p.Uid, SiteID = siteId, FreeJoin = Int(body, "freeJoin") == 1, TIndex = nextTroopIndex++ };
+            var t = new FbTeam { Tid = p.Uid.ToString(), Faction = faction, Leader = p.Uid, SiteID = siteId, FreeJoin = Int(body, "freeJoin") == 1, TIndex = nextTroopIndex, Arrived = nextTroopIndex++ };
             t.Members.Add(p.Uid);
             s.Teams.Add(t);
             JsonObject reply = Ok();
@@ -369,8 +377,7 @@ namespace GameServer
             return reply;
         }
 
-        /// <summary>Moves the leader's team along the route; at an enemy-held site it fights each enemy team there
-        /// (greater power, with buff and inspire, wins; the loser's members die) and takes the site when none is left.</summary>
+        /// <summary>Moves the leader's team along the route to a site; it fights there when the fight phase comes (FbFights).</summary>
         [Route("game.factionHandler.teamMove")]
         [Route("game.wfactionHandler.teamMove")]
         private JsonObject FactionTeamMove(GameSession session, JsonObject body)
@@ -388,37 +395,71 @@ namespace GameServer
             }
             t.SiteIDFrom = t.SiteID;
             t.SiteID = to;
-            foreach (FbTeam enemy in s.Teams.Where(x => x.SiteID == to && x.Faction != t.Faction && x.Members.Count > 0).ToList())
-            {
-                if (t.Members.Count == 0) break;
-                bool win = FbTeamPower(t) >= FbTeamPower(enemy);
-                FbTeam loser = win ? enemy : t, winner = win ? t : enemy;
-                winner.Kills += loser.Members.Count;
-                JsonObject ls = server.Players.FindPlayer(t.Leader).Player, ds = server.Players.FindPlayer(enemy.Leader).Player;
-                var log = new JsonObject
-                {
-                    ["logID"] = s.PkLogs.Count + 1, ["siteID"] = to, ["tid1"] = t.Tid, ["tid2"] = enemy.Tid, ["serverid1"] = 1, ["serverid2"] = 1,
-                    ["nick1"] = ls["nick"]?.DeepClone(), ["nick2"] = ds["nick"]?.DeepClone(), ["winner"] = win ? 1 : 2, ["atkSide"] = 1,
-                    ["fight"] = new JsonObject
-                    {
-                        ["result"] = win ? 1 : 0,
-                        ["rounds"] = new JsonArray(new JsonObject
-                        {
-                            ["asid"] = 1001, ["dsid"] = 1001, ["aemt"] = FbTeamPower(t), ["demt"] = FbTeamPower(enemy),
-                            ["fights"] = new JsonArray(new JsonObject
-                            {
-                                ["type"] = 1, ["atk"] = 1, ["def"] = 1, ["aloss"] = win ? 0 : FbTeamPower(t), ["anew"] = win ? FbTeamPower(t) : 0,
-                                ["dloss"] = win ? FbTeamPower(enemy) : 0, ["dnew"] = win ? 0 : FbTeamPower(enemy),
-                            }),
-                        }),
-                    },
-                };
-                s.PkLogs.Add(log);
-                loser.Dead.AddRange(loser.Members);
-                loser.Members.Clear();
-            }
-            if (t.Members.Count > 0 && !s.Teams.Any(x => x.SiteID == to && x.Faction != t.Faction && x.Members.Count > 0)) s.SiteFaction[to] = t.Faction;
+            t.Arrived = nextTroopIndex++;
             return Ok();
+        }
+
+        /// <summary>A cycle's fights, when its fight phase begins: at each site a team fights each enemy team that was there
+        /// before it (greater power, with buff and inspire, wins; the loser's members die); a site with one side left is its.</summary>
+        private void FbFights(FbState s)
+        {
+            foreach (int site in s.SiteFaction.Keys.ToList())
+            {
+                foreach (FbTeam t in s.Teams.Where(x => x.SiteID == site).OrderBy(x => x.Arrived).ToList())
+                {
+                    foreach (FbTeam enemy in s.Teams.Where(x => x.SiteID == site && x.Faction != t.Faction && x.Arrived < t.Arrived && x.Members.Count > 0).ToList())
+                    {
+                        if (t.Members.Count > 0) FbFight(s, t, enemy, site);
+                    }
+                }
+                List<int> left = s.Teams.Where(x => x.SiteID == site && x.Members.Count > 0).Select(x => x.Faction).Distinct().ToList();
+                if (left.Count == 1) s.SiteFaction[site] = left[0];
+            }
+        }
+
+        private void FbFight(FbState s, FbTeam t, FbTeam enemy, int site)
+        {
+            bool win = FbTeamPower(t) >= FbTeamPower(enemy);
+            FbTeam loser = win ? enemy : t, winner = win ? t : enemy;
+            winner.Kills += loser.Members.Count;
+            JsonObject ls = server.Players.FindPlayer(t.Leader).Player, ds = server.Players.FindPlayer(enemy.Leader).Player;
+            var log = new JsonObject
+            {
+                ["logID"] = s.PkLogs.Count + 1, ["siteID"] = site, ["tid1"] = t.Tid, ["tid2"] = enemy.Tid, ["serverid1"] = 1, ["serverid2"] = 1,
+                ["nick1"] = ls["nick"]?.DeepClone(), ["nick2"] = ds["nick"]?.DeepClone(), ["winner"] = win ? 1 : 2, ["atkSide"] = 1,
+                ["fight"] = new JsonObject
+                {
+                    ["result"] = win ? 1 : 0,
+                    ["rounds"] = new JsonArray(new JsonObject
+                    {
+                        ["asid"] = 1001, ["dsid"] = 1001, ["aemt"] = FbTeamPower(t), ["demt"] = FbTeamPower(enemy),
+                        ["fights"] = new JsonArray(new JsonObject
+                        {
+                            ["type"] = 1, ["atk"] = 1, ["def"] = 1, ["aloss"] = win ? 0 : FbTeamPower(t), ["anew"] = win ? FbTeamPower(t) : 0,
+                            ["dloss"] = win ? FbTeamPower(enemy) : 0, ["dnew"] = win ? 0 : FbTeamPower(enemy),
+                        }),
+                    }),
+                },
+            };
+            s.PkLogs.Add(log);
+            loser.Dead.AddRange(loser.Members);
+            loser.Members.Clear();
+        }
+
+        /// <summary>The idle families' owners (the stand-in world's players) sign up for the second faction, each with a team
+        /// at one of its sites.</summary>
+        private void FbIdleJoin(FbState s)
+        {
+            List<int> sites = s.SiteFaction.Where(x => x.Value == 2).Select(x => x.Key).OrderBy(x => x).ToList();
+            foreach (int uid in idleOwners)
+            {
+                if (sites.Count == 0) break;
+                s.Faction[uid] = 2;
+                s.Power[uid] = (int)Math.Min(int.MaxValue, WarPower(WarMySide(server.Players.FindPlayer(uid), new JsonObject()), 0));
+                var t = new FbTeam { Tid = uid.ToString(), Faction = 2, Leader = uid, SiteID = sites[s.Teams.Count % sites.Count], TIndex = nextTroopIndex, Arrived = nextTroopIndex++ };
+                t.Members.Add(uid);
+                s.Teams.Add(t);
+            }
         }
 
         #endregion
@@ -502,6 +543,7 @@ namespace GameServer
         private JsonObject FactionRankRewardGet(GameSession session, JsonObject body)
         {
             FbTeam mine = FbMyTeam(session.Player.Uid);
+            if (Fb().Phase != 4) return Fail(4218, "the battle is not over");
             if (mine == null || mine.Kills == 0) return Fail(4212, "no rank");
             if (!Fb().RankRewarded.Add(session.Player.Uid)) return Fail(4213, "reward already received");
             int rank = FbRanked().IndexOf(mine) + 1;

@@ -20,11 +20,21 @@ namespace GameServer
             public readonly Dictionary<int, JsonObject> Pets = new Dictionary<int, JsonObject>();
             public readonly List<JsonObject> Packets = new List<JsonObject>();
             public readonly List<JsonObject> Forms = new List<JsonObject>();          // expedition members {uid, heroid, formid, tCreate, rewarded}
-            public readonly Dictionary<int, List<int>> FightGroups = new Dictionary<int, List<int>>(); // groupid → uids
+            public readonly Dictionary<int, FightGroup> FightGroups = new Dictionary<int, FightGroup>(); // groupid → team
+        }
+
+        /// <summary>A family fight team: its members, its creation on the family clock, the rounds fought so far.</summary>
+        public class FightGroup
+        {
+            public long Created;
+            public readonly List<int> Uids = new List<int>();
+            public readonly List<JsonObject> Logs = new List<JsonObject>();
+            public readonly HashSet<int> Rewarded = new HashSet<int>();
         }
 
         public readonly Dictionary<int, FamilyState> Families = new Dictionary<int, FamilyState>();
         private int nextFamilyId = 1001, nextPacketId = 1, nextFormId = 1, nextGroupId = 1;
+        private readonly List<int> idleOwners = new List<int>();
 
         private const string FamilyLevelBundle = "Family/FamilyLevelDatas.unity3d";
 
@@ -54,6 +64,21 @@ namespace GameServer
                 ["outline"] = f.Outline, ["iconStr"] = f.IconStr, ["bulletin"] = f.Bulletin, ["slogan"] = f.Slogan,
                 ["minlv"] = f.MinLv, ["nmember"] = f.Roles.Count,
             };
+        }
+
+        private JsonArray FamMembers(FamilyState f)
+        {
+            var members = new JsonArray();
+            foreach (KeyValuePair<int, int> m in f.Roles)
+            {
+                JsonObject pl = server.Players.FindPlayer(m.Key).Player;
+                members.Add(new JsonObject
+                {
+                    ["uid"] = m.Key, ["role"] = m.Value, ["nick"] = pl["nick"]?.DeepClone(), ["cityLevel"] = pl["cityLevel"]?.DeepClone(),
+                    ["headIcon"] = pl["headIcon"]?.DeepClone(), ["lastSync"] = pl["lastSync"]?.DeepClone(),
+                });
+            }
+            return members;
         }
 
         private void FamLog(FamilyState f, string log)
@@ -105,16 +130,6 @@ namespace GameServer
             FamilyState f = MyFamily(session);
             if (f == null) return FamNoFamily();
             long chatTime = (long)double.Parse(body["chattime"]?.ToString() ?? "-1", CultureInfo.InvariantCulture);
-            var members = new JsonArray();
-            foreach (KeyValuePair<int, int> m in f.Roles)
-            {
-                JsonObject pl = server.Players.FindPlayer(m.Key).Player;
-                members.Add(new JsonObject
-                {
-                    ["uid"] = m.Key, ["role"] = m.Value, ["nick"] = pl["nick"]?.DeepClone(), ["cityLevel"] = pl["cityLevel"]?.DeepClone(),
-                    ["headIcon"] = pl["headIcon"]?.DeepClone(), ["lastSync"] = pl["lastSync"]?.DeepClone(),
-                });
-            }
             var chat = new JsonArray();
             foreach (JsonNode c in f.Chat)
             {
@@ -124,7 +139,7 @@ namespace GameServer
             foreach (JsonObject pet in f.Pets.Values) pets.Add(pet.DeepClone());
             JsonObject reply = Ok();
             reply["info"] = FamInfo(f);
-            reply["member"] = members;
+            reply["member"] = FamMembers(f);
             reply["chat"] = chat;
             reply["pets"] = pets;
             return reply;
@@ -182,7 +197,7 @@ namespace GameServer
         {
             f.Roles.Remove(p.Uid);
             f.Forms.RemoveAll(m => FamI(m["uid"]) == p.Uid);
-            foreach (List<int> g in f.FightGroups.Values) g.Remove(p.Uid);
+            foreach (FightGroup g in f.FightGroups.Values) g.Uids.Remove(p.Uid);
             p.Player["teamid"] = 0;
         }
 
@@ -196,6 +211,85 @@ namespace GameServer
             foreach (int uid in f.Roles.Keys.ToList()) FamLeave(f, server.Players.FindPlayer(uid));
             Families.Remove(f.Id);
             return Ok();
+        }
+
+        /// <summary>
+        /// The families of other, idle players that the stand-in world starts with (name, then the members' nicks, the
+        /// owner first): players kept as the server keeps any, who never log in. Each owner leads a fight team of his army.
+        /// </summary>
+        private static readonly string[][] IdleFamilies =
+        {
+            new[] { "Peach Garden", "guanyu", "zhangfei" },
+            new[] { "Tiger Guard", "xuchu", "dianwei", "zhangliao" },
+            new[] { "River Fleet", "ganning", "lvmeng" },
+        };
+
+        public void SeedIdleFamilies()
+        {
+            lock (server.Players)
+            {
+                foreach (string[] row in IdleFamilies)
+                {
+                    var f = new FamilyState { Id = nextFamilyId++, Name = row[0], Icon = Families.Count };
+                    Families[f.Id] = f;
+                    for (int i = 1; i < row.Length; i++)
+                    {
+                        PlayerState p = server.Players.AddIdlePlayer(row[i]);
+                        f.Roles[p.Uid] = i == 1 ? 2 : 0;
+                        p.Player["teamid"] = f.Id;
+                        FamLog(f, row[i] + (i == 1 ? ",1" : ",2"));
+                    }
+                    PlayerState owner = server.Players.FindPlayer(f.Roles.First(r => r.Value == 2).Key);
+                    idleOwners.Add(owner.Uid);
+                    JsonObject army = (JsonObject)((JsonArray)owner.Data["army"])[0];
+                    FightGroupJoin(f, owner, 0, FamI(army["sid"]), FamI(army["num"]), new JsonArray(((JsonArray)owner.Data["heros"]).Select(h => (JsonNode)FamI(h["heroid"])).ToArray()));
+                }
+            }
+        }
+
+        /// <summary>Kicks a member out: the owner kicks anyone, the vice owner plain members (FamilyPermission.kickMember).</summary>
+        [Route("game.teamHandler.kick")]
+        private JsonObject FamilyKick(GameSession session, JsonObject body)
+        {
+            FamilyState f = MyFamily(session);
+            if (f == null) return FamNoFamily();
+            int peer = Int(body, "peerid"), role;
+            if (!f.Roles.TryGetValue(peer, out role) || peer == session.Player.Uid) return Fail(4104, "not a member of the family");
+            if (f.Roles[session.Player.Uid] == 0 || role >= f.Roles[session.Player.Uid]) return Fail(4108, "no permission");
+            PlayerState kicked = server.Players.FindPlayer(peer);
+            FamLeave(f, kicked);
+            FamLog(f, session.Player.Player["nick"] + ",6," + kicked.Player["nick"]);
+            if (kicked.Session != null) kicked.Session.Push(new JsonObject { ["event"] = "teamKick", ["teamid"] = f.Id });
+            return Ok();
+        }
+
+        /// <summary>Gives a member a role: only the owner appoints (FamilyPermission.appoint); handing over the owner's
+        /// role makes the old owner a vice owner.</summary>
+        [Route("game.teamHandler.appoint")]
+        private JsonObject FamilyAppoint(GameSession session, JsonObject body)
+        {
+            FamilyState f = MyFamily(session);
+            if (f == null) return FamNoFamily();
+            int peer = Int(body, "peerid"), role = Int(body, "role");
+            if (!f.Roles.ContainsKey(peer) || peer == session.Player.Uid) return Fail(4104, "not a member of the family");
+            if (f.Roles[session.Player.Uid] != 2) return Fail(4108, "no permission");
+            if (role < 0 || role > 2) return Fail(500, "no such role");
+            f.Roles[peer] = role;
+            if (role == 2) f.Roles[session.Player.Uid] = 1;
+            FamLog(f, session.Player.Player["nick"] + ",7," + server.Players.FindPlayer(peer).Player["nick"] + "," + role);
+            return Ok();
+        }
+
+        /// <summary>Any family's summary: {info, member}.</summary>
+        [Route("game.teamHandler.summary")]
+        private JsonObject FamilySummary(GameSession session, JsonObject body)
+        {
+            FamilyState f;
+            if (!Families.TryGetValue(Int(body, "teamid"), out f)) return Fail(4104, "no such family");
+            JsonObject reply = Ok();
+            reply["info"] = FamInfo(f);
+            reply["member"] = FamMembers(f);
+            return reply;
         }
 
         [Route("game.teamHandler.log")]
@@ -612,6 +706,7 @@ namespace GameServer
             {
                 long before = FormNow();
                 formClock += ms;
+                FightSettle();
                 foreach (FamilyState f in Families.Values)
                 {
                     foreach (JsonObject m in f.Forms.Where(x => FormStatus(x, before) != FormStatus(x, FormNow())))
@@ -737,12 +832,25 @@ namespace GameServer
         #region J31 family fight teams
 
         private const int FightGroupSize = 5;
+        private const int FightRoundCount = 10;   // Constant.FAMILY_FIGHT_TEAM_MAX_LOG
+        private const long FightHours = 2;        // Constant.FAMILY_FIGHT_TEAM_DURATION_HOURS
+
+        /// <summary>A team fights from the next whole hour after its creation, for FightHours (as the client's Constant reads it).</summary>
+        private static long FightStart(FightGroup g)
+        {
+            return (g.Created / 3600000L + 1) * 3600000L;
+        }
+
+        private static long FightEnd(FightGroup g)
+        {
+            return FightStart(g) + FightHours * 3600000L;
+        }
 
         private int MyFightGroup(FamilyState f, int uid)
         {
-            foreach (KeyValuePair<int, List<int>> g in f.FightGroups)
+            foreach (KeyValuePair<int, FightGroup> g in f.FightGroups)
             {
-                if (g.Value.Contains(uid)) return g.Key;
+                if (g.Value.Uids.Contains(uid)) return g.Key;
             }
             return 0;
         }
@@ -775,16 +883,64 @@ namespace GameServer
             return uids.Sum(u => FamI(((JsonObject)server.Players.FindPlayer(u).Data["fightGroup"])?["power"]));
         }
 
+        /// <summary>The power of an army of the player's with the heroes chosen to lead it, from his state (the battle's rules).</summary>
+        private static int FightPower(PlayerState p, JsonObject army, int num, JsonArray heroIds)
+        {
+            var heros = new JsonArray();
+            foreach (JsonNode id in heroIds)
+            {
+                JsonObject h = HeroesKit.Hero(p, FamI(id));
+                if (h == null) continue;
+                JsonObject led = (JsonObject)h.DeepClone();
+                led["armyid"] = army["sid"].DeepClone();
+                heros.Add(led);
+            }
+            var unit = new JsonObject { ["sid"] = army["sid"].DeepClone(), ["num"] = num, ["pos"] = 1, ["trainLv"] = army["trainLv"]?.DeepClone(), ["elv"] = army["elv"]?.DeepClone() };
+            return (int)Math.Min(int.MaxValue, WarPower(WarSide(new[] { (JsonNode)unit }, heros), 0));
+        }
+
+        /// <summary>
+        /// Each team's rounds whose time has come, settled then and kept: round r at r tenths of the fight's hours, against the
+        /// r-th team of the other families; the greater total power wins (the attacker on equal power).
+        /// </summary>
+        private void FightSettle()
+        {
+            long now = FormNow();
+            foreach (FamilyState f in Families.Values)
+            {
+                foreach (KeyValuePair<int, FightGroup> g in f.FightGroups)
+                {
+                    List<KeyValuePair<int, FightGroup>> enemies = Families.Values.Where(x => x != f).SelectMany(x => x.FightGroups)
+                        .Where(x => x.Value.Uids.Count > 0).OrderBy(x => x.Key).ToList();
+                    for (int r = g.Value.Logs.Count + 1; r <= FightRoundCount && r <= enemies.Count && g.Value.Uids.Count > 0; r++)
+                    {
+                        if (FightStart(g.Value) + r * FightHours * 3600000L / FightRoundCount > now) break;
+                        List<int> mine = g.Value.Uids, theirs = enemies[r - 1].Value.Uids;
+                        JsonObject aa = (JsonObject)server.Players.FindPlayer(mine[0]).Data["fightGroup"], da = (JsonObject)server.Players.FindPlayer(theirs[0]).Data["fightGroup"];
+                        g.Value.Logs.Add(new JsonObject
+                        {
+                            ["groupid"] = g.Key, ["round"] = r, ["enemy"] = enemies[r - 1].Key,
+                            ["atkNick"] = server.Players.FindPlayer(mine[0]).Player["nick"]?.DeepClone(),
+                            ["defNick"] = server.Players.FindPlayer(theirs[0]).Player["nick"]?.DeepClone(),
+                            ["isWin"] = GroupPower(mine) >= GroupPower(theirs) ? 1 : 0,
+                            ["asid"] = aa["soldierid"].DeepClone(), ["aemt"] = aa["soldierNum"].DeepClone(),
+                            ["dsid"] = da["soldierid"].DeepClone(), ["demt"] = da["soldierNum"].DeepClone(),
+                        });
+                    }
+                }
+            }
+        }
+
         [Route("game.teamHandler.getAllGroupInfo")]
         private JsonObject FightGroupList(GameSession session, JsonObject body)
         {
             FamilyState f = MyFamily(session);
             if (f == null) return FamNoFamily();
             var list = new JsonArray();
-            foreach (KeyValuePair<int, List<int>> g in f.FightGroups)
+            foreach (KeyValuePair<int, FightGroup> g in f.FightGroups.Where(x => x.Value.Uids.Count > 0))
             {
-                JsonObject leader = server.Players.FindPlayer(g.Value[0]).Player;
-                list.Add(new JsonObject { ["groupid"] = g.Key, ["nick"] = leader["nick"]?.DeepClone(), ["icon"] = leader["headIcon"]?.DeepClone(), ["num"] = g.Value.Count });
+                JsonObject leader = server.Players.FindPlayer(g.Value.Uids[0]).Player;
+                list.Add(new JsonObject { ["groupid"] = g.Key, ["nick"] = leader["nick"]?.DeepClone(), ["icon"] = leader["headIcon"]?.DeepClone(), ["num"] = g.Value.Uids.Count });
             }
             JsonObject reply = Ok();
             reply["groupList"] = list;
@@ -797,11 +953,11 @@ namespace GameServer
         {
             FamilyState f = MyFamily(session);
             if (f == null) return FamNoFamily();
-            List<int> g;
+            FightGroup g;
             var info = new JsonArray();
             if (f.FightGroups.TryGetValue(Int(body, "groupid"), out g))
             {
-                foreach (int uid in g) info.Add(FightMember(uid));
+                foreach (int uid in g.Uids) info.Add(FightMember(uid));
             }
             JsonObject reply = Ok();
             reply["groupInfo"] = info;
@@ -811,25 +967,30 @@ namespace GameServer
         [Route("game.teamHandler.applyForGroup")]
         private JsonObject FightGroupApply(GameSession session, JsonObject body)
         {
-            PlayerState p = session.Player;
             FamilyState f = MyFamily(session);
             if (f == null) return FamNoFamily();
+            return FightGroupJoin(f, session.Player, Int(body, "groupid"), Int(body, "soldierid"), Int(body, "soldierNum"), body["heroids"] as JsonArray ?? new JsonArray());
+        }
+
+        /// <summary>Joins a team (groupid 0: a new one) before it sets out, with an army and heroes of the player's; the power from his state.</summary>
+        private JsonObject FightGroupJoin(FamilyState f, PlayerState p, int groupId, int sid, int num, JsonArray heroIds)
+        {
             if (MyFightGroup(f, p.Uid) != 0) return Fail(4122, "already in a team");
-            int groupId = Int(body, "groupid"), sid = Int(body, "soldierid"), num = Int(body, "soldierNum");
             JsonObject army = ((JsonArray)p.Data["army"]).OfType<JsonObject>().FirstOrDefault(a => FamI(a["sid"]) == sid);
             if (army == null || FamI(army["num"]) < num || num <= 0) return Fail(500, "soldiers not enough");
-            List<int> g;
+            FightGroup g;
             if (groupId == 0)
             {
                 groupId = nextGroupId++;
-                g = f.FightGroups[groupId] = new List<int>();
+                g = f.FightGroups[groupId] = new FightGroup { Created = FormNow() };
             }
             else if (!f.FightGroups.TryGetValue(groupId, out g)) return Fail(500, "no such team");
-            if (g.Count >= FightGroupSize) return Fail(4124, "team full");
-            g.Add(p.Uid);
+            if (FormNow() >= FightStart(g)) return Fail(4123, "team has set out");
+            if (g.Uids.Count >= FightGroupSize) return Fail(4124, "team full");
+            g.Uids.Add(p.Uid);
             p.Data["fightGroup"] = new JsonObject
             {
-                ["power"] = Int(body, "power"), ["soldierid"] = sid, ["soldierNum"] = num, ["heroids"] = body["heroids"]?.DeepClone() ?? new JsonArray(),
+                ["power"] = FightPower(p, army, num, heroIds), ["soldierid"] = sid, ["soldierNum"] = num, ["heroids"] = heroIds.DeepClone(),
             };
             JsonObject reply = Ok();
             reply["groupid"] = groupId;
@@ -843,67 +1004,58 @@ namespace GameServer
             if (f == null) return FamNoFamily();
             int groupId = MyFightGroup(f, session.Player.Uid);
             if (groupId == 0) return Fail(500, "not in a team");
-            f.FightGroups[groupId].Remove(session.Player.Uid);
-            if (f.FightGroups[groupId].Count == 0) f.FightGroups.Remove(groupId);
+            FightGroup g = f.FightGroups[groupId];
+            if (FormNow() >= FightStart(g) && FormNow() < FightEnd(g)) return Fail(4123, "team has set out");
+            g.Uids.Remove(session.Player.Uid);
+            if (g.Uids.Count == 0) f.FightGroups.Remove(groupId);
             session.Player.Data.Remove("fightGroup");
             return Ok();
         }
 
-        /// <summary>The team's rounds: one against each other family's team, won by the greater total power.</summary>
-        private List<JsonObject> FightRounds(int groupId)
-        {
-            var logs = new List<JsonObject>();
-            FamilyState f = GroupOwner(groupId);
-            if (f == null) return logs;
-            List<int> mine = f.FightGroups[groupId];
-            int round = 1;
-            foreach (FamilyState other in Families.Values.Where(x => x != f))
-            {
-                foreach (KeyValuePair<int, List<int>> g in other.FightGroups)
-                {
-                    if (g.Value.Count == 0 || round > 10) continue;   // Constant.FAMILY_FIGHT_TEAM_MAX_LOG
-                    logs.Add(new JsonObject
-                    {
-                        ["groupid"] = groupId, ["timestamp"] = Now(), ["round"] = round++, ["enemy"] = g.Key,
-                        ["atkNick"] = server.Players.FindPlayer(mine[0]).Player["nick"]?.DeepClone(),
-                        ["defNick"] = server.Players.FindPlayer(g.Value[0]).Player["nick"]?.DeepClone(),
-                        ["isWin"] = GroupPower(mine) >= GroupPower(g.Value) ? 1 : 0,
-                    });
-                }
-            }
-            return logs;
-        }
-
+        /// <summary>The rounds fought so far, in the team's own time: its creation as the player's clock sees it.</summary>
         [Route("game.teamHandler.getGroupBattleLog")]
         private JsonObject FightGroupLog(GameSession session, JsonObject body)
         {
+            FightSettle();
+            FamilyState f = GroupOwner(Int(body, "groupid"));
+            var list = new JsonArray();
+            if (f != null)
+            {
+                FightGroup g = f.FightGroups[Int(body, "groupid")];
+                foreach (JsonObject log in g.Logs)
+                {
+                    JsonObject item = (JsonObject)log.DeepClone();
+                    item["timestamp"] = g.Created - formClock;
+                    list.Add(item);
+                }
+            }
             JsonObject reply = Ok();
-            reply["logList"] = new JsonArray(FightRounds(Int(body, "groupid")).Select(x => (JsonNode)x).ToArray());
+            reply["logList"] = list;
             return reply;
         }
 
         [Route("game.teamHandler.getGroupBattleDetail")]
         private JsonObject FightGroupDetail(GameSession session, JsonObject body)
         {
-            JsonObject log = FightRounds(Int(body, "groupid")).FirstOrDefault(x => FamI(x["round"]) == Int(body, "round"));
+            FightSettle();
+            FamilyState f = GroupOwner(Int(body, "groupid"));
+            JsonObject log = f?.FightGroups[Int(body, "groupid")].Logs.FirstOrDefault(x => FamI(x["round"]) == Int(body, "round"));
             if (log == null) return Fail(500, "no such round");
-            FamilyState f = GroupOwner(Int(body, "groupid")), e = GroupOwner(FamI(log["enemy"]));
-            List<int> a = f.FightGroups[Int(body, "groupid")], d = e.FightGroups[FamI(log["enemy"])];
             bool win = FamI(log["isWin"]) == 1;
             // one exchange between the two lead armies: the loser loses all, the winner in proportion
-            JsonObject aa = (JsonObject)server.Players.FindPlayer(a[0]).Data["fightGroup"], da = (JsonObject)server.Players.FindPlayer(d[0]).Data["fightGroup"];
-            int an = FamI(aa["soldierNum"]), dn = FamI(da["soldierNum"]);
+            int an = FamI(log["aemt"]), dn = FamI(log["demt"]);
             int aloss = win ? Math.Min(an, dn / 2) : an, dloss = win ? dn : Math.Min(dn, an / 2);
             JsonObject reply = Ok();
             reply["result"] = win ? 1 : 0;
             reply["rounds"] = new JsonArray(new JsonObject
             {
-                ["asid"] = aa["soldierid"].DeepClone(), ["dsid"] = da["soldierid"].DeepClone(), ["aemt"] = an, ["demt"] = dn,
+                ["asid"] = log["asid"].DeepClone(), ["dsid"] = log["dsid"].DeepClone(), ["aemt"] = an, ["demt"] = dn,
                 ["fights"] = new JsonArray(new JsonObject { ["type"] = 1, ["atk"] = 1, ["def"] = 1, ["aloss"] = aloss, ["anew"] = an - aloss, ["dloss"] = dloss, ["dnew"] = dn - dloss }),
             });
             return reply;
         }
 
+        /// <summary>The team's reward, once a member, when its fight is over: ten family coins a round won.</summary>
         [Route("game.teamHandler.drawTeamReward")]
         private JsonObject FightGroupReward(GameSession session, JsonObject body)
         {
@@ -912,10 +1064,13 @@ namespace GameServer
             if (f == null) return FamNoFamily();
             int groupId = MyFightGroup(f, p.Uid);
             if (groupId == 0) return Fail(500, "not in a team");
-            if (FamI(p.Daily["fightTeamReward"]) == 1) return Fail(4126, "reward already drawn");
-            int wins = FightRounds(groupId).Count(x => FamI(x["isWin"]) == 1);
+            FightSettle();
+            FightGroup g = f.FightGroups[groupId];
+            if (FormNow() < FightEnd(g)) return Fail(4128, "the fight is not over");
+            if (g.Rewarded.Contains(p.Uid)) return Fail(4126, "reward already drawn");
+            int wins = g.Logs.Count(x => FamI(x["isWin"]) == 1);
             if (wins == 0) return Fail(4127, "no win");
-            p.Daily["fightTeamReward"] = 1;
+            g.Rewarded.Add(p.Uid);
             JsonObject reply = Ok();
             reply["reward"] = SocialGiveItems(p, new List<int[]> { new[] { 1, 4006, wins * 10 } });
             return reply;

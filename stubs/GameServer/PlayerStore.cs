@@ -83,18 +83,29 @@ namespace GameServer
         {
             lock (this)
             {
-                if (account.Uid == 0)
-                {
-                    var player = new PlayerState { Uid = nextUid++, Data = (JsonObject)JsonNode.Parse(File.ReadAllText(TemplatePath)) };
-                    long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-                    player.Player["nick"] = account.Name;
-                    player.Player["regTime"] = now;
-                    player.Player["lastSync"] = now;
-                    players[player.Uid] = player;
-                    account.Uid = player.Uid;
-                }
+                if (account.Uid == 0) account.Uid = NewPlayer(account.Name).Uid;
                 return players[account.Uid];
             }
+        }
+
+        /// <summary>A player of this server with no account: one of the stand-in world's idle players, who never log in.</summary>
+        public PlayerState AddIdlePlayer(string nick)
+        {
+            lock (this)
+            {
+                return NewPlayer(nick);
+            }
+        }
+
+        private PlayerState NewPlayer(string nick)
+        {
+            var player = new PlayerState { Uid = nextUid++, Data = (JsonObject)JsonNode.Parse(File.ReadAllText(TemplatePath)) };
+            long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+            player.Player["nick"] = nick;
+            player.Player["regTime"] = now;
+            player.Player["lastSync"] = now;
+            players[player.Uid] = player;
+            return player;
         }
 
         public PlayerState FindPlayer(int uid)

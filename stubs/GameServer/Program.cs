@@ -1,5 +1,5 @@
 // Stand-in for the game's servers: starts the account server and the game server on loopback.
-// Usage: dotnet run --project stubs/GameServer -- [--http-port 4001] [--game-port 3010]
+// Usage: dotnet run --project stubs/GameServer -- [--http-port 4001] [--game-port 3010]; then console lines "advance <minutes>".
 using System;
 using System.Threading;
 
@@ -17,6 +17,22 @@ namespace GameServer
             }
             var server = StandInServer.Start(httpPort, gamePort);
             Console.WriteLine("account server on http://127.0.0.1:{0}/, game server on 127.0.0.1:{1}", server.HttpPort, server.GamePort);
+            // the console: "advance <minutes>" moves the server's clocks on (siege, faction battle, family expeditions)
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                long minutes;
+                if (words.Length == 2 && words[0] == "advance" && long.TryParse(words[1], out minutes))
+                {
+                    server.AdvanceClocks(minutes * 60000L);
+                    Console.WriteLine("clocks moved on {0} minutes", minutes);
+                }
+                else if (words.Length > 0)
+                {
+                    Console.WriteLine("commands: advance <minutes>");
+                }
+            }
             Thread.Sleep(Timeout.Infinite);
         }
     }

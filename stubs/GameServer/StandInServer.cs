@@ -29,6 +29,7 @@ namespace GameServer
             s.HttpPort = ((IPEndPoint)s.httpListener.LocalEndpoint).Port;
             s.account = new AccountService(s);
             s.game = new GameService(s);
+            s.game.Routes.SeedIdleFamilies();
             new Thread(() => s.AcceptLoop(s.httpListener, s.account.Serve)) { IsBackground = true }.Start();
             new Thread(() => s.AcceptLoop(s.gameListener, s.game.Serve)) { IsBackground = true }.Start();
             return s;
@@ -60,6 +61,14 @@ namespace GameServer
         public void AdvanceExpeditionClock(long ms)
         {
             game.Routes.AdvanceExpeditionClock(ms);
+        }
+
+        /// <summary>The console's "advance &lt;minutes&gt;": the siege, faction battle and expedition clocks moved on together.</summary>
+        public void AdvanceClocks(long ms)
+        {
+            AdvanceSiegeClock(ms);
+            AdvanceFactionClock(ms);
+            AdvanceExpeditionClock(ms);
         }
 
         public void Stop()

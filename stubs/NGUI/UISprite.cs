@@ -33,14 +33,14 @@ public class UISprite : UIBasicSprite
     }
 
     /// <summary>
-    /// The sprite's data in the atlas. An atlas whose art is not shipped (no sprite list) answers every
-    /// name, with the widget's own size.
+    /// The sprite's data in the atlas. A sprite without art (no atlas loaded, or an atlas whose art is not shipped: no
+    /// sprite list) answers every name, with the widget's own size, and shows nothing.
     /// </summary>
     public UISpriteData GetAtlasSprite()
     {
-        if (mAtlas == null || string.IsNullOrEmpty(mSpriteName)) return null;
-        UISpriteData sd = mAtlas.GetSprite(mSpriteName);
-        if (sd == null && mAtlas.spriteList.Count == 0)
+        if (string.IsNullOrEmpty(mSpriteName)) return null;
+        UISpriteData sd = mAtlas == null ? null : mAtlas.GetSprite(mSpriteName);
+        if (sd == null && (mAtlas == null || mAtlas.spriteList.Count == 0))
         {
             sd = new UISpriteData();
             sd.name = mSpriteName;

@@ -3,6 +3,7 @@
 //   - a prefab ("Prefab/HeroItem", GameObject or component request): an asset GameObject named after the path's last
 //     segment carrying the component(s) named on the line "path=Type1,Type2" of Resources/prefabs.txt, else the
 //     component named by the last segment (plus the requested component type), filled as a scene object would be;
+//     a line "path/Child/Sub=Type" gives the prefab that named child (what code finds with transform.Find), carrying Type;
 //     Engine.RegisterPrefab(path, go) overrides;
 //   - a TextAsset: the text of Resources/<path>.txt (or .json, .bytes, or the exact name);
 //   - any other type: Resources/<path>.json filled into it when present (see AssetBundle), else a blank placeholder
@@ -64,7 +65,7 @@ namespace UnityEngine
             }
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
-                GameObject go = Engine.RegisteredPrefab(path) ?? Prefab(name, PrefabTypes(path, name), type);
+                GameObject go = Engine.RegisteredPrefab(path) ?? PrefabChildren(Prefab(name, PrefabTypes(path, name), type), path);
                 return type == typeof(GameObject) ? go : go.GetComponent(type);
             }
             if (type == typeof(TextAsset))
@@ -82,6 +83,28 @@ namespace UnityEngine
             if (requested != null && typeof(Component).IsAssignableFrom(requested) && !requested.IsAbstract && !types.Contains(requested)) types.Add(requested);
             GameObject go = new GameObject(name, true);
             SceneFill.AddAndFill(go, types.ToArray());
+            return go;
+        }
+
+        /// <summary>The prefab's named children from the lines "path/Child/Sub=Type1,Type2" of prefabs.txt.</summary>
+        static GameObject PrefabChildren(GameObject go, string path)
+        {
+            foreach (string line in new List<string>(prefabList.Keys))
+            {
+                if (!line.StartsWith(path + "/")) continue;
+                Transform parent = go.transform;
+                foreach (string step in line.Substring(path.Length + 1).Split('/'))
+                {
+                    Transform child = parent.Find(step);
+                    if (child == null)
+                    {
+                        child = new GameObject(step, true).transform;
+                        child.SetParent(parent, false);
+                    }
+                    parent = child;
+                }
+                SceneFill.AddAndFill(parent.gameObject, PrefabTypes(line, parent.name).ToArray());
+            }
             return go;
         }
 

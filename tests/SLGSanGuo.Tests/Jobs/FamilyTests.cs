@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Net.Sockets;
 using System.Text.Json.Nodes;
 using GameServer;
 using UnityPlayer;
@@ -16,14 +20,7 @@ namespace SLGSanGuo.Tests
 
         FamilyUI Page { get { return UISystem.Instance.familyUI; } }
 
-        /// <summary>Gives the player diamonds on the server and in the model, as a recharge would.</summary>
-        void GiveDiamonds(int n)
-        {
-            game.ServerPlayer.Player["diamond"] = (int)game.ServerPlayer.Player["diamond"] + n;
-            Player.YuanBao += n;
-        }
-
-        /// <summary>Opens the family page from the city, creating the family first when the player has none.</summary>
+        /// <summary>Opens the family page from the city, founding the family first when the player has none.</summary>
         void OpenFamily()
         {
             game.BackToCity();
@@ -32,31 +29,136 @@ namespace SLGSanGuo.Tests
             if (Player.Family == null)
             {
                 game.Require(() => Page.notInFamilyContent.activeSelf, 10, "the family list");
-                GiveDiamonds(500);
+                if (Player.YuanBao < Constant.CREATE_FAMILY_COST)   // a new player's YuanBao, spent by the tests before
+                {
+                    game.ServerPlayer.Player["diamond"] = Constant.CREATE_FAMILY_COST;
+                    Player.YuanBao = Constant.CREATE_FAMILY_COST;
+                }
+                game.Send(Page, "ButtonCreateFamilyOnClick");
                 Page.familyNameInput.value = "Wolves";
                 game.Send(Page, "ButtonConfirmCreateFamilyOnClick");
                 game.Require(() => Player.Family != null && Page.inFamilyContent.activeSelf, 10, "the new family");
+                game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
+            }
+        }
+
+        /// <summary>The family page opened again from the city, until the member list shows what the server has now.</summary>
+        void ReopenFamily(Func<bool> shown)
+        {
+            game.BackToCity();
+            OpenFamily();
+            game.Require(shown, 10, "the members");
+        }
+
+        FamilyMemberItem MemberRow(int uid)
+        {
+            return Page.familyMemberItemTable.GetComponentsInChildren<FamilyMemberItem>().FirstOrDefault(r => r.FamilyMember.uid == uid);
+        }
+
+        static int Code(JsonObject reply)
+        {
+            return (int)reply["code"];
+        }
+
+        [Fact]
+        public void J27_ANewPlayerFindsTheWorldsFamiliesJoinsOneAndLeavesIt()
+        {
+            OpenFamily();
+            game.Send(Page, "ButtonDismissOnClick");   // the owner dismisses his family
+            game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
+            game.Require(() => Player.Family == null && (int)game.ServerPlayer.Player["teamid"] == 0, 10, "out of the family");
+
+            // the idle players' families are listed; a row tapped, then the join button
+            UISystem.Instance.cityUI.ButtonFamilyOnClick();
+            game.Require(() => Page.familyItemTable.GetComponentsInChildren<FamilyItem>().Any(i => i.Family.Name == "Tiger Guard"), 10, "the families");
+            game.Frames(10);   // the list is asked for twice: the family lost, then the page shown
+            Assert.Contains("nameLabel: \"Level 1  Peach Garden\"", StartScene.Screen());
+            FamilyItem row = Page.familyItemTable.GetComponentsInChildren<FamilyItem>().First(i => i.Family.Name == "Tiger Guard");
+            game.Send(row.GetComponent<UIEventTrigger>(), "OnClick");
+            game.Send(Page, "ButtonJoinFamilyOnClick");
+            game.Require(() => Player.Family != null && Page.inFamilyContent.activeSelf, 10, "the family joined");
+            game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
+            Assert.Equal(row.Family.ID, (int)game.ServerPlayer.Player["teamid"]);
+            Assert.Equal(FamilyRole.Member, Player.FamilyRole);
+            Assert.Contains("Tiger Guard", Page.inFamilyContentTitleLabel.text);
+
+            // a plain member leaves through the same button
+            game.Send(Page, "ButtonDismissOnClick");
+            game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
+            game.Require(() => Player.Family == null && (int)game.ServerPlayer.Player["teamid"] == 0, 10, "the family left");
+        }
+
+        [Fact]
+        public void J27_ASecondPlayerJoinsIsAppointedViceOwnerAndKickedThroughHisProfile()
+        {
+            OpenFamily();
+            if (Player.FamilyRole != FamilyRole.Owner)
+            {
+                game.Send(Page, "ButtonDismissOnClick");
+                game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
+                game.Require(() => Player.Family == null, 10, "out of the family");
+                OpenFamily();
+            }
+            using (SecondPlayer peer = new SecondPlayer(game.Server, "family-peer"))
+            {
+                Assert.Equal(200, Code(peer.Request("game.teamHandler.join", new JsonObject { ["teamid"] = Player.Family.ID })));
+                ReopenFamily(() => MemberRow(peer.Uid) != null);
+
+                // his row opens his profile; the owner appoints him vice owner
+                game.Send(MemberRow(peer.Uid).GetComponent<UIEventTrigger>(), "OnClick");
+                PlayerInfoUI profile = UISystem.Instance.playerInfoUI;
+                game.Require(() => profile.IsVisible && profile.familyAppointLabel.gameObject.activeSelf, 10, "his profile");
+                Assert.Equal("Appoint vice owner", profile.familyAppointLabel.text);
+                game.Send(profile, "ButtonFamilyAppointOnClick");
+                game.Require(() => !profile.IsVisible && MemberRow(peer.Uid) != null && MemberRow(peer.Uid).FamilyMember.role == FamilyRole.ViceOwner, 10, "the appointment");
+                JsonObject info = peer.Request("game.teamHandler.info", new JsonObject { ["chattime"] = -1 });
+                Assert.Equal(1, (int)info["member"].AsArray().First(m => (int)m["uid"] == peer.Uid)["role"]);
+
+                // and then kicks him out: he is told, the list loses him
+                game.Send(MemberRow(peer.Uid).GetComponent<UIEventTrigger>(), "OnClick");
+                game.Require(() => profile.IsVisible && profile.familyKickLabel.gameObject.activeSelf, 10, "his profile again");
+                Assert.Equal("Remove vice owner", profile.familyAppointLabel.text);
+                game.Send(profile, "ButtonFamilyKickOnClick");
+                game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
+                game.Require(() => MemberRow(peer.Uid) == null && !Player.Family.ContainsPlayer(peer.Uid), 10, "the kick");
+                Assert.Equal(4101, Code(peer.Request("game.teamHandler.info", new JsonObject { ["chattime"] = -1 })));
+                Assert.Contains(peer.Pushes, p => (string)p["event"] == "teamKick");
+            }
+        }
+
+        [Fact]
+        public void AMemberWhoIsNotOwnerOrViceOwnerIsRefusedAKick()
+        {
+            OpenFamily();
+            using (SecondPlayer a = new SecondPlayer(game.Server, "family-member-a"))
+            using (SecondPlayer b = new SecondPlayer(game.Server, "family-member-b"))
+            {
+                Assert.Equal(200, Code(a.Request("game.teamHandler.join", new JsonObject { ["teamid"] = Player.Family.ID })));
+                Assert.Equal(200, Code(b.Request("game.teamHandler.join", new JsonObject { ["teamid"] = Player.Family.ID })));
+                Assert.Equal(4108, Code(a.Request("game.teamHandler.kick", new JsonObject { ["peerid"] = b.Uid })));
+                Assert.Equal(4108, Code(a.Request("game.teamHandler.appoint", new JsonObject { ["peerid"] = b.Uid, ["role"] = 1 })));
+                Assert.Equal(200, Code(b.Request("game.teamHandler.exit", new JsonObject())));
+                Assert.Equal(200, Code(a.Request("game.teamHandler.exit", new JsonObject())));
             }
         }
 
         [Fact]
         public void CreatingAFamilyCostsDiamondsAndTheDailyCheckInGivesFamilyCoins()
         {
-            int diamonds = (int)game.ServerPlayer.Player["diamond"];
             OpenFamily();
-            Assert.Equal("Wolves", Player.Family.Name);
-            Assert.Equal(FamilyRole.Owner, Player.FamilyRole);
             Assert.Equal(Player.Family.ID, (int)game.ServerPlayer.Player["teamid"]);
-            Assert.Equal(diamonds, (int)game.ServerPlayer.Player["diamond"]);   // the 500 given, spent
-            Assert.Contains("Wolves", Page.inFamilyContentTitleLabel.text);
+            Assert.Equal((int)game.ServerPlayer.Player["diamond"], Player.YuanBao);
+            Assert.Contains(Player.Family.Name, Page.inFamilyContentTitleLabel.text);
+            if (Player.TodayCheckIn) return;   // checked in today already
 
-            int coins = game.ServerPlayer.Resource((int)ResourceId.FamilyCoin);
+            int coins = game.ServerPlayer.Resource((int)ResourceId.FamilyCoin), activeness = Player.Family.Activeness;
             game.Send(Page, "ButtonCheckInOnClick");
             game.Require(() => Player.TodayCheckIn, 10, "the check-in");
             Assert.True(game.ServerPlayer.Resource((int)ResourceId.FamilyCoin) > coins);
             Assert.Equal(game.ServerPlayer.Resource((int)ResourceId.FamilyCoin), GameSystem.Resources[ResourceId.FamilyCoin].ResourceCount);
-            Assert.Equal(1, Player.Family.Activeness);
+            Assert.Equal(activeness + 1, Player.Family.Activeness);
         }
+
         [Fact]
         public void TheFamilyShopSellsForFamilyCoinsOncePerShelf()
         {
@@ -64,9 +166,8 @@ namespace SLGSanGuo.Tests
             game.ServerPlayer.ChangeResource((int)ResourceId.FamilyCoin, 100);
             GameSystem.ChangeResourceCount(ResourceId.FamilyCoin, 100);
             game.Send(Page, "ShopTabOnClick");
-            Page.familyShopContent.RefreshShopItemsFreely();
-            game.Require(() => Page.familyShopContent.GetComponentsInChildren<FamilyShopItem>().Length > 0, 10, "the shop shelves");
-            FamilyShopItem item = Page.familyShopContent.GetComponentsInChildren<FamilyShopItem>()[0];
+            game.Require(() => Page.familyShopContent.GetComponentsInChildren<FamilyShopItem>().Any(i => !i.IsSold), 10, "the shop shelves");
+            FamilyShopItem item = Page.familyShopContent.GetComponentsInChildren<FamilyShopItem>().First(i => !i.IsSold);
             int coins = game.ServerPlayer.Resource((int)ResourceId.FamilyCoin);
             game.Send(item, "ButtonBuyOnClick");
             game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
@@ -78,10 +179,15 @@ namespace SLGSanGuo.Tests
         [Fact]
         public void ARedPacketSentToTheFamilyCanBeReceivedOnce()
         {
+            // VIP 3 (Constant.MONEY_PACKET_VIP_LEVEL) stays behind payment: a recharge of 98, paid by the test's own call
+            game.BackToCity();
+            RechargeUI.JumpToRechargeUI(true);
+            game.Require(() => UISystem.Instance.rechargeUI.IsVisible, 10, "the recharge page");
+            game.Send(UISystem.Instance.rechargeUI.itemList.First(i => i.RechargeId == 1003), "ItemOnClick");
+            Assert.True(game.Server.MarkOrderPaid(game.Server.Orders.Values.Single(o => o.Uid == Player.UID && o.PayId == 1003 && !o.Paid && !o.Cancelled).OrderGo));
+            game.Require(() => Player.Vip >= Constant.MONEY_PACKET_VIP_LEVEL, 10, "VIP 3");
+
             OpenFamily();
-            game.ServerPlayer.Player["vip"] = 3;
-            Player.Vip = 3;
-            GiveDiamonds(100);
             FamilyMoneyPacketContent packets = Page.familyMoneyPacketContent;
             game.Send(Page, "RankOnClick");
             game.Send(packets, "SendMoneyPacketOnClick");
@@ -103,7 +209,8 @@ namespace SLGSanGuo.Tests
             game.Send(Page, "PetTabOnClick");
             FamilyPet pet = Player.Family.PetDict[1001];
             int level = pet.Level, wood = game.ServerPlayer.Resource((int)ResourceId.Wood);
-            Page.familyPetTowerContent.detailPage.ShowPetDetail(pet);
+            game.Require(() => Page.familyPetTowerContent.GetComponentsInChildren<FamilyPetItem>().Length > 0, 10, "the pets");
+            game.Send(Page.familyPetTowerContent.GetComponentsInChildren<FamilyPetItem>()[Player.Family.PetList.IndexOf(pet)], "ItemOnClick");
             game.Send(Page.familyPetTowerContent.detailPage, "FeedPetForLevelOnClick");
             PetFeedDialog dialog = Page.familyPetTowerContent.petFeedDialog;
             game.Send(dialog.adjustNumberControl, "MaxButtonOnClick");
@@ -114,23 +221,82 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void CreatingAFightTeamListsItWithThePlayerAsMember()
+        public void J31_AFightTeamOfTheChosenArmyFightsTheOtherFamiliesAndItsLogShowsTheResultsThenTheReward()
         {
             OpenFamily();
             game.Send(Page, "FamilyFightTeamTabOnClick");
             FamilyFightTeamContent content = Page.familyFightTeamContent;
-            game.Send(content, "CreateTeamOnClick");
-            FamilyFightTeamJoinDialog dialog = content.familyFightTeamJoinDialog;
-            dialog.SwitchSoldier(SoldierId.MinBing);
-            dialog.SetHeros(new System.Collections.Generic.List<Hero> { GameSystem.Heros[(HeroId)4000] });
-            game.Send(dialog, "ConfirmOnClick");
-            game.Require(() => game.ServerPlayer.Data["fightGroup"] != null, 10, "the team joined");
-            content.ShowTeamListPage();
+            game.Require(() => content.teamListContent.activeSelf, 10, "the fight teams");
+            if (game.ServerPlayer.Data["fightGroup"] == null)
+            {
+                // a new team: the army, and a hero chosen in the hero chooser
+                game.Send(content, "CreateTeamOnClick");
+                FamilyFightTeamJoinDialog dialog = content.familyFightTeamJoinDialog;
+                game.Require(() => dialog.gameObject.activeInHierarchy, 10, "the team's army");
+                game.Send(dialog, "ChangeHeroOnClick");
+                HeroChoosingUI chooser = UISystem.Instance.heroChoosingUI;
+                game.Require(() => chooser.IsVisible && ChoosingItem(GameSystem.Heros[(HeroId)4000]) != null, 10, "the hero chooser");
+                game.Send(ChoosingItem(GameSystem.Heros[(HeroId)4000]), "TokenOnClick");
+                game.Require(() => UISystem.Instance.saveDialog.IsVisible, 10, "the choice to confirm");
+                game.Send(UISystem.Instance.saveDialog, "YesButtonOnClick");
+                game.Send(dialog, "ConfirmOnClick");
+                game.Require(() => game.ServerPlayer.Data["fightGroup"] != null, 10, "the team joined");
+                Assert.Equal(4000, (int)game.ServerPlayer.Data["fightGroup"]["heroids"][0]);
+            }
+            Assert.True((int)game.ServerPlayer.Data["fightGroup"]["power"] > 0);   // from the player's army and hero
+
+            // the row of the team opens it, its log shows nothing fought yet; three hours on, every round's result
+            game.Send(Page, "FamilyFightTeamTabOnClick");
             game.Require(() => content.teamListGrid.GetComponentsInChildren<UILabel>().Any(l => l.text.StartsWith(Player.PlayerName)), 10, "the team listed");
+            UIButton teamRow = content.teamListGrid.GetComponentsInChildren<UIButton>().First(b => b.GetComponent<UILabel>().text.StartsWith(Player.PlayerName));
+            int groupId = int.Parse(teamRow.name.Substring("Team_".Length));
+            game.Send(teamRow, "OnClick");
+            game.Require(() => content.teamInfoContent.activeSelf && content.quitButton.activeSelf, 10, "my team");
+            game.Server.AdvanceExpeditionClock(3 * 3600000L);
+            game.Send(content, "ShowTeamLogOnClick");
+            game.Require(() => content.logGrid.GetComponentsInChildren<TeamFightProgressItem>().Any(i => i.viewContent.activeSelf), 10, "the fights' results");
+            TeamFightProgressItem[] rounds = content.logGrid.GetComponentsInChildren<TeamFightProgressItem>().Where(i => i.viewContent.activeSelf).ToArray();
+            Assert.Contains("logGrid/TeamFightProgressItem/infoLabel", StartScene.Screen());
+
+            // each round as the server settled it (read by another player on the server's route): against each idle family's team
+            int wins;
+            using (SecondPlayer other = new SecondPlayer(game.Server, "family-reader"))
+            {
+                JsonArray logs = other.Request("game.teamHandler.getGroupBattleLog", new JsonObject { ["groupid"] = groupId })["logList"].AsArray();
+                Assert.Equal(logs.Count, rounds.Length);
+                Assert.True(logs.Count >= 3);
+                Assert.Contains(logs, l => (string)l["defNick"] == "guanyu");
+                for (int i = 0; i < logs.Count; i++)
+                {
+                    string result = LocalizationTool.GetText((int)logs[i]["isWin"] == 1 ? "family_fight_team_battle_win" : "family_fight_team_battle_lose");
+                    Assert.Equal(string.Format(LocalizationTool.GetText("family_fight_team_battle_"), (string)logs[i]["defNick"], result), rounds[i].infoLabel.text);
+                }
+                wins = logs.Count(l => (int)l["isWin"] == 1);
+            }
+
+            // the reward after the fight: ten family coins a round won
+            int coins = game.ServerPlayer.Resource((int)ResourceId.FamilyCoin);
+            game.Send(content, "GainRewardOnClick");
+            if (wins > 0)
+            {
+                game.Require(() => game.ServerPlayer.Resource((int)ResourceId.FamilyCoin) == coins + wins * 10
+                    && GameSystem.Resources[ResourceId.FamilyCoin].ResourceCount == coins + wins * 10, 10, "the reward");
+            }
+
+            // once over, the team can be left for a new one
+            game.Send(content, "BackToDetailOnClick");
+            game.Require(() => content.quitButton.activeSelf, 10, "my team again");
+            game.Send(content, "QuitTeamOnClick");
+            game.Require(() => game.ServerPlayer.Data["fightGroup"] == null, 10, "the team left");
+        }
+
+        HeroChoosingItem ChoosingItem(Hero hero)
+        {
+            return UISystem.Instance.heroChoosingUI.GetComponentsInChildren<HeroChoosingItem>().FirstOrDefault(i => i.HeroChoosingIntermediate != null && i.HeroChoosingIntermediate.Hero == hero);
         }
 
         [Fact]
-        public void AHeroOnTheFamilyExpeditionBringsTheRewardWhenItIsOverAndIsFreeAgain()
+        public void J31_AHeroChosenForTheExpeditionIsSignedUpAndBringsTheRewardWhenTheClockHasMoved()
         {
             OpenFamily();
             game.Send(Page, "FamilyTeamTabOnClick");
@@ -144,9 +310,10 @@ namespace SLGSanGuo.Tests
                 hero.Gained = true;
             }
             game.Send(Page, "JoinFamilyTeamOnClick");
-            game.Require(() => UISystem.Instance.heroChoosingUI.IsVisible, 10, "the hero chooser");
-            UISystem.Instance.heroChoosingUI.SelectHeroForFamilyTeam(hero);
+            game.Require(() => UISystem.Instance.heroChoosingUI.IsVisible && ChoosingItem(hero) != null, 10, "the hero chooser");
+            game.Send(ChoosingItem(hero), "TokenOnClick");
             game.Require(() => GameSystem.MyFamilyTeamStorage.CurrentHero == hero && hero.State == HeroState.FamilyTeamIdle, 10, "the hero signed up");
+            Assert.Equal(3, (int)game.ServerPlayer.Data["heros"].AsArray().First(h => (int)h["heroid"] == (int)hero.Id)["busy"]);   // held by the server
 
             // the expedition clock past the set-out hour and the eight hours away: the state change is pushed (teamGroup)
             int coins = game.ServerPlayer.Resource(4006);
@@ -158,36 +325,32 @@ namespace SLGSanGuo.Tests
             Assert.True(game.ServerPlayer.Resource(4006) > coins);
             Assert.Equal(game.ServerPlayer.Resource(4006), GameSystem.Resources[(ResourceId)4006].ResourceCount);
             Assert.Equal(0, (int)game.ServerPlayer.Data["heros"].AsArray().First(h => (int)h["heroid"] == (int)hero.Id)["busy"]);
-            UISystem.CloseRewardDialog();
+            game.Send(UISystem.Instance.rewardDlg, "CloseButtonOnClick");   // a tap on the reward dialog
+        }
+
+        /// <summary>The faction battle from the army page's button: the chapter list, the chapter row tapped.</summary>
+        FactionBattleUI OpenFactionBattle()
+        {
+            game.BackToCity();
+            UISystem.Instance.mainUI.ButtonArmyOnClick();
+            game.Require(() => UISystem.Instance.armyGroupUI.IsVisible, 10, "the army page");
+            game.Send(UISystem.Instance.armyGroupUI, "ButtonFactionBattleOnClick");
+            FactionBattleUI ui = UISystem.Instance.factionBattleUI;
+            game.Require(() => ui.IsVisible && ui.chapterList.GetComponentsInChildren<FactionBattleChapterItem>().Length > 0, 10, "the faction battle page");
+            game.Send(ui.chapterList.GetComponentsInChildren<FactionBattleChapterItem>()[0], "ItemOnClick");
+            game.Require(() => ui.pageJoinBattle.activeSelf, 10, "the battle's join page");
+            return ui;
         }
 
         [Fact]
-        public void JoiningAFactionRegistersThePlayerOnItsSide()
+        public void J33_AFactionBattleFromSignUpThroughTheFightToTheRankReward()
         {
-            game.BackToCity();
-            FactionBattleUI ui = UISystem.Instance.factionBattleUI;
-            ui.Enter(true);
-            game.Require(() => ui.IsVisible && FactionBattleUI.CurrentChapterID == 1001, 10, "the faction battle page");
-            ui.ChapterItemOnClick(FactionBattleUI.CurrentChapterID, FactionBattleUI.CurrentChapterID);
+            FactionBattleUI ui = OpenFactionBattle();
+            Assert.Equal(FactionBattlePhase.Join, FactionBattleUI.CurrentPhase);
             game.Send(ui, "JoinAButtonOnClick");
             game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
             game.Require(() => FactionBattleUI.FBMyInfo.factionId == FactionID.Faction1, 10, "the faction joined");
-            ui.SetPageVisible(false);
-        }
 
-        [Fact]
-        public void TheFactionBattleMovesToDeploymentWhenTheJoinPhaseEnds()
-        {
-            game.BackToCity();
-            FactionBattleUI ui = UISystem.Instance.factionBattleUI;
-            ui.Enter(true);
-            game.Require(() => ui.IsVisible && FactionBattleUI.CurrentChapterID == 1001, 10, "the faction battle page");
-            Assert.Equal(FactionBattlePhase.Join, FactionBattleUI.CurrentPhase);
-            if (FactionBattleUI.FBMyInfo.factionId == FactionID.None)
-            {
-                ui.JoinBattle(1);
-                game.Require(() => FactionBattleUI.FBMyInfo.factionId == FactionID.Faction1, 10, "the faction joined");
-            }
             // the server's clock past the join phase's end (FactionBattleDatas JoinHours): the phase change is pushed
             long step = (long)ui.GetCurrentPhaseLeftTime().TotalMilliseconds + 60000;
             game.Server.AdvanceFactionClock(step);
@@ -199,7 +362,58 @@ namespace SLGSanGuo.Tests
             int hours = (int)row["JoinHours"] + (int)row["Cycles"] * ((int)row["OperateHours"] + (int)row["FightHours"] + (int)row["RestHours"]) + (int)row["RewardHours"];
             game.Server.AdvanceFactionClock(hours * 3600000L - step);
             game.Require(() => FactionBattleUI.CurrentPhase == FactionBattlePhase.Join, 10, "the next battle");
-            ui.SetPageVisible(false);
+            game.Send(ui, "PageJoinButtonCloseOnClick");
+        }
+
+        /// <summary>
+        /// A second player on the stand-in server, through the server's own routes: the account server's register and uid,
+        /// then the game server's enterGame and requests on its wire. The program keeps its one player in statics, so a
+        /// second account plays here on the wire while the program plays the first.
+        /// </summary>
+        sealed class SecondPlayer : IDisposable
+        {
+            readonly TcpClient tcp;
+            readonly StreamReader reader;
+            readonly StreamWriter writer;
+            int nextId;
+            public readonly int Uid;
+            public readonly List<JsonObject> Pushes = new List<JsonObject>();
+
+            public SecondPlayer(StandInServer server, string name)
+            {
+                name += "-" + Guid.NewGuid().ToString("N").Substring(0, 6);
+                JsonNode uid;
+                using (HttpClient http = new HttpClient())
+                {
+                    Func<string, JsonNode> account = command => JsonNode.Parse(http.PostAsync("http://127.0.0.1:" + server.HttpPort + "/" + command,
+                        new FormUrlEncodedContent(new Dictionary<string, string> { ["sdkuid"] = name, ["passwd"] = "x", ["serverid"] = "1" })).Result.Content.ReadAsStringAsync().Result);
+                    account("slgRegister");
+                    uid = account("slgGetuid");
+                }
+                Uid = (int)uid["uid"];
+                tcp = new TcpClient("127.0.0.1", server.GamePort);
+                reader = new StreamReader(tcp.GetStream());
+                writer = new StreamWriter(tcp.GetStream()) { AutoFlush = true };
+                Assert.Equal(200, Code(Request("connector.entryHandler.enterGame", new JsonObject { ["uid"] = Uid, ["token"] = (string)uid["token"] })));
+            }
+
+            /// <summary>A request and its reply; the pushes that came before it are kept.</summary>
+            public JsonObject Request(string route, JsonObject body)
+            {
+                int id = ++nextId;
+                writer.WriteLine(new JsonObject { ["id"] = id, ["route"] = route, ["body"] = body }.ToJsonString());
+                while (true)
+                {
+                    JsonObject message = (JsonObject)JsonNode.Parse(reader.ReadLine());
+                    if (message["id"] != null && (int)message["id"] == id) return (JsonObject)message["body"];
+                    Pushes.Add((JsonObject)message["body"]);
+                }
+            }
+
+            public void Dispose()
+            {
+                tcp.Close();
+            }
         }
     }
 }

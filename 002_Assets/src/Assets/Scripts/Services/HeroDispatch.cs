@@ -99,6 +99,11 @@ public static class HeroDispatch
                     reply(new JsonObject { { "code", saved ? NetworkManager.CODE_OK : 500 } });
                 });
             }
+            else if (storage.HeroStorageType == HeroStorageType.familyTeam)
+            {
+                // 家族远征经服务器(groupSignup), 同 HeroChoosingUI.DispatchActionWithCallback
+                UISystem.Instance.familyUI.JoinTeam(heroes.Count > 0 ? heroes[0] : null);
+            }
             else
             {
                 storage.SetHerosToList(heroes);

@@ -248,6 +248,15 @@ public class ArmyGroupUI : BaseUI
         UISystem.Instance.preBattleUI.ButtonSearchOnClick();
     }
 
+    /// <summary>
+    /// 势力战: 普通势力战从军队界面进入 (关闭势力战时回到军队界面, FactionBattleUI.PageChapterButtonCloseOnClick)
+    /// </summary>
+    public void ButtonFactionBattleOnClick()
+    {
+        SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_button_press);
+        UISystem.Instance.factionBattleUI.Enter(true);
+    }
+
     public void ButtonCloseOnClick()
     {
         SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_button_press);

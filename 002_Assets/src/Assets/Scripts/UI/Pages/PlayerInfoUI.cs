@@ -27,6 +27,10 @@ public class PlayerInfoUI : BaseUI
     public UILabel familyNameLabel;
     public UILabel familyInfoLabel;
 
+    // 家族成员的资料: 族长/副族长的踢出与任命
+    public UILabel familyKickLabel;
+    public UILabel familyAppointLabel;
+
     private List<HeadIconItem> headIconItemList = new List<HeadIconItem>();
     private PlayerInfoType playerInfoType;
     private Vassal vassal;
@@ -100,7 +104,87 @@ public class PlayerInfoUI : BaseUI
         mineObject.SetActive(content == mineObject);
         otherObject.SetActive(content == otherObject);
         familyObject.SetActive(content == familyObject);
+        bool member = content == otherObject && playerInfoType == PlayerInfoType.family;
+        familyKickLabel.gameObject.SetActive(member && CanKick());
+        familyAppointLabel.gameObject.SetActive(member && UISystem.Instance.familyUI.CheckHasPermission(FamilyPermission.appoint));
+        familyKickLabel.text = LocalizationTool.GetText("family_kick_member");
+        familyAppointLabel.text = LocalizationTool.GetText(MemberRole() == FamilyRole.ViceOwner ? "family_remove_vice_owner" : "family_appoint_vice_owner");
     }
+
+    #region 家族成员管理
+    /// <summary>
+    /// 查看的家族成员的职位
+    /// </summary>
+    FamilyRole MemberRole()
+    {
+        if (Player.Family != null)
+        {
+            foreach (FamilyMember member in Player.Family.MemberList)
+            {
+                if (member.uid == playerInfo.playerId)
+                {
+                    return member.role;
+                }
+            }
+        }
+        return FamilyRole.Free;
+    }
+
+    /// <summary>
+    /// 族长踢出任何成员, 副族长踢出普通成员
+    /// </summary>
+    bool CanKick()
+    {
+        FamilyRole role = MemberRole();
+        return role != FamilyRole.Free && UISystem.Instance.familyUI.CheckHasPermission(FamilyPermission.kickMember) && role < Player.FamilyRole;
+    }
+
+    public void ButtonFamilyKickOnClick()
+    {
+        SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_button_press);
+        if (!CanKick())
+        {
+            UISystem.ShowDialog(LocalizationTool.GetText("family_no_permission"), null, ConfirmStyle.NoButton, XiaoChanStyle.naughty);
+            return;
+        }
+        UISystem.ShowDialog(string.Format(LocalizationTool.GetText("family_confirm_kick_"), playerInfo.playerName), null, ConfirmStyle.YesNo, XiaoChanStyle.normal, delegate(bool result)
+        {
+            if (result)
+            {
+                NetworkManager.KickMember(playerInfo.playerId, FamilyMemberChangedCallback);
+            }
+        });
+    }
+
+    /// <summary>
+    /// 族长任命成员为副族长, 或将副族长降为成员
+    /// </summary>
+    public void ButtonFamilyAppointOnClick()
+    {
+        SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_button_press);
+        if (MemberRole() == FamilyRole.Free || !UISystem.Instance.familyUI.CheckHasPermission(FamilyPermission.appoint))
+        {
+            UISystem.ShowDialog(LocalizationTool.GetText("family_no_permission"), null, ConfirmStyle.NoButton, XiaoChanStyle.naughty);
+            return;
+        }
+        NetworkManager.FamilyAppoint(playerInfo.playerId, MemberRole() == FamilyRole.ViceOwner ? FamilyRole.Member : FamilyRole.ViceOwner, FamilyMemberChangedCallback);
+    }
+
+    /// <summary>
+    /// 踢出或任命之后: 关闭资料, 刷新家族成员
+    /// </summary>
+    void FamilyMemberChangedCallback(JsonObject data)
+    {
+        int code = Convert.ToInt32(data["code"]);
+        Debug.Log(string.Format("FamilyMemberChangedCallback --------------- with code:{0} data:{1}", code, data));
+        if (code != NetworkManager.CODE_OK)
+        {
+            return;
+        }
+        SetPageVisible(false);
+        Player.RequestFamilyInfo(-1, UISystem.Instance.familyUI.RefreshFamilyContent);
+    }
+    #endregion
 
     /// <summary>
     /// 可选头像: 平民和已获得的武将
