@@ -274,7 +274,7 @@ namespace GameServer
             PlayerState p = session.Player;
             int siteId = Int(body, "siteID"), faction, holder;
             if (!s.Faction.TryGetValue(p.Uid, out faction)) return Fail(4203, "not joined");
-            if (s.Phase > 1) return Fail(4205, "not in the operate phase");
+            if (s.Phase != 0) return Fail(4205, "not in the join phase");   // FactionBattleSiteDetailPage.TeamCreateOnClick
             if (FbMyTeam(p.Uid) != null) return Fail(4206, "already in a team");
             if (!s.SiteFaction.TryGetValue(siteId, out holder) || holder != faction) return Fail(4207, "not our site");
             if (CityRules.Diamond(p) < 100) return Fail(4051, "diamond not enough");   // Constant.factionTroopCreatePrice
@@ -396,7 +396,9 @@ namespace GameServer
             t.SiteIDFrom = t.SiteID;
             t.SiteID = to;
             t.Arrived = nextTroopIndex++;
-            return Ok();
+            JsonObject reply = Ok();
+            reply["msg"] = string.Empty;   // FactionBattleMapCell.FactionTeamMoveCallBack reads it
+            return reply;
         }
 
         /// <summary>A cycle's fights, when its fight phase begins: at each site a team fights each enemy team that was there

@@ -196,8 +196,14 @@ namespace GameServer
         private void FamLeave(FamilyState f, PlayerState p)
         {
             f.Roles.Remove(p.Uid);
+            foreach (JsonObject m in f.Forms.Where(m => FamI(m["uid"]) == p.Uid))
+            {
+                JsonObject hero = HeroesKit.Hero(p, FamI(m["heroid"]));
+                if (hero != null) hero["busy"] = 0;   // the expedition's hero is free again
+            }
             f.Forms.RemoveAll(m => FamI(m["uid"]) == p.Uid);
             foreach (FightGroup g in f.FightGroups.Values) g.Uids.Remove(p.Uid);
+            p.Data.Remove("fightGroup");
             p.Player["teamid"] = 0;
         }
 

@@ -31,8 +31,10 @@ namespace SLGSanGuo.Tests
                 game.Require(() => Page.notInFamilyContent.activeSelf, 10, "the family list");
                 if (Player.YuanBao < Constant.CREATE_FAMILY_COST)   // a new player's YuanBao, spent by the tests before
                 {
-                    game.ServerPlayer.Player["diamond"] = Constant.CREATE_FAMILY_COST;
-                    Player.YuanBao = Constant.CREATE_FAMILY_COST;
+                    EnsureYuanBao(Constant.CREATE_FAMILY_COST);
+                    game.BackToCity();
+                    UISystem.Instance.cityUI.ButtonFamilyOnClick();
+                    game.Require(() => Page.IsVisible && Page.notInFamilyContent.activeSelf, 10, "the family list");
                 }
                 game.Send(Page, "ButtonCreateFamilyOnClick");
                 Page.familyNameInput.value = "Wolves";
@@ -179,13 +181,9 @@ namespace SLGSanGuo.Tests
         [Fact]
         public void ARedPacketSentToTheFamilyCanBeReceivedOnce()
         {
-            // VIP 3 (Constant.MONEY_PACKET_VIP_LEVEL) stays behind payment: a recharge of 98, paid by the test's own call
-            game.BackToCity();
-            RechargeUI.JumpToRechargeUI(true);
-            game.Require(() => UISystem.Instance.rechargeUI.IsVisible, 10, "the recharge page");
-            game.Send(UISystem.Instance.rechargeUI.itemList.First(i => i.RechargeId == 1003), "ItemOnClick");
-            Assert.True(game.Server.MarkOrderPaid(game.Server.Orders.Values.Single(o => o.Uid == Player.UID && o.PayId == 1003 && !o.Paid && !o.Cancelled).OrderGo));
-            game.Require(() => Player.Vip >= Constant.MONEY_PACKET_VIP_LEVEL, 10, "VIP 3");
+            // VIP 3 (Constant.MONEY_PACKET_VIP_LEVEL) stays behind payment: a recharge of 98 makes it
+            EnsureYuanBao(int.MaxValue);
+            Assert.True(Player.Vip >= Constant.MONEY_PACKET_VIP_LEVEL);
 
             OpenFamily();
             FamilyMoneyPacketContent packets = Page.familyMoneyPacketContent;
@@ -345,24 +343,105 @@ namespace SLGSanGuo.Tests
         [Fact]
         public void J33_AFactionBattleFromSignUpThroughTheFightToTheRankReward()
         {
+            EnsureYuanBao(Constant.factionTroopCreatePrice);
             FactionBattleUI ui = OpenFactionBattle();
             Assert.Equal(FactionBattlePhase.Join, FactionBattleUI.CurrentPhase);
             game.Send(ui, "JoinAButtonOnClick");
             game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
             game.Require(() => FactionBattleUI.FBMyInfo.factionId == FactionID.Faction1, 10, "the faction joined");
 
+            // the map: a team made at our site, then sent to the enemy's site where idle families' owners hold it
+            game.Send(ui, "EnterMapButtonOnClick");
+            game.Require(() => ui.pageMap.activeSelf && Cell(ui, 101) != null && Cell(ui, 101).cityNameLabel != null, 10, "the map");
+            game.Send(Cell(ui, 101).cityNameLabel.GetComponent<UIEventTrigger>(), "OnClick");
+            game.Require(() => ui.siteDetailPage.gameObject.activeInHierarchy, 10, "our site");
+            game.Send(ui.siteDetailPage, "TeamCreateOnClick");
+            game.Require(() => ui.siteDetailPage.createTeamDlg.activeInHierarchy, 10, "the new team's dialog");
+            game.Send(ui.siteDetailPage, "TeamCreateDlgConfirmOnClick");
+            game.Require(() => FactionBattleUI.FBMyInfo.troopState == FactionTroopState.AtSite, 10, "my team");
+            game.Send(ui.siteDetailPage, "ButtonCloseOnClick");
+
             // the server's clock past the join phase's end (FactionBattleDatas JoinHours): the phase change is pushed
-            long step = (long)ui.GetCurrentPhaseLeftTime().TotalMilliseconds + 60000;
-            game.Server.AdvanceFactionClock(step);
-            game.Require(() => FactionBattleUI.CurrentPhase == FactionBattlePhase.Operate, 10, "the deployment phase");
+            JsonNode row = ServerTables.Rows("Faction/FactionBattleDatas.unity3d", "FactionBattleDatas")[0];
+            long moved = (long)ui.GetCurrentPhaseLeftTime().TotalMilliseconds + 60000;
+            game.Server.AdvanceFactionClock(moved);
+            game.Require(() => FactionBattleUI.CurrentPhase == FactionBattlePhase.Operate && Cell(ui, 105).tipArrow.gameObject.activeInHierarchy, 10, "the deployment phase");
             Assert.Equal("Deployment", ui.mapPhaseLabel.text);
+            game.Send(Cell(ui, 105).tipArrow.GetComponent<UIEventTrigger>(), "OnClick");
+            game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
+            game.Require(() => FactionBattleUI.FBMyInfo.siteID == 4, 10, "the team sent");   // the map's cell of site 105
+            Assert.Equal("nameLabelBG_2", Cell(ui, 105).cityNameBG.spriteName);                  // the enemy's, until the fight
+
+            // into the fight (OperateHours on): the teams at 105 fight then; the rest phase after FightHours
+            const long hour = 3600000L;
+            game.Server.AdvanceFactionClock((int)row["OperateHours"] * hour);
+            game.Require(() => FactionBattleUI.CurrentPhase == FactionBattlePhase.Fight, 10, "the fight phase");
+            game.Server.AdvanceFactionClock((int)row["FightHours"] * hour);
+            game.Require(() => FactionBattleUI.CurrentPhase == FactionBattlePhase.Rest, 10, "the rest phase");
+            moved += ((int)row["OperateHours"] + (int)row["FightHours"]) * hour;
+
+            // my team's fights: one against each idle owner's team at 105 (the greater power wins, the attacker on equal)
+            game.Send(ui, "MyPKLogButtonOnClick");
+            game.Require(() => ui.teamApplyPage.pkLogGrid.GetComponentsInChildren<AttackCityProgressItem>().Length > 0, 10, "my team's fights");
+            AttackCityProgressItem[] fights = ui.teamApplyPage.pkLogGrid.GetComponentsInChildren<AttackCityProgressItem>();
+            bool won = fights[0].attackWin.activeSelf;
+            Assert.Equal(won ? new[] { "guanyu", "ganning" } : new[] { "guanyu" }, fights.Select(f => f.defencerNameLabel.text));
+            Assert.All(fights, f => Assert.Equal(Player.PlayerName, f.attackerNameLabel.text));
+            Assert.All(fights, f => Assert.Equal(won, f.attackWin.activeSelf && !f.attackFail.activeSelf));
+            game.Require(() => Cell(ui, 105).cityNameBG.spriteName == (won ? "nameLabelBG_1" : "nameLabelBG_2"), 10, "the site's holder");
+
+            // the reward only once the battle is over (its cycles, then the reward phase): the ranking's reward button
+            game.Send(ui, "RankButtonOnClick");
+            game.Require(() => UISystem.Instance.rankingUI.IsVisible && ui.rankPageBar.activeSelf, 10, "the ranking");
+            int medals = game.ServerPlayer.Resource(4007);
+            if (won)
+            {
+                game.Send(ui, "ButtonRankRewardOnClick", ui.rankRewardButtonState.gameObject);
+                game.Require(() => UISystem.Instance.commonDlg.IsVisible, 10, "the refusal");   // before the reward phase
+                Assert.Contains("the battle is not over", UISystem.Instance.commonDlg.contentLabel.text);
+                Assert.Equal(medals, game.ServerPlayer.Resource(4007));
+                game.Send(UISystem.Instance.commonDlg, "CloseButtonOnClick");
+            }
+            long step = ((int)row["RestHours"] + ((int)row["Cycles"] - 1) * ((int)row["OperateHours"] + (int)row["FightHours"] + (int)row["RestHours"])) * hour;
+            game.Server.AdvanceFactionClock(step);
+            moved += step;
+            game.Require(() => FactionBattleUI.CurrentPhase == FactionBattlePhase.Reward, 10, "the reward phase");
+            if (won)
+            {
+                game.Send(ui, "ButtonRankRewardOnClick", ui.rankRewardButtonState.gameObject);
+                game.Require(() => game.ServerPlayer.Resource(4007) > medals && GameSystem.Resources[(ResourceId)4007].ResourceCount == game.ServerPlayer.Resource(4007), 10, "the rank reward");
+                game.Send(UISystem.Instance.rewardDlg, "CloseButtonOnClick");
+            }
 
             // on by the rest of the battle's hours: the next battle's join phase, for the other tests
-            JsonNode row = ServerTables.Rows("Faction/FactionBattleDatas.unity3d", "FactionBattleDatas")[0];
             int hours = (int)row["JoinHours"] + (int)row["Cycles"] * ((int)row["OperateHours"] + (int)row["FightHours"] + (int)row["RestHours"]) + (int)row["RewardHours"];
-            game.Server.AdvanceFactionClock(hours * 3600000L - step);
+            game.Server.AdvanceFactionClock(hours * hour - moved);
             game.Require(() => FactionBattleUI.CurrentPhase == FactionBattlePhase.Join, 10, "the next battle");
-            game.Send(ui, "PageJoinButtonCloseOnClick");
+
+            // closed page by page, back to the army page it was opened from
+            game.Send(UISystem.Instance.rankingUI, "ButtonCloseOnClick");
+            game.Send(ui, "PageMapButtonCloseOnClick");
+            game.Require(() => ui.pageChapterList.activeSelf, 10, "the chapters");
+            game.Send(ui, "PageChapterButtonCloseOnClick");
+            game.Require(() => !ui.IsVisible && UISystem.Instance.armyGroupUI.IsVisible, 10, "the army page");
+        }
+
+        /// <summary>YuanBao beyond a new player's come from a recharge: one of 98 from the recharge page, paid by the test's own call.</summary>
+        void EnsureYuanBao(int needed)
+        {
+            if (Player.YuanBao >= needed) return;
+            game.BackToCity();
+            RechargeUI.JumpToRechargeUI(true);
+            game.Require(() => UISystem.Instance.rechargeUI.IsVisible, 10, "the recharge page");
+            int before = Player.YuanBao;
+            game.Send(UISystem.Instance.rechargeUI.itemList.First(i => i.RechargeId == 1003), "ItemOnClick");
+            Assert.True(game.Server.MarkOrderPaid(game.Server.Orders.Values.Single(o => o.Uid == Player.UID && o.PayId == 1003 && !o.Paid && !o.Cancelled).OrderGo));
+            game.Require(() => Player.YuanBao > before, 10, "the recharge paid");
+        }
+
+        static FactionBattleMapCell Cell(FactionBattleUI ui, int site)
+        {
+            return ui.FctBattleMap.GetComponentsInChildren<FactionBattleMapCell>().FirstOrDefault(c => c.row == site / 100 - 1 && c.column == site % 100 - 1);
         }
 
         /// <summary>
