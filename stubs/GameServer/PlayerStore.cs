@@ -35,10 +35,14 @@ namespace GameServer
             return added;
         }
 
+        /// <summary>The resource's count; reading makes no row (a row the client syncs always has its num).</summary>
         public int Resource(int rid)
         {
-            JsonNode num = Row("resource", "rid", rid)["num"];
-            return num == null ? 0 : (int)num;
+            foreach (JsonNode row in (JsonArray)Data["resource"])
+            {
+                if ((int)row["rid"] == rid) return row["num"] == null ? 0 : (int)row["num"];
+            }
+            return 0;
         }
 
         /// <summary>Adds delta to a resource; false (nothing changed) when that would go below zero.</summary>

@@ -193,7 +193,7 @@ namespace SLGSanGuo.Tests
             game.Send(packets.sendMoneyPacketDialog, "Send100YuanBaoOnClick");
             game.Send(packets.sendMoneyPacketDialog, "YesButtonOnClick");
             game.Require(() => (int)game.ServerPlayer.Player["diamond"] == before - 100 && Player.YuanBao == before - 100, 10, "the packet sent");
-            packets.RefreshContent();
+            game.Send(UISystem.Instance.commonDlg, "CloseButtonOnClick");   // the "sent" dialog tapped away: the list asked again
             game.Require(() => packets.GetComponentsInChildren<MoneyPacketGiverItem>().Length > 0, 10, "the packet listed");
             game.Send(packets.GetComponentsInChildren<MoneyPacketGiverItem>()[0], "ReceiveButtonOnClick");
             game.Require(() => Player.YuanBao > before - 100, 10, "a share received");
