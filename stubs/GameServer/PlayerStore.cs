@@ -35,10 +35,14 @@ namespace GameServer
             return added;
         }
 
+        /// <summary>The resource's count; reading makes no row (a row the client syncs always has its num).</summary>
         public int Resource(int rid)
         {
-            JsonNode num = Row("resource", "rid", rid)["num"];
-            return num == null ? 0 : (int)num;
+            foreach (JsonNode row in (JsonArray)Data["resource"])
+            {
+                if ((int)row["rid"] == rid) return row["num"] == null ? 0 : (int)row["num"];
+            }
+            return 0;
         }
 
         /// <summary>Adds delta to a resource; false (nothing changed) when that would go below zero.</summary>
@@ -83,18 +87,29 @@ namespace GameServer
         {
             lock (this)
             {
-                if (account.Uid == 0)
-                {
-                    var player = new PlayerState { Uid = nextUid++, Data = (JsonObject)JsonNode.Parse(File.ReadAllText(TemplatePath)) };
-                    long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-                    player.Player["nick"] = account.Name;
-                    player.Player["regTime"] = now;
-                    player.Player["lastSync"] = now;
-                    players[player.Uid] = player;
-                    account.Uid = player.Uid;
-                }
+                if (account.Uid == 0) account.Uid = NewPlayer(account.Name).Uid;
                 return players[account.Uid];
             }
+        }
+
+        /// <summary>A player of this server with no account: one of the stand-in world's idle players, who never log in.</summary>
+        public PlayerState AddIdlePlayer(string nick)
+        {
+            lock (this)
+            {
+                return NewPlayer(nick);
+            }
+        }
+
+        private PlayerState NewPlayer(string nick)
+        {
+            var player = new PlayerState { Uid = nextUid++, Data = (JsonObject)JsonNode.Parse(File.ReadAllText(TemplatePath)) };
+            long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+            player.Player["nick"] = nick;
+            player.Player["regTime"] = now;
+            player.Player["lastSync"] = now;
+            players[player.Uid] = player;
+            return player;
         }
 
         public PlayerState FindPlayer(int uid)
