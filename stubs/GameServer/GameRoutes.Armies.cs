@@ -42,7 +42,8 @@ namespace GameServer
             return reply;
         }
 
-        /// <summary>Puts the listed armies (pkArmys [{sid, pos}], at most 4, with soldiers) in their battle positions, the others out.</summary>
+        /// <summary>Puts the listed armies (pkArmys [{sid, pos}], at most 4, unlocked ones: City.CityLevelUpFinish places a new
+        /// army before it has soldiers) in their battle positions, the others out.</summary>
         [Route("game.playerHandler.setPkArmys")]
         private JsonObject SetPkArmys(GameSession session, JsonObject body)
         {
@@ -52,7 +53,7 @@ namespace GameServer
             foreach (JsonNode a in list)
             {
                 JsonObject army = HeroesKit.Army(p, CityRules.Int(a["sid"]));
-                if (army == null || CityRules.Int(army["num"]) <= 0 || CityRules.Int(a["pos"]) <= 0) return Fail(500, "army cannot fight");
+                if (army == null || CityRules.Int(a["pos"]) <= 0) return Fail(500, "army cannot fight");
             }
             foreach (JsonNode army in HeroesKit.List(p, "army")) army["pos"] = 0;
             foreach (JsonNode a in list) HeroesKit.Army(p, CityRules.Int(a["sid"]))["pos"] = CityRules.Int(a["pos"]);

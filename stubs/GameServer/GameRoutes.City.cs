@@ -258,6 +258,12 @@ namespace GameServer
             reply["cityLevel"] = level + 1;
             reply["upper"] = upper != null ? upper.DeepClone() : new JsonObject { ["upperID"] = 0, ["upperNick"] = "", ["upperClass"] = 0 };
             reply["newSoldier"] = (string)next["UnlockSoldier"] ?? "0";
+            // the soldiers the new level unlocks get their (empty) armies, which recruiting and training need
+            foreach (string s in ((string)reply["newSoldier"]).Split(','))
+            {
+                if (int.TryParse(s, out int sid) && sid > 0 && HeroesKit.Army(p, sid) == null)
+                    ((JsonArray)p.Data["army"]).Add(new JsonObject { ["sid"] = sid, ["num"] = 0, ["pos"] = 0, ["trainLv"] = 1, ["tTrainEnd"] = 0L });
+            }
             return reply;
         }
 

@@ -249,6 +249,19 @@ namespace GameServer
             return WarSide(armys, p.Data["heros"] as JsonArray);
         }
 
+        /// <summary>The player's armies keep what the battle left of them (WarFight counts the units down); the reply's
+        /// armys [{sid, num}] carry the new counts to the client.</summary>
+        private static void WarTakeLosses(PlayerState p, List<WarUnit> mine, JsonObject reply)
+        {
+            var armys = new JsonArray();
+            foreach (WarUnit u in mine)
+            {
+                WarFind((JsonArray)p.Data["army"], "sid", u.Sid)["num"] = Math.Max(0, u.Num);
+                armys.Add(new JsonObject { ["sid"] = u.Sid, ["num"] = Math.Max(0, u.Num) });
+            }
+            reply["armys"] = armys;
+        }
+
         /// <summary>A computer-made army for a city level: the unlocked soldiers, `scale` soldiers each, led by heroes from HeroDatas.</summary>
         private static JsonObject WarNpcArmy(int cityLevel, int scale, int heroIndex)
         {
@@ -337,6 +350,7 @@ namespace GameServer
             if (mine.Count == 0) return Fail(500, "no army in battle");
             if (!WarSpendAp(p, WarApRobber)) return Fail(WarCodeApShort, "ap not enough");
             JsonObject reply = WarFight(mine, WarSide((JsonArray)robber["armys"], (JsonArray)robber["heros"]));
+            WarTakeLosses(p, mine, reply);
             reply["code"] = 200;
             reply["ap"] = WarD(p.Player["apValue"]);
             if (WarI(reply["result"]) == 1)
@@ -423,6 +437,7 @@ namespace GameServer
             if (mine.Count == 0) return Fail(500, "no army in battle");
             if (!WarSpendAp(p, WarApInvade)) return Fail(WarCodeApShort, "ap not enough");
             JsonObject reply = WarFight(mine, WarSide((JsonArray)target["armys"], (JsonArray)target["heros"]));
+            WarTakeLosses(p, mine, reply);
             reply["code"] = 200;
             reply["ap"] = WarD(p.Player["apValue"]);
             p.Data.Remove("invadeTarget");

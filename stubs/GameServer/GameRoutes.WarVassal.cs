@@ -63,7 +63,8 @@ namespace GameServer
             return users;
         }
 
-        /// <summary>Tax gathered since taxTime: the VassalDatas rate of its resource an hour (+ VIP), capped by MaxResource (+ VIP).</summary>
+        /// <summary>Tax gathered since taxTime: the VassalDatas rate of its resource a second (+ VIP; VassalsUI shows it ×60 a
+        /// minute), capped by MaxResource (+ VIP).</summary>
         private static int WarTaxDue(PlayerState p, JsonNode sub)
         {
             JsonObject row = ServerTables.Row("VassalDatas.unity3d", "VassalDatas", "Level", WarI(sub["taxlv"]));
@@ -76,8 +77,8 @@ namespace GameServer
             }
             rate += WarI(vip["SubTaxSpeedPlus"]);
             int max = WarI(row["MaxResource"]) + WarI(vip["SubTaxStorePlus"]);
-            double hours = (Now() - WarD(sub["taxTime"])) / 3600000.0;
-            return hours <= 0 ? 0 : Math.Min(max, (int)(rate * hours));
+            double seconds = (Now() - WarD(sub["taxTime"])) / 1000.0;
+            return seconds <= 0 ? 0 : Math.Min(max, (int)(rate * seconds));
         }
 
         [Route("game.playerHandler.subUsers")]

@@ -225,6 +225,7 @@ public class GameManager : MonoBehaviour
 
         GameSystem.ComputeTotalPopulation();
         GameSystem.Instance.ComputeRealProduceRate();
+        Player.RenewTotalFightingPower();
     }
 
     private IEnumerator WaitUIInitialization()

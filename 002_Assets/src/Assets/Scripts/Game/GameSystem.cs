@@ -459,6 +459,7 @@ public class GameSystem : MonoBehaviour {
                             UISystem.DisplayResourceChanged(testRes, deltaCount);
                         }
 					}
+					Workers[WorkerId.Civilian].PopulationCount = Resources[ResourceId.Civilian].ResourceCount;
 				}
 				
 				if (data.TryGetValue("worker", out infoData))

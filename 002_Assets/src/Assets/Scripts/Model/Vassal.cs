@@ -4,7 +4,7 @@ using SLGSanGuo.DataClass;
 using UnityEngine;
 
 /// <summary>
-/// 附属玩家(藩属): 向本城纳税, 税收按税率(每小时)累积到上限; 可能有盗贼骚扰.
+/// 附属玩家(藩属): 向本城纳税, 税收按税率(每秒)累积到上限; 可能有盗贼骚扰.
 /// </summary>
 public class Vassal
 {
@@ -25,7 +25,7 @@ public class Vassal
     private VassalData VassalData { get { return DataManager.GetVassalData(taxLevel); } }
 
     /// <summary>
-    /// 每小时的税收(含VIP加成).
+    /// 每秒的税收(含VIP加成), 附属界面乘60显示为每分钟.
     /// </summary>
     public int TaxRate
     {
@@ -60,10 +60,10 @@ public class Vassal
     {
         get
         {
-            double hours = (GameSystem.GetCurrentServerTime() - taxStartTime / 1000d) / 3600d;
-            if (hours <= 0)
+            double seconds = GameSystem.GetCurrentServerTime() - taxStartTime / 1000d;
+            if (seconds <= 0)
             { return 0; }
-            return Math.Min(MaxResourceCount, (int)(TaxRate * hours));
+            return Math.Min(MaxResourceCount, (int)(TaxRate * seconds));
         }
     }
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Text;
 
 /// <summary>
-/// 一键补兵：算出兵营空位和资源够补多少兵，显示花费，确认后由调用者发请求
+/// 一键补兵：算出兵营空位、空闲人口和资源够补多少兵，显示花费，确认后由调用者发请求
 /// </summary>
 public class AutoAddSoldierDialog : AutoDialog
 {
@@ -15,7 +15,7 @@ public class AutoAddSoldierDialog : AutoDialog
     }
 
     /// <summary>
-    /// 这次最多能补的兵数（空位和资源都够）
+    /// 这次最多能补的兵数（空位、人口和资源都够）
     /// </summary>
     public int CanAddSoldierCount
     {
@@ -25,7 +25,8 @@ public class AutoAddSoldierDialog : AutoDialog
     public void SetContent(SoldierId whichId)
     {
         mCurrentSoldier = GameSystem.Soldiers[whichId];
-        int count = Mathf.Max(0, mCurrentSoldier.MaxSoldierCount - mCurrentSoldier.PopulationCount);
+        // 每个兵占一个空闲人口
+        int count = Mathf.Min(Mathf.Max(0, mCurrentSoldier.MaxSoldierCount - mCurrentSoldier.PopulationCount), GameSystem.GetResourceCount(ResourceId.Civilian));
         for (int i = 0; i < mCurrentSoldier.requiredResourceId.Count && i < mCurrentSoldier.requiredResourceAmount.Count; i++)
         {
             int amount = mCurrentSoldier.requiredResourceAmount[i];

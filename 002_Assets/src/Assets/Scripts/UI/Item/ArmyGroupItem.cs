@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// 军团界面里的一种兵：图标、名字、等级、数量/上限（点击由 ArmyGroupUI 注册）
+/// 军团界面里的一种兵：图标、名字、等级、数量/上限、是否在出战阵位（点击与上阵按钮由 ArmyGroupUI 注册）
 /// </summary>
 public class ArmyGroupItem : MonoBehaviour
 {
@@ -9,6 +9,8 @@ public class ArmyGroupItem : MonoBehaviour
     public UILabel nameLabel;
     public UILabel levelLabel;
     public UILabel countLabel;
+    public GameObject battlePosButton;
+    public GameObject battlePosMark;
 
     private Soldier mSoldier;
 
@@ -24,12 +26,14 @@ public class ArmyGroupItem : MonoBehaviour
             {
                 mSoldier.Event_PopulationCountChanged_NoParameter -= Refresh;
                 mSoldier.Event_MaxSoldierCount_Changed -= Refresh;
+                mSoldier.InvadeSoldierStorage.Event_IsSelected_Changed -= Refresh;
             }
             mSoldier = value;
             if (mSoldier != null)
             {
                 mSoldier.Event_PopulationCountChanged_NoParameter += Refresh;
                 mSoldier.Event_MaxSoldierCount_Changed += Refresh;
+                mSoldier.InvadeSoldierStorage.Event_IsSelected_Changed += Refresh;
             }
             Refresh();
         }
@@ -45,6 +49,7 @@ public class ArmyGroupItem : MonoBehaviour
         nameLabel.text = mSoldier.SimpleNameText;
         levelLabel.text = string.Format(LocalizationTool.GetText("level_"), mSoldier.DisplayLevel);
         countLabel.text = string.Format("{0}/{1}", mSoldier.PopulationCount, mSoldier.MaxSoldierCount);
+        battlePosMark.SetActive(mSoldier.InvadeSoldierStorage.IsSelected);
     }
 
     void OnEnable()

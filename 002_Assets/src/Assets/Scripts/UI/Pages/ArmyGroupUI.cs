@@ -50,6 +50,7 @@ public class ArmyGroupUI : BaseUI
             item.Soldier = soldier;
             soldier.InvadeSoldierStorage.ArmyGroupItem = item;
             UIEventListener.Get(item.gameObject).onClick = ArmyGroupItemOnClick;
+            UIEventListener.Get(item.battlePosButton).onClick = go => ArmyGroupItemBattlePosOnClick(item);
             armyItemList.Add(item);
         }
         for (int i = 0; i < Constant.PK_ARMY_MAX_COUNT; i++)
@@ -214,6 +215,15 @@ public class ArmyGroupUI : BaseUI
         }
     }
 
+    /// <summary>
+    /// 军队的上阵按钮: 上阵或下阵
+    /// </summary>
+    private void ArmyGroupItemBattlePosOnClick(ArmyGroupItem item)
+    {
+        SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_button_press);
+        ToggleBattlePos(item.Soldier);
+    }
+
     public void ButtonSaveBattlePosOnClick()
     {
         SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_button_press);
@@ -251,6 +261,12 @@ public class ArmyGroupUI : BaseUI
     public void ButtonCloseOnClick()
     {
         SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_button_press);
+        if (GameSystem.AttackCityMode)
+        {
+            // 攻城预备军: 回到攻城界面
+            SetPageVisible(false);
+            return;
+        }
         UISystem.Instance.mainUI.ButtonCityOnClick();
     }
     #endregion
