@@ -180,7 +180,8 @@ namespace GameServer
         }
 
         /// <summary>A stroll: costs action points, counts against today's strolls, and meets a random event of EventDatas
-        /// (Event 1: resources by ResourceDatas.PickupWeight/PickupNum, 2: the travelling shop, 3: a robber).</summary>
+        /// (Event 1: resources by ResourceDatas.PickupWeight/PickupNum, 2: the travelling shop, which also opens the secret
+        /// shop, 3: a robber).</summary>
         [Route("game.cityHandler.stroll")]
         private JsonObject Stroll(GameSession session, JsonObject body)
         {
@@ -210,7 +211,14 @@ namespace GameServer
                     reply["reward"] = CR.Reward(1, CR.Int(res["ID"]), num);
                     break;
                 case 2:
-                    reply["shop"] = 1;
+                    // the travelling merchant brings new market shelves, and the secret shop opens (mysticShopTime)
+                    JsonObject shop = WarMarket(p, "shop", 1000);
+                    WarRenew(p, shop, 1000);
+                    reply["shop"] = shop["shelves"].DeepClone();
+                    long opened = (long)WarD(shop["shopTime"]);
+                    reply["shopTime"] = opened;
+                    player["mysticShopTime"] = opened;
+                    reply["mysticShopTime"] = opened;
                     break;
                 case 3:
                     reply["robber"] = 1;

@@ -30,6 +30,8 @@ public static class Constant
     #endregion
 
     #region 时间
+    /// <summary>神秘商店出现后开放的小时数</summary>
+    public static int SECRET_SHOP_SHOW_HOURS = 1;
     /// <summary>征税间隔（秒）</summary>
     public static float COLLECT_TAX_INTERVAL = 3600f;
     /// <summary>旧版征税间隔（秒，加到服务器时间上）</summary>

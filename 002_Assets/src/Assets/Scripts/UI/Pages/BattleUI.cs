@@ -285,6 +285,14 @@ public class BattleUI : BaseUI
         {
             UISystem.Instance.preBattleUI.RobberDataDirty = true;
         }
+        // 战后我方各军队剩余的兵力
+        if (fightData != null && fightData.ContainsKey("armys"))
+        {
+            foreach (JsonObject army in fightData["armys"] as JsonArray)
+            {
+                GameSystem.Soldiers[(SoldierId)Convert.ToInt32(army["sid"])].PopulationCount = Convert.ToInt32(army["num"]);
+            }
+        }
         if (fightData != null && fightData.ContainsKey("reward"))
         {
             UISystem.ShowRewardDialog(LocalizationTool.GetText("receive"), LocalizationTool.GetText("confirm"),
@@ -364,6 +372,11 @@ public class BattleUI : BaseUI
         if (battleType == BattleType.Tutorial)
         {
             TutorialManager.NextStep();
+        }
+        else if (battleType == BattleType.PK && UISystem.Instance.tournamentUI.IsVisible)
+        {
+            // 竞技场的战斗: 回到竞技场
+            UISystem.Instance.tournamentUI.SetPageVisible(true);
         }
         else if (UISystem.PopPageStopAt(UISystem.Instance.mainUI))
         {

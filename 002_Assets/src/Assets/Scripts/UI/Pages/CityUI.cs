@@ -30,6 +30,7 @@ public class CityUI : BaseUI
     public GameObject familyRedDot;
     public GameObject taskRedDot;
     public GameObject exchangeButton;
+    public GameObject secretShopButton;
     public UILabel onlineRewardLabel;
 
     // 逛街(老虎机)
@@ -111,6 +112,7 @@ public class CityUI : BaseUI
         exchangeButton.SetActive(Player.IsExchangeActivityOpen);
         Player.Instance.Event_ExchangeActivityEndTimeChanged += () => exchangeButton.SetActive(Player.IsExchangeActivityOpen);
         Player.Instance.Event_StrollCountChanged += UpdateStrollCount;
+        Player.Instance.Event_LastSecretShopShowTimeChanged += UpdateSecretShopButton;
         UISystem.Instance.preBattleUI.Event_RobberCountChanged += () => { RobberCount = robberCount; };
 
         RobberCount = robberCount;
@@ -138,6 +140,7 @@ public class CityUI : BaseUI
             string time = CurrentOnlineRewardTime();
             onlineRewardLabel.gameObject.SetActive(time != string.Empty);
             onlineRewardLabel.text = time;
+            UpdateSecretShopButton();
         }
     }
 
@@ -320,10 +323,48 @@ public class CityUI : BaseUI
         OpenPage(UISystem.Instance.mailUI);
     }
 
+    /// <summary>
+    /// 世界地图: 按州显示, 并取领地战的数据
+    /// </summary>
     public void ButtonWorldMapOnClick()
     {
-        OpenPage(UISystem.Instance.worldMapUI);
+        SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_button_press);
+        if (UISystem.CurrentPage != UISystem.Instance.worldMapUI)
+        {
+            UISystem.Instance.worldMapUI.EnterFromStateMap(true);
+        }
     }
+
+    #region 竞技场、商人特卖、神秘商店
+    public void ButtonTournamentOnClick()
+    {
+        OpenPage(UISystem.Instance.tournamentUI);
+    }
+
+    public void ButtonExclusiveShopOnClick()
+    {
+        OpenPage(UISystem.Instance.exclusiveShopUI);
+    }
+
+    public void ButtonSecretShopOnClick()
+    {
+        OpenPage(UISystem.Instance.secretShopUI);
+    }
+
+    /// <summary>
+    /// 神秘商店出现后的一段时间内显示它的按钮
+    /// </summary>
+    private void UpdateSecretShopButton()
+    {
+        long shownMs = GameSystem.GetCurrentServerTimeLong() - Player.LastSecretShopShowTime;
+        bool show = Player.LastSecretShopShowTime > 0 && shownMs < Constant.SECRET_SHOP_SHOW_HOURS * 3600 * 1000L;
+        if (secretShopButton.activeSelf != show)
+        {
+            secretShopButton.SetActive(show);
+            activityButtonGrid.repositionNow = true;
+        }
+    }
+    #endregion
 
     public void ButtonHeroPayOnClick()
     {
@@ -419,6 +460,9 @@ public class CityUI : BaseUI
         {
             CloseAutoTigerMachineOnClick();
             UISystem.Instance.marketUI.EnterMeFromRandomEvent();
+            // 随机商店的货架, 同时神秘商店出现
+            UISystem.Instance.marketUI.ShopDataCallback(data);
+            Player.LastSecretShopShowTime = Convert.ToInt64(data["mysticShopTime"]);
         }
         else if (data.ContainsKey("robber"))
         {
