@@ -125,7 +125,8 @@ namespace UnityPlayer
         /// "Type.field/..=Comp" on its parent): what the code reaches with field.GetComponent or transform.parent.GetComponent.
         /// The scene's shape where the code needs it: "Type.field=@other" the field's component sits on the other field's
         /// object (a wrap content on its table); "Type.field/..=@other" the field's object sits under the other's (a table in
-        /// its scroll view); "Type.field.member=Value" a value the inspector set on the field's component.
+        /// its scroll view); "Type.field.member=Value" a value the inspector set on the field's component ("Type.list.member=V1,V2,…"
+        /// one for each element of a list, or one for all); member "onClick": the button calls the page's Value(GameObject).
         /// </summary>
         static void AddSceneComponents(GameObject root)
         {
@@ -149,6 +150,13 @@ namespace UnityPlayer
                     FieldInfo f = mb.GetType().GetField(names[0]);
                     object value = f == null ? null : f.GetValue(mb);
                     GameObject target = value is Component ? ((Component)value).gameObject : value as GameObject;
+                    if (value is System.Collections.IList && names.Length > 1)
+                    {
+                        System.Collections.IList list = (System.Collections.IList)value;
+                        string[] values = entry[2].Split(',');
+                        for (int i = 0; i < list.Count; i++) SetMember(mb, list[i], names[1], values[Math.Min(i, values.Length - 1)].Trim());
+                        continue;
+                    }
                     if (target != null && (names.Length > 1 || entry[2].StartsWith("@")))
                     {
                         SceneShape(mb, f, target, parent, names, entry[2].Trim());
@@ -169,11 +177,7 @@ namespace UnityPlayer
         {
             if (names.Length > 1)
             {
-                MemberInfo m = target.GetComponent(f.FieldType).GetType().GetMember(names[1]).FirstOrDefault();
-                Type mt = m is FieldInfo ? ((FieldInfo)m).FieldType : ((PropertyInfo)m).PropertyType;
-                object v = mt.IsEnum ? Enum.Parse(mt, value) : Convert.ChangeType(value, mt, System.Globalization.CultureInfo.InvariantCulture);
-                if (m is FieldInfo) ((FieldInfo)m).SetValue(f.GetValue(mb), v);
-                else ((PropertyInfo)m).SetValue(f.GetValue(mb), v);
+                SetMember(mb, f.GetValue(mb), names[1], value);
                 return;
             }
             object other = mb.GetType().GetField(value.Substring(1)).GetValue(mb);
@@ -191,6 +195,22 @@ namespace UnityPlayer
             }
             f.SetValue(mb, moved);
             UnityEngine.Object.Destroy(target);
+        }
+
+        /// <summary>A value the inspector set on a scene object, or its button wired to the page's handler (member "onClick").</summary>
+        static void SetMember(MonoBehaviour page, object element, string member, string value)
+        {
+            if (member == "onClick")
+            {
+                GameObject go = element is Component ? ((Component)element).gameObject : (GameObject)element;
+                UIEventListener.Get(go).onClick = (UIEventListener.VoidDelegate)Delegate.CreateDelegate(typeof(UIEventListener.VoidDelegate), page, value);
+                return;
+            }
+            MemberInfo m = element.GetType().GetMember(member).FirstOrDefault();
+            Type mt = m is FieldInfo ? ((FieldInfo)m).FieldType : ((PropertyInfo)m).PropertyType;
+            object v = mt.IsEnum ? Enum.Parse(mt, value) : Convert.ChangeType(value, mt, System.Globalization.CultureInfo.InvariantCulture);
+            if (m is FieldInfo) ((FieldInfo)m).SetValue(element, v);
+            else ((PropertyInfo)m).SetValue(element, v);
         }
 
         static List<string[]> sceneComponents;
