@@ -307,31 +307,133 @@ namespace SLGSanGuo.Tests
             Assert.Equal(1001, ServerInt(HeroRow(HeroId.GuanYu)["armyid"]));
         }
 
+        /// <summary>The city at level 2 through its level-up button, the buildings it needs given (what J03 builds).</summary>
+        void CityAtLevelTwo()
+        {
+            if (City.CityLevel >= 2) return;
+            GiveBuilding(BuildingId.House, 2);
+            GiveBuilding(BuildingId.Field, 2);
+            game.Send(UISystem.Instance.cityUI.cityContent, "ButtonLevelUpOnClick");
+            game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
+            game.Require(() => City.CityLevel == 2, 5, "the city's level-up");
+            // the new armies: kept by the server, and put in battle by the client's rule (City.cs), which the server accepts
+            game.Require(() => { lock (game.Server.Players) return ServerInt(Army(SoldierId.ZhuanJia)["pos"]) > 0; }, 5, "the new battle positions");
+            Assert.Equal(0, ServerInt(Army(SoldierId.JiBing)["num"]));
+            game.BackToCity();
+        }
+
+        /// <summary>The army page of a soldier, as a tap on its row of the army group page.</summary>
+        ArmyInfoItem OpenArmy(Soldier soldier)
+        {
+            game.Send(UISystem.Instance.mainUI, "ButtonArmyOnClick");
+            ArmyGroupItem row = UISystem.Instance.armyGroupUI.ArmyItemList.First(i => i.Soldier == soldier);
+            game.Send(row.GetComponent<UIEventListener>(), "OnClick");
+            game.Require(() => UISystem.Instance.armyInfoUI.IsVisible, 5, "the army page");
+            return soldier.InvadeSoldierStorage.ArmyInfoItem;
+        }
+
         [Fact]
-        public void J13_SoldiersAddedToAnArmyAreSavedWithTheirCivilians()
+        public void J13_TheHalberdierTheCityUnlocksIsRecruitedAndTheBattlePositionsSetByTaps()
         {
             game.BackToCity();
-            Soldier militia = GameSystem.Soldiers[SoldierId.MinBing];
-            GiveResource(ResourceId.Civilian, 50);
-            GameSystem.Workers[WorkerId.Civilian].PopulationCount = 50;
-            GiveResource(ResourceId.Food, 100);
-            int before = ServerInt(Army(SoldierId.MinBing)["num"]);
-            game.Send(UISystem.Instance.mainUI, "ButtonArmyOnClick");
-            UISystem.Instance.armyGroupUI.ArmyItemList.First(i => i.Soldier == militia).gameObject.SendMessage("OnClick");
-            game.Require(() => UISystem.Instance.armyInfoUI.IsVisible, 5, "the army page");
-            ArmyInfoItem item = militia.InvadeSoldierStorage.ArmyInfoItem;
+            int level = City.CityLevel, house = GameSystem.Buildings[BuildingId.House].Level, field = GameSystem.Buildings[BuildingId.Field].Level;
+            try
+            {
+                CityAtLevelTwo();
+                RecruitTheHalberdierAndSetThePositions();
+            }
+            finally
+            {
+                // the city's own jobs (J03, J04) start from a level-1 city: what this test raised goes back
+                if (level < 2)
+                {
+                    GiveBuilding(BuildingId.House, house);
+                    GiveBuilding(BuildingId.Field, field);
+                    Server(p => p.Player["cityLevel"] = level);
+                    City.CityLevel = level;
+                }
+            }
+        }
+
+        void RecruitTheHalberdierAndSetThePositions()
+        {
+            Soldier halberdier = GameSystem.Soldiers[SoldierId.JiBing];
+            int wood = GameSystem.GetResourceCount(ResourceId.Wood) + 100;
+            GiveResource(ResourceId.Civilian, 20);
+            GiveResource(ResourceId.Wood, wood);
+            ArmyInfoItem item = OpenArmy(halberdier);
+            int before = halberdier.PopulationCount;
             item.adjustNumberControl.AdjustNumber = 5;
             game.Send(item.adjustNumberControl, "IncreaseButtonOnClick");
-            Assert.Equal(before + 5, militia.PopulationCount);
             game.Require(() => UISystem.Instance.saveDialog.IsVisible, 5, "the save dialog");
 
             game.Send(UISystem.Instance.saveDialog, "YesButtonOnClick");
 
             game.Require(() => UISystem.Instance.armyInfoUI.changedSoldierDict.Count == 0, 5, "the soldier dispatch reply");
-            Assert.Equal(before + 5, ServerInt(Army(SoldierId.MinBing)["num"]));
-            Assert.Equal(45, P.Resource((int)ResourceId.Civilian));
-            Assert.Equal(95, P.Resource((int)ResourceId.Food));
+            Assert.Equal(before + 5, ServerInt(Army(SoldierId.JiBing)["num"]));
+            Assert.Equal(15, P.Resource((int)ResourceId.Civilian));
+            Assert.Equal(wood - 5, P.Resource((int)ResourceId.Wood));
             Assert.Equal((before + 5).ToString(), item.soldierNumberLabel.text);
+
+            // the shield bearers (no soldiers yet) out of battle by a tap on their row; a second tap can't put them back
+            game.Send(UISystem.Instance.armyInfoUI, "ButtonCloseOnClick");
+            ArmyGroupUI armies = UISystem.Instance.armyGroupUI;
+            ArmyGroupItem shields = armies.ArmyItemList.First(i => i.Soldier.Id == SoldierId.ZhuanJia);
+            Assert.True(shields.battlePosMark.activeSelf);
+            game.Send(shields.battlePosButton.GetComponent<UIEventListener>(), "OnClick");
+            game.Send(shields.battlePosButton.GetComponent<UIEventListener>(), "OnClick");
+            Assert.False(shields.battlePosMark.activeSelf);
+            Assert.Equal("2/4", armies.battlePosCountLabel.text);
+
+            game.Send(armies, "ButtonSaveBattlePosOnClick");
+
+            game.Require(() => GameSystem.normalPkSoldiers.Count == 2, 5, "the saved positions");
+            Assert.Equal(0, ServerInt(Army(SoldierId.ZhuanJia)["pos"]));
+            Assert.Equal(1, ServerInt(Army(SoldierId.MinBing)["pos"]));
+            Assert.Equal(2, ServerInt(Army(SoldierId.JiBing)["pos"]));
+            Assert.Equal(new[] { SoldierId.MinBing, SoldierId.JiBing }, GameSystem.normalPkSoldiers.Keys.OrderBy(k => k).ToArray());
+        }
+
+        [Fact]
+        public void J13_AutoAddOffersNoMoreSoldiersThanTheFreeCivilians()
+        {
+            game.BackToCity();
+            Soldier militia = GameSystem.Soldiers[SoldierId.MinBing];
+            int civiliansBefore = GameSystem.GetResourceCount(ResourceId.Civilian);
+            GiveResource(ResourceId.Civilian, 3);
+            GiveResource(ResourceId.Food, Math.Max(GameSystem.GetResourceCount(ResourceId.Food), 100));
+            int before = ServerInt(Army(SoldierId.MinBing)["num"]);
+            Assert.True(militia.MaxSoldierCount - before > 3);
+            ArmyInfoItem item = OpenArmy(militia);
+            game.Send(item, "ButtonAutoAddSoldierOnClick");
+            AutoAddSoldierDialog dialog = UISystem.Instance.armyInfoUI.autoAddSoldierDialog;
+            Assert.Equal(3, dialog.CanAddSoldierCount);
+
+            game.Send(dialog, "YesButtonOnClick");
+
+            game.Require(() => militia.PopulationCount == before + 3, 5, "the auto-add reply");
+            Assert.Equal(before + 3, ServerInt(Army(SoldierId.MinBing)["num"]));
+            Assert.Equal(0, P.Resource((int)ResourceId.Civilian));
+            Assert.Equal(0, GameSystem.GetResourceCount(ResourceId.Civilian));
+            GiveResource(ResourceId.Civilian, civiliansBefore);   // the civilians the other jobs had
+        }
+
+        [Fact]
+        public void J13_TheHouseAddsCiviliansAtTheNextResourceSync()
+        {
+            game.BackToCity();
+            Building house = GameSystem.Buildings[BuildingId.House];
+            int start = house.WorkerLimit - 5;
+            GiveResource(ResourceId.Civilian, start);
+            ArmyInfoItem item = OpenArmy(GameSystem.Soldiers[SoldierId.MinBing]);
+
+            // the client syncs its resources once a minute (GameSystem.UpdateBuilding)
+            game.Require(() => GameSystem.Workers[WorkerId.Civilian].PopulationCount > start, 65, "the next resource sync");
+
+            int civilians = P.Resource((int)ResourceId.Civilian);
+            Assert.InRange(civilians - start, house.BuildingLevelData.ProduceSpeed, 5);
+            Assert.Equal(civilians, GameSystem.Workers[WorkerId.Civilian].PopulationCount);
+            Assert.Equal(civilians.ToString(), item.civilianNumberLabel.text);
         }
 
         #endregion

@@ -7,8 +7,8 @@ using Xunit;
 
 namespace SLGSanGuo.Tests
 {
-    // J16 robbers, J17 vassals and taxes, J18 shops, J32 siege, J34 arena — through the pages' own handlers
-    // against the stand-in server's battles, computer-made opponents and shops.
+    // J16 robbers, J17 vassals and taxes, J18 shops, J32 siege, J34 arena — opened from the city as a player does, through
+    // the pages' own handlers, against the stand-in server's battles, computer-made opponents and shops.
     [Collection("Game"), CleanLog]
     public class WarTests
     {
@@ -39,9 +39,13 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void RobberIsBeatenInBattleAndItsGoodsPaid()
+        public void RobberIsBeatenInBattleAndItsGoodsPaidAndItsLossesTaken()
         {
             FromCity();
+            // given: 60 militia in a battle position (what recruiting would have left), enough for a robber of city level 2
+            Soldier militia = GameSystem.Soldiers[SoldierId.MinBing];
+            Server(p => { p.Row("army", "sid", 1001)["num"] = 60; p.Player["apValue"] = 50.0; return 0; });
+            militia.PopulationCount = 60;
             game.Send(UISystem.Instance.mainUI, "ButtonArmyOnClick");
             game.Send(UISystem.Instance.armyGroupUI, "ButtonAttackRobberOnClick");
             PreBattleUI pre = UISystem.Instance.preBattleUI;
@@ -59,22 +63,29 @@ namespace SLGSanGuo.Tests
             Assert.Equal(gold + robber.ress[0].ResourceCount, R(1000));
             Assert.Equal(R(1000), GameSystem.Resources[ResourceId.Gold].ResourceCount);
             Assert.Contains("Round 1:" + GameSystem.Soldiers[SoldierId.MinBing].NameText + " vs ", UISystem.Instance.battleUI.battleMessageLabel.text);
+            // the battle cost soldiers: the server took them, the army page shows what is left
+            int left = Server(p => (int)p.Row("army", "sid", 1001)["num"]);
+            Assert.InRange(left, 1, 59);
             game.Send(UISystem.Instance.battleUI, "ButtonCloseOnClick");
+            FromCity();
+            game.Send(UISystem.Instance.mainUI, "ButtonArmyOnClick");
+            ArmyGroupItem row = UISystem.Instance.armyGroupUI.ArmyItemList.Find(i => i.Soldier == militia);
+            Assert.StartsWith(left + "/", row.countLabel.text);
         }
 
         [Fact]
-        public void VassalTaxIsCollectedAtItsHourlyRate()
+        public void VassalTaxIsCollectedAtTheRateThePageShows()
         {
             FromCity();
-            // a vassal won by an earlier invasion, its tax gathering for two hours (VassalDatas level 1: 60 gold an hour)
-            long twoHoursAgo = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - 2 * 3600 * 1000L;
+            // a vassal won by an earlier invasion, its tax gathering for five seconds (VassalDatas level 1: 60 gold a second)
+            long fiveSecondsAgo = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - 5 * 1000L;
             int gold = Server(p =>
             {
                 p.Player["levyTime"] = 0;
                 ((JsonArray)(p.Data["subs"] ??= new JsonArray())).Add(new JsonObject
                 {
-                ["subID"] = 1077, ["subNick"] = "Zhang Fei", ["subLevel"] = 1, ["tbid"] = 1, ["taxTime"] = twoHoursAgo, ["taxResID"] = 1000,
-                ["taxlv"] = 1, ["robberNum"] = 0, ["robberTime"] = twoHoursAgo + 3600 * 1000L, ["taxNum"] = 0, ["headIcon"] = 0,
+                ["subID"] = 1077, ["subNick"] = "Zhang Fei", ["subLevel"] = 1, ["tbid"] = 1, ["taxTime"] = fiveSecondsAgo, ["taxResID"] = 1000,
+                ["taxlv"] = 1, ["robberNum"] = 0, ["robberTime"] = fiveSecondsAgo, ["taxNum"] = 0, ["headIcon"] = 0,
                 });
                 return p.Resource(1000);
             });
@@ -84,16 +95,19 @@ namespace SLGSanGuo.Tests
             game.Require(() => page.IsVisible && City.SubCityCount == 1, 10, "the vassal list");
             Assert.Contains(" 1/", page.title.text);
             Assert.Contains("vassalNameLabel: \"Zhang Fei\"", StartScene.Screen());
+            VassalResourceRateItem rate = page.resourcesGrid.GetComponentsInChildren<VassalResourceRateItem>()[0];
+            Assert.Equal("+3600", rate.rateLabel.text);   // gold a minute
             game.Send(page, "TaxOnClick");
             game.Require(() => GameSystem.Resources[ResourceId.Gold].ResourceCount > gold, 10, "the tax");
 
-            Assert.Equal(gold + 120, Server(p => p.Resource(1000)));
-            Assert.Equal(gold + 120, GameSystem.Resources[ResourceId.Gold].ResourceCount);
-            Assert.Equal(120, Server(p => (int)p.Data["subs"][0]["taxNum"]));
+            int tax = Server(p => (int)p.Data["subs"][0]["taxNum"]);
+            Assert.InRange(tax, 3600 / 60 * 5, 3600 / 60 * 9);   // five seconds and what the steps took, at 60 a second
+            Assert.Equal(gold + tax, Server(p => p.Resource(1000)));
+            Assert.Equal(gold + tax, GameSystem.Resources[ResourceId.Gold].ResourceCount);
             // the next tax only after an hour: the server refuses it too
             game.Send(page, "TaxOnClick");
             game.Frames(5);
-            Assert.Equal(gold + 120, Server(p => p.Resource(1000)));
+            Assert.Equal(gold + tax, Server(p => p.Resource(1000)));
             Server(p => { ((JsonArray)p.Data["subs"]).Clear(); return 0; });
         }
 
@@ -120,24 +134,66 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void TraderBuyIsRefusedWithoutDiamonds()
+        public void TraderSellsSweepCardsForDiamonds()
         {
             FromCity();
-            int diamonds = P("diamond"), cards = R(4004);
-            Server(p => p.Player["diamond"] = 5);
-            try
+            Server(p => { p.Player["diamond"] = 100; p.Daily["nTraderBuy"] = 0; return 0; });
+            Player.YuanBao = 100;
+            Player.TraderBuyCount = 0;
+            int cards = R(4004);
+            game.Send(UISystem.Instance.cityUI, "ButtonExclusiveShopOnClick");
+            ExclusiveShopUI page = UISystem.Instance.exclusiveShopUI;
+            game.Require(() => page.IsVisible, 5, "the trader");
+            ExclusiveShopItem cardRow = page.grid.GetComponentsInChildren<ExclusiveShopItem>()[0];
+            Assert.Equal(1, cardRow.TraderData.ID);   // TraderDatas 1: 2 sweep cards for 10 diamonds
+
+            game.Send(cardRow, "ItemOnClick");
+            game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
+
+            game.Require(() => Player.TraderBuyCount == 1, 5, "the purchase");
+            Assert.Equal(90, P("diamond"));
+            Assert.Equal(90, Player.YuanBao);
+            Assert.Equal(cards + 2, R(4004));
+            Assert.Equal("9/10", page.buyCountLabel.text);
+            if (UISystem.Instance.rewardDlg.IsVisible) game.Send(UISystem.Instance.rewardDlg, "ConfirmButtonOnClick");
+        }
+
+        [Fact]
+        public void TheStrollsMerchantBringsShelvesAndOpensTheSecretShop()
+        {
+            MarketUI market = UISystem.Instance.marketUI;
+            for (int i = 0; i < 40 && !market.IsVisible; i++)
             {
-                game.Send(UISystem.Instance.exclusiveShopUI, "BuyShopItem", 1);
-                game.Frames(5);
-                Assert.Equal(5, P("diamond"));
-                Assert.Equal(cards, R(4004));
-                Assert.Contains("diamond not enough", StartScene.Screen());
+                FromCity();
+                if (UISystem.Instance.rewardDlg.IsVisible) game.Send(UISystem.Instance.rewardDlg, "ConfirmButtonOnClick");
+                // a new day's strolls and action points (the days a run of strolls would take)
+                Server(p => { p.Daily["strollNum"] = 0; p.Player["apValue"] = 50.0; return 0; });
+                int strolls = Player.StrollCount;
+                game.Send(UISystem.Instance.cityUI, "ButtonStrollOnClick");
+                game.Require(() => Player.StrollCount > strolls, 5, "the stroll");
             }
-            finally
-            {
-                Server(p => p.Player["diamond"] = diamonds);
-                if (UISystem.Instance.commonDlg.gameObject.activeInHierarchy) StartScene.Click("UISystem/commonDlg");
-            }
+            game.Require(() => market.IsVisible, 1, "the travelling merchant");
+            JsonArray shelves = Server(p => (JsonArray)p.Data["shop"]["shelves"].DeepClone());
+            Assert.Equal((int)shelves[0]["rid"], market.itemList[0].ItemId);
+            Assert.Equal((int)shelves[5]["price"], market.itemList[5].MoneyResourceAmount);
+            Assert.Equal(Server(p => (long)p.Player["mysticShopTime"]), Player.LastSecretShopShowTime);
+
+            FromCity();
+            Server(p => p.Player["diamond"] = 100);
+            Player.YuanBao = 100;
+            game.Require(() => UISystem.Instance.cityUI.secretShopButton.activeSelf, 2, "the secret shop's button");
+            int medals = R(4005);
+            game.Send(UISystem.Instance.cityUI, "ButtonSecretShopOnClick");
+            SecretShopUI secret = UISystem.Instance.secretShopUI;
+            game.Require(() => secret.IsVisible, 5, "the secret shop");
+            game.Send(secret.grid.GetComponentsInChildren<SecretShopItem>()[0], "ItemOnClick");   // SecretShopDatas 1: 20 medals for 15 diamonds
+            game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
+
+            game.Require(() => Player.SecretShopBuyCount == Server(p => (int)p.Daily["nMysticBuy"]) && R(4005) > medals, 5, "the purchase");
+            Assert.Equal(85, P("diamond"));
+            Assert.Equal(medals + 20, R(4005));
+            Assert.Equal(R(4005), GameSystem.Resources[ResourceId.Medal].ResourceCount);
+            if (UISystem.Instance.rewardDlg.IsVisible) game.Send(UISystem.Instance.rewardDlg, "ConfirmButtonOnClick");
         }
 
         [Fact]
@@ -145,8 +201,8 @@ namespace SLGSanGuo.Tests
         {
             FromCity();
             TournamentUI arena = UISystem.Instance.tournamentUI;
-            arena.SetPageVisible(true);
-            game.Require(() => arena.grid.GetComponentsInChildren<TournamentPlayerItem>().Length == 3, 10, "the rivals");
+            game.Send(UISystem.Instance.cityUI, "ButtonTournamentOnClick");
+            game.Require(() => arena.IsVisible && arena.grid.GetComponentsInChildren<TournamentPlayerItem>().Length == 3, 10, "the rivals");
             TournamentPlayerItem rival = arena.grid.GetComponentsInChildren<TournamentPlayerItem>()[0];
             int medals = R(4005);
 
@@ -158,6 +214,7 @@ namespace SLGSanGuo.Tests
             Assert.Equal(1, Server(p => (int)p.Daily["arenaWin"]));
 
             game.Send(UISystem.Instance.battleUI, "ButtonCloseOnClick");
+            Assert.True(arena.IsVisible);   // back in the arena
             game.Send(arena, "ButtonBoxOnClick");
             game.Require(() => arena.BoxReceive == 1, 10, "the box");
             Assert.Equal(medals + 10, R(4005));
@@ -170,12 +227,11 @@ namespace SLGSanGuo.Tests
             FromCity();
             if (Player.Family == null) JoinAFamily();
             WorldMapUI map = UISystem.Instance.worldMapUI;
-            map.EnterFromStateMap(true);
-            game.Require(() => Player.OpendACCityId.Count == 3, 10, "the siege cycle");
+            game.Send(UISystem.Instance.cityUI, "ButtonWorldMapOnClick");
+            game.Require(() => map.IsVisible && Player.OpendACCityId.Count == 3, 10, "the siege cycle");
             Assert.Equal(AttackCityState.DeclareAndSendArmy, UISystem.Instance.attackCityUI.AttackCityState);
 
-            map.stateItems[0].stateId = 1; // as the scene's inspector set it
-            map.StateItemOnClick(map.stateItems[0].gameObject);
+            game.Send(map.stateItems[0].GetComponent<UIEventListener>(), "OnClick");   // a tap on the first state
             game.Require(() => map.citiesObj.activeSelf, 10, "the state's cities");
             StateCityItem city = map.stateCityItems[0];
             Assert.Equal(1, city.cityNo);
@@ -191,15 +247,19 @@ namespace SLGSanGuo.Tests
             game.Require(() => siege.buttonSendTroops.activeSelf && siege.declareFamilyLabel.text.Contains(Player.Family.Name), 10, "the war declared");
             Assert.Equal(1, Player.Family.DeclareWarCityId);
 
-            // the siege troop: MinBing in a battle position, its heroes confirmed on the hero page (setPreTroop)
+            // the siege troop: MinBing in a battle position by the tap on its row, its heroes confirmed on the hero page (setPreTroop)
             game.Send(siege, "ButtonEditArmysOnClick");
             Soldier minBing = GameSystem.Soldiers[SoldierId.MinBing];
-            if (!GameSystem.newAttackCityPkSoldiers.ContainsKey(SoldierId.MinBing)) UISystem.Instance.armyGroupUI.ToggleBattlePos(minBing);
-            UISystem.Instance.heroChoosingUI.EnterMeWithStorage(minBing.AttackCityPreparedSoldierStorage);
+            ArmyGroupItem row = UISystem.Instance.armyGroupUI.ArmyItemList.Find(i => i.Soldier == minBing);
+            if (!GameSystem.newAttackCityPkSoldiers.ContainsKey(SoldierId.MinBing)) game.Send(row.battlePosButton.GetComponent<UIEventListener>(), "OnClick");
+            Assert.True(row.battlePosMark.activeSelf);
+            game.Send(row.GetComponent<UIEventListener>(), "OnClick");
+            game.Send(minBing.AttackCityPreparedSoldierStorage.ArmyInfoItem, "ButtonChooseHeroOnClick");
             game.Send(UISystem.Instance.heroChoosingUI, "ConfirmDispatchSelectedHeros");
             game.Require(() => GameSystem.attackCityPkSoldiers.ContainsKey(SoldierId.MinBing), 10, "the siege troop");
             Assert.Equal(minBing.PopulationCount, Server(p => (int)p.Data["preTroop"][0]["num"]));
-            UISystem.Instance.armyGroupUI.SetPageVisible(false);
+            if (UISystem.Instance.armyInfoUI.IsVisible) game.Send(UISystem.Instance.armyInfoUI, "ButtonCloseOnClick");
+            game.Send(UISystem.Instance.armyGroupUI, "ButtonCloseOnClick");
             game.Send(siege, "ButtonEastGateOnClick");
             game.Require(() => siege.eastGateLabel.text == "1", 10, "the troop at the east gate");
 
@@ -215,14 +275,14 @@ namespace SLGSanGuo.Tests
             // on to the next cycle's declare phase, for the other tests
             game.Server.AdvanceSiegeClock(3600 * 1000L);
             game.Require(() => siege.AttackCityState == AttackCityState.DeclareAndSendArmy && !siege.IsVisible, 10, "the next cycle");
-            map.SetPageVisible(false);
+            FromCity();
         }
 
         /// <summary>Makes a family on the family page, as J27 does.</summary>
         void JoinAFamily()
         {
             FamilyUI page = UISystem.Instance.familyUI;
-            UISystem.Instance.cityUI.ButtonFamilyOnClick();
+            game.Send(UISystem.Instance.cityUI, "ButtonFamilyOnClick");
             game.Require(() => page.IsVisible, 10, "the family page");
             if (Player.Family == null)
             {
