@@ -126,7 +126,8 @@ namespace UnityPlayer
         /// The scene's shape where the code needs it: "Type.field=@other" the field's component sits on the other field's
         /// object (a wrap content on its table); "Type.field/..=@other" the field's object sits under the other's (a table in
         /// its scroll view); "Type.field.member=Value" a value the inspector set on the field's component ("Type.list.member=V1,V2,…"
-        /// one for each element of a list, or one for all); member "onClick": the button calls the page's Value(GameObject).
+        /// one for each element of a list, or one for all); member "onClick": the button calls the page's handler Value(GameObject)
+        /// or Value().
         /// </summary>
         static void AddSceneComponents(GameObject root)
         {
@@ -203,7 +204,13 @@ namespace UnityPlayer
             if (member == "onClick")
             {
                 GameObject go = element is Component ? ((Component)element).gameObject : (GameObject)element;
-                UIEventListener.Get(go).onClick = (UIEventListener.VoidDelegate)Delegate.CreateDelegate(typeof(UIEventListener.VoidDelegate), page, value);
+                MethodInfo handler = page.GetType().GetMethod(value);
+                if (handler.GetParameters().Length == 0)
+                {
+                    Action call = (Action)Delegate.CreateDelegate(typeof(Action), page, handler);
+                    UIEventListener.Get(go).onClick = g => call();
+                }
+                else UIEventListener.Get(go).onClick = (UIEventListener.VoidDelegate)Delegate.CreateDelegate(typeof(UIEventListener.VoidDelegate), page, handler);
                 return;
             }
             MemberInfo m = element.GetType().GetMember(member).FirstOrDefault();

@@ -425,10 +425,12 @@ namespace SLGSanGuo.Tests
             Building house = GameSystem.Buildings[BuildingId.House];
             int start = house.WorkerLimit - 5;
             GiveResource(ResourceId.Civilian, start);
+            // a minute since the server's last production (the time a player waits, which a test can't)
+            Server(p => p.Player["lastSync"] = (long)CityRules.Num(p.Player["lastSync"]) - 60000);
             ArmyInfoItem item = OpenArmy(GameSystem.Soldiers[SoldierId.MinBing]);
 
             // the client syncs its resources once a minute (GameSystem.UpdateBuilding)
-            game.Require(() => GameSystem.Workers[WorkerId.Civilian].PopulationCount > start, 65, "the next resource sync");
+            game.Require(() => GameSystem.Workers[WorkerId.Civilian].PopulationCount > start, 70, "the next resource sync");
 
             int civilians = P.Resource((int)ResourceId.Civilian);
             Assert.InRange(civilians - start, house.BuildingLevelData.ProduceSpeed, 5);

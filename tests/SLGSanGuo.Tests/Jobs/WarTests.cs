@@ -183,7 +183,7 @@ namespace SLGSanGuo.Tests
             Player.YuanBao = 100;
             game.Require(() => UISystem.Instance.cityUI.secretShopButton.activeSelf, 2, "the secret shop's button");
             int medals = R(4005);
-            game.Send(UISystem.Instance.cityUI, "ButtonSecretShopOnClick");
+            game.Send(UISystem.Instance.cityUI.secretShopButton.GetComponent<UIEventListener>(), "OnClick");
             SecretShopUI secret = UISystem.Instance.secretShopUI;
             game.Require(() => secret.IsVisible, 5, "the secret shop");
             game.Send(secret.grid.GetComponentsInChildren<SecretShopItem>()[0], "ItemOnClick");   // SecretShopDatas 1: 20 medals for 15 diamonds
