@@ -195,7 +195,8 @@ namespace GameServer
         }
 
         /// <summary>A stroll: costs action points, counts against today's strolls, and meets a random event of EventDatas
-        /// (Event 1: resources by ResourceDatas.PickupWeight/PickupNum, 2: the travelling shop, 3: a robber).</summary>
+        /// (Event 1: resources by ResourceDatas.PickupWeight/PickupNum, 2: the travelling shop, which also opens the secret
+        /// shop, 3: a robber).</summary>
         [Route("game.cityHandler.stroll")]
         private JsonObject Stroll(GameSession session, JsonObject body)
         {
@@ -225,7 +226,14 @@ namespace GameServer
                     reply["reward"] = CR.Reward(1, CR.Int(res["ID"]), num);
                     break;
                 case 2:
-                    reply["shop"] = 1;
+                    // the travelling merchant brings new market shelves, and the secret shop opens (mysticShopTime)
+                    JsonObject shop = WarMarket(p, "shop", 1000);
+                    WarRenew(p, shop, 1000);
+                    reply["shop"] = shop["shelves"].DeepClone();
+                    long opened = (long)WarD(shop["shopTime"]);
+                    reply["shopTime"] = opened;
+                    player["mysticShopTime"] = opened;
+                    reply["mysticShopTime"] = opened;
                     break;
                 case 3:
                     reply["robber"] = 1;
@@ -274,6 +282,12 @@ namespace GameServer
             reply["upper"] = upper != null ? upper.DeepClone() : new JsonObject { ["upperID"] = 0, ["upperNick"] = "", ["upperClass"] = 0 };
             reply["newSoldier"] = (string)next["UnlockSoldier"] ?? "0";
             Broadcast(2, p, (level + 1).ToString(), 0);
+            // the soldiers the new level unlocks get their (empty) armies, which recruiting and training need
+            foreach (string s in ((string)reply["newSoldier"]).Split(','))
+            {
+                if (int.TryParse(s, out int sid) && sid > 0 && HeroesKit.Army(p, sid) == null)
+                    ((JsonArray)p.Data["army"]).Add(new JsonObject { ["sid"] = sid, ["num"] = 0, ["pos"] = 0, ["trainLv"] = 1, ["tTrainEnd"] = 0L });
+            }
             return reply;
         }
 
