@@ -252,6 +252,15 @@ namespace GameServer
             }
             p.Player["cityLevel"] = level + 1;
             p.Player["class"] = CR.Int(next["Class"]);
+            foreach (string unlocked in ((string)next["UnlockSoldier"] ?? "").Split(','))
+            {
+                // the soldiers the new level unlocks become the player's (empty) armies
+                int sid;
+                if (int.TryParse(unlocked, out sid) && sid > 0 && HeroesKit.Army(p, sid) == null)
+                {
+                    HeroesKit.List(p, "army").Add(new JsonObject { ["sid"] = sid, ["num"] = 0, ["pos"] = 0, ["trainLv"] = 1, ["tTrainEnd"] = 0 });
+                }
+            }
             JsonObject upper = p.Data["upper"] as JsonObject;
             JsonObject reply = Ok();
             reply["class"] = CR.Int(next["Class"]);

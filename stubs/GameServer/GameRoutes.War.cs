@@ -437,13 +437,28 @@ namespace GameServer
             return reply;
         }
 
-        /// <summary>The tutorial's scripted fight: the player's armies against a small robber band; the result comes straight from the battle.</summary>
+        /// <summary>
+        /// The tutorial's fight, between the sides the tutorial shows (TutorialUI, Index_EnterBattle..Index_SunJianCome): the
+        /// player's militia beside Cao Cao's, Liu Bei's and Sun Jian's armies against Zhang Jiao's three under Guan Yu's banner
+        /// (HeroId 4000); the result comes straight from the battle.
+        /// </summary>
         [Route("game.battleHandler.tutorialFight")]
         private JsonObject WarTutorialFight(GameSession session, JsonObject body)
         {
-            PlayerState p = session.Player;
-            JsonObject army = WarNpcArmy(1, 3, 0);
-            JsonObject reply = WarFight(WarMySide(p, body), WarSide((JsonArray)army["armys"], (JsonArray)army["heros"]));
+            var mine = new JsonArray();
+            var allies = new JsonArray();
+            int[][] armies = { new[] { 4001, 1500, 1, 2001, 2002, 2003 }, new[] { 1002, 1500, 2, 4001, 4000, 4002 }, new[] { 2002, 1500, 3, 3001, 3002, 3003 } };
+            foreach (int[] a in armies)
+            {
+                mine.Add(new JsonObject { ["sid"] = a[0], ["num"] = a[1], ["pos"] = a[2] });
+                for (int h = 3; h < a.Length; h++) allies.Add(new JsonObject { ["heroid"] = a[h], ["herolv"] = 60, ["armyid"] = a[0] });
+            }
+            mine.Add(new JsonObject { ["sid"] = 1001, ["num"] = 1, ["pos"] = 4 });
+            var enemy = new JsonArray();
+            int[] enemySids = { 3002, 3003, 2005 };
+            for (int i = 0; i < enemySids.Length; i++) enemy.Add(new JsonObject { ["sid"] = enemySids[i], ["num"] = 1000, ["pos"] = i + 1, ["trainLv"] = 0 });
+            var enemyHeros = new JsonArray { new JsonObject { ["heroid"] = 4000, ["herolv"] = 60, ["armyid"] = 3003 } };
+            JsonObject reply = WarFight(WarSide(mine, allies), WarSide(enemy, enemyHeros));
             reply["code"] = 200;
             return reply;
         }

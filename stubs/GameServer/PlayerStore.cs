@@ -59,6 +59,9 @@ namespace GameServer
 
         public static string TemplatePath = Path.Combine(AppContext.BaseDirectory, "newplayer.json");
 
+        /// <summary>New players start at the tutorial's first step (no progress: "tutorial" empty), not with it done.</summary>
+        public bool NewPlayersInTutorial;
+
         public Account FindAccount(string name)
         {
             lock (this)
@@ -90,11 +93,27 @@ namespace GameServer
                     player.Player["nick"] = account.Name;
                     player.Player["regTime"] = now;
                     player.Player["lastSync"] = now;
+                    if (NewPlayersInTutorial) BeforeTutorial(player);
                     players[player.Uid] = player;
                     account.Uid = player.Uid;
                 }
                 return players[account.Uid];
             }
+        }
+
+        /// <summary>
+        /// A new player before the tutorial: no progress ("tutorial" empty: its first step), a camp (city level 0) whose house
+        /// lets the city rise twice, no militia yet (the tutorial's battle ends with none), and the idle people and gold that
+        /// the tutorial's steps spend (72 workers and 5 shield bearers; Guan Yu's training to level 10).
+        /// </summary>
+        private static void BeforeTutorial(PlayerState player)
+        {
+            player.Player["tutorial"] = "";
+            player.Player["cityLevel"] = 0;
+            player.Row("building", "bid", 1001)["Level"] = 2;
+            player.Row("army", "sid", 1001)["num"] = 0;
+            player.Row("resource", "rid", 1001)["num"] = 77;
+            player.Row("resource", "rid", 1000)["num"] = 18500;
         }
 
         public PlayerState FindPlayer(int uid)

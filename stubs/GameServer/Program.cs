@@ -1,5 +1,6 @@
 // Stand-in for the game's servers: starts the account server and the game server on loopback.
-// Usage: dotnet run --project stubs/GameServer -- [--http-port 4001] [--game-port 3010]
+// Usage: dotnet run --project stubs/GameServer -- [--http-port 4001] [--game-port 3010] [--tutorial]
+// --tutorial: new players start at the tutorial's first step (else with the tutorial done).
 using System;
 using System.Threading;
 
@@ -15,7 +16,8 @@ namespace GameServer
                 if (args[i] == "--http-port") httpPort = int.Parse(args[i + 1]);
                 if (args[i] == "--game-port") gamePort = int.Parse(args[i + 1]);
             }
-            var server = StandInServer.Start(httpPort, gamePort);
+            bool tutorial = Array.IndexOf(args, "--tutorial") >= 0;
+            var server = StandInServer.Start(httpPort, gamePort, tutorial);
             Console.WriteLine("account server on http://127.0.0.1:{0}/, game server on 127.0.0.1:{1}", server.HttpPort, server.GamePort);
             Thread.Sleep(Timeout.Infinite);
         }

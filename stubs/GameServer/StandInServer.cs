@@ -17,10 +17,11 @@ namespace GameServer
         private AccountService account;
         private GameService game;
 
-        /// <summary>Starts both servers on loopback; port 0 picks a free port.</summary>
-        public static StandInServer Start(int httpPort = 0, int gamePort = 0)
+        /// <summary>Starts both servers on loopback; port 0 picks a free port; tutorial: new players start at the tutorial's first step.</summary>
+        public static StandInServer Start(int httpPort = 0, int gamePort = 0, bool tutorial = false)
         {
             var s = new StandInServer();
+            s.Players.NewPlayersInTutorial = tutorial;
             s.gameListener = new TcpListener(IPAddress.Loopback, gamePort);
             s.gameListener.Start();
             s.GamePort = ((IPEndPoint)s.gameListener.LocalEndpoint).Port;
