@@ -94,6 +94,7 @@ namespace UnityPlayer
             Engine.CreateSceneObject("GameManager", typeof(GameManager));
             foreach (GameObject root in Engine.RootObjects()) AddSceneComponents(root);
             WireDialogs(uiSystem);
+            WireTutorialDialog(uiSystem.tutorialUI);
         }
 
         /// <summary>
@@ -163,7 +164,42 @@ namespace UnityPlayer
                     }
                 }
             }
+            AddTutorialIndicators(root);
         }
+
+        #region 新手引导
+        /// <summary>The tutorial's dialog starts hidden; a tap on it goes on (TutorialDialogOnClick) while its collider takes taps.</summary>
+        static void WireTutorialDialog(TutorialUI tutorial)
+        {
+            tutorial.tutorialDialog.SetActive(false);
+            UIEventListener.Get(tutorial.tutorialDialog).onClick = go =>
+            {
+                if (tutorial.tutorialDialogBoxCollider.enabled) tutorial.TutorialDialogOnClick();
+            };
+        }
+
+        /// <summary>
+        /// The tutorial's indicators (scene.txt "TutorialIndicator.N=Type/child/…"): indicator N, a hand, under the object it
+        /// marks (the child of the Type's object at that path, or that object), which it highlights.
+        /// </summary>
+        static void AddTutorialIndicators(GameObject root)
+        {
+            foreach (string[] entry in sceneComponents.Where(e => e[0] == "TutorialIndicator"))
+            {
+                string[] path = entry[2].Trim().Split(new[] { '/' }, 2);
+                foreach (MonoBehaviour mb in root.GetComponentsInChildren<MonoBehaviour>(true).Where(m => m.GetType().Name == path[0]))
+                {
+                    Transform marked = path.Length > 1 ? mb.transform.Find(path[1]) : mb.transform;
+                    GameObject hand = new GameObject("TutorialIndicator");
+                    hand.transform.SetParent(marked, false);
+                    hand.AddComponent<UISprite>().spriteName = "tutorial_hand";
+                    TutorialIndicator indicator = hand.AddComponent<TutorialIndicator>();
+                    indicator.index = int.Parse(entry[1]);
+                    indicator.highlightItem = marked.gameObject;
+                }
+            }
+        }
+        #endregion
 
         static void SceneShape(MonoBehaviour mb, FieldInfo f, GameObject target, bool parent, string[] names, string value)
         {

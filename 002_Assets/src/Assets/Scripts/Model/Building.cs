@@ -233,6 +233,10 @@ public class Building : IHeroStorage
             ContinueTraining(beginTime + buildingLevelData.CD * 60);
             if (Event_BuildStart != null)
             { Event_BuildStart(this); }
+            int step = TutorialManager.CurrentIndex;
+            if (step == TutorialManager.Index_StartBuildFarm || step == TutorialManager.Index_StartBuildMill
+                || step == TutorialManager.Index_StartBuildWoodField || step == TutorialManager.Index_StartBuildRockField)
+            { TutorialManager.NextStep(); }
         }
     }
 
@@ -295,10 +299,24 @@ public class Building : IHeroStorage
         if (data.TryGetValue("exSpeed", out value))
         { HeroImpact = Convert.ToInt32(value); }
 
+        TutorialSpeedUpDone();
         if (Event_BuildFinish != null)
         { Event_BuildFinish(this); }
         if (newBuilt && Event_NewBuilt != null)
         { Event_NewBuilt(this); }
+    }
+
+    /// <summary>
+    /// 新手引导的加速步骤完成: 进入下一步; 农田建好后回到城市, 引导再指向建筑按钮 (Index_GotoBuildingAgain).
+    /// </summary>
+    private static void TutorialSpeedUpDone()
+    {
+        int step = TutorialManager.CurrentIndex;
+        if (step == TutorialManager.Index_SpeedUpBuildFarm)
+        { UISystem.Instance.mainUI.ButtonCityOnClick(); }
+        if (step == TutorialManager.Index_SpeedUpBuildFarm || step == TutorialManager.Index_SpeedUpBuildMill
+            || step == TutorialManager.Index_SpeedUpBuildWoodField || step == TutorialManager.Index_SpeedUpBuildRockField)
+        { TutorialManager.NextStep(); }
     }
     #endregion
 

@@ -77,7 +77,12 @@ public static class HeroDispatch
             if (storage.HeroStorageType == HeroStorageType.invadeSoldier)
             {
                 pending++;
-                NetworkManager.DispatchHeroToSoldier(heroes, (SoldierId)storage.Id, reply);
+                // 如 SingleInvadeSoldierDispatchTask: 回复也交给武将选择界面 (派驻完成、新手引导的下一步)
+                NetworkManager.DispatchHeroToSoldier(heroes, (SoldierId)storage.Id, data =>
+                {
+                    UISystem.Instance.heroChoosingUI.DispatchHeroToSoldierCallback(data);
+                    reply(data);
+                });
             }
             else if (storage.HeroStorageType == HeroStorageType.building)
             {

@@ -229,6 +229,10 @@ public class ArmyGroupUI : BaseUI
         GameSystem.AttackCityMode = false;
         UISystem.Instance.preBattleUI.BattleType = BattleType.AttackRobber;
         UISystem.Instance.preBattleUI.ButtonSearchOnClick();
+        if (TutorialManager.CurrentIndex == TutorialManager.Index_EnterAttackRobber)
+        {
+            TutorialManager.NextStep();
+        }
     }
 
     /// <summary>

@@ -361,13 +361,13 @@ public class BattleUI : BaseUI
             return;
         }
         SetPageVisible(false);
+        if (UISystem.PopPageStopAt(UISystem.Instance.mainUI))
+        {
+            UISystem.Instance.mainUI.ButtonCityOnClick();
+        }
         if (battleType == BattleType.Tutorial)
         {
             TutorialManager.NextStep();
-        }
-        else if (UISystem.PopPageStopAt(UISystem.Instance.mainUI))
-        {
-            UISystem.Instance.mainUI.ButtonCityOnClick();
         }
     }
     #endregion
