@@ -369,11 +369,7 @@ public class BattleUI : BaseUI
             return;
         }
         SetPageVisible(false);
-        if (battleType == BattleType.Tutorial)
-        {
-            TutorialManager.NextStep();
-        }
-        else if (battleType == BattleType.PK && UISystem.Instance.tournamentUI.IsVisible)
+        if (battleType == BattleType.PK && UISystem.Instance.tournamentUI.IsVisible)
         {
             // 竞技场的战斗: 回到竞技场
             UISystem.Instance.tournamentUI.SetPageVisible(true);
@@ -381,6 +377,10 @@ public class BattleUI : BaseUI
         else if (UISystem.PopPageStopAt(UISystem.Instance.mainUI))
         {
             UISystem.Instance.mainUI.ButtonCityOnClick();
+        }
+        if (battleType == BattleType.Tutorial)
+        {
+            TutorialManager.NextStep();
         }
     }
     #endregion
