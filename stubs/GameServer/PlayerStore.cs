@@ -122,8 +122,8 @@ namespace GameServer
 
         /// <summary>
         /// A new player before the tutorial: no progress ("tutorial" empty: its first step), a camp (city level 0) whose house
-        /// lets the city rise twice, no militia yet (the tutorial's battle ends with none), and the idle people and gold that
-        /// the tutorial's steps spend (72 workers and 5 shield bearers; Guan Yu's training to level 10).
+        /// lets the city rise twice, no militia yet (the tutorial's battle ends with none), and the idle people, gold and GouYu
+        /// that the tutorial's steps spend (72 workers and 5 shield bearers; Guan Yu's training to level 10).
         /// </summary>
         private static void BeforeTutorial(PlayerState player)
         {
@@ -132,7 +132,8 @@ namespace GameServer
             player.Row("building", "bid", 1001)["Level"] = 2;
             player.Row("army", "sid", 1001)["num"] = 0;
             player.Row("resource", "rid", 1001)["num"] = 77;
-            player.Row("resource", "rid", 1000)["num"] = 18500;
+            player.Row("resource", "rid", 1000)["num"] = 500;
+            player.Row("resource", "rid", 4002)["num"] = 180;
         }
 
         public PlayerState FindPlayer(int uid)

@@ -17,12 +17,22 @@ public class UICenterOnChild : MonoBehaviour
 
     void Start()
     {
-        Recenter();
+        RecenterShown();
     }
 
     void OnEnable()
     {
-        if (mScrollView != null) Recenter();
+        if (mScrollView != null) RecenterShown();
+    }
+
+    /// <summary>
+    /// The centre a shown list starts with: the child centred while it was hidden (its spring only moves while shown), else
+    /// the nearest.
+    /// </summary>
+    void RecenterShown()
+    {
+        if (mCenteredObject != null && mCenteredObject.transform.parent == transform) CenterOn(mCenteredObject.transform);
+        else Recenter();
     }
 
     void OnDragFinished()

@@ -93,6 +93,7 @@ namespace SLGSanGuo.Tests
                     Step(38, "UISystem/ArmyInfoUI/18.IndicatorItem", "click UISystem/ArmyGroupUI/armyGrid/ArmyGroupItem#3");
                     Step(39, "UISystem/saveDialog/19.IndicatorItem", Enumerable.Repeat("send UISystem/ArmyInfoUI/grid/2001/adjustNumberControl IncreaseButtonOnClick", 5).ToArray());
                     Step(40, "grid/2001/soldierNumberLabel: \"5\"", "send UISystem/saveDialog YesButtonOnClick");
+                    Assert.Equal(5, (int)HeroRow("army", "sid", 2001)["num"]);
                     Step(41, "UISystem/HeroChoosingUI/20.IndicatorItem", "send UISystem/ArmyInfoUI/grid/2001 ButtonChooseHeroOnClick");
                     Step(42, "UISystem/saveDialog/19.IndicatorItem", "send UISystem/HeroChoosingUI/panel/table/HeroChoosingItem TokenOnClick");
                     Step(43, "grid/2001/heroImageTextures_0: [texture hero_4000]", "send UISystem/saveDialog YesButtonOnClick");
@@ -109,7 +110,6 @@ namespace SLGSanGuo.Tests
                     Assert.True(player.WaitFor(s => s.Contains("UISystem/CityUI/") && !s.Contains(Dialog) && !s.Contains("IndicatorItem") && !s.Contains("UISystem/TaskUI/"), 10));
                     Assert.Equal("48", (string)state.Player["tutorial"]);
                     Assert.Equal(10, (int)HeroRow("heros", "heroid", 4000)["herolv"]);
-                    Assert.Equal(5, (int)HeroRow("army", "sid", 2001)["num"]);
                     Assert.Equal(20, (int)HeroRow("worker", "wid", 1002)["num"]);
                     Assert.Equal(10, state.Resource(1006));
                     player.Send("quit");

@@ -231,6 +231,11 @@ namespace SLGSanGuo.Tests
                 game.Send(content, "CreateTeamOnClick");
                 FamilyFightTeamJoinDialog dialog = content.familyFightTeamJoinDialog;
                 game.Require(() => dialog.gameObject.activeInHierarchy, 10, "the team's army");
+                game.Send(dialog, "ChangeSoldierOnClick");
+                ArmyTrainChoosingUI soldiers = UISystem.Instance.armyTrainChoosingUI;
+                game.Require(() => soldiers.IsVisible, 10, "the soldier chooser");
+                game.Send(soldiers.GetComponentsInChildren<ArmyTrainChoosingItem>().First(i => i.Soldier.Id == SoldierId.MinBing), "ItemOnClick");
+                game.Require(() => !soldiers.IsVisible, 10, "the militia chosen");
                 game.Send(dialog, "ChangeHeroOnClick");
                 HeroChoosingUI chooser = UISystem.Instance.heroChoosingUI;
                 game.Require(() => chooser.IsVisible && ChoosingItem(GameSystem.Heros[(HeroId)4000]) != null, 10, "the hero chooser");

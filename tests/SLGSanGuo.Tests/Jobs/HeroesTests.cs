@@ -464,6 +464,8 @@ namespace SLGSanGuo.Tests
             game.BackToCity();
             Soldier militia = GameSystem.Soldiers[SoldierId.MinBing];
             int civiliansBefore = GameSystem.GetResourceCount(ResourceId.Civilian);
+            // no minute of production pending on the server, so that the minute's sync leaves the three civilians as they are
+            Server(p => p.Player["lastSync"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
             GiveResource(ResourceId.Civilian, 3);
             GiveResource(ResourceId.Food, Math.Max(GameSystem.GetResourceCount(ResourceId.Food), 100));
             int before = ServerInt(Army(SoldierId.MinBing)["num"]);
@@ -479,6 +481,7 @@ namespace SLGSanGuo.Tests
             Assert.Equal(before + 3, ServerInt(Army(SoldierId.MinBing)["num"]));
             Assert.Equal(0, P.Resource((int)ResourceId.Civilian));
             Assert.Equal(0, GameSystem.GetResourceCount(ResourceId.Civilian));
+            game.Send(UISystem.Instance.armyInfoUI, "ButtonCloseOnClick");   // the page closed: the food rate counts them
             GiveResource(ResourceId.Civilian, civiliansBefore);   // the civilians the other jobs had
         }
 

@@ -40,6 +40,7 @@ public class BattleUI : BaseUI
     private GameObject battleArmyItemPrefab;
     private BattleType battleType;
     private JsonObject fightData;
+    private RewardDataObject fightReward;
     private bool playing = false;
     private float roundTimer = 0f;
     #endregion
@@ -206,6 +207,8 @@ public class BattleUI : BaseUI
         {
             Player.APFloat = Convert.ToSingle(data["ap"]);
         }
+        // 奖励在服务器回复时已经到账(其间的资源同步已经算上), 战斗结束时只显示
+        fightReward = data.ContainsKey("reward") ? ItemHelper.ReceiveItems(data["reward"] as JsonObject) : null;
 
         BattleManager.Reset(true);
         BattleManager.PreSkillMsgShow();
@@ -292,11 +295,12 @@ public class BattleUI : BaseUI
             {
                 GameSystem.Soldiers[(SoldierId)Convert.ToInt32(army["sid"])].PopulationCount = Convert.ToInt32(army["num"]);
             }
+            GameSystem.Instance.ComputeRealProduceRate();
         }
-        if (fightData != null && fightData.ContainsKey("reward"))
+        if (fightReward != null)
         {
-            UISystem.ShowRewardDialog(LocalizationTool.GetText("receive"), LocalizationTool.GetText("confirm"),
-                ItemHelper.ReceiveItems(fightData["reward"] as JsonObject, false, true));
+            UISystem.ShowRewardDialog(LocalizationTool.GetText("receive"), LocalizationTool.GetText("confirm"), fightReward);
+            fightReward = null;
         }
     }
 
