@@ -3,7 +3,7 @@
 // each null serialized field filled:
 //   - GameObject field: a new child named after the field; Transform field: that child's transform; a prefab field
 //     (its name holds "prefab", any case) gets an asset object in place of the child: not in the scene, not shown,
-//     its Instantiate clones are; a "recycle…" field (the holder of rows not in use) gets a hidden child;
+//     its Instantiate clones are; a "…recycle…" field (the holder of rows not in use) gets a hidden child;
 //   - Component field: the scene's only instance of that type when the type is a singleton (one live instance on a
 //     root object, or a class with a static field/property of its own type), else a new child named after the field
 //     carrying that component (itself filled); abstract types, types already on the fill path and depth > 6 stay null;
@@ -11,7 +11,8 @@
 //   - List<T>/T[] become empty and strings "" (as Unity's deserialization does); a list of GameObjects or components
 //     that the inspector had set gets as many filled elements (children "field_0", "field_1"…) as the plain list
 //     <DataPath>/Resources/inspector.txt names for it, one "Type.field=length" a line ("Type.field=length,Comp1,Comp2":
-//     each element also carries those components, as the prefab's slots did).
+//     each element also carries those components, as the prefab's slots did); a list of values (colours) gets as many
+//     default values.
 // Engine.FillField chooses the reference fields filled (default: those declared in the game's own classes, not in the
 // engine or in the NGUI/HOTween stand-ins, which set up their own).
 using System;
@@ -104,19 +105,20 @@ namespace UnityEngine
         {
             Type ft = f.FieldType, et = ft.IsArray ? ft.GetElementType() : ft.GetGenericArguments()[0];
             int n = 0;
-            if ((et == typeof(GameObject) || typeof(Component).IsAssignableFrom(et)) && Engine.FillField(f))
+            bool objects = et == typeof(GameObject) || typeof(Component).IsAssignableFrom(et);
+            if ((objects || et.IsValueType) && Engine.FillField(f))
             {
                 InspectorLengths().TryGetValue(c.GetType().Name + "." + f.Name, out n);
                 if (n == 0) InspectorLengths().TryGetValue(f.DeclaringType.Name + "." + f.Name, out n);
             }
             IList sized = (IList)f.GetValue(c);
-            if (n == 0 && sized != null && (et == typeof(GameObject) || typeof(Component).IsAssignableFrom(et)) && Engine.FillField(f)) n = sized.Count;
+            if (n == 0 && sized != null && objects && Engine.FillField(f)) n = sized.Count;
             IList list = ft.IsArray ? (IList)Array.CreateInstance(et, n) : (IList)Activator.CreateInstance(ft);
             string[] comps;
             if (!inspectorComponents.TryGetValue(c.GetType().Name + "." + f.Name, out comps)) inspectorComponents.TryGetValue(f.DeclaringType.Name + "." + f.Name, out comps);
             for (int i = 0; i < n; i++)
             {
-                object element = Reference(c, f.Name + "_" + i, et, path, depth);
+                object element = objects ? Reference(c, f.Name + "_" + i, et, path, depth) : Activator.CreateInstance(et);
                 GameObject go = element is Component ? ((Component)element).gameObject : element as GameObject;
                 AddInspectorComponents(c, f, element);
                 // "Type.field=5,..": each element sits in a slot object of its own (code reaching element.transform.parent)
@@ -188,7 +190,7 @@ namespace UnityEngine
 
         /// <summary>
         /// The field's object: a child of the owner; for a prefab field ("…Prefab…") an asset of its own, as a prefab field
-        /// points at an asset and not at a scene object (never shown; its clones are); a "recycle…" holder, where rows not
+        /// points at an asset and not at a scene object (never shown; its clones are); a "…recycle…" holder, where rows not
         /// in use wait, is a hidden child.
         /// </summary>
         static GameObject NewChild(Component owner, string name)
@@ -196,7 +198,7 @@ namespace UnityEngine
             bool prefab = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
             GameObject child = new GameObject(name, owner.gameObject.isAsset || prefab);
             child.layer = owner.gameObject.layer;
-            child.activeSelfValue = !name.StartsWith("recycle", StringComparison.OrdinalIgnoreCase);
+            child.activeSelfValue = name.IndexOf("recycle", StringComparison.OrdinalIgnoreCase) < 0;
             if (!prefab) child.transform.SetParent(owner.transform, false);
             return child;
         }

@@ -335,7 +335,8 @@ namespace UnityPlayer
         #region 屏幕
         /// <summary>
         /// The screen as text: one line an active object that shows something (label text, sprite, texture, input) or
-        /// takes a click, as "path: what". A page or dialog whose pageGameObject is hidden is skipped with all it holds.
+        /// takes a click, as "path: what". A page or dialog whose pageGameObject (or pageObject) is hidden is skipped with
+        /// all it holds.
         /// </summary>
         public static string Screen()
         {
@@ -363,12 +364,12 @@ namespace UnityPlayer
             }
         }
 
-        /// <summary>The object is a page or dialog whose pageGameObject is hidden.</summary>
+        /// <summary>The object is a page or dialog whose pageGameObject (or pageObject) is hidden.</summary>
         static bool PageHidden(GameObject go)
         {
             foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
             {
-                FieldInfo pageField = mb.GetType().GetField("pageGameObject");
+                FieldInfo pageField = mb.GetType().GetField("pageGameObject") ?? mb.GetType().GetField("pageObject");
                 GameObject pageObject = pageField == null ? null : pageField.GetValue(mb) as GameObject;
                 if (pageObject != null && !pageObject.activeSelf) return true;
             }
