@@ -317,6 +317,7 @@ namespace SLGSanGuo.Tests
             game.Send(ChoosingItem(hero), "TokenOnClick");
             game.Require(() => GameSystem.MyFamilyTeamStorage.CurrentHero == hero && hero.State == HeroState.FamilyTeamIdle, 10, "the hero signed up");
             Assert.Equal(3, (int)game.ServerPlayer.Data["heros"].AsArray().First(h => (int)h["heroid"] == (int)hero.Id)["busy"]);   // held by the server
+            game.Require(() => Page.familyTeamTable.GetComponentsInChildren<FamilyTeamMemberItem>().Any(m => m.playerNameLabel.text == Player.PlayerName), 10, "the team's row with its member");
 
             // the expedition clock past the set-out hour and the eight hours away: the state change is pushed (teamGroup)
             int coins = game.ServerPlayer.Resource(4006);
@@ -401,7 +402,7 @@ namespace SLGSanGuo.Tests
             int medals = game.ServerPlayer.Resource(4007);
             if (won)
             {
-                game.Send(ui, "ButtonRankRewardOnClick", ui.rankRewardButtonState.gameObject);
+                game.Send(ui.rankRewardButtonState.GetComponent<UIEventListener>(), "OnClick");   // the ranking bar's reward button
                 game.Require(() => UISystem.Instance.commonDlg.IsVisible, 10, "the refusal");   // before the reward phase
                 Assert.Contains("the battle is not over", UISystem.Instance.commonDlg.contentLabel.text);
                 Assert.Equal(medals, game.ServerPlayer.Resource(4007));
@@ -413,7 +414,7 @@ namespace SLGSanGuo.Tests
             game.Require(() => FactionBattleUI.CurrentPhase == FactionBattlePhase.Reward, 10, "the reward phase");
             if (won)
             {
-                game.Send(ui, "ButtonRankRewardOnClick", ui.rankRewardButtonState.gameObject);
+                game.Send(ui.rankRewardButtonState.GetComponent<UIEventListener>(), "OnClick");   // the ranking bar's reward button
                 game.Require(() => game.ServerPlayer.Resource(4007) > medals && GameSystem.Resources[(ResourceId)4007].ResourceCount == game.ServerPlayer.Resource(4007), 10, "the rank reward");
                 game.Send(UISystem.Instance.rewardDlg, "CloseButtonOnClick");
             }
