@@ -33,7 +33,7 @@ namespace GameServer
         }
 
         public readonly Dictionary<int, FamilyState> Families = new Dictionary<int, FamilyState>();
-        private int nextFamilyId = 1001, nextPacketId = 1, nextFormId = 1, nextGroupId = 1;
+        private int nextFamilyId = 1001, nextPacketId = 1, nextGroupId = 1;
         private readonly List<int> idleOwners = new List<int>();
 
         private const string FamilyLevelBundle = "Family/FamilyLevelDatas.unity3d";
@@ -42,7 +42,12 @@ namespace GameServer
 
         private static int FamI(JsonNode n)
         {
-            return n == null ? 0 : (int)double.Parse(n.ToString(), CultureInfo.InvariantCulture);
+            return (int)FamL(n);
+        }
+
+        private static long FamL(JsonNode n)
+        {
+            return n == null ? 0 : (long)double.Parse(n.ToString(), CultureInfo.InvariantCulture);
         }
 
         private FamilyState MyFamily(GameSession session)
@@ -743,7 +748,8 @@ namespace GameServer
             PlayerState p = session.Player;
             FamilyState f = MyFamily(session);
             if (f == null || f.Id != Int(body, "teamid")) return FamNoFamily();
-            int heroId = Int(body, "heroid"), formId = Int(body, "formid");
+            int heroId = Int(body, "heroid");
+            long formId = FamL(body["formid"]);
             JsonObject hero = HeroesKit.Hero(p, heroId);
             if (hero == null) return Fail(500, "no such hero");
             if (FamI(hero["busy"]) != 0) return Fail(4121, "hero busy");
@@ -751,12 +757,12 @@ namespace GameServer
             long now = FormNow(), created = now;
             if (formId != 0)
             {
-                List<JsonObject> form = f.Forms.Where(m => FamI(m["formid"]) == formId).ToList();
+                List<JsonObject> form = f.Forms.Where(m => FamL(m["formid"]) == formId).ToList();
                 if (form.Count == 0 || FormStatus(form[0], now) != 0) return Fail(4123, "team has set out");
                 if (form.Count >= FormSize) return Fail(4124, "team full");
                 created = (long)double.Parse(form[0]["tCreate"].ToString(), CultureInfo.InvariantCulture);
             }
-            else formId = nextFormId++;
+            else formId = created;   // a team's id is its creation time (FamilyTeam.teamId: its set-out hour, its events' seed)
             f.Forms.Add(new JsonObject { ["uid"] = p.Uid, ["heroid"] = heroId, ["formid"] = formId, ["tCreate"] = created });
             hero["busy"] = 3;   // HeroState.FamilyTeamIdle
             JsonObject reply = Ok();
@@ -793,7 +799,7 @@ namespace GameServer
             {
                 PlayerState mp = server.Players.FindPlayer(FamI(m["uid"]));
                 JsonObject hero = HeroesKit.Hero(mp, FamI(m["heroid"])) ?? new JsonObject { ["heroid"] = m["heroid"].DeepClone(), ["herolv"] = 1 };
-                int formPower = f.Forms.Where(x => FamI(x["formid"]) == FamI(m["formid"]))
+                int formPower = f.Forms.Where(x => FamL(x["formid"]) == FamL(m["formid"]))
                     .Sum(x => HeroPower(HeroesKit.Hero(server.Players.FindPlayer(FamI(x["uid"])), FamI(x["heroid"])) ?? new JsonObject()));
                 JsonObject item = (JsonObject)hero.DeepClone();
                 item["uid"] = m["uid"].DeepClone();
@@ -817,7 +823,7 @@ namespace GameServer
             if (f == null) return FamNoFamily();
             JsonObject m = f.Forms.FirstOrDefault(x => FamI(x["uid"]) == p.Uid);
             if (m == null || FormStatus(m, FormNow()) != 2) return Fail(4125, "expedition not finished");
-            int score = f.Forms.Where(x => FamI(x["formid"]) == FamI(m["formid"]))
+            int score = f.Forms.Where(x => FamL(x["formid"]) == FamL(m["formid"]))
                 .Sum(x => HeroPower(HeroesKit.Hero(server.Players.FindPlayer(FamI(x["uid"])), FamI(x["heroid"])) ?? new JsonObject()));
             var items = new List<int[]>();
             foreach (JsonNode row in ServerTables.Rows("Family/TeamRewardDatas.unity3d", "TeamRewardDatas"))
