@@ -93,7 +93,9 @@ public class CityDetailUI : BaseUI
     {
         CityDetailItem groupItem = NGUITools.AddChild(detailTable.gameObject, cityDetailItemPrefab).GetComponent<CityDetailItem>();
         groupItem.NameText = LocalizationTool.GetText(titleKey);
-        groupItem.NumberText = dataList.Count.ToString();
+        int number = 0;
+        foreach (object data in dataList) number += data is Population ? ((Population)data).PopulationCount : 1;   // 人口与军队: 人数
+        groupItem.NumberText = number.ToString();
         groupItemList.Add(groupItem);
         GameObject parent = groupItem.subItemTable != null ? groupItem.subItemTable.gameObject : groupItem.gameObject;
         foreach (object data in dataList)
