@@ -14,6 +14,7 @@ namespace GameServer
         private const int CodeSilent = 600;           // NetworkManager.CODE_Silent: refused, the page shows its own message
         private const int MonthCardPayId = 1, SuperMonthCardPayId = 2;   // Constant.MONTH_CARD_RECHARGE_ID / ID2
         private const int GrowFundActivity = 1006, GrowFundVip = 3, GrowFundPrice = 500;   // the grow fund: bought with YuanBao from VIP 3
+        private const int LoginRewardActivity = 1002;   // the login reward: LoginRewardDatas Day n once the player has come n days
 
         #region 公共
 
@@ -34,6 +35,12 @@ namespace GameServer
             if (!p.ContainsKey("olRwID")) p["olRwID"] = 0;
             if (!p.ContainsKey("olRwTime")) p["olRwTime"] = SocialNum(p["regTime"]);
             if (!p.ContainsKey("newTarget")) p["newTarget"] = false;
+            string today = DateTime.Today.ToString("yyyy-MM-dd");
+            if ((string)p["loginDay"] != today)
+            {
+                p["loginDay"] = today;
+                p["loginDays"] = (int)SocialNum(p["loginDays"]) + 1;
+            }
             if (!player.Data.ContainsKey("vipGift")) player.Data["vipGift"] = new JsonArray();
             if (!player.Data.ContainsKey("task"))
             {
@@ -319,6 +326,7 @@ namespace GameServer
             switch (actid)
             {
                 case 1001: return ServerTables.Rows("Activity/OnlineRewardDatas.unity3d", "OnlineRewardDatas");
+                case LoginRewardActivity: return ServerTables.Rows("Activity/LoginRewardDatas.unity3d", "LoginRewardDatas");
                 case 1005: return ServerTables.Rows("Activity/CityLevelUpRewardDatas.unity3d", "CityLevelUpRewardDatas");
                 case 1006: return ServerTables.Rows("Activity/GrowFundDatas.unity3d", "GrowFundDatas");
                 case 1007: return ServerTables.Rows("Activity/HeroLevelRewardDatas.unity3d", "HeroLevelRewardDatas");
@@ -327,7 +335,7 @@ namespace GameServer
             return new JsonArray();
         }
 
-        /// <summary>The rewards already received of an activity (1005-1007: player.actRecv; 1008 daily jobs: daily.jobRecv).</summary>
+        /// <summary>The rewards already received of an activity (1002, 1005-1007: player.actRecv; 1008 daily jobs: daily.jobRecv).</summary>
         private static JsonArray SocialReceived(PlayerState player, int actid)
         {
             if (actid == 1008) return SocialList(player.Daily, "jobRecv");
@@ -335,10 +343,11 @@ namespace GameServer
             return SocialList((JsonObject)player.Player["actRecv"], actid.ToString());
         }
 
-        /// <summary>The key of a reward row: Level for city-level reward and grow fund, JobId for daily jobs, else ID.</summary>
+        /// <summary>The key of a reward row: Level for city-level reward and grow fund, JobId for daily jobs, Day for the login
+        /// reward, else ID.</summary>
         private static long SocialRowKey(int actid, JsonNode row)
         {
-            return SocialNum(actid == 1005 || actid == 1006 ? row["Level"] : actid == 1008 ? row["JobId"] : row["ID"]);
+            return SocialNum(actid == 1005 || actid == 1006 ? row["Level"] : actid == 1008 ? row["JobId"] : actid == LoginRewardActivity ? row["Day"] : row["ID"]);
         }
 
         /// <summary>ActivityState of a reward row: 0 wait, 1 can be received, 2 received.</summary>
@@ -359,6 +368,7 @@ namespace GameServer
             switch (actid)
             {
                 case 1005: done = SocialNum(p["cityLevel"]) >= key; break;
+                case LoginRewardActivity: done = SocialNum(p["loginDays"]) >= key; break;
                 case GrowFundActivity: done = SocialNum(p["buyGrowFund"]) == 1 && SocialNum(p["cityLevel"]) >= key; break;
                 case 1007:   // a combo of heroes ("2001,2003"), all gained and at Level
                     done = true;
@@ -407,16 +417,18 @@ namespace GameServer
         }
 
         /// <summary>actid carries the row: its Level for city-level reward (1005), its ID for hero level (1007); the grow fund's
-        /// activity id (1006) takes its lowest level reached, the fund's levels being those of the city-level reward.</summary>
+        /// activity id (1006) takes its lowest level reached, the fund's levels being those of the city-level reward; the login
+        /// reward's (1002) its lowest day reached.</summary>
         [Route("game.activityHandler.activityReward")]
         private JsonObject ActivityReward(GameSession session, JsonObject body)
         {
             int key = Int(body, "actid");
-            foreach (int actid in key == GrowFundActivity ? new[] { GrowFundActivity } : new[] { 1005, 1007 })
+            bool inTurn = key == GrowFundActivity || key == LoginRewardActivity;
+            foreach (int actid in inTurn ? new[] { key } : new[] { 1005, 1007 })
             {
                 foreach (JsonNode row in SocialActivityRows(actid))
                 {
-                    if ((actid == GrowFundActivity || SocialRowKey(actid, row) == key) && SocialRowState(session.Player, actid, row) == 1)
+                    if ((inTurn || SocialRowKey(actid, row) == key) && SocialRowState(session.Player, actid, row) == 1)
                         return SocialActivityGive(session.Player, actid, row);
                 }
             }

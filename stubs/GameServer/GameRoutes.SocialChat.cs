@@ -48,7 +48,8 @@ namespace GameServer
         }
 
         /// <summary>The battle report of an invasion fight (called by invadeFight), mailed to the player with the fight as its
-        /// log: {result, rounds} and the two sides. The invaded cities are the server's own (invadeFind), so no one else gets it.</summary>
+        /// log: {result, rounds}, the two sides and the invaded city's heros and armys as they began (peerHeros, peerArmys). The invaded cities are the
+        /// server's own (invadeFind), so no one else gets it.</summary>
         private static void SocialBattleMail(PlayerState player, JsonObject target, JsonObject fight)
         {
             JsonObject peer = (JsonObject)target["player"];
@@ -60,6 +61,7 @@ namespace GameServer
                 ["result"] = fight["result"].DeepClone(), ["rounds"] = fight["rounds"].DeepClone(), ["peerUid"] = peer["peerUid"].DeepClone(),
                 ["myIcon"] = (int)SocialNum(player.Player["headIcon"]), ["peerIcon"] = peerIcon,
                 ["myNick"] = (string)player.Player["nick"], ["peerNick"] = (string)peer["nick"],
+                ["peerHeros"] = heros.DeepClone(), ["peerArmys"] = target["armys"].DeepClone(),
             };
             string result = SocialNum(fight["result"]) == 1 ? ": victory." : ": defeat.";
             SendMail(player, 2, "Battle report", "You invaded " + (string)peer["nick"] + result, "System", null, log);
@@ -272,14 +274,32 @@ namespace GameServer
             return value;
         }
 
+        /// <summary>The players of this server in a ranking's order: the greater value first, then the earlier registered.</summary>
+        private List<PlayerState> SocialRanked(int rtype)
+        {
+            List<PlayerState> players = server.Players.AllPlayers();
+            players.Sort((a, b) => b == a ? 0 : SocialRankValue(b, rtype) != SocialRankValue(a, rtype) ? SocialRankValue(b, rtype).CompareTo(SocialRankValue(a, rtype)) : a.Uid.CompareTo(b.Uid));
+            return players;
+        }
+
+        /// <summary>A player's place in each ranking, as a profile shows it (playerDetail): [{rtype, rnow, rval}].</summary>
+        private JsonArray SocialRanks(PlayerState player)
+        {
+            var ranks = new JsonArray();
+            for (int rtype = 1; rtype <= 3; rtype++)
+            {
+                ranks.Add(new JsonObject { ["rtype"] = rtype, ["rnow"] = SocialRanked(rtype).IndexOf(player) + 1, ["rval"] = SocialRankValue(player, rtype) });
+            }
+            return ranks;
+        }
+
         /// <summary>The players of this server ranked: {rtype, list:[{rank, uid, nick, val}], self:{rank, val}}.</summary>
         [Route("game.playerHandler.rankData")]
         private JsonObject RankData(GameSession session, JsonObject body)
         {
             int rtype = Int(body, "rtype");
             if (rtype < 1 || rtype > 3) return Fail(500, "no such ranking");
-            List<PlayerState> players = server.Players.AllPlayers();
-            players.Sort((a, b) => b == a ? 0 : SocialRankValue(b, rtype) != SocialRankValue(a, rtype) ? SocialRankValue(b, rtype).CompareTo(SocialRankValue(a, rtype)) : a.Uid.CompareTo(b.Uid));
+            List<PlayerState> players = SocialRanked(rtype);
             var list = new JsonArray();
             JsonObject self = null;
             for (int i = 0; i < players.Count; i++)

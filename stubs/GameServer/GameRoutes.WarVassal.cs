@@ -185,7 +185,7 @@ namespace GameServer
             reply["uid"] = uid;
             reply["player"] = info;
             reply["houseLevel"] = houseLevel;
-            reply["rank"] = new JsonArray();
+            reply["rank"] = other != null ? SocialRanks(other) : new JsonArray();
             return reply;
         }
 

@@ -137,6 +137,25 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
+        public void J22_TheLoginRewardOfTheFirstDayIsReceivedTheNextDaysWait()
+        {
+            FromCity();
+            game.Send(UISystem.Instance.cityUI, "ButtonActivityOnClick");
+            ActivityUI activityUI = UISystem.Instance.activityUI;
+            game.Send(activityUI.GetComponentsInChildren<ActivitySummaryItem>().First(s => (int)s.ActivityId == 1002), "ItemOnClick");
+            game.Require(() => Activity.ActivityStatus[(ActivityId)1002][0].state == ActivityState.Finish, 5, "day 1 reached");
+            Assert.Equal(ActivityState.Wait, Activity.ActivityStatus[(ActivityId)1002][1].state);
+            ActivityItem day1 = activityUI.GetComponentsInChildren<ActivityItem>().First(i => i.LoginRewardData != null && i.LoginRewardData.Day == 1);
+            Assert.Equal("Day 1", day1.titleLabel.text);
+            int gold = game.ServerPlayer.Resource(1000);
+
+            game.Send(day1, "OnClick");
+            game.Require(() => Activity.ActivityStatus[(ActivityId)1002][0].state == ActivityState.Received, 5, "day 1 received");
+            Assert.Equal(gold + 200, game.ServerPlayer.Resource(1000));
+            Assert.Equal(gold + 200, GameSystem.Resources[ResourceId.Gold].ResourceCount);
+        }
+
+        [Fact]
         public void J22_ADailyJobIsAdvancedByItsActAndItsRewardTakenTheBoxOnlyWhenAllAre()
         {
             FromCity();
@@ -344,6 +363,7 @@ namespace SLGSanGuo.Tests
             game.Send(battle, "ButtonStartFightOnClick");
             game.Require(() => battle.resultPanel.activeSelf, 60, "the battle's result");
             int result = BattleManager.battleResult;
+            string[] enemyLeft = battle.enemyArmyGrid.GetComponentsInChildren<BattleArmyItem>().Select(i => i.countLabel.text).ToArray();
             game.Send(battle, "ButtonCloseOnClick");
             UISystem.CloseRewardDialog();
             game.Require(() => UISystem.Instance.cityUI.mailRedDot.activeSelf, 5, "the mail button's dot");
@@ -360,10 +380,13 @@ namespace SLGSanGuo.Tests
 
             int gold = GameSystem.Resources[ResourceId.Gold].ResourceCount;
             double ap = N(game.ServerPlayer.Player["apValue"]);
+            int[] mine = GameSystem.Soldiers.Values.Select(s => s.PopulationCount).ToArray();
             game.Send(mailUI, "ButtonPvpReplayOnClick");
             game.Require(() => battle.IsVisible && battle.resultPanel.activeSelf, 60, "the replay's result");
             Assert.Equal(result, BattleManager.battleResult);
             Assert.Equal(peer, battle.enemyNameLabel.text);
+            Assert.Equal(enemyLeft, battle.enemyArmyGrid.GetComponentsInChildren<BattleArmyItem>().Select(i => i.countLabel.text));
+            Assert.Equal(mine, GameSystem.Soldiers.Values.Select(s => s.PopulationCount));
             Assert.Equal(gold, GameSystem.Resources[ResourceId.Gold].ResourceCount);
             Assert.Equal(ap, N(game.ServerPlayer.Player["apValue"]));
             game.Send(battle, "ButtonCloseOnClick");
@@ -415,8 +438,11 @@ namespace SLGSanGuo.Tests
             RankingUI ranking = UISystem.Instance.rankingUI;
             game.Require(() => ranking.GetComponentsInChildren<RechargeActivityRankItem>().Any(i => i.nameLabel.text == "social-peer"), 5, "the peer ranked");
             ranking.GetComponentsInChildren<RechargeActivityRankItem>().First(i => i.nameLabel.text == "social-peer").gameObject.SendMessage("OnClick");
+            RechargeActivityRankItem peerRow = ranking.GetComponentsInChildren<RechargeActivityRankItem>().First(i => i.nameLabel.text == "social-peer");
+            string peerRank = "Power rank: " + peerRow.rankLabel.text + " (" + peerRow.payLabel.text + ")";
             PlayerInfoUI info = UISystem.Instance.playerInfoUI;
             game.Require(() => info.IsVisible && info.otherObject.activeSelf && info.otherNameLabel.text == "social-peer", 5, "the peer's profile");
+            Assert.EndsWith(peerRank, info.otherInfoLabel.text);
             game.Send(info, "ButtonChatOnClick");
             game.Require(() => chat.IsVisible && chat.privateTabSelected.activeSelf, 5, "the private chat");
             chat.chatInput.value = "psst";

@@ -12,6 +12,8 @@ public class ActivityUI : BaseUI
     // 升级主城后 City.cs 标记 1005/1006 的数据过期: 主城等级奖励、成长基金
     private const int CityLevelUpRewardActivityId = 1005;
     private const int GrowFundActivityId = 1006;
+    // 登陆有奖: 登陆第几天领第几天的奖励
+    private const int LoginRewardActivityId = 1002;
 
     #region 字段
     public UIGrid summaryGrid;
@@ -95,6 +97,7 @@ public class ActivityUI : BaseUI
             case ActivityId.DailyTask: return DataManager.GetDailyJobDatas().list.Count;
             case (ActivityId)CityLevelUpRewardActivityId: return DataManager.GetCityLevelUpRewardDatas().list.Count;
             case (ActivityId)GrowFundActivityId: return DataManager.GetGrowFundDatas().list.Count;
+            case (ActivityId)LoginRewardActivityId: return DataManager.GetLoginRewardDatas().list.Count;
         }
         return 0;
     }
@@ -155,6 +158,7 @@ public class ActivityUI : BaseUI
             item.DailyTaskData = null;
             item.CityLevelUpRewardData = null;
             item.GrowFundData = null;
+            item.LoginRewardData = null;
             switch (id)
             {
                 case ActivityId.OnlineReward: item.OnlineRewardData = DataManager.GetOnlineRewardDatas().list[i]; break;
@@ -162,6 +166,7 @@ public class ActivityUI : BaseUI
                 case ActivityId.DailyTask: item.DailyTaskData = DataManager.GetDailyJobDatas().list[i]; break;
                 case (ActivityId)CityLevelUpRewardActivityId: item.CityLevelUpRewardData = DataManager.GetCityLevelUpRewardDatas().list[i]; break;
                 case (ActivityId)GrowFundActivityId: item.GrowFundData = DataManager.GetGrowFundDatas().list[i]; break;
+                case (ActivityId)LoginRewardActivityId: item.LoginRewardData = DataManager.GetLoginRewardDatas().list[i]; break;
             }
         }
         activityGrid.repositionNow = true;
@@ -282,9 +287,10 @@ public class ActivityUI : BaseUI
             case ActivityId.HeroLevelUp: NetworkManager.ActivityReward(item.HeroLevelRewardData.ID, callback); break;
             case (ActivityId)CityLevelUpRewardActivityId: NetworkManager.ActivityReward(item.CityLevelUpRewardData.Level, callback); break;
             case (ActivityId)GrowFundActivityId:
-                // 成长基金按等级依次领取: 服务器给最低的一档
+            case (ActivityId)LoginRewardActivityId:
+                // 成长基金、登陆有奖按档依次领取: 服务器给最低的一档
                 int first = Activity.ActivityStatus[item.ActId].FindIndex(s => s.state == ActivityState.Finish);
-                NetworkManager.ActivityReward(GrowFundActivityId, data => GainRewardFinish(item.ActId, first, data));
+                NetworkManager.ActivityReward((int)item.ActId, data => GainRewardFinish(item.ActId, first, data));
                 break;
         }
     }

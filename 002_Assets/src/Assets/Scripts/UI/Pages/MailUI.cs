@@ -268,6 +268,7 @@ public class MailUI : BaseUI
         }
         showPkLog = true;
         UISystem.Instance.preBattleUI.BattleType = BattleType.Invade;
+        UISystem.Instance.preBattleUI.AddEnemyHeroAndArmys(data["peerHeros"] as JsonArray, data["peerArmys"] as JsonArray);
         UISystem.Instance.battleUI.BattleFieldPrepare(Convert.ToInt32(data["peerUid"]), Convert.ToInt32(data["myIcon"]),
             Convert.ToInt32(data["peerIcon"]), Convert.ToString(data["myNick"]), Convert.ToString(data["peerNick"]));
         UISystem.Instance.battleUI.FightCallback(data, BattleType.Invade);
