@@ -448,7 +448,8 @@ namespace SLGSanGuo.Tests
             chat.chatInput.value = "psst";
             game.Send(chat, "ButtonSendOnClick");
             game.Require(() => StartScene.Screen().Contains("\"psst\""), 5, "private chat shown");
-            Assert.Single((JsonArray)game.ServerPlayer.Data["chatP2p"], c => c["send"]["content"].ToString() == "psst");
+            // a chat of this server (its receiver's server id), not an overseas one
+            Assert.Single((JsonArray)game.ServerPlayer.Data["chatP2p"], c => c["send"]["content"].ToString() == "psst" && c["recv"]["serverid"] != null);
             Assert.Null(peer.Data["chatP2p"]);
             game.Send(chat, "ButtonCloseOnClick");
         }

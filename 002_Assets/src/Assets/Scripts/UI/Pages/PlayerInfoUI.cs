@@ -283,7 +283,6 @@ public class PlayerInfoUI : BaseUI
         }
         playerInfo.Reset();
         playerInfo.Parse(data);
-        playerInfo.infoType = (int)playerInfoType;
         otherHeadIconItem.HeadIconId = playerInfo.playerIconId;
         otherVipItem.VipLevel = playerInfo.vip;
         otherNameLabel.text = playerInfo.playerName;
