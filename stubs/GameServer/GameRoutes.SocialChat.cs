@@ -48,8 +48,8 @@ namespace GameServer
         }
 
         /// <summary>The battle report of an invasion fight (called by invadeFight), mailed to the player with the fight as its
-        /// log: {result, rounds}, the two sides and the invaded city's heros and armys as they began (peerHeros, peerArmys). The invaded cities are the
-        /// server's own (invadeFind), so no one else gets it.</summary>
+        /// log: {result, rounds}, the two sides, and the invaded city's heros and armys as they began (peerHeros, peerArmys).
+        /// The invaded cities are the server's own (invadeFind), so no one else gets it.</summary>
         private static void SocialBattleMail(PlayerState player, JsonObject target, JsonObject fight)
         {
             JsonObject peer = (JsonObject)target["player"];
