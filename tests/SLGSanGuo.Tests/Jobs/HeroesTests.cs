@@ -464,13 +464,13 @@ namespace SLGSanGuo.Tests
             game.BackToCity();
             Soldier militia = GameSystem.Soldiers[SoldierId.MinBing];
             int civiliansBefore = GameSystem.GetResourceCount(ResourceId.Civilian);
-            // no minute of production pending on the server, so that the minute's sync leaves the three civilians as they are
+            ArmyInfoItem item = OpenArmy(militia);
+            // three civilians, given while no frame runs before the tap (no minute's sync in between), none pending on the server
             Server(p => p.Player["lastSync"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
             GiveResource(ResourceId.Civilian, 3);
             GiveResource(ResourceId.Food, Math.Max(GameSystem.GetResourceCount(ResourceId.Food), 100));
             int before = ServerInt(Army(SoldierId.MinBing)["num"]);
             Assert.True(militia.MaxSoldierCount - before > 3);
-            ArmyInfoItem item = OpenArmy(militia);
             game.Send(item, "ButtonAutoAddSoldierOnClick");
             AutoAddSoldierDialog dialog = UISystem.Instance.armyInfoUI.autoAddSoldierDialog;
             Assert.Equal(3, dialog.CanAddSoldierCount);
