@@ -286,7 +286,7 @@ namespace GameServer
             foreach (string s in ((string)reply["newSoldier"]).Split(','))
             {
                 if (int.TryParse(s, out int sid) && sid > 0 && HeroesKit.Army(p, sid) == null)
-                    ((JsonArray)p.Data["army"]).Add(new JsonObject { ["sid"] = sid, ["num"] = 0, ["pos"] = 0, ["trainLv"] = 1, ["tTrainEnd"] = 0L });
+                    ((JsonArray)p.Data["army"]).Add(new JsonObject { ["sid"] = sid, ["num"] = 0, ["pos"] = 0, ["trainLv"] = 0, ["tTrainEnd"] = 0L });
             }
             return reply;
         }

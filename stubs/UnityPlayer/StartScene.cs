@@ -126,8 +126,8 @@ namespace UnityPlayer
         /// The components the scenes put beside a field's object (Data/Resources/scene.txt, "Type.field=Comp1,Comp2"; with
         /// "Type.field/..=Comp" on its parent): what the code reaches with field.GetComponent or transform.parent.GetComponent.
         /// The scene's shape where the code needs it: "Type.field=@other" the field's component sits on the other field's
-        /// object (a wrap content on its table); "Type.field/..=@other" the field's object sits under the other's (a table in
-        /// its scroll view); "Type.field.member=Value" a value the inspector set on the field's component ("Type.list.member=V1,V2,…"
+        /// object (a wrap content on its table); "Type.field/..=@other" the field's object (each of a list's) sits under the
+        /// other's (a table in its scroll view); "Type.field.member=Value" a value the inspector set on the field's component ("Type.list.member=V1,V2,…"
         /// one for each element of a list, or one for all); member "onClick": the button calls the page's handler Value(GameObject)
         /// or Value().
         /// </summary>
@@ -153,6 +153,13 @@ namespace UnityPlayer
                     FieldInfo f = mb.GetType().GetField(names[0]);
                     object value = f == null ? null : f.GetValue(mb);
                     GameObject target = value is Component ? ((Component)value).gameObject : value as GameObject;
+                    if (value is System.Collections.IList && parent && entry[2].Trim().StartsWith("@"))
+                    {
+                        object other = mb.GetType().GetField(entry[2].Trim().Substring(1)).GetValue(mb);
+                        Transform to = other is Component ? ((Component)other).transform : ((GameObject)other).transform;
+                        foreach (Component element in (System.Collections.IList)value) element.transform.SetParent(to, false);
+                        continue;
+                    }
                     if (value is System.Collections.IList && names.Length > 1)
                     {
                         System.Collections.IList list = (System.Collections.IList)value;

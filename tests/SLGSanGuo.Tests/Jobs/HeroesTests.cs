@@ -383,6 +383,7 @@ namespace SLGSanGuo.Tests
             // the new armies: kept by the server, and put in battle by the client's rule (City.cs), which the server accepts
             game.Require(() => { lock (game.Server.Players) return ServerInt(Army(SoldierId.ZhuanJia)["pos"]) > 0; }, 5, "the new battle positions");
             Assert.Equal(0, ServerInt(Army(SoldierId.JiBing)["num"]));
+            Assert.Equal(GameSystem.Soldiers[SoldierId.JiBing].Level, ServerInt(Army(SoldierId.JiBing)["trainLv"]));   // training starts from it
             game.BackToCity();
         }
 

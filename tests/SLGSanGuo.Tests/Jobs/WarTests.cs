@@ -63,6 +63,7 @@ namespace SLGSanGuo.Tests
             Assert.Equal(gold + robber.ress[0].ResourceCount, R(1000));
             Assert.Equal(R(1000), GameSystem.Resources[ResourceId.Gold].ResourceCount);
             Assert.Contains("Round 1:" + GameSystem.Soldiers[SoldierId.MinBing].NameText + " vs ", UISystem.Instance.battleUI.battleMessageLabel.text);
+            Assert.Equal(BattleManager.strBuilder.ToString(), UISystem.Instance.battleUI.battleMessageLabel.text);   // the last round's fights too
             // the battle cost soldiers: the server took them, the army page shows what is left
             int left = Server(p => (int)p.Row("army", "sid", 1001)["num"]);
             Assert.InRange(left, 1, 59);
@@ -95,6 +96,7 @@ namespace SLGSanGuo.Tests
             game.Require(() => page.IsVisible && City.SubCityCount == 1, 10, "the vassal list");
             Assert.Contains(" 1/", page.title.text);
             Assert.Contains("vassalNameLabel: \"Zhang Fei\"", StartScene.Screen());
+            Assert.DoesNotContain("noVassalTextLabel", StartScene.Screen());
             VassalResourceRateItem rate = page.resourcesGrid.GetComponentsInChildren<VassalResourceRateItem>()[0];
             Assert.Equal("+3600", rate.rateLabel.text);   // gold a minute
             game.Send(page, "TaxOnClick");
@@ -173,6 +175,7 @@ namespace SLGSanGuo.Tests
                 game.Require(() => Player.StrollCount > strolls, 5, "the stroll");
             }
             game.Require(() => market.IsVisible, 1, "the travelling merchant");
+            Assert.True(market.normalObj.activeSelf);   // his shelves shown
             JsonArray shelves = Server(p => (JsonArray)p.Data["shop"]["shelves"].DeepClone());
             Assert.Equal((int)shelves[0]["rid"], market.itemList[0].ItemId);
             Assert.Equal((int)shelves[5]["price"], market.itemList[5].MoneyResourceAmount);
@@ -210,6 +213,10 @@ namespace SLGSanGuo.Tests
             game.Require(() => UISystem.Instance.battleUI.IsVisible && arena.FightCount == 1, 10, "the arena fight");
             game.Require(() => UISystem.Instance.battleUI.resultPanel.activeSelf, 60, "the fight played");
             Assert.True(rival.IsWin);
+            // the battle was against this rival's armies
+            var rivalArmys = new System.Collections.Generic.List<int>();
+            foreach (SimpleJson.JsonObject army in rival.ArmysArray) rivalArmys.Add(Convert.ToInt32(army["sid"]));
+            Assert.Equal(rivalArmys, UISystem.Instance.preBattleUI.EnemySoldiers.ConvertAll(s => (int)s.Id));
             Assert.Equal(1, arena.WinCount);
             Assert.Equal(1, Server(p => (int)p.Daily["arenaWin"]));
 

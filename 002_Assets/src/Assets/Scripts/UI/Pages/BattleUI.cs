@@ -139,6 +139,7 @@ public class BattleUI : BaseUI
             myArmys.Add(soldier);
             originArmys.Add(origin);
             ShowArmy(true, pair.Key, true, pair.Value);
+            preBattleArmyItems[pair.Value - 1].Soldier = origin;   // 战斗中显示剩余兵力(战斗管理器扣的是开战时的副本)
         }
         myArmyGrid.repositionNow = true;
     }
@@ -253,16 +254,18 @@ public class BattleUI : BaseUI
         {
             return;
         }
+        // 回合进行中每帧推进(每隔FIGHT_INTERVAL一条日志), 回合之间停FIGHT_TIME
+        if (BattleManager.roundIndex >= 0 && BattleManager.roundIndex < BattleManager.roundTotalCount && BattleManager.Fighting())
+        {
+            RefreshBattleMessage();
+            return;
+        }
         roundTimer -= RealTime.deltaTime;
         if (roundTimer > 0f)
         {
             return;
         }
         roundTimer = BattleManager.FIGHT_TIME;
-        if (BattleManager.roundIndex >= 0 && BattleManager.roundIndex < BattleManager.roundTotalCount && BattleManager.Fighting())
-        {
-            return;
-        }
         if (BattleManager.BattleOver())
         {
             BattleFinish();
@@ -278,6 +281,7 @@ public class BattleUI : BaseUI
     {
         playing = false;
         skipButton.SetActive(false);
+        RefreshBattleMessage();
         bool win = BattleManager.battleResult == 1;
         resultPanel.SetActive(true);
         winObject.SetActive(win);

@@ -544,8 +544,8 @@ public class CityUI : BaseUI
         else if (data.ContainsKey("shop"))
         {
             CloseAutoTigerMachineOnClick();
-            UISystem.Instance.marketUI.EnterMeFromRandomEvent();
-            // 随机商店的货架, 同时神秘商店出现
+            UISystem.Instance.marketUI.EnterMeFromMarket(MarketType.Normal);
+            // 随机商店的货架(市场的普通货架), 同时神秘商店出现
             UISystem.Instance.marketUI.ShopDataCallback(data);
             Player.LastSecretShopShowTime = Convert.ToInt64(data["mysticShopTime"]);
         }

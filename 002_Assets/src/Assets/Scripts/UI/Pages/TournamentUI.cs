@@ -219,6 +219,7 @@ public class TournamentUI : BaseUI
             fightingItem.IsWin = Convert.ToInt32(data["result"]) == 1;
             // 战斗回放
             UISystem.Instance.preBattleUI.BattleType = BattleType.PK;
+            UISystem.Instance.preBattleUI.AddEnemyHeroAndArmys(fightingItem.HerosArray, fightingItem.ArmysArray);
             UISystem.Instance.battleUI.BattleFieldPrepare(fightingItem.PeerUid, Player.HeadIconId, fightingItem.playerIconItem.HeadIconId,
                 Player.PlayerName, fightingItem.playerNameLabel.text);
             UISystem.Instance.battleUI.FightCallback(data, BattleType.PK);
