@@ -127,9 +127,9 @@ namespace UnityPlayer
         /// "Type.field/..=Comp" on its parent): what the code reaches with field.GetComponent or transform.parent.GetComponent.
         /// The scene's shape where the code needs it: "Type.field=@other" the field's component sits on the other field's
         /// object (a wrap content on its table); "Type.field/..=@other" the field's object (each of a list's) sits under the
-        /// other's (a table in its scroll view); "Type.field.member=Value" a value the inspector set on the field's component ("Type.list.member=V1,V2,…"
-        /// one for each element of a list, or one for all); member "onClick": the button calls the page's handler Value(GameObject)
-        /// or Value().
+        /// other's (a table in its scroll view); "Type.field.member=Value" a value the inspector set on the field's component
+        /// ("Type.list.member=V1,V2,…" one for each element of a list, or one for all); member "onClick": the button calls the
+        /// page's handler Value(GameObject) or Value().
         /// </summary>
         static void AddSceneComponents(GameObject root)
         {
