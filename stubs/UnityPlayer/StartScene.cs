@@ -153,6 +153,15 @@ namespace UnityPlayer
                     FieldInfo f = mb.GetType().GetField(names[0]);
                     object value = f == null ? null : f.GetValue(mb);
                     GameObject target = value is Component ? ((Component)value).gameObject : value as GameObject;
+                    if (value is System.Collections.IList && parent && names.Length == 1)
+                    {
+                        // a list's objects all under the other field's object
+                        foreach (object e in (System.Collections.IList)value)
+                        {
+                            if (e is Component) SceneShape(mb, f, ((Component)e).gameObject, true, names, entry[2].Trim());
+                        }
+                        continue;
+                    }
                     if (value is System.Collections.IList && names.Length > 1)
                     {
                         System.Collections.IList list = (System.Collections.IList)value;

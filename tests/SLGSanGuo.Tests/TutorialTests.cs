@@ -88,7 +88,7 @@ namespace SLGSanGuo.Tests
                     Step(33, "UISystem/HeroDetailUI/13.IndicatorItem", "send UISystem/HeroUI/grid/HeroItem#3 HeroItemOnClick");
                     Step(34, "homeButtons_4/14.IndicatorItem", Enumerable.Repeat("send UISystem/HeroDetailUI/grid/HeroDetailItem ButtonUpgradeOnClick", 9).ToArray());
                     Step(35, "UISystem/WorkShopUI/15.IndicatorItem", "send UISystem/MainUI ButtonWorkshopOnClick");
-                    Step(36, "homeButtons_3/16.IndicatorItem", Enumerable.Repeat("send UISystem/WorkShopUI/produceEquipmentGrid/1006/adjustNumberControl IncreaseButtonOnClick", 10).Concat(new[] { "send UISystem/saveDialog YesButtonOnClick" }).ToArray());
+                    Step(36, "homeButtons_3/16.IndicatorItem", Enumerable.Repeat("send UISystem/WorkShopUI/producePage/produceEquipmentGrid/1006/adjustNumberControl IncreaseButtonOnClick", 10).Concat(new[] { "send UISystem/saveDialog YesButtonOnClick" }).ToArray());
                     Step(37, "UISystem/ArmyGroupUI/17.IndicatorItem", "send UISystem/MainUI ButtonArmyOnClick");
                     Step(38, "UISystem/ArmyInfoUI/18.IndicatorItem", "click UISystem/ArmyGroupUI/armyGrid/ArmyGroupItem#3");
                     Step(39, "UISystem/saveDialog/19.IndicatorItem", Enumerable.Repeat("send UISystem/ArmyInfoUI/grid/2001/adjustNumberControl IncreaseButtonOnClick", 5).ToArray());

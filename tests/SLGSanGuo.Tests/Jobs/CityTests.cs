@@ -140,6 +140,7 @@ namespace SLGSanGuo.Tests
             Assert.Equal(yardLevel + 1, ServerLevel(BuildingId.WoodField));
             Assert.Equal(Player.YuanBao, (int)game.ServerPlayer.Player["diamond"]);
             Assert.Contains("BuildingItem_1004/levelLabel: \"Level " + (yardLevel + 1) + "\"", StartScene.Screen());
+            Assert.DoesNotContain("leftTimeLabel", StartScene.Screen());   // nothing under construction
         }
 
         [Fact]
@@ -187,6 +188,20 @@ namespace SLGSanGuo.Tests
             Assert.Equal(workers + 1, (int)game.ServerPlayer.Row("worker", "wid", 1002)["num"]);
             Assert.Equal(civilians - 1, game.ServerPlayer.Resource((int)ResourceId.Civilian));
             Assert.Equal(civilians - 1, GameSystem.Workers[WorkerId.Civilian].PopulationCount);
+        }
+
+        [Fact]
+        public void J05_TheFieldsNewLevelShowsInTheWheatRate()
+        {
+            FromCity();
+            Stock((ResourceId.Wood, 400), (ResourceId.Stone, 200));
+            UpgradeNow(BuildingId.Field);
+            FromCity();
+            game.Send(UISystem.Instance.mainUI, "ButtonPopulationOnClick");
+            // the farmers' wheat at the new level, less what the millers grind into food
+            int rate = GameSystem.Workers[(WorkerId)1002].PopulationCount * GameSystem.Buildings[BuildingId.Field].BuildingLevelData.ProduceSpeed
+                - GameSystem.Workers[(WorkerId)1003].PopulationCount * GameSystem.Buildings[BuildingId.Mill].BuildingLevelData.ProduceSpeed;
+            Assert.Contains("ResourceItem_1002/numberLabel: \"" + rate.ToString("+0;-0") + "\"", StartScene.Screen());
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Text.Json.Nodes;
 using GameServer;
 using UnityEngine;
+using UnityPlayer;
 using Xunit;
 
 namespace SLGSanGuo.Tests
@@ -231,7 +232,7 @@ namespace SLGSanGuo.Tests
         {
             game.BackToCity();
             GiveBuilding(BuildingId.HeroTrainHouse, 1);
-            GiveHeroLevel(HeroId.GuanYu, 10);
+            GiveHeroLevel(HeroId.GuanYu, 5);   // a level-1 hall trains heroes of level 5 (HeroTrainDatas)
             GiveResource(ResourceId.Gold, 1000);
             HeroTrainingUI page = UISystem.Instance.heroTrainingUI;
             game.Send(UISystem.Instance.cityUI, "ButtonHeroTrainOnClick");
@@ -572,6 +573,7 @@ namespace SLGSanGuo.Tests
             Assert.Equal(ArmyAcademyResearchType.finished, research.State);
             Assert.Equal(1, ServerInt(((JsonArray)P.Data["soldierEvolve"]).First(e => (int)e["sid"] == 1001)["elv"]));
             Assert.Equal(100 - cost, Player.YuanBao);
+            Assert.DoesNotContain("Researching:", StartScene.Screen());   // no research under way
         }
 
         #endregion

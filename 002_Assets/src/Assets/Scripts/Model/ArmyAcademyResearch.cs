@@ -224,6 +224,9 @@ public class ArmyAcademyResearch
         CheckState();
         if (Event_ResearchFinished != null)
         { Event_ResearchFinished(); }
+        // 研究完成: 书院界面不再有正在进行的研究
+        if (UISystem.Instance.armyAcademyUI.CurrentResearch == this)
+        { UISystem.Instance.armyAcademyUI.CurrentResearch = null; }
     }
     #endregion
 }

@@ -300,6 +300,8 @@ public class Building : IHeroStorage
         Level = data.TryGetValue("Level", out value) ? Convert.ToInt32(value) : level + 1;
         if (data.TryGetValue("exSpeed", out value))
         { HeroImpact = Convert.ToInt32(value); }
+        // 新等级的产量(人口页的每分钟产出)
+        GameSystem.Instance.ComputeRealProduceRate();
 
         TutorialSpeedUpDone();
         if (Event_BuildFinish != null)

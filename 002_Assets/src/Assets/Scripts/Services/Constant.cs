@@ -133,6 +133,12 @@ public static class Constant
                 MAX_EVOLVE_LEVEL = Math.Max(MAX_EVOLVE_LEVEL, data.Level);
             }
         }
+        // 训练场1级可培养的武将等级
+        HeroTrainData firstTrainData = DataManager.GetHeroTrainData(1);
+        if (firstTrainData != null)
+        {
+            HERO_START_TRAIN_LEVEL = firstTrainData.HeroLevel;
+        }
     }
 
     #region 方法
