@@ -149,11 +149,7 @@ namespace GameServer
         /// names it (2: the city's new level, 3: a building and its new level), the player's nick and the event's values.</summary>
         private void Broadcast(int type, PlayerState who, string value1, int value2)
         {
-            var msg = new JsonObject { ["event"] = "rollMsg", ["type"] = type, ["nick"] = (string)who.Player["nick"], ["value1"] = value1, ["value2"] = value2.ToString() };
-            foreach (PlayerState other in server.Players.AllPlayers())
-            {
-                if (other.Session != null) other.Session.Push((JsonObject)msg.DeepClone());
-            }
+            PushAll(new JsonObject { ["event"] = "rollMsg", ["type"] = type, ["nick"] = (string)who.Player["nick"], ["value1"] = value1, ["value2"] = value2.ToString() });
         }
 
         private static bool CityBuildingUnlocked(PlayerState p, int bid)
