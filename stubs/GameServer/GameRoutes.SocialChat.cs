@@ -47,11 +47,26 @@ namespace GameServer
             return mail;
         }
 
-        /// <summary>The battle report of an invasion fight (called by invadeFight), mailed to the player with the fight as its
-        /// log: {result, rounds}, the two sides, and the invaded city's heros and armys as they began (peerHeros, peerArmys).
+        /// <summary>The battle report of an invasion fight (called by invadeFight before the losses are taken), mailed to the
+        /// player with the fight as its log: {result, rounds}, the two sides, the invaded city's heros and armys as they began
+        /// (peerHeros, peerArmys) and the player's armys that fought as they began, each with its heros (myArmys).
         /// The invaded cities are the server's own (invadeFind), so no one else gets it.</summary>
-        private static void SocialBattleMail(PlayerState player, JsonObject target, JsonObject fight)
+        private static void SocialBattleMail(PlayerState player, JsonObject target, JsonObject fight, List<WarUnit> mine)
         {
+            var myArmys = new JsonArray();
+            foreach (WarUnit u in mine)
+            {
+                JsonObject own = WarFind((JsonArray)player.Data["army"], "sid", u.Sid);
+                var leaders = new JsonArray();
+                foreach (JsonNode h in (JsonArray)player.Data["heros"])
+                {
+                    if (WarI(h["armyid"]) == u.Sid) leaders.Add(h.DeepClone());
+                }
+                myArmys.Add(new JsonObject
+                {
+                    ["sid"] = u.Sid, ["num"] = WarI(own["num"]), ["pos"] = u.Pos, ["trainLv"] = WarI(own["trainLv"]), ["elv"] = WarI(own["elv"]), ["heros"] = leaders,
+                });
+            }
             JsonObject peer = (JsonObject)target["player"];
             JsonArray heros = (JsonArray)target["heros"];
             long peerIcon = SocialNum(peer["headIcon"]);   // a city of the server's own shows its lord, the first hero (PreBattleUI)
@@ -61,7 +76,7 @@ namespace GameServer
                 ["result"] = fight["result"].DeepClone(), ["rounds"] = fight["rounds"].DeepClone(), ["peerUid"] = peer["peerUid"].DeepClone(),
                 ["myIcon"] = (int)SocialNum(player.Player["headIcon"]), ["peerIcon"] = peerIcon,
                 ["myNick"] = (string)player.Player["nick"], ["peerNick"] = (string)peer["nick"],
-                ["peerHeros"] = heros.DeepClone(), ["peerArmys"] = target["armys"].DeepClone(),
+                ["peerHeros"] = heros.DeepClone(), ["peerArmys"] = target["armys"].DeepClone(), ["myArmys"] = myArmys,
             };
             string result = SocialNum(fight["result"]) == 1 ? ": victory." : ": defeat.";
             SendMail(player, 2, "Battle report", "You invaded " + (string)peer["nick"] + result, "System", null, log);

@@ -437,6 +437,7 @@ namespace GameServer
             if (mine.Count == 0) return Fail(500, "no army in battle");
             if (!WarSpendAp(p, WarApInvade)) return Fail(WarCodeApShort, "ap not enough");
             JsonObject reply = WarFight(mine, WarSide((JsonArray)target["armys"], (JsonArray)target["heros"]));
+            SocialBattleMail(p, target, reply, mine);
             WarTakeLosses(p, mine, reply);
             reply["code"] = 200;
             reply["ap"] = WarD(p.Player["apValue"]);
@@ -449,7 +450,6 @@ namespace GameServer
                 reply["reward"] = SocialGiveItems(p, items);
                 WarAddVassal(p, target);
             }
-            SocialBattleMail(p, target, reply);
             return reply;
         }
 

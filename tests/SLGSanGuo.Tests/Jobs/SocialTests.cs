@@ -360,10 +360,13 @@ namespace SLGSanGuo.Tests
             string peer = pre.PeerName;
             game.Send(pre, "ButtonAttackOnClick");
             BattleUI battle = UISystem.Instance.battleUI;
+            string[] mineBegan = battle.myArmyGrid.GetComponentsInChildren<BattleArmyItem>().Select(i => i.countLabel.text).ToArray();
             game.Send(battle, "ButtonStartFightOnClick");
             game.Require(() => battle.resultPanel.activeSelf, 60, "the battle's result");
             int result = BattleManager.battleResult;
             string[] enemyLeft = battle.enemyArmyGrid.GetComponentsInChildren<BattleArmyItem>().Select(i => i.countLabel.text).ToArray();
+            string[] mineLeft = battle.myArmyGrid.GetComponentsInChildren<BattleArmyItem>().Select(i => i.countLabel.text).ToArray();
+            Assert.NotEqual(mineBegan, mineLeft);
             game.Send(battle, "ButtonCloseOnClick");
             UISystem.CloseRewardDialog();
             game.Require(() => UISystem.Instance.cityUI.mailRedDot.activeSelf, 5, "the mail button's dot");
@@ -382,14 +385,17 @@ namespace SLGSanGuo.Tests
             double ap = N(game.ServerPlayer.Player["apValue"]);
             int[] mine = GameSystem.Soldiers.Values.Select(s => s.PopulationCount).ToArray();
             game.Send(mailUI, "ButtonPvpReplayOnClick");
+            game.Require(() => battle.IsVisible && battle.myArmyGrid.GetComponentsInChildren<BattleArmyItem>().Select(i => i.countLabel.text).SequenceEqual(mineBegan), 5, "the replay starting from the fight's armies");
             game.Require(() => battle.IsVisible && battle.resultPanel.activeSelf, 60, "the replay's result");
             Assert.Equal(result, BattleManager.battleResult);
             Assert.Equal(peer, battle.enemyNameLabel.text);
             Assert.Equal(enemyLeft, battle.enemyArmyGrid.GetComponentsInChildren<BattleArmyItem>().Select(i => i.countLabel.text));
+            Assert.Equal(mineLeft, battle.myArmyGrid.GetComponentsInChildren<BattleArmyItem>().Select(i => i.countLabel.text));
             Assert.Equal(mine, GameSystem.Soldiers.Values.Select(s => s.PopulationCount));
             Assert.Equal(gold, GameSystem.Resources[ResourceId.Gold].ResourceCount);
             Assert.Equal(ap, N(game.ServerPlayer.Player["apValue"]));
             game.Send(battle, "ButtonCloseOnClick");
+            Assert.Same(mailUI, UISystem.CurrentPage);
         }
 
         [Fact]

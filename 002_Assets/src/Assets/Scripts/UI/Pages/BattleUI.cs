@@ -91,9 +91,9 @@ public class BattleUI : BaseUI
     }
 
     /// <summary>
-    /// 准备战场: 双方头像、名字、阵容, 等待开战
+    /// 准备战场: 双方头像、名字、阵容, 等待开战 (回放战报时我方阵容取战报里开战时的军队 myArmyDatas)
     /// </summary>
-    public void BattleFieldPrepare(int peerUid, int myHeadIconId, int peerHeadIconId, string myName, string peerName)
+    public void BattleFieldPrepare(int peerUid, int myHeadIconId, int peerHeadIconId, string myName, string peerName, JsonArray myArmyDatas = null)
     {
         battleType = UISystem.Instance.preBattleUI.BattleType;
         myHeadIcon.HeadIconId = myHeadIconId;
@@ -110,15 +110,15 @@ public class BattleUI : BaseUI
         startFightButton.SetActive(true);
         playing = false;
 
-        InitMyArmys();
+        InitMyArmys(myArmyDatas);
         InitEnemyArmys();
         SetPageVisible(true, 0, 0);
     }
 
     /// <summary>
-    /// 按上阵位置显示我方军队
+    /// 按上阵位置显示我方军队; 战报回放时显示战报里开战时的军队和将领 armyDatas [{sid, num, pos, trainLv, elv, heros}]
     /// </summary>
-    public void InitMyArmys()
+    public void InitMyArmys(JsonArray armyDatas = null)
     {
         CreateArmyItems();
         foreach (BattleArmyItem item in preBattleArmyItems)
@@ -129,17 +129,30 @@ public class BattleUI : BaseUI
         List<Soldier> myArmys = UISystem.Instance.preBattleUI.CurrentMyArmys, originArmys = UISystem.Instance.preBattleUI.CurrentOriginMyArmys;
         myArmys.Clear();
         originArmys.Clear();
-        foreach (var pair in GameSystem.normalPkSoldiers)
+        if (armyDatas != null)
         {
-            Soldier soldier = GameSystem.Soldiers[pair.Key];
-            Soldier origin = new Soldier(pair.Key, true);
-            origin.ELevel = soldier.ELevel;
-            origin.Level = soldier.Level;
-            origin.PopulationCount = soldier.PopulationCount;
-            myArmys.Add(soldier);
-            originArmys.Add(origin);
-            ShowArmy(true, pair.Key, true, pair.Value);
-            preBattleArmyItems[pair.Value - 1].Soldier = origin;   // 战斗中显示剩余兵力(战斗管理器扣的是开战时的副本)
+            originArmys.AddRange(GameSystem.ConstructSolderList(armyDatas, 1));
+            List<int> positions = GameSystem.ConstructSolderPosList(armyDatas);
+            for (int i = 0; i < originArmys.Count; i++)
+            {
+                ShowArmy(true, originArmys[i].Id, true, positions[i]);
+                preBattleArmyItems[positions[i] - 1].Soldier = originArmys[i];
+            }
+        }
+        else
+        {
+            foreach (var pair in GameSystem.normalPkSoldiers)
+            {
+                Soldier soldier = GameSystem.Soldiers[pair.Key];
+                Soldier origin = new Soldier(pair.Key, true);
+                origin.ELevel = soldier.ELevel;
+                origin.Level = soldier.Level;
+                origin.PopulationCount = soldier.PopulationCount;
+                myArmys.Add(soldier);
+                originArmys.Add(origin);
+                ShowArmy(true, pair.Key, true, pair.Value);
+                preBattleArmyItems[pair.Value - 1].Soldier = origin;   // 战斗中显示剩余兵力(战斗管理器扣的是开战时的副本)
+            }
         }
         myArmyGrid.repositionNow = true;
     }
@@ -381,6 +394,11 @@ public class BattleUI : BaseUI
         {
             // 竞技场的战斗: 回到竞技场
             UISystem.Instance.tournamentUI.SetPageVisible(true);
+        }
+        else if (battleType == BattleType.Invade && UISystem.Instance.mailUI.IsVisible)
+        {
+            // 邮件里战报的回放: 回到邮件
+            UISystem.Instance.mailUI.SetPageVisible(true);
         }
         else if (UISystem.PopPageStopAt(UISystem.Instance.mainUI))
         {

@@ -270,7 +270,7 @@ public class MailUI : BaseUI
         UISystem.Instance.preBattleUI.BattleType = BattleType.Invade;
         UISystem.Instance.preBattleUI.AddEnemyHeroAndArmys(data["peerHeros"] as JsonArray, data["peerArmys"] as JsonArray);
         UISystem.Instance.battleUI.BattleFieldPrepare(Convert.ToInt32(data["peerUid"]), Convert.ToInt32(data["myIcon"]),
-            Convert.ToInt32(data["peerIcon"]), Convert.ToString(data["myNick"]), Convert.ToString(data["peerNick"]));
+            Convert.ToInt32(data["peerIcon"]), Convert.ToString(data["myNick"]), Convert.ToString(data["peerNick"]), data["myArmys"] as JsonArray);
         UISystem.Instance.battleUI.FightCallback(data, BattleType.Invade);
     }
 
