@@ -226,7 +226,8 @@ namespace GameServer
 
         /// <summary>
         /// The families of other, idle players that the stand-in world starts with (name, then the members' nicks, the
-        /// owner first): players kept as the server keeps any, who never log in. Each owner leads a fight team of his army.
+        /// owner first): players kept as the server keeps any, who never log in. Each owner leads a fight team of his army;
+        /// the first family holds a city of the world map (WarIdleCity).
         /// </summary>
         private static readonly string[][] IdleFamilies =
         {
@@ -255,6 +256,7 @@ namespace GameServer
                     JsonObject army = (JsonObject)((JsonArray)owner.Data["army"])[0];
                     FightGroupJoin(f, owner, 0, FamI(army["sid"]), FamI(army["num"]), new JsonArray(((JsonArray)owner.Data["heros"]).Select(h => (JsonNode)FamI(h["heroid"])).ToArray()));
                 }
+                WarIdleCity();
             }
         }
 

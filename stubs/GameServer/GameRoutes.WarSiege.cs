@@ -4,7 +4,10 @@
 // war (30 one-minute rounds), result (1 h). When the war is over each city goes to the strongest side: the owner's
 // troops (or the NPC garrison of its SpecialSoldier) against each attacking family's troops, gate by gate.
 // The cycle runs on the siege clock (real time plus an offset a test moves with StandInServer.AdvanceSiegeClock);
-// a phase change is pushed to the players on line (siegePhaseChanged).
+// a phase change is pushed to the players on line (siegePhaseChanged). A troop sent marches 30 minutes to its gate (march
+// orders bring it nearer); before the war two arrived troops of the two sides at a gate may fight a pre-fight, the
+// loser's troop leaving the gate. The world's first family (Peach Garden) starts holding city 2, its idle players'
+// troops at the gates.
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
@@ -15,10 +18,13 @@ namespace GameServer
     {
         private const long WarSendSpan = 24 * 3600 * 1000L, WarPrepareSpan = 3600 * 1000L, WarWarSpan = 30 * 60 * 1000L, WarResultSpan = 3600 * 1000L;
         private const int WarGarrisonPerGate = 50, WarServerId = 1;
+        private const long WarMarchSpan = 30 * 60 * 1000L;
+        private const int WarIdleCityId = 2, WarPreFightsADay = 3, WarEffectMarch = 8;   // Constant.MAX_PRE_ATTACK_CITY_FIGHT_COUNT; Prop.EFFECT_MARCH
 
         private readonly long warStart = Now();
         private readonly JsonObject warCities = new JsonObject();
         private long warResolvedCycle = -1, warClock;
+        private int warNextTroopId = 1;
 
         #region world
 
@@ -100,6 +106,55 @@ namespace GameServer
         {
             FamilyState f = WarFamily(teamid);
             return f != null ? f.Name : "#" + teamid;
+        }
+
+        /// <summary>The world starts with the first idle family holding a city (SeedIdleFamilies).</summary>
+        private void WarIdleCity()
+        {
+            FamilyState f = WarFamily(WarI(server.Players.FindPlayer(idleOwners[0]).Player["teamid"]));
+            JsonObject city = WarCity(WarIdleCityId);
+            city["teamid"] = f.Id;
+            city["teamName"] = f.Name;
+        }
+
+        /// <summary>
+        /// The idle players (no account: they never log in) of the family holding the city keep a troop of their armies at
+        /// its gates, one gate after another, arrived; placed once a cycle while troops may be sent.
+        /// </summary>
+        private void WarIdleTroops(JsonObject city)
+        {
+            FamilyState f = WarFamily(WarI(city["teamid"]));
+            long cycle = WarCycleStart();
+            if (f == null || WarPhase() != 1 || (long)WarD(city["idleCycle"]) == cycle) return;
+            city["idleCycle"] = cycle;
+            int gate = 0;
+            foreach (int uid in f.Roles.Keys)
+            {
+                if (server.Players.FindAccountByUid(uid) != null || WarFind((JsonArray)city["troops"], "uid", uid) != null) continue;
+                var armys = new JsonArray();
+                foreach (JsonNode a in (JsonArray)server.Players.FindPlayer(uid).Data["army"])
+                {
+                    if (WarI(a["pos"]) > 0 && WarI(a["num"]) > 0) armys.Add(new JsonObject { ["sid"] = WarI(a["sid"]), ["num"] = WarI(a["num"]), ["pos"] = WarI(a["pos"]), ["trainLv"] = WarI(a["trainLv"]) });
+                }
+                ((JsonArray)city["troops"]).Add(new JsonObject
+                {
+                    ["troopid"] = warNextTroopId++, ["uid"] = uid, ["teamid"] = f.Id, ["gate"] = gate++ % 4 + 1, ["side"] = 2,
+                    ["power"] = WarPower(WarSide(armys, null), 0), ["armys"] = armys, ["tArrive"] = WarNow(),
+                });
+            }
+        }
+
+        /// <summary>A troop at a city's gate by its id, and that city; null when there is none.</summary>
+        private JsonObject WarTroop(int troopId, out JsonObject city)
+        {
+            foreach (var kv in warCities)
+            {
+                city = (JsonObject)kv.Value;
+                JsonObject troop = WarFind((JsonArray)city["troops"], "troopid", troopId);
+                if (troop != null) return troop;
+            }
+            city = null;
+            return null;
         }
 
         /// <summary>Each attacking family against the defenders: the NPC garrison (SpecialSoldier, 50 a gate) or the owner's troops.</summary>
@@ -200,6 +255,7 @@ namespace GameServer
             if (ServerTables.Row("NPCCityDatas.unity3d", "NPCCityDatas", "ID", cityId) == null) return Fail(500, "no such city");
             WarPhase();
             JsonObject city = WarCity(cityId);
+            WarIdleTroops(city);
             int owner = WarI(city["teamid"]);
             var gates = new JsonArray();
             int recall = 0;
@@ -310,7 +366,8 @@ namespace GameServer
             }
             ((JsonArray)city["troops"]).Add(new JsonObject
             {
-                ["uid"] = p.Uid, ["teamid"] = teamid, ["gate"] = gate, ["side"] = defender ? 2 : 1, ["power"] = Int(body, "power"), ["armys"] = armys,
+                ["troopid"] = warNextTroopId++, ["uid"] = p.Uid, ["teamid"] = teamid, ["gate"] = gate, ["side"] = defender ? 2 : 1, ["power"] = Int(body, "power"),
+                ["armys"] = armys, ["tArrive"] = WarNow() + WarMarchSpan,
             });
             return Ok();
         }
@@ -325,6 +382,109 @@ namespace GameServer
             if (mine == null) return Fail(500, "no troop to recall");
             troops.Remove(mine);
             return Ok();
+        }
+
+        /// <summary>The troops at a gate, the asker's side (1 attack, 2 defence) first, each side in the order of arrival:
+        /// {troops:[{order, serverid, uid, troopid, nick, headIcon, power, tArrive, teamName, side}]}.</summary>
+        [Route("game.atkcityHandler.getCityGatePreWarData")]
+        private JsonObject WarGatePreWarData(GameSession session, JsonObject body)
+        {
+            int cityId = Int(body, "cityid"), gate = Int(body, "gate"), side = Int(body, "side");
+            if (ServerTables.Row("NPCCityDatas.unity3d", "NPCCityDatas", "ID", cityId) == null) return Fail(500, "no such city");
+            JsonObject city = WarCity(cityId);
+            WarIdleTroops(city);
+            var atGate = new List<JsonNode>();
+            foreach (JsonNode t in (JsonArray)city["troops"])
+            {
+                if (WarI(t["gate"]) == gate) atGate.Add(t);
+            }
+            atGate.Sort((x, y) => WarI(x["side"]) != WarI(y["side"]) ? (WarI(x["side"]) == side ? -1 : 1) : WarD(x["tArrive"]).CompareTo(WarD(y["tArrive"])));
+            var troops = new JsonArray();
+            for (int i = 0, order = 1; i < atGate.Count; i++, order++)
+            {
+                JsonNode t = atGate[i];
+                if (i > 0 && WarI(atGate[i - 1]["side"]) != WarI(t["side"])) order = 1;
+                JsonObject who = server.Players.FindPlayer(WarI(t["uid"])).Player;
+                troops.Add(new JsonObject
+                {
+                    ["order"] = order, ["serverid"] = WarServerId, ["uid"] = WarI(t["uid"]), ["troopid"] = WarI(t["troopid"]), ["nick"] = (string)who["nick"],
+                    ["headIcon"] = WarI(who["headIcon"]), ["power"] = WarI(t["power"]), ["tArrive"] = (long)WarD(t["tArrive"]) - warClock,
+                    ["teamName"] = WarTeamName(WarI(t["teamid"])), ["side"] = WarI(t["side"]),
+                });
+            }
+            JsonObject reply = Ok();
+            reply["troops"] = troops;
+            return reply;
+        }
+
+        /// <summary>
+        /// A pre-fight before the war: my arrived troop against an arrived troop of the other side at the same gate, fought
+        /// from both troops' armies; the winner keeps what is left of its troop, the loser's troop leaves the gate. Counts
+        /// against the day's pre-fights (nSiegePK). The reply: {battleInfo:{result, rounds}, reward, nSiegePK, wintroopid,
+        /// wintroop:[{sid, num, pos, trainLv, heros}]}.
+        /// </summary>
+        [Route("game.battleHandler.acSiegePreFight")]
+        private JsonObject WarAcSiegePreFight(GameSession session, JsonObject body)
+        {
+            PlayerState p = session.Player;
+            JsonObject city, defCity;
+            JsonObject atk = WarTroop(Int(body, "atktroopid"), out city), def = WarTroop(Int(body, "deftroopid"), out defCity);
+            int phase = WarPhase(), fights = WarI(p.Daily["nSiegePK"]);
+            if (phase != 1 && phase != 2) return Fail(500, "not before the war");
+            if (atk == null || def == null || city != defCity || WarI(atk["uid"]) != p.Uid || WarI(atk["gate"]) != WarI(def["gate"]) || WarI(atk["side"]) == WarI(def["side"]))
+                return Fail(500, "no such troops at the gate");
+            if (WarD(atk["tArrive"]) > WarNow() || WarD(def["tArrive"]) > WarNow()) return Fail(500, "troop not arrived");
+            if (fights >= WarPreFightsADay) return Fail(500, "no pre-fights left today");
+            List<WarUnit> atkUnits = WarSide((JsonArray)atk["armys"], null), defUnits = WarSide((JsonArray)def["armys"], null);
+            JsonObject battle = WarFight(atkUnits, defUnits);
+            bool won = WarI(battle["result"]) == 1;
+            JsonObject winner = won ? atk : def;
+            foreach (WarUnit u in won ? atkUnits : defUnits) WarFind((JsonArray)winner["armys"], "sid", u.Sid)["num"] = Math.Max(0, u.Num);
+            ((JsonArray)city["troops"]).Remove(won ? def : atk);
+            p.Daily["nSiegePK"] = fights + 1;
+            var wintroop = new JsonArray();
+            foreach (JsonNode a in (JsonArray)winner["armys"])
+            {
+                JsonObject army = (JsonObject)a.DeepClone();
+                army["heros"] = new JsonArray();
+                wintroop.Add(army);
+            }
+            JsonObject reply = Ok();
+            reply["battleInfo"] = battle;
+            reply["reward"] = new JsonObject { ["type"] = new JsonArray(), ["id"] = new JsonArray(), ["num"] = new JsonArray() };
+            reply["nSiegePK"] = fights + 1;
+            reply["wintroopid"] = WarI(winner["troopid"]);
+            reply["wintroop"] = wintroop;
+            return reply;
+        }
+
+        /// <summary>The pre-fight winner's power, as the client computed it from what is left of the troop.</summary>
+        [Route("game.atkcityHandler.updatePower")]
+        private JsonObject WarUpdatePower(GameSession session, JsonObject body)
+        {
+            JsonObject city;
+            JsonObject troop = WarTroop(Int(body, "troopid"), out city);
+            if (troop == null) return Fail(500, "no such troop");
+            troop["power"] = Int(body, "power");
+            return Ok();
+        }
+
+        /// <summary>March orders (PropDatas Effect 8) on my marching troop: each brings its arrival Value seconds nearer.</summary>
+        [Route("game.propHandler.useMarchOrder")]
+        private JsonObject WarUseMarchOrder(GameSession session, JsonObject body)
+        {
+            PlayerState p = session.Player;
+            JsonObject city;
+            JsonObject troop = WarTroop(Int(body, "troopid"), out city);
+            if (troop == null || WarI(troop["uid"]) != p.Uid || WarD(troop["tArrive"]) <= WarNow()) return Fail(500, "no marching troop");
+            JsonObject row; int useNum;
+            JsonObject refused = TakeProp(p, body, WarEffectMarch, out row, out useNum);
+            if (refused != null) return refused;
+            long arrive = Math.Max(WarNow(), (long)WarD(troop["tArrive"]) - useNum * WarI(row["Value"]) * 1000L);
+            troop["tArrive"] = arrive;
+            JsonObject reply = PropReply(p, body);
+            reply["tArrive"] = arrive - warClock;
+            return reply;
         }
 
         #endregion

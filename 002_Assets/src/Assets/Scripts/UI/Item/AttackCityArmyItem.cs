@@ -3,7 +3,7 @@ using System;
 
 /// <summary>
 /// 攻城界面里的一支部队：玩家头像、名字、家族、战力、顺序、到达时间；
-/// 可被选中（selectButton），点击头像交给攻城界面处理
+/// 可被选中（selectButton，城门部队列表里的点击交给攻城界面），点击头像交给攻城界面处理
 /// </summary>
 public class AttackCityArmyItem : MonoBehaviour
 {
@@ -129,6 +129,10 @@ public class AttackCityArmyItem : MonoBehaviour
         if (content != null)
         {
             content.SetCurrentSelectedItem(this);
+        }
+        else
+        {
+            UISystem.Instance.attackCityUI.GateArmyItemOnClick(this);
         }
     }
 }

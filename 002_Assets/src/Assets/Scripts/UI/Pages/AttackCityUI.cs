@@ -5,7 +5,8 @@ using UnityEngine;
 using SimpleJson;
 
 /// <summary>
-/// 攻城: 城池概况(占领家族、宣战家族、城门驻军、战况日志), 宣战、出兵、回城, 攻城预备军; 攻城阶段与时间
+/// 攻城: 城池概况(占领家族、宣战家族、城门驻军、战况日志), 宣战、出兵、回城, 攻城预备军; 攻城阶段与时间;
+/// 城门的部队: 行军令加速自己行军中的部队, 与对方已到达的部队战前交战
 /// </summary>
 public class AttackCityUI : BaseUI
 {
@@ -33,6 +34,10 @@ public class AttackCityUI : BaseUI
     public GameObject buttonDeclareWar;
     public GameObject buttonSendTroops;
     public GameObject buttonRecallArmy;
+    public GameObject gatePage;
+    public UIGrid gateArmyGrid;
+    public SpeedUpDialog speedUpDialog;
+    public PreAttackCityDetailContent preAttackCityDetailContent;
 
     private AttackCityState attackCityState = AttackCityState.Free;
     private DateTime sendArmyEndDateTime;
@@ -43,6 +48,9 @@ public class AttackCityUI : BaseUI
     private bool needGetArmyInfo = false;
     private int shownAcIndex = -1;
     private float timer = 0f;
+    private GateId shownGate = GateId.East;
+    private GameObject armyItemPrefab;
+    private List<AttackCityArmyItem> gateArmyItems = new List<AttackCityArmyItem>();
     #endregion
 
     #region 属性
@@ -101,6 +109,9 @@ public class AttackCityUI : BaseUI
     {
         UISystem.Instance.attackCityUI = this;
         pageGameObject.SetActive(false);
+        speedUpDialog.pageGameObject.SetActive(false);
+        preAttackCityDetailContent.Init();
+        preAttackCityDetailContent.gameObject.SetActive(false);
     }
 
     public void Init()
@@ -198,6 +209,7 @@ public class AttackCityUI : BaseUI
         SetPageVisible(true, 0, 0);
         summaryPage.SetActive(true);
         armysPage.SetActive(false);
+        gatePage.SetActive(false);
         cityNameLabel.text = cityNo > 0 ? LocalizationTool.GetText("city_name_" + cityNo) : string.Empty;
         bool summaryReady = cityNo > 0 && CitySummary.Instance.cityId == cityNo;
         ownerFamilyLabel.text = summaryReady ? CitySummary.Instance.ownerFamilyName : string.Empty;
@@ -356,6 +368,44 @@ public class AttackCityUI : BaseUI
     }
 
     /// <summary>
+    /// 城门的部队: getCityGatePreWarData 回复 {troops:[{order, serverid, uid, troopid, nick, headIcon, power, tArrive, teamName, side}]}
+    /// </summary>
+    public void ShowGateArmys(GateId gate)
+    {
+        shownGate = gate;
+        NetworkManager.GetCityGatePreWarData(IsDefenceSide, chosenCityNo, (int)gate, (data) =>
+        {
+            int code = Convert.ToInt32(data["code"]);
+            Debug.Log(string.Format("GetCityGatePreWarDataFinish --------------- with code:{0} data:{1}", code, data));
+            if (NetworkManager.CODE_OK != code)
+            {
+                return;
+            }
+            gatePage.SetActive(true);
+            if (armyItemPrefab == null)
+            {
+                armyItemPrefab = Resources.Load("Prefab/AttackCityArmyItem") as GameObject;
+            }
+            JsonArray troops = data["troops"] as JsonArray;
+            while (gateArmyItems.Count < troops.Count)
+            {
+                gateArmyItems.Add(NGUITools.AddChild(gateArmyGrid.gameObject, armyItemPrefab).GetComponent<AttackCityArmyItem>());
+            }
+            for (int i = 0; i < gateArmyItems.Count; i++)
+            {
+                gateArmyItems[i].gameObject.SetActive(i < troops.Count);
+                if (i >= troops.Count)
+                    continue;
+                JsonObject troop = troops[i] as JsonObject;
+                gateArmyItems[i].SetMyArmyInfoContent(Convert.ToInt32(troop["order"]), Convert.ToInt32(troop["serverid"]), Convert.ToInt32(troop["uid"]),
+                    Convert.ToInt32(troop["troopid"]), troop["nick"].ToString(), Convert.ToInt32(troop["headIcon"]), Convert.ToInt32(troop["power"]),
+                    Convert.ToInt64(troop["tArrive"]), troop["teamName"].ToString(), Convert.ToInt32(troop["side"]) == 1);
+            }
+            gateArmyGrid.Reposition();
+        });
+    }
+
+    /// <summary>
     /// 设置攻城预备军(setPreTroop)的回复
     /// </summary>
     public void SetAtkCityArmysFinish(JsonObject data)
@@ -394,6 +444,40 @@ public class AttackCityUI : BaseUI
                 UISystem.ShowPlayerInfoDialog(playerInfo);
             }
         });
+    }
+
+    /// <summary>
+    /// 点击城门的一支部队: 自己行军中的部队用行军令加速; 对方的部队, 在我有已到达的部队时, 与之战前交战
+    /// </summary>
+    public void GateArmyItemOnClick(AttackCityArmyItem item)
+    {
+        if (item.PeerUid == Player.UID && !item.CheckArrived())
+        {
+            speedUpDialog.Refresh(item);
+            speedUpDialog.SetConfirmCallback((confirm) =>
+            {
+                if (confirm && speedUpDialog.useCount > 0)
+                    NetworkManager.UseMarchOrder(item.TroopId, (int)PropId.MovingAccelerationProp, speedUpDialog.useCount, UseMarchOrderFinish);
+            });
+            speedUpDialog.Show(true);
+            return;
+        }
+        List<AttackCityArmyItem> myArrived = gateArmyItems.FindAll(i => i.gameObject.activeSelf && i.PeerUid == Player.UID && i.CheckArrived());
+        if (item.IsAttackArmy == IsDefenceSide && myArrived.Count > 0)
+        {
+            preAttackCityDetailContent.ShowMyAttackCityArmy(myArrived, item);
+        }
+    }
+
+    private void UseMarchOrderFinish(JsonObject data, JsonObject msg)
+    {
+        int code = Convert.ToInt32(data["code"]);
+        Debug.Log(string.Format("UseMarchOrderFinish --------------- with code:{0} data:{1}", code, data));
+        if (NetworkManager.CODE_OK == code)
+        {
+            GameSystem.Props[PropId.MovingAccelerationProp].PropCount = Convert.ToInt32(data["propNum"]);
+            ShowGateArmys(shownGate);
+        }
     }
 
     public void ButtonDeclareWarOnClick()
@@ -435,6 +519,14 @@ public class AttackCityUI : BaseUI
     public void ButtonWestGateOnClick() { SendTroops(GateId.West); }
 
     public void ButtonNorthGateOnClick() { SendTroops(GateId.North); }
+
+    public void EastGateArmysOnClick() { ShowGateArmys(GateId.East); }
+
+    public void SouthGateArmysOnClick() { ShowGateArmys(GateId.South); }
+
+    public void WestGateArmysOnClick() { ShowGateArmys(GateId.West); }
+
+    public void NorthGateArmysOnClick() { ShowGateArmys(GateId.North); }
 
     /// <summary>
     /// 向某城门出兵(攻城预备军)
