@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text.Json.Nodes;
 using GameServer;
 using UnityEngine;
@@ -229,30 +230,32 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void WorldMapCityIsBesiegedByTheFamilyAndSettledWhenTheWarIsOver()
+        public void WorldMapCityIsBesiegedByTheFamilyItsGateFoughtAndSettledWhenTheWarIsOver()
         {
             FromCity();
             if (Player.Family == null) JoinAFamily();
-            WorldMapUI map = UISystem.Instance.worldMapUI;
-            game.Send(UISystem.Instance.cityUI, "ButtonWorldMapOnClick");
-            game.Require(() => map.IsVisible && Player.OpendACCityId.Count == 3, 10, "the siege cycle");
+            // a march order from the exchange (100 gold)
+            game.Send(UISystem.Instance.cityUI, "ButtonExchangeOnClick");
+            int orders = GameSystem.Props[PropId.MovingAccelerationProp].PropCount;
+            game.Require(() => UISystem.Instance.exchangeUI.GetComponentsInChildren<ActivityExchangeItem>().Length == 2, 5, "the exchange offers");
+            game.Send(UISystem.Instance.exchangeUI.GetComponentsInChildren<ActivityExchangeItem>().First(i => i.nameLabel.text == "Gold for a token"), "ExchangeOnClick");
+            game.Require(() => GameSystem.Props[PropId.MovingAccelerationProp].PropCount == orders + 1, 5, "the march order");
+            FromCity();
+
+            StateCityItem city = WorldMapCity();
             Assert.Equal(AttackCityState.DeclareAndSendArmy, UISystem.Instance.attackCityUI.AttackCityState);
-
-            game.Send(map.stateItems[0].GetComponent<UIEventListener>(), "OnClick");   // a tap on the first state
-            game.Require(() => map.citiesObj.activeSelf, 10, "the state's cities");
-            StateCityItem city = map.stateCityItems[0];
-            Assert.Equal(1, city.cityNo);
-
+            Assert.Equal(2, city.cityNo);
+            Assert.Equal("Peach Garden", city.cityLordLabel.text);
             game.Send(city, "ItemOnClick");
             AttackCityUI siege = UISystem.Instance.attackCityUI;
-            game.Require(() => siege.IsVisible && siege.ChosenCityNo == 1, 10, "the siege page");
-            Assert.Equal(1, CitySummary.Instance.cityId);
-            Assert.Equal("0", siege.eastGateLabel.text);
+            game.Require(() => siege.IsVisible && siege.ChosenCityNo == 2, 10, "the siege page");
+            Assert.Equal(2, CitySummary.Instance.cityId);
+            Assert.Equal("1", siege.eastGateLabel.text);   // guanyu's troop
 
             game.Send(siege, "ButtonDeclareWarOnClick");
             game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
             game.Require(() => siege.buttonSendTroops.activeSelf && siege.declareFamilyLabel.text.Contains(Player.Family.Name), 10, "the war declared");
-            Assert.Equal(1, Player.Family.DeclareWarCityId);
+            Assert.Equal(2, Player.Family.DeclareWarCityId);
 
             // the siege troop: MinBing in a battle position by the tap on its row, its heroes confirmed on the hero page (setPreTroop)
             game.Send(siege, "ButtonEditArmysOnClick");
@@ -268,21 +271,72 @@ namespace SLGSanGuo.Tests
             if (UISystem.Instance.armyInfoUI.IsVisible) game.Send(UISystem.Instance.armyInfoUI, "ButtonCloseOnClick");
             game.Send(UISystem.Instance.armyGroupUI, "ButtonCloseOnClick");
             game.Send(siege, "ButtonEastGateOnClick");
-            game.Require(() => siege.eastGateLabel.text == "1", 10, "the troop at the east gate");
+            game.Require(() => siege.eastGateLabel.text == "2", 10, "the troop at the east gate");
+
+            // the gate's troops: mine marching, guanyu's arrived; a march order brings mine ten minutes (PropDatas 1002) nearer
+            AttackCityArmyItem[] troops = GateTroops(siege, t => t.Length == 2);
+            AttackCityArmyItem mine = troops.Single(i => i.PeerUid == Player.UID), guard = troops.Single(i => i.PlayerName == "guanyu");
+            long arrive = mine.ArriveTimeStamp;
+            Assert.False(mine.CheckArrived());
+            game.Send(mine, "SelectButtonOnClick");
+            game.Send(siege.speedUpDialog, "YesButtonOnClick");
+            game.Require(() => mine.ArriveTimeStamp < arrive, 10, "the march order used");
+            Assert.Equal(arrive - 600 * 1000L, mine.ArriveTimeStamp);
+            Assert.Equal(orders, GameSystem.Props[PropId.MovingAccelerationProp].PropCount);
+            Assert.Equal(orders, Server(p => (int)p.Row("prop", "pid", 1002)["num"]));
+
+            // arrived twenty minutes on: a tap on guanyu's troop, my troop picked, the pre-fight; the loser's troop leaves the gate
+            game.Server.AdvanceSiegeClock(20 * 60 * 1000L);
+            GateTroops(siege, t => mine.CheckArrived());
+            game.Send(guard, "SelectButtonOnClick");
+            PreAttackCityDetailContent preFight = siege.preAttackCityDetailContent;
+            game.Send(preFight.grid.GetComponentInChildren<AttackCityArmyItem>(), "SelectButtonOnClick");
+            int left = Player.LeftPreAttackCityFightCount;
+            game.Send(preFight, "ButtonConfirmOnClick");
+            game.Require(() => !preFight.gameObject.activeSelf && siege.eastGateLabel.text == "1", 10, "the pre-fight");
+            Assert.Equal(left - 1, Player.LeftPreAttackCityFightCount);
+            Assert.Equal(Constant.MAX_PRE_ATTACK_CITY_FIGHT_COUNT - left + 1, Server(p => (int)p.Daily["nSiegePK"]));
+            BattleUI battle = UISystem.Instance.battleUI;
+            bool won = BattleManager.battleResult == 1;
+            game.Require(() => { if (battle.IsVisible) game.Send(battle, "ButtonCloseOnClick"); return !battle.IsVisible; }, 60, "the pre-fight played");
+            Assert.Equal(won, battle.winObject.activeSelf);
+            Assert.Contains("Round 1:", battle.battleMessageLabel.text);
+            game.Send(WorldMapCity(), "ItemOnClick");
+            game.Require(() => siege.IsVisible, 10, "the siege page");
+            Assert.Equal(won ? Player.PlayerName : "guanyu", GateTroops(siege, t => t.Length == 1)[0].PlayerName);
 
             // the siege clock past the war: the server settles the city, the push refreshes the family's cities
             game.Server.AdvanceSiegeClock((long)siege.GetLeftPreWarTime().TotalMilliseconds + 31 * 60 * 1000L);
             game.Require(() => siege.AttackCityState == AttackCityState.Result && !siege.IsVisible && Player.Family.DeclareWarCityId == 0, 10, "the war's result");
-            Assert.DoesNotContain(1, Player.Family.OwnCityList);   // 20 MinBing against the garrison's 200
+            bool taken = Player.Family.OwnCityList.Contains(2);   // what the pre-fight left of the troops against zhangfei's
             game.Send(city, "ItemOnClick");
-            game.Require(() => siege.IsVisible && siege.cityLogsLabel.text.Contains(Player.Family.Name + " was driven back"), 10, "the war's log");
-            Assert.Equal(2, CitySummary.Instance.warResult);
+            game.Require(() => siege.IsVisible && siege.cityLogsLabel.text.Contains(Player.Family.Name + (taken ? " took the city" : " was driven back")), 10, "the war's log");
+            Assert.Equal(taken ? 1 : 2, CitySummary.Instance.warResult);
             Assert.Equal("0", siege.eastGateLabel.text);
 
             // on to the next cycle's declare phase, for the other tests
             game.Server.AdvanceSiegeClock(3600 * 1000L);
             game.Require(() => siege.AttackCityState == AttackCityState.DeclareAndSendArmy && !siege.IsVisible, 10, "the next cycle");
             FromCity();
+        }
+
+        /// <summary>The world map's first state opened from the city, and its second city (Chenliu).</summary>
+        StateCityItem WorldMapCity()
+        {
+            WorldMapUI map = UISystem.Instance.worldMapUI;
+            game.Send(UISystem.Instance.cityUI, "ButtonWorldMapOnClick");
+            game.Require(() => map.IsVisible && Player.OpendACCityId.Count == 3, 10, "the siege cycle");
+            game.Send(map.stateItems[0].GetComponent<UIEventListener>(), "OnClick");   // a tap on the first state
+            game.Require(() => map.citiesObj.activeSelf && map.stateCityItems[1].cityNo == 2, 10, "the state's cities");
+            return map.stateCityItems[1];
+        }
+
+        /// <summary>The east gate's troops, listed by a tap on its troop count, once the list is as expected.</summary>
+        AttackCityArmyItem[] GateTroops(AttackCityUI siege, Func<AttackCityArmyItem[], bool> listed)
+        {
+            game.Send(siege.eastGateLabel.GetComponent<UIEventListener>(), "OnClick");
+            game.Require(() => siege.gatePage.activeInHierarchy && listed(siege.gateArmyGrid.GetComponentsInChildren<AttackCityArmyItem>()), 10, "the gate's troops");
+            return siege.gateArmyGrid.GetComponentsInChildren<AttackCityArmyItem>();
         }
 
         /// <summary>Makes a family on the family page, as J27 does.</summary>
