@@ -287,10 +287,12 @@ namespace SLGSanGuo.Tests
 
             // arrived twenty minutes on: a tap on guanyu's troop, my troop picked, the pre-fight; the loser's troop leaves the gate
             game.Server.AdvanceSiegeClock(20 * 60 * 1000L);
-            GateTroops(siege, t => mine.CheckArrived());
+            GateTroops(siege, _ => mine.CheckArrived());
             game.Send(guard, "SelectButtonOnClick");
             PreAttackCityDetailContent preFight = siege.preAttackCityDetailContent;
-            game.Send(preFight.grid.GetComponentInChildren<AttackCityArmyItem>(), "SelectButtonOnClick");
+            AttackCityArmyItem myTroop = preFight.grid.GetComponentInChildren<AttackCityArmyItem>();
+            Assert.Equal(Player.UID, myTroop.PeerUid);
+            game.Send(myTroop, "SelectButtonOnClick");
             int left = Player.LeftPreAttackCityFightCount;
             game.Send(preFight, "ButtonConfirmOnClick");
             game.Require(() => !preFight.gameObject.activeSelf && siege.eastGateLabel.text == "1", 10, "the pre-fight");
