@@ -119,7 +119,7 @@ namespace GameServer
                     var order = new PayOrder
                     {
                         OrderGo = Guid.NewGuid().ToString("N"), Uid = ToInt(Get(form, "uid")), ServerId = ToInt(Get(form, "serverid")),
-                        PayId = ToInt(Get(form, "payid")), Money = Get(form, "money"),
+                        PayId = ToInt(Get(form, "payid")),
                     };
                     if (server.Players.FindPlayer(order.Uid) == null) return Fail(4001, "no such player");
                     server.Orders[order.OrderGo] = order;

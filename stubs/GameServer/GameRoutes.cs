@@ -72,16 +72,18 @@ namespace GameServer
 
         #endregion
 
-        /// <summary>The payDone push for an order a test marked paid: ten YuanBao a unit of money, and VIP experience.</summary>
+        /// <summary>The payDone push for an order a test marked paid: the YuanBao (Number) of its payid's RechargeDatas row, as
+        /// VIP experience too, and its money (Price).</summary>
         public void PayDone(PayOrder order)
         {
             lock (server.Players)
             {
                 PlayerState player = server.Players.FindPlayer(order.Uid);
-                int money = (int)double.Parse(order.Money, System.Globalization.CultureInfo.InvariantCulture);
+                JsonObject row = ServerTables.Row("RechargeDatas.unity3d", "RechargeDatas", "ID", order.PayId);
+                int money = (int)SocialNum(row?["Price"]), yuanBao = (int)SocialNum(row?["Number"]);
                 JsonObject p = player.Player;
-                p["diamond"] = (int)p["diamond"] + money * 10;
-                p["vipExp"] = (int)p["vipExp"] + money * 10;
+                p["diamond"] = (int)p["diamond"] + yuanBao;
+                p["vipExp"] = (int)p["vipExp"] + yuanBao;
                 p["payTotal"] = (int)p["payTotal"] + money;
                 SocialPaid(player, order.PayId);
                 ActivityPaid(player, money);

@@ -98,7 +98,6 @@ namespace GameServer
     {
         public string OrderGo;
         public int Uid, ServerId, PayId;
-        public string Money;
         public bool Paid, Cancelled;
     }
 }
