@@ -181,22 +181,14 @@ namespace SLGSanGuo.Tests
             Assert.Equal((int)shelves[5]["price"], market.itemList[5].MoneyResourceAmount);
             Assert.Equal(Server(p => (long)p.Player["mysticShopTime"]), Player.LastSecretShopShowTime);
 
+            // the secret shop's page: the trader's page (TraderSellsSweepCardsForDiamonds buys there) with its own goods and counts
             FromCity();
-            Server(p => p.Player["diamond"] = 100);
-            Player.YuanBao = 100;
             game.Require(() => UISystem.Instance.cityUI.secretShopButton.activeSelf, 2, "the secret shop's button");
-            int medals = R(4005);
             game.Send(UISystem.Instance.cityUI.secretShopButton.GetComponent<UIEventListener>(), "OnClick");
             SecretShopUI secret = UISystem.Instance.secretShopUI;
             game.Require(() => secret.IsVisible, 5, "the secret shop");
-            game.Send(secret.grid.GetComponentsInChildren<SecretShopItem>()[0], "ItemOnClick");   // SecretShopDatas 1: 20 medals for 15 diamonds
-            game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
-
-            game.Require(() => Player.SecretShopBuyCount == Server(p => (int)p.Daily["nMysticBuy"]) && R(4005) > medals, 5, "the purchase");
-            Assert.Equal(85, P("diamond"));
-            Assert.Equal(medals + 20, R(4005));
-            Assert.Equal(R(4005), GameSystem.Resources[ResourceId.Medal].ResourceCount);
-            if (UISystem.Instance.rewardDlg.IsVisible) game.Send(UISystem.Instance.rewardDlg, "ConfirmButtonOnClick");
+            Assert.Equal(1, secret.grid.GetComponentsInChildren<SecretShopItem>()[0].SecretShopData.ID);   // SecretShopDatas 1: 20 medals for 15 diamonds
+            Assert.Equal((10 - Player.SecretShopBuyCount) + "/10", secret.buyCountLabel.text);
         }
 
         [Fact]

@@ -1,129 +1,52 @@
 using System;
-using System.Collections.Generic;
-using UnityEngine;
 using SimpleJson;
 using SLGSanGuo.DataClass;
 
 /// <summary>
-/// 神秘商店: 按城池等级列出 SecretShopDatas 的商品, 每日购买次数有限, 用元宝重置次数
+/// 神秘商店: 按城池等级列出 SecretShopDatas 的商品, 每日购买次数有限, 用元宝重置次数; 商人特卖的页面, 换成神秘商人的名字
 /// </summary>
-public class SecretShopUI : BaseUI
+public class SecretShopUI : ExclusiveShopUI
 {
-    #region 字段
-    public UIGrid grid;
-    public SecretShopItem shopItemPrefab;
-    public UILabel buyCountLabel;
-    public UILabel resetCostLabel;
+    protected override int BuyMax { get { return Constant.SECRET_SHOP_BUY_MAX; } }
+    protected override int BuyCount { get { return Player.SecretShopBuyCount; } set { Player.SecretShopBuyCount = value; } }
+    protected override int ResetCount { set { Player.SecretShopResetCount = value; } }
+    protected override int ResetCost { get { return Player.SecretShopResetCost; } }
+    protected override string CountKey { get { return "Mystic"; } }
 
-    private List<SecretShopItem> shopItemList = new List<SecretShopItem>();
-    #endregion
-
-    #region 方法
-    void Start()
+    protected override void Start()
     {
         UISystem.Instance.secretShopUI = this;
         pageGameObject.SetActive(false);
     }
 
-    public void Init()
+    public override void Init()
     {
         Player.Instance.Event_SecretShopBuyCountChanged += UpdateCountLabels;
         Player.Instance.Event_SecretShopRefreshCountChanged += UpdateCountLabels;
         City.Instance.Event_LevelChanged += ResetShopItems;
     }
 
-    public override void SetPageVisible(bool visible, int popStackCount = 0, int changeVisibleCount = 0)
+    protected override void AddShopItems()
     {
-        base.SetPageVisible(visible, popStackCount, changeVisibleCount);
-        if (visible)
-        {
-            ResetShopItems();
-            UpdateCountLabels();
-        }
-    }
-
-    /// <summary>
-    /// 城池等级已达到的神秘商品
-    /// </summary>
-    void ResetShopItems()
-    {
-        foreach (SecretShopItem item in shopItemList)
-        {
-            NGUITools.Destroy(item.gameObject);
-        }
-        shopItemList.Clear();
         foreach (SecretShopData shopData in DataManager.GetSecretShopDatas().list)
         {
-            if (shopData.Level > City.CityLevel)
+            if (shopData.Level <= City.CityLevel)
             {
-                continue;
+                AddShopItem<SecretShopItem>().Reset(shopData);
             }
-            SecretShopItem item = NGUITools.AddChild(grid.gameObject, shopItemPrefab.gameObject).GetComponent<SecretShopItem>();
-            item.gameObject.SetActive(true);
-            item.Reset(shopData);
-            shopItemList.Add(item);
         }
-        grid.Reposition();
-    }
-
-    void UpdateCountLabels()
-    {
-        buyCountLabel.text = string.Format("{0}/{1}", Mathf.Max(0, Constant.SECRET_SHOP_BUY_MAX - Player.SecretShopBuyCount), Constant.SECRET_SHOP_BUY_MAX);
-        resetCostLabel.text = Player.SecretShopResetCost.ToString();
     }
 
     /// <summary>
     /// 购买神秘商品
     /// </summary>
-    public void BuyShopItem(int secretShopDataId)
+    public override void BuyShopItem(int secretShopDataId)
     {
-        NetworkManager.BuySecretShopItem(secretShopDataId, BuySecretShopItemCallback);
+        NetworkManager.BuySecretShopItem(secretShopDataId, BuyShopItemCallback);
     }
 
-    /// <summary>
-    /// 用元宝重置购买次数
-    /// </summary>
-    public void ResetBuyCountOnCLick()
+    protected override void ResetBuyCount()
     {
-        if (Player.YuanBao < Player.SecretShopResetCost)
-        {
-            UISystem.ShowDialog(LocalizationTool.GetText("diamond_not_enough"), null, ConfirmStyle.Yes, XiaoChanStyle.naughty,
-                RechargeUI.JumpToRechargeUI, null, LocalizationTool.GetText("jump_to"));
-            return;
-        }
-        NetworkManager.ResetSecretShopBuyCount(ResetSecretShopBuyCountCallback);
+        NetworkManager.ResetSecretShopBuyCount(ResetBuyCountCallback);
     }
-
-    public void ButtonCloseOnClick()
-    {
-        SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_button_press);
-        SetPageVisible(false);
-    }
-    #endregion
-
-    #region 回调函数
-    void BuySecretShopItemCallback(JsonObject data)
-    {
-        int code = Convert.ToInt32(data["code"]);
-        Debug.Log(string.Format("BuySecretShopItemCallback --------------- with code:{0} data:{1}", code, data));
-        if (code == NetworkManager.CODE_OK)
-        {
-            Player.YuanBao = Convert.ToInt32(data["diamond"]);
-            Player.SecretShopBuyCount = Convert.ToInt32(data["nMysticBuy"]);
-            ItemHelper.ReceiveItems(data["reward"] as JsonObject, true, true);
-        }
-    }
-
-    void ResetSecretShopBuyCountCallback(JsonObject data)
-    {
-        int code = Convert.ToInt32(data["code"]);
-        Debug.Log(string.Format("ResetSecretShopBuyCountCallback --------------- with code:{0} data:{1}", code, data));
-        if (code == NetworkManager.CODE_OK)
-        {
-            Player.YuanBao = Convert.ToInt32(data["diamond"]);
-            Player.SecretShopResetCount = Convert.ToInt32(data["nMysticReset"]);
-            Player.SecretShopBuyCount = Convert.ToInt32(data["nMysticBuy"]);
-        }
-    }
-    #endregion
 }
