@@ -150,9 +150,6 @@ namespace SLGSanGuo.Tests
             CityContent city = UISystem.Instance.cityUI.cityContent;
             if (GameSystem.Buildings[BuildingId.House].Level < 2 || GameSystem.Buildings[BuildingId.Field].Level < 2)
             {
-                game.Send(city, "ButtonLevelUpOnClick");
-                game.Require(() => StartScene.Screen().Contains("Your buildings are not high enough"), 2, "the refusal");
-                game.Send(UISystem.Instance.commonDlg, "CloseButtonOnClick");
                 Stock((ResourceId.Wood, 200), (ResourceId.Stone, 100));
                 foreach (BuildingId id in new[] { BuildingId.House, BuildingId.Field })
                 {
@@ -172,6 +169,13 @@ namespace SLGSanGuo.Tests
             Assert.True(Waited(() => bar.gameObject.activeInHierarchy && bar.text.Contains("Town[-]"), 90), "the broadcast\n" + StartScene.Screen());
             Assert.Contains("broadcastLabel: \"" + bar.text + "\"", StartScene.Screen());
             Assert.Contains(Player.PlayerName, bar.text);
+
+            // the next level needs what this one unlocks (CityLevelDatas 2: building 1010): refused
+            FromCity();
+            game.Send(city, "ButtonLevelUpOnClick");
+            game.Require(() => StartScene.Screen().Contains("Your buildings are not high enough"), 2, "the refusal");
+            game.Send(UISystem.Instance.commonDlg, "CloseButtonOnClick");
+            Assert.Equal(2, (int)game.ServerPlayer.Player["cityLevel"]);
         }
 
         [Fact]

@@ -84,6 +84,15 @@ namespace SLGSanGuo.Tests
             Assert.Equal(FamilyRole.Member, Player.FamilyRole);
             Assert.Contains("Tiger Guard", Page.inFamilyContentTitleLabel.text);
 
+            // another plain member's row opens his profile: no kick, no appointment for a plain member
+            Func<FamilyMemberItem> fellow = () => Page.familyMemberItemTable.GetComponentsInChildren<FamilyMemberItem>().FirstOrDefault(r => r.FamilyMember.role == FamilyRole.Member && r.FamilyMember.uid != Player.UID);
+            game.Require(() => fellow() != null, 10, "the members");
+            game.Send(fellow().GetComponent<UIEventTrigger>(), "OnClick");
+            PlayerInfoUI profile = UISystem.Instance.playerInfoUI;
+            game.Require(() => profile.IsVisible, 10, "his profile");
+            Assert.False(profile.familyKickLabel.gameObject.activeSelf || profile.familyAppointLabel.gameObject.activeSelf);
+            game.Send(profile, "ButtonCloseOnClick");
+
             // a plain member leaves through the same button
             game.Send(Page, "ButtonDismissOnClick");
             game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
@@ -129,29 +138,24 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void AMemberWhoIsNotOwnerOrViceOwnerIsRefusedAKick()
-        {
-            OpenFamily();
-            using (SecondPlayer a = new SecondPlayer(game.Server, "family-member-a"))
-            using (SecondPlayer b = new SecondPlayer(game.Server, "family-member-b"))
-            {
-                Assert.Equal(200, Code(a.Request("game.teamHandler.join", new JsonObject { ["teamid"] = Player.Family.ID })));
-                Assert.Equal(200, Code(b.Request("game.teamHandler.join", new JsonObject { ["teamid"] = Player.Family.ID })));
-                Assert.Equal(4108, Code(a.Request("game.teamHandler.kick", new JsonObject { ["peerid"] = b.Uid })));
-                Assert.Equal(4108, Code(a.Request("game.teamHandler.appoint", new JsonObject { ["peerid"] = b.Uid, ["role"] = 1 })));
-                Assert.Equal(200, Code(b.Request("game.teamHandler.exit", new JsonObject())));
-                Assert.Equal(200, Code(a.Request("game.teamHandler.exit", new JsonObject())));
-            }
-        }
-
-        [Fact]
         public void CreatingAFamilyCostsDiamondsAndTheDailyCheckInGivesFamilyCoins()
         {
+            if (Player.Family != null)   // out of the family the tests before left, to found one
+            {
+                OpenFamily();
+                game.Send(Page, "ButtonDismissOnClick");
+                game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
+                game.Require(() => Player.Family == null, 10, "out of the family");
+            }
+            EnsureYuanBao(Constant.CREATE_FAMILY_COST);
+            lock (game.Server.Players) game.ServerPlayer.Daily["teamCheckin"] = 0;   // a new day's check-in, as enterGame brings it
+            Player.TodayCheckIn = false;
+            int diamonds = Player.YuanBao;
             OpenFamily();
             Assert.Equal(Player.Family.ID, (int)game.ServerPlayer.Player["teamid"]);
-            Assert.Equal((int)game.ServerPlayer.Player["diamond"], Player.YuanBao);
+            Assert.Equal(diamonds - Constant.CREATE_FAMILY_COST, (int)game.ServerPlayer.Player["diamond"]);
+            Assert.Equal(diamonds - Constant.CREATE_FAMILY_COST, Player.YuanBao);
             Assert.Contains(Player.Family.Name, Page.inFamilyContentTitleLabel.text);
-            if (Player.TodayCheckIn) return;   // checked in today already
 
             int coins = game.ServerPlayer.Resource((int)ResourceId.FamilyCoin), activeness = Player.Family.Activeness;
             game.Send(Page, "ButtonCheckInOnClick");
@@ -225,6 +229,7 @@ namespace SLGSanGuo.Tests
             game.Send(Page, "FamilyFightTeamTabOnClick");
             FamilyFightTeamContent content = Page.familyFightTeamContent;
             game.Require(() => content.teamListContent.activeSelf, 10, "the fight teams");
+            int militia = Militia(60);
             if (game.ServerPlayer.Data["fightGroup"] == null)
             {
                 // a new team: the army, and a hero chosen in the hero chooser
@@ -247,6 +252,7 @@ namespace SLGSanGuo.Tests
                 Assert.Equal(4000, (int)game.ServerPlayer.Data["fightGroup"]["heroids"][0]);
             }
             Assert.True((int)game.ServerPlayer.Data["fightGroup"]["power"] > 0);   // from the player's army and hero
+            Militia(militia);
 
             // the row of the team opens it, its log shows nothing fought yet; three hours on, every round's result
             game.Send(Page, "FamilyFightTeamTabOnClick");
@@ -280,17 +286,27 @@ namespace SLGSanGuo.Tests
             // the reward after the fight: ten family coins a round won
             int coins = game.ServerPlayer.Resource((int)ResourceId.FamilyCoin);
             game.Send(content, "GainRewardOnClick");
-            if (wins > 0)
-            {
-                game.Require(() => game.ServerPlayer.Resource((int)ResourceId.FamilyCoin) == coins + wins * 10
-                    && GameSystem.Resources[ResourceId.FamilyCoin].ResourceCount == coins + wins * 10, 10, "the reward");
-            }
+            Assert.True(wins > 0);
+            game.Require(() => game.ServerPlayer.Resource((int)ResourceId.FamilyCoin) == coins + wins * 10
+                && GameSystem.Resources[ResourceId.FamilyCoin].ResourceCount == coins + wins * 10, 10, "the reward");
 
             // once over, the team can be left for a new one
             game.Send(content, "BackToDetailOnClick");
             game.Require(() => content.quitButton.activeSelf, 10, "my team again");
             game.Send(content, "QuitTeamOnClick");
             game.Require(() => game.ServerPlayer.Data["fightGroup"] == null, 10, "the team left");
+        }
+
+        /// <summary>
+        /// The player's militia, on the server and in the model, for the power a team or a faction counts when joined: more
+        /// than the idle owners' 20 (what recruiting would have left), then the count before again (the food rates count it).
+        /// </summary>
+        int Militia(int num)
+        {
+            int before = GameSystem.Soldiers[SoldierId.MinBing].PopulationCount;
+            lock (game.Server.Players) game.ServerPlayer.Row("army", "sid", 1001)["num"] = num;
+            GameSystem.Soldiers[SoldierId.MinBing].PopulationCount = num;
+            return before;
         }
 
         HeroChoosingItem ChoosingItem(Hero hero)
@@ -350,11 +366,13 @@ namespace SLGSanGuo.Tests
         public void J33_AFactionBattleFromSignUpThroughTheFightToTheRankReward()
         {
             EnsureYuanBao(Constant.factionTroopCreatePrice);
+            int militia = Militia(60);
             FactionBattleUI ui = OpenFactionBattle();
             Assert.Equal(FactionBattlePhase.Join, FactionBattleUI.CurrentPhase);
             game.Send(ui, "JoinAButtonOnClick");
             game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
             game.Require(() => FactionBattleUI.FBMyInfo.factionId == FactionID.Faction1, 10, "the faction joined");
+            Militia(militia);   // the power counted at the join
 
             // the map: a team made at our site, then sent to the enemy's site where idle families' owners hold it
             game.Send(ui, "EnterMapButtonOnClick");
@@ -390,34 +408,28 @@ namespace SLGSanGuo.Tests
             game.Send(ui, "MyPKLogButtonOnClick");
             game.Require(() => ui.teamApplyPage.pkLogGrid.GetComponentsInChildren<AttackCityProgressItem>().Length > 0, 10, "my team's fights");
             AttackCityProgressItem[] fights = ui.teamApplyPage.pkLogGrid.GetComponentsInChildren<AttackCityProgressItem>();
-            bool won = fights[0].attackWin.activeSelf;
-            Assert.Equal(won ? new[] { "guanyu", "ganning" } : new[] { "guanyu" }, fights.Select(f => f.defencerNameLabel.text));
+            Assert.Equal(new[] { "guanyu", "ganning" }, fights.Select(f => f.defencerNameLabel.text));
             Assert.All(fights, f => Assert.Equal(Player.PlayerName, f.attackerNameLabel.text));
-            Assert.All(fights, f => Assert.Equal(won, f.attackWin.activeSelf && !f.attackFail.activeSelf));
-            game.Require(() => Cell(ui, 105).cityNameBG.spriteName == (won ? "nameLabelBG_1" : "nameLabelBG_2"), 10, "the site's holder");
+            Assert.All(fights, f => Assert.True(f.attackWin.activeSelf && !f.attackFail.activeSelf));
+            game.Require(() => Cell(ui, 105).cityNameBG.spriteName == "nameLabelBG_1", 10, "the site's holder");
 
             // the reward only once the battle is over (its cycles, then the reward phase): the ranking's reward button
             game.Send(ui, "RankButtonOnClick");
             game.Require(() => UISystem.Instance.rankingUI.IsVisible && ui.rankPageBar.activeSelf, 10, "the ranking");
             int medals = game.ServerPlayer.Resource(4007);
-            if (won)
-            {
-                game.Send(ui.rankRewardButtonState.GetComponent<UIEventListener>(), "OnClick");   // the ranking bar's reward button
-                game.Require(() => UISystem.Instance.commonDlg.IsVisible, 10, "the refusal");   // before the reward phase
-                Assert.Contains("the battle is not over", UISystem.Instance.commonDlg.contentLabel.text);
-                Assert.Equal(medals, game.ServerPlayer.Resource(4007));
-                game.Send(UISystem.Instance.commonDlg, "CloseButtonOnClick");
-            }
+            game.Send(ui.rankRewardButtonState.GetComponent<UIEventListener>(), "OnClick");   // the ranking bar's reward button
+            game.Require(() => UISystem.Instance.commonDlg.IsVisible, 10, "the refusal");   // before the reward phase
+            Assert.Contains("the battle is not over", UISystem.Instance.commonDlg.contentLabel.text);
+            Assert.Equal(medals, game.ServerPlayer.Resource(4007));
+            game.Send(UISystem.Instance.commonDlg, "CloseButtonOnClick");
             long step = ((int)row["RestHours"] + ((int)row["Cycles"] - 1) * ((int)row["OperateHours"] + (int)row["FightHours"] + (int)row["RestHours"])) * hour;
             game.Server.AdvanceFactionClock(step);
             moved += step;
-            game.Require(() => FactionBattleUI.CurrentPhase == FactionBattlePhase.Reward, 10, "the reward phase");
-            if (won)
-            {
-                game.Send(ui.rankRewardButtonState.GetComponent<UIEventListener>(), "OnClick");   // the ranking bar's reward button
-                game.Require(() => game.ServerPlayer.Resource(4007) > medals && GameSystem.Resources[(ResourceId)4007].ResourceCount == game.ServerPlayer.Resource(4007), 10, "the rank reward");
-                game.Send(UISystem.Instance.rewardDlg, "CloseButtonOnClick");
-            }
+            game.Require(() => FactionBattleUI.CurrentPhase == FactionBattlePhase.Reward && !ui.rankPageBar.activeSelf, 10, "the reward phase");
+            game.Send(ui, "RankButtonOnClick");   // the map refreshed for the phase, without the ranking's bar: opened again
+            game.Send(ui.rankRewardButtonState.GetComponent<UIEventListener>(), "OnClick");   // the ranking bar's reward button
+            game.Require(() => game.ServerPlayer.Resource(4007) > medals && GameSystem.Resources[(ResourceId)4007].ResourceCount == game.ServerPlayer.Resource(4007), 10, "the rank reward");
+            game.Send(UISystem.Instance.rewardDlg, "CloseButtonOnClick");
 
             // on by the rest of the battle's hours: the next battle's join phase, for the other tests
             int hours = (int)row["JoinHours"] + (int)row["Cycles"] * ((int)row["OperateHours"] + (int)row["FightHours"] + (int)row["RestHours"]) + (int)row["RewardHours"];

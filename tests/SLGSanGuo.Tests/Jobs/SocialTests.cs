@@ -113,6 +113,11 @@ namespace SLGSanGuo.Tests
             Assert.Equal(diamond + 50, ServerDiamond);
             Assert.Equal(diamond + 50, Player.YuanBao);
             Assert.Equal("true", game.ServerPlayer.Player["newTarget"].ToJsonString());
+
+            game.Send(guide, "ButtonGainReward");   // a second tap before the reward dialog closes the page: no second gift
+            game.Frames(10);
+            Assert.Equal(diamond + 50, ServerDiamond);
+            Assert.False(Object.FindObjectOfType<CityContent>().guideTargetButton.activeSelf);   // nor a way back to the page
         }
 
         [Fact]
