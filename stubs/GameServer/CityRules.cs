@@ -181,12 +181,13 @@ namespace GameServer
 
         #region production
 
-        /// <summary>Settles the whole minutes passed since lastSync: each minute the buildings produce and the people eat.</summary>
+        /// <summary>Settles the whole minutes passed since lastSync: each minute the buildings produce and the people eat.
+        /// A minute is due within its last second: the client's timer keeps whole seconds of lastSync (GameSystem.LastResourceSyncTime).</summary>
         public static void Produce(PlayerState p, long now)
         {
             long last = (long)Num(p.Player["lastSync"]);
             if (last <= 0 || now - last > MaxMinutes * 60000L) last = now - MaxMinutes * 60000L;
-            long minutes = Math.Max(0, (now - last) / 60000);
+            long minutes = Math.Max(0, (now - last + 999) / 60000);
             for (long m = 0; m < minutes; m++) ProduceMinute(p);
             p.Player["lastSync"] = last + minutes * 60000;
         }

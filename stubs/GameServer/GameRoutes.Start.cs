@@ -9,7 +9,8 @@ namespace GameServer
         private const long ApRecoverMs = 360 * 1000L;   // one action point each 6 minutes (Constant.AP_RECOVER_INTERVAL)
         private const int ApMax = 100;                  // Constant.AP_MAX, plus 5 a VIP level (VipDatas.ApPlus)
 
-        /// <summary>The action points recovered since apTime, up to the limit.</summary>
+        /// <summary>The action points recovered since apTime, up to the limit; a point is due within its period's last second,
+        /// as the client keeps whole seconds of apTime (Player.Update).</summary>
         [Route("game.playerHandler.refreshAP")]
         private JsonObject RefreshAP(GameSession session, JsonObject body)
         {
@@ -17,7 +18,7 @@ namespace GameServer
             long now = Now(), apTime = (long)p["apTime"];
             double ap = (double)p["apValue"];
             int limit = ApMax + 5 * (int)p["vip"];
-            long recovered = Math.Max(0L, (now - apTime) / ApRecoverMs);
+            long recovered = Math.Max(0L, (now - apTime + 999) / ApRecoverMs);
             if (ap + recovered >= limit)
             {
                 ap = Math.Max(ap, limit);
