@@ -297,6 +297,19 @@ namespace GameServer
                 return ServerTables.Row("Hero/HeroDatas.unity3d", "HeroDatas", "ID", heroid);
             }
 
+            /// <summary>A hero's Force, Leadership or Wisdom as the client shows it (Hero.FinalWisdom …): the table's, times the
+            /// HeroEvolutionDatas ratio of its star (rounded up), plus the trained part (sForce, sLeader, sWisdom).</summary>
+            public static int Stat(JsonNode hero, string name)
+            {
+                JsonObject data = HeroData(CityRules.Int(hero["heroid"]));
+                if (data == null) return 0;
+                int star = CityRules.Int(hero["star"]), value = CityRules.Int(data[name]);
+                JsonObject evolution = (JsonObject)ServerTables.Rows("Hero/HeroEvolutionDatas.unity3d", "HeroEvolutionDatas")
+                    .FirstOrDefault(r => CityRules.Int(r["Quality"]) == CityRules.Int(data["Quality"]) && CityRules.Int(r["Level"]) == star);
+                if (star > 0 && evolution != null) value = (int)Math.Ceiling((float)CityRules.Num(evolution["Ratio"]) * value);
+                return value + CityRules.Int(hero[name == "Force" ? "sForce" : name == "Leadership" ? "sLeader" : "sWisdom"]);
+            }
+
             /// <summary>The unlocked soldier's army row, or null.</summary>
             public static JsonObject Army(PlayerState p, int sid)
             {
@@ -331,8 +344,8 @@ namespace GameServer
                 return ids.Count > max ? "too many heroes" : null;
             }
 
-            /// <summary>Sets each building's exSpeed (‰) to its heroes' leadership (base + trained), as an army's hero impact
-            /// is; returns [{bid, exSpeed}].</summary>
+            /// <summary>Sets each building's exSpeed (‰) to its heroes' wisdom (Stat), the stat the hero picker shows
+            /// and sorts by for a building (HeroChoosingItem); returns [{bid, exSpeed}].</summary>
             public static JsonArray RenewExSpeed(PlayerState p, IEnumerable<int> bids)
             {
                 var list = new JsonArray();
@@ -341,9 +354,7 @@ namespace GameServer
                     int speed = 0;
                     foreach (JsonNode h in List(p, "heros"))
                     {
-                        if (CityRules.Int(h["bid"]) != bid) continue;
-                        JsonObject data = HeroData(CityRules.Int(h["heroid"]));
-                        speed += (data == null ? 0 : CityRules.Int(data["Leadership"])) + CityRules.Int(h["sLeader"]);
+                        if (CityRules.Int(h["bid"]) == bid) speed += Stat(h, "Wisdom");
                     }
                     CityRules.Building(p, bid)["exSpeed"] = speed;
                     list.Add(new JsonObject { ["bid"] = bid, ["exSpeed"] = speed });

@@ -262,16 +262,47 @@ namespace GameServer
             return Ok();
         }
 
-        /// <summary>A player's value in a ranking: 1 fighting (soldiers × training level), 2 building (sum of levels), 3 heroes (sum of levels).</summary>
+        /// <summary>A player's value in a ranking: 1 fighting (SocialPower), 2 building (sum of levels), 3 heroes (sum of levels).</summary>
         private static long SocialRankValue(PlayerState player, int rtype)
         {
+            if (rtype == 1) return SocialPower(player);
             long value = 0;
-            string list = rtype == 1 ? "army" : rtype == 2 ? "building" : "heros";
-            foreach (JsonNode row in (JsonArray)player.Data[list])
+            foreach (JsonNode row in (JsonArray)player.Data[rtype == 2 ? "building" : "heros"])
             {
-                value += rtype == 1 ? SocialNum(row["num"]) * Math.Max(1, SocialNum(row["trainLv"])) : SocialNum(row[rtype == 2 ? "Level" : "herolv"]);
+                value += SocialNum(row[rtype == 2 ? "Level" : "herolv"]);
             }
             return value;
+        }
+
+        /// <summary>The fighting power the client computes and shows (Player.RenewTotalFightingPower: each army in a battle
+        /// position, BaseSoldierStorage.RenewFightingPower): its soldiers (up to the city's limit) with their attack, defence and
+        /// HP of the evolve and training level, attack and defence raised by its heroes' leadership (‰), and its heroes
+        /// (HeroDatas rows hold no skills: no active skill unlocked, factor 0.01).</summary>
+        private static long SocialPower(PlayerState player)
+        {
+            long power = 0;
+            int limit = (int)Math.Round(WarI(WarCityLevel(WarI(player.Player["cityLevel"]))["SoldierLimit"]) * (1 + (float)WarD(WarVip(player)["ArmyMaxPercent"])));
+            foreach (JsonNode a in (JsonArray)player.Data["army"])
+            {
+                int sid = WarI(a["sid"]), pop = Math.Min(WarI(a["num"]), limit), elv = WarI(a["elv"]);
+                JsonObject row = WarSoldierRow(sid), train = ArmiesKit.TrainRow(sid, WarI(a["trainLv"]));
+                if (WarI(a["pos"]) <= 0 || row == null || train == null) continue;
+                string suffix = elv > 0 ? "_" + Math.Min(elv, 2) : string.Empty;
+                long impact = 0, heroes = 0;
+                foreach (JsonNode h in (JsonArray)player.Data["heros"])
+                {
+                    if (WarI(h["armyid"]) != sid) continue;
+                    impact += HeroesKit.Stat(h, "Leadership");
+                    float value = (float)WarD(HeroesKit.HeroData(WarI(h["heroid"]))?["Evaluation"]) * 10000f
+                        + Math.Max(HeroesKit.Stat(h, "Force"), HeroesKit.Stat(h, "Wisdom")) * 1000 + Math.Max(WarI(h["star"]), 0) * 10000;
+                    heroes += Convert.ToInt64(value * 0.01f);
+                }
+                long troops = pop * (WarI(row["Attack" + suffix]) + WarI(train["AttackPlus"]) + WarI(row["Defense" + suffix]) + WarI(train["DefensePlus"]));
+                troops = Convert.ToInt64((impact / 1000f + 1) * troops) + pop * (WarI(row["HP" + suffix]) + WarI(train["HPPlus"]));
+                long army = troops / 10 * 5 / 10 + heroes * 5 / 10;
+                power += army <= 0 && pop > 0 ? 1 : army;
+            }
+            return power;
         }
 
         /// <summary>The players of this server in a ranking's order: the greater value first, then the earlier registered.</summary>
