@@ -252,6 +252,13 @@ namespace GameServer
                     }
                     PlayerState owner = server.Players.FindPlayer(f.Roles.First(r => r.Value == 2).Key);
                     idleOwners.Add(owner.Uid);
+                    if (row == IdleFamilies[0])
+                    {
+                        // the first family's owner has paid his way to VIP 3 (MONEY_PACKET_VIP_LEVEL) and sent his family a red packet
+                        owner.Player["vip"] = 3;
+                        owner.Player["vipExp"] = FamI(ServerTables.Row("VipDatas.unity3d", "VipDatas", "VIP", 3)["VIPExp"]);
+                        FamPacket(f, owner, 100, 10, "Brothers of the Peach Garden, share my fortune!");
+                    }
                     JsonObject army = (JsonObject)((JsonArray)owner.Data["army"])[0];
                     FightGroupJoin(f, owner, 0, FamI(army["sid"]), FamI(army["num"]), new JsonArray(((JsonArray)owner.Data["heros"]).Select(h => (JsonNode)FamI(h["heroid"])).ToArray()));
                 }
@@ -521,29 +528,21 @@ namespace GameServer
             if (FamI(p.Player["vip"]) < 3) return Fail(4114, "vip level too low");   // Constant.MONEY_PACKET_VIP_LEVEL
             if (yb < n || n <= 0) return Fail(500, "bad packet");
             if (CityRules.Diamond(p) < yb) return Fail(4051, "diamond not enough");
-            p.Player["diamond"] = CityRules.Diamond(p) - yb;
-            // split into n random shares, each at least one
-            var rnd = new Random();
-            var shares = new List<int>();
-            int left = yb;
-            for (int i = n; i > 1; i--)
-            {
-                int s = 1 + rnd.Next(Math.Max(1, 2 * (left - i) / i + 1));
-                s = Math.Min(s, left - (i - 1));
-                shares.Add(s);
-                left -= s;
-            }
-            shares.Add(left);
-            var packet = new JsonObject
-            {
-                ["packetid"] = nextPacketId++, ["uid"] = p.Uid, ["tsend"] = Now(), ["npacket"] = n, ["msg"] = body["msg"]?.ToString() ?? "",
-                ["shares"] = new JsonArray(shares.Select(x => (JsonNode)x).ToArray()), ["recv"] = new JsonArray(),
-            };
-            f.Packets.Add(packet);
+            FamPacket(f, p, yb, n, body["msg"]?.ToString() ?? "");
             FamPush(f, p.Uid, new JsonObject { ["event"] = "moneyPacketPush", ["teamid"] = f.Id });
             JsonObject reply = Ok();
             reply["leftDiamond"] = CityRules.Diamond(p);
             return reply;
+        }
+
+        /// <summary>A packet of yb YuanBao in n shares, paid by its sender; each share is drawn as it is received.</summary>
+        private void FamPacket(FamilyState f, PlayerState p, int yb, int n, string msg)
+        {
+            p.Player["diamond"] = CityRules.Diamond(p) - yb;
+            f.Packets.Add(new JsonObject
+            {
+                ["packetid"] = nextPacketId++, ["uid"] = p.Uid, ["tsend"] = Now(), ["npacket"] = n, ["ybnum"] = yb, ["msg"] = msg, ["recv"] = new JsonArray(),
+            });
         }
 
         [Route("game.teamHandler.moneyPacketList")]
@@ -580,7 +579,9 @@ namespace GameServer
             JsonArray recv = (JsonArray)pk["recv"];
             if (recv.Any(r => FamI(r["uid"]) == p.Uid)) return Fail(4115, "already received");
             if (recv.Count >= FamI(pk["npacket"])) return Fail(4116, "no packet left");
-            int num = FamI(pk["shares"][recv.Count]);
+            // a random share of what is left, at least one, leaving one for each share after it; the last share takes the rest
+            int left = FamI(pk["ybnum"]) - recv.Sum(r => FamI(r["num"])), shares = FamI(pk["npacket"]) - recv.Count;
+            int num = shares == 1 ? left : Math.Min(1 + CityRules.Rand.Next(Math.Max(1, 2 * (left - shares) / shares + 1)), left - (shares - 1));
             recv.Add(new JsonObject { ["uid"] = p.Uid, ["trecv"] = Now(), ["num"] = num });
             p.Player["diamond"] = CityRules.Diamond(p) + num;
             JsonObject reply = Ok();
