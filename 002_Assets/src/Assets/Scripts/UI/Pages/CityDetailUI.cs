@@ -94,7 +94,7 @@ public class CityDetailUI : BaseUI
         CityDetailItem groupItem = NGUITools.AddChild(detailTable.gameObject, cityDetailItemPrefab).GetComponent<CityDetailItem>();
         groupItem.NameText = LocalizationTool.GetText(titleKey);
         int number = 0;
-        foreach (object data in dataList) number += data is Population ? ((Population)data).PopulationCount : 1;   // 人口与军队: 人数
+        foreach (object data in dataList) number += data is Population && !(data is Hero) ? ((Population)data).PopulationCount : 1;   // 人口与军队: 人数; 武将: 个数
         groupItem.NumberText = number.ToString();
         groupItemList.Add(groupItem);
         GameObject parent = groupItem.subItemTable != null ? groupItem.subItemTable.gameObject : groupItem.gameObject;
