@@ -115,6 +115,34 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
+        public void J02_TheMinutesSyncAskedWithinItsLastSecondCountsTheMinuteAndTheTapsOnce()
+        {
+            FromCity();
+            CityContent city = UISystem.Instance.cityUI.cityContent;
+            PlayerState p = game.ServerPlayer;
+            int wood, woodRate = GameSystem.Resources[ResourceId.Wood].ProduceRate;
+            long due;
+            lock (game.Server.Players)
+            {
+                // the server's minute ends 0.6 s into a second, some twenty seconds from now
+                due = (DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + 20000) / 1000 * 1000 + 600;
+                p.Player["lastSync"] = due - 60000;
+                wood = p.Resource((int)ResourceId.Wood);
+            }
+            game.Send(city, "ButtonForestOnClick");
+            Assert.True(Waited(() => p.Resource((int)ResourceId.Wood) == wood + 1, 65), "a sync before the minute is up");
+
+            // the client's timer keeps the whole seconds of lastSync: its next sync goes 0.6 s before the minute is up
+            game.Frames(35);   // the forest's cool-down
+            game.Send(city, "ButtonForestOnClick");
+            game.Require(() => p.Resource((int)ResourceId.Wood) > wood + 1, 30, "the minute's sync");
+            game.Frames(15);
+            Assert.Equal(due, (long)CityRules.Num(p.Player["lastSync"]));
+            Assert.Equal(wood + 2 + woodRate, p.Resource((int)ResourceId.Wood));
+            Assert.Equal(p.Resource((int)ResourceId.Wood), GameSystem.Resources[ResourceId.Wood].ResourceCount);
+        }
+
+        [Fact]
         public void J03_AWaitingBuildingStartsOnceTheOneInConstructionIsSpedUp()
         {
             FromCity();
@@ -172,6 +200,14 @@ namespace SLGSanGuo.Tests
             Assert.True(Waited(() => bar.gameObject.activeInHierarchy && bar.text.Contains("Town[-]"), 90), "the broadcast\n" + StartScene.Screen());
             Assert.Contains("broadcastLabel: \"" + bar.text + "\"", StartScene.Screen());
             Assert.Contains(Player.PlayerName, bar.text);
+
+            // J03: what the Town unlocks is not built yet: the tower offers its build
+            FromCity();
+            Stock((ResourceId.Wood, 50), (ResourceId.Stone, 25));
+            PickBuilding(BuildingId.Tower);
+            Assert.Contains("BuildingUI/buildButtonLabel: \"Build\"", StartScene.Screen());
+            Assert.DoesNotContain("buildSpeedUpPriceLabel", StartScene.Screen());
+            UpgradeNow(BuildingId.Tower);
         }
 
         [Fact]

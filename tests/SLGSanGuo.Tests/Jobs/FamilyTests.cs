@@ -201,6 +201,47 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
+        public void J29_APlayerWhoJoinsPeachGardenTakesAShareOfItsOwnersRedPacketOnce()
+        {
+            game.BackToCity();
+            UISystem.Instance.cityUI.ButtonFamilyOnClick();
+            game.Require(() => Page.IsVisible, 10, "the family page");
+            if (Player.Family != null)
+            {
+                game.Send(Page, "ButtonDismissOnClick");
+                game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
+                game.Require(() => Player.Family == null, 10, "out of the family");
+                UISystem.Instance.cityUI.ButtonFamilyOnClick();
+            }
+            game.Require(() => Page.familyItemTable.GetComponentsInChildren<FamilyItem>().Any(i => i.Family.Name == "Peach Garden"), 10, "the families");
+            game.Frames(10);   // the list is asked for twice
+            game.Send(Page.familyItemTable.GetComponentsInChildren<FamilyItem>().First(i => i.Family.Name == "Peach Garden").GetComponent<UIEventTrigger>(), "OnClick");
+            game.Send(Page, "ButtonJoinFamilyOnClick");
+            game.Require(() => Player.Family != null && Page.inFamilyContent.activeSelf, 10, "the family joined");
+            game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
+
+            // the owner's packet (he is VIP 3): a share of what is left, then no second one
+            Func<MoneyPacketGiverItem> packet = () => Page.familyMoneyPacketContent.GetComponentsInChildren<MoneyPacketGiverItem>().FirstOrDefault(i => i.nameLabel.text == "guanyu");
+            game.Send(Page, "RankOnClick");
+            game.Require(() => packet() != null && packet().receiveButton.activeSelf, 10, "guanyu's packet");
+            int before = Player.YuanBao, taken = packet().MoneyPacketGiver.receivedMoneyPacketCount;
+            game.Send(packet(), "ReceiveButtonOnClick");
+            game.Require(() => Player.YuanBao > before, 10, "a share received");
+            Assert.Equal("You got " + (Player.YuanBao - before) + " YuanBao!", UISystem.Instance.commonDlg.contentLabel.text);
+            Assert.Equal((int)game.ServerPlayer.Player["diamond"], Player.YuanBao);
+            game.Send(UISystem.Instance.commonDlg, "CloseButtonOnClick");
+            game.Send(Page, "RankOnClick");
+            game.Send(Page, "RankOnClick");   // the tab closed and opened again: the list asked again
+            game.Require(() => packet() != null && packet().countLabel.text == (taken + 1) + "/10", 10, "the packet listed again");
+            Assert.False(packet().receiveButton.activeSelf);
+            Assert.True(packet().receivedObject.activeSelf);
+
+            game.Send(Page, "ButtonDismissOnClick");   // a plain member leaves
+            game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
+            game.Require(() => Player.Family == null, 10, "the family left");
+        }
+
+        [Fact]
         public void FeedingThePetWithWoodRaisesItsLevel()
         {
             OpenFamily();

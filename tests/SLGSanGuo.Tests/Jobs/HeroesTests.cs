@@ -219,7 +219,7 @@ namespace SLGSanGuo.Tests
             game.Require(() => house.Heros.Contains(hero), 5, "the dispatch reply");
             Assert.Equal(house, hero.IHeroStorage);
             Assert.Equal(1001, ServerInt(HeroRow(HeroId.GuanYu)["bid"]));
-            Assert.Equal(hero.HeroData.Leadership + hero.TrainLeadership, house.HeroImpact);
+            Assert.Equal(hero.FinalWisdom, house.HeroImpact);   // the stat the picker showed for a building
             Assert.Equal(house.HeroImpact, ServerInt(CityRules.Building(P, 1001)["exSpeed"]));
         }
 

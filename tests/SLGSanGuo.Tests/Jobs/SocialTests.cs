@@ -476,6 +476,9 @@ namespace SLGSanGuo.Tests
             Assert.False(info.headIconChoosingObject.activeSelf);
 
             game.Send(info, "ButtonRankingOnClick");
+            // ranked by the power the client computes (Player.RenewTotalFightingPower: its armies in battle positions)
+            long power = GameSystem.newNormalPkSoldiers.Keys.Sum(id => (long)GameSystem.Soldiers[id].InvadeSoldierStorage.FightingPower);
+            game.Require(() => StartScene.Screen().Contains("selfRankItem/payLabel: \"" + power + "\""), 5, "fighting ranking " + power);
             game.Send(UISystem.Instance.rankingUI, "ButtonBuildingRankOnClick");
             game.Require(() => StartScene.Screen().Contains("selfRankItem/payLabel: \"" + levels + "\""), 5, "building ranking");
             Assert.Contains("RankingUI/titleLabel: \"Building ranking\"", StartScene.Screen());

@@ -617,7 +617,7 @@ public class FamilyUI : BaseUI
         }
 
         familyMemberCountLabel.text = string.Format("{0} {1}/{2}", TextManager.GetText("family_member"), Player.Family.MemberNumber, Player.Family.LevelData.MemberLimit);
-        familyIDLabel.text = string.Format("{0}ID\n{1}", TextManager.GetText("family"), Player.Family.ID);
+        familyIDLabel.text = string.Format("{0} ID\n{1}", TextManager.GetText("family"), Player.Family.ID);
 
         RecycleAllFamilyMemberItem();
         int index = 1;
