@@ -13,6 +13,8 @@
 //   Engine.FillField                      Func<FieldInfo, bool>: which reference fields the scene fill sets
 //                                         (default DefaultFillField: fields declared in the game's own classes)
 //   Engine.RegisterPrefab(path, prefab)   what Resources.Load(path) gives (else see Resources)
+//   Engine.PrefabMade                     Action<GameObject>: what else a prefab made here (a Resources prefab, a prefab
+//                                         field's asset) carries, as its scene data sets it (default none)
 //   Engine.PressKey(key) / SetKeyHeld(key, held) / MousePosition   input for Input.GetKeyDown/GetKey/mousePosition
 //   Engine.Pause(bool)                    OnApplicationPause(bool) to every behaviour
 //   Engine.RootObjects()                  the scene's root GameObjects (to print the active UI tree)
@@ -40,6 +42,7 @@ namespace UnityEngine
         public static string StreamingAssetsPath;
         public static Func<string, GameObject> LoadScene = BuildPageScene;
         public static Func<FieldInfo, bool> FillField = DefaultFillField;
+        public static Action<GameObject> PrefabMade;
         public static TextWriter LogWriter = Console.Error;
         public static Vector3 MousePosition;
         public static bool QuitRequested;

@@ -3,8 +3,9 @@
 //   - a prefab ("Prefab/HeroItem", GameObject or component request): an asset GameObject named after the path's last
 //     segment carrying the component(s) named on the line "path=Type1,Type2" of Resources/prefabs.txt, else the
 //     component named by the last segment (plus the requested component type), filled as a scene object would be,
-//     with the events wired on lines "path Comp.list=Target.Method" (a button's onClick calling the row's handler);
-//     a line "path/Child/Sub=Type" gives the prefab that named child (what code finds with transform.Find), carrying Type;
+//     with the events wired on lines "path Comp.list=Target.Method" (a button's onClick calling the row's handler; on
+//     "path/Child/Sub Comp.list=…" the named child's); a line "path/Child/Sub=Type" gives the prefab that named child
+//     (what code finds with transform.Find), carrying Type; then what Engine.PrefabMade adds (the player's scene data);
 //     Engine.RegisterPrefab(path, go) overrides;
 //   - a TextAsset: the text of Resources/<path>.txt (or .json, .bytes, or the exact name);
 //   - any other type: Resources/<path>.json filled into it when present (see AssetBundle), else a blank placeholder
@@ -73,6 +74,7 @@ namespace UnityEngine
                 {
                     go = PrefabChildren(Prefab(name, PrefabTypes(path, name), type), path);
                     WireEvents(go, path);
+                    if (Engine.PrefabMade != null) Engine.PrefabMade(go);
                 }
                 return type == typeof(GameObject) ? go : go.GetComponent(type);
             }
@@ -99,7 +101,7 @@ namespace UnityEngine
         {
             foreach (string line in new List<string>(prefabList.Keys))
             {
-                if (!line.StartsWith(path + "/")) continue;
+                if (!line.StartsWith(path + "/") || line.Contains(" ")) continue;
                 Transform parent = go.transform;
                 foreach (string step in line.Substring(path.Length + 1).Split('/'))
                 {
@@ -143,17 +145,21 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// The events the inspector wired on the prefab, "path Comp.list=Target.Method" in prefabs.txt: the prefab's Comp
-        /// (a button) gets in its list (onClick) a delegate to Method of its component Target (the row's handler).
+        /// The events the inspector wired on the prefab, "path Comp.list=Target.Method" in prefabs.txt (or "path/Child/Sub …"
+        /// on that named child): the object's Comp (a button) gets in its list (onClick) a delegate to Method of its
+        /// component Target (the row's handler).
         /// </summary>
         static void WireEvents(GameObject go, string path)
         {
             foreach (KeyValuePair<string, string> line in prefabList)
             {
-                if (!line.Key.StartsWith(path + " ")) continue;
-                string[] member = line.Key.Substring(path.Length + 1).Trim().Split('.'), call = line.Value.Split('.');
-                Component source = go.GetComponent(TypeFinder.Find(member[0], typeof(Component)));
-                Component target = go.GetComponent(TypeFinder.Find(call[0], typeof(Component)));
+                int space = line.Key.IndexOf(' ');
+                if (space < 0 || (line.Key.Substring(0, space) != path && !line.Key.StartsWith(path + "/"))) continue;
+                Transform on = go.transform;
+                foreach (string step in line.Key.Substring(path.Length, space - path.Length).Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries)) on = on.Find(step);
+                string[] member = line.Key.Substring(space + 1).Trim().Split('.'), call = line.Value.Split('.');
+                Component source = on.GetComponent(TypeFinder.Find(member[0], typeof(Component)));
+                Component target = on.GetComponent(TypeFinder.Find(call[0], typeof(Component)));
                 FieldInfo list = source.GetType().GetField(member[1]);
                 ((IList)list.GetValue(source)).Add(Activator.CreateInstance(list.FieldType.GetGenericArguments()[0], target, call[1]));
             }

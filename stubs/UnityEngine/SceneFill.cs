@@ -3,7 +3,8 @@
 // each null serialized field filled:
 //   - GameObject field: a new child named after the field; Transform field: that child's transform; a prefab field
 //     (its name holds "prefab", any case) gets an asset object in place of the child: not in the scene, not shown,
-//     its Instantiate clones are; a "…recycle…" field (the holder of rows not in use) gets a hidden child;
+//     its Instantiate clones are (it carries what Engine.PrefabMade adds); a "…recycle…" field (the holder of rows not
+//     in use) gets a hidden child;
 //   - Component field: the scene's only instance of that type when the type is a singleton (one live instance on a
 //     root object, or a class with a static field/property of its own type), else a new child named after the field
 //     carrying that component (itself filled); abstract types, types already on the fill path and depth > 6 stay null;
@@ -179,6 +180,7 @@ namespace UnityEngine
             Component c = go.AddComponent(type);
             if (IsTweener(type)) ((Behaviour)c).enabled = false;   // tweens a script holds wait, disabled, until it plays them
             Fill(c, path, depth + 1);
+            if (go.isAsset && name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 && Engine.PrefabMade != null) Engine.PrefabMade(go);
             return c;
         }
 

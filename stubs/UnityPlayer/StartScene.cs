@@ -57,6 +57,7 @@ namespace UnityPlayer
 
             Engine.FillField = FillField;
             Engine.LoadScene = LoadPageScene;
+            Engine.PrefabMade = AddSceneComponents;
         }
 
         static void CopyFolder(string from, string to)
@@ -128,8 +129,12 @@ namespace UnityPlayer
         /// The scene's shape where the code needs it: "Type.field=@other" the field's component sits on the other field's
         /// object (a wrap content on its table); "Type.field/..=@other" the field's object (each of a list's) sits under the
         /// other's (a table in its scroll view); "Type.field.member=Value" a value the inspector set on the field's component
-        /// ("Type.list.member=V1,V2,…" one for each element of a list, or one for all); member "onClick": the button calls the
-        /// page's handler Value(GameObject) or Value().
+        /// ("Type.list.member=V1,V2,…" one for each element of a list, or one for all; on a GameObject, its component's); member
+        /// "active": the object starts shown or hidden; member "onClick": the button calls the page's handler
+        /// Value(GameObject) or Value(), else the element's own Value(). A tab:
+        /// "Type.enumField.Value=@other" the other field's object (or "@other/child", a child of it) shows while the page's
+        /// enumField is Value, as the scene's tab toggles show their parts beside the tab handlers that set it. Prefabs (a
+        /// Resources prefab, a prefab field's asset) carry the lines of their own types too.
         /// </summary>
         static void AddSceneComponents(GameObject root)
         {
@@ -150,13 +155,17 @@ namespace UnityPlayer
                     if (mb.GetType().Name != entry[0]) continue;
                     bool parent = entry[1].EndsWith("/..");
                     string[] names = (parent ? entry[1].Substring(0, entry[1].Length - 3) : entry[1]).Split('.');
-                    FieldInfo f = mb.GetType().GetField(names[0]);
+                    FieldInfo f = mb.GetType().GetField(names[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                     object value = f == null ? null : f.GetValue(mb);
+                    if (value is Enum && names.Length > 1)
+                    {
+                        tabParts.Add(Tuple.Create(mb, f, names[1], SceneObject(mb, entry[2].Trim())));
+                        continue;
+                    }
                     GameObject target = value is Component ? ((Component)value).gameObject : value as GameObject;
                     if (value is System.Collections.IList && parent && entry[2].Trim().StartsWith("@"))
                     {
-                        object other = mb.GetType().GetField(entry[2].Trim().Substring(1)).GetValue(mb);
-                        Transform to = other is Component ? ((Component)other).transform : ((GameObject)other).transform;
+                        Transform to = SceneObject(mb, entry[2].Trim()).transform;
                         foreach (Component element in (System.Collections.IList)value) element.transform.SetParent(to, false);
                         continue;
                     }
@@ -225,8 +234,7 @@ namespace UnityPlayer
                 SetMember(mb, f.GetValue(mb), names[1], value);
                 return;
             }
-            object other = mb.GetType().GetField(value.Substring(1)).GetValue(mb);
-            GameObject otherObject = other is Component ? ((Component)other).gameObject : other as GameObject;
+            GameObject otherObject = SceneObject(mb, value);
             if (parent)
             {
                 target.transform.SetParent(otherObject.transform, false);
@@ -242,20 +250,66 @@ namespace UnityPlayer
             UnityEngine.Object.Destroy(target);
         }
 
+        /// <summary>"@field" or "@field/child": the page's field's object, or its child of that name (made when missing).</summary>
+        static GameObject SceneObject(MonoBehaviour mb, string value)
+        {
+            string[] steps = value.Substring(1).Split('/');
+            object other = mb.GetType().GetField(steps[0]).GetValue(mb);
+            GameObject go = other is Component ? ((Component)other).gameObject : (GameObject)other;
+            for (int i = 1; i < steps.Length; i++)
+            {
+                Transform child = go.transform.Find(steps[i]);
+                if (child == null)
+                {
+                    child = new GameObject(steps[i]).transform;
+                    child.SetParent(go.transform, false);
+                }
+                go = child.gameObject;
+            }
+            return go;
+        }
+
+        /// <summary>The tabs' parts ("Type.enumField.Value=@other"): each shown while its page's field holds its value.</summary>
+        static readonly List<Tuple<MonoBehaviour, FieldInfo, string, GameObject>> tabParts = new List<Tuple<MonoBehaviour, FieldInfo, string, GameObject>>();
+
+        static void ShowTabParts()
+        {
+            foreach (Tuple<MonoBehaviour, FieldInfo, string, GameObject> part in tabParts)
+            {
+                bool shown = part.Item2.GetValue(part.Item1).ToString() == part.Item3;
+                if (part.Item4 != null && part.Item4.activeSelf != shown) part.Item4.SetActive(shown);
+            }
+        }
+
         /// <summary>A value the inspector set on a scene object, or its button wired to the page's handler (member "onClick").</summary>
         static void SetMember(MonoBehaviour page, object element, string member, string value)
         {
             if (member == "onClick")
             {
                 GameObject go = element is Component ? ((Component)element).gameObject : (GameObject)element;
+                object target = page;
                 MethodInfo handler = page.GetType().GetMethod(value);
+                if (handler == null)
+                {
+                    target = go.GetComponents<MonoBehaviour>().First(c => c.GetType().GetMethod(value) != null);
+                    handler = target.GetType().GetMethod(value);
+                }
                 if (handler.GetParameters().Length == 0)
                 {
-                    Action call = (Action)Delegate.CreateDelegate(typeof(Action), page, handler);
+                    Action call = (Action)Delegate.CreateDelegate(typeof(Action), target, handler);
                     UIEventListener.Get(go).onClick = g => call();
                 }
-                else UIEventListener.Get(go).onClick = (UIEventListener.VoidDelegate)Delegate.CreateDelegate(typeof(UIEventListener.VoidDelegate), page, handler);
+                else UIEventListener.Get(go).onClick = (UIEventListener.VoidDelegate)Delegate.CreateDelegate(typeof(UIEventListener.VoidDelegate), target, handler);
                 return;
+            }
+            if (member == "active")   // the object as the scene saved it, shown or hidden
+            {
+                (element as GameObject ?? ((Component)element).gameObject).SetActive(bool.Parse(value));
+                return;
+            }
+            if (element is GameObject && element.GetType().GetMember(member).Length == 0)
+            {
+                element = ((GameObject)element).GetComponents<Component>().First(c => c.GetType().GetMember(member).Length > 0);
             }
             MemberInfo m = element.GetType().GetMember(member).FirstOrDefault();
             Type mt = m is FieldInfo ? ((FieldInfo)m).FieldType : ((PropertyInfo)m).PropertyType;
@@ -291,6 +345,7 @@ namespace UnityPlayer
                 GameObject go = Engine.CreateSceneObject(page.Name, page);
                 go.transform.SetParent(root.transform, false);
                 AddSceneComponents(go);
+                foreach (FixedDialog dialog in go.GetComponentsInChildren<FixedDialog>(true)) dialog.pageGameObject.SetActive(false);
             }
             return root;
         }
@@ -310,12 +365,13 @@ namespace UnityPlayer
         #endregion
 
         #region 帧
-        /// <summary>Runs n frames, each taking FrameSeconds of real time (network replies arrive meanwhile).</summary>
+        /// <summary>Runs n frames, each taking FrameSeconds of real time (network replies arrive meanwhile); the tabs show their parts.</summary>
         public static void Frames(int n)
         {
             for (int i = 0; i < n && !Engine.QuitRequested; i++)
             {
                 DateTime start = DateTime.UtcNow;
+                ShowTabParts();
                 Engine.Frame(FrameSeconds);
                 int rest = (int)(FrameSeconds * 1000 - (DateTime.UtcNow - start).TotalMilliseconds);
                 if (rest > 0) Thread.Sleep(rest);

@@ -305,6 +305,8 @@ namespace SLGSanGuo.Tests
             game.Send(Page, "FamilyTeamTabOnClick");
             game.Require(() => Page.familyTeamTable.GetComponentsInChildren<FamilyTeamItem>().Length > 0, 10, "the expedition teams");
             Assert.Equal(FamilyTeamState.Ready, Player.FamilyTeamState);
+            Assert.DoesNotContain("familyShopContent", StartScene.Screen());   // the tab shows its own part, not the shop's
+            Assert.DoesNotContain("checkItemList", StartScene.Screen());
             Hero hero = GameSystem.Heros.Values.FirstOrDefault(h => h.Gained && h.State == HeroState.Free);
             if (hero == null)   // every hero busy: one more, on the server and in the model
             {
@@ -319,9 +321,12 @@ namespace SLGSanGuo.Tests
             Assert.Equal(3, (int)game.ServerPlayer.Data["heros"].AsArray().First(h => (int)h["heroid"] == (int)hero.Id)["busy"]);   // held by the server
             game.Require(() => Page.familyTeamTable.GetComponentsInChildren<FamilyTeamMemberItem>().Any(m => m.playerNameLabel.text == Player.PlayerName), 10, "the team's row with its member");
 
-            // the expedition clock past the set-out hour and the eight hours away: the state change is pushed (teamGroup)
+            // the expedition clock past the set-out hour: the team marches (pushed: teamGroup), the page redrawn; then the
+            // eight hours away
             int coins = game.ServerPlayer.Resource(4006);
-            game.Server.AdvanceExpeditionClock(9 * 3600000L);
+            game.Server.AdvanceExpeditionClock(3600000L);
+            game.Require(() => Player.FamilyTeamState == FamilyTeamState.Process && Page.buttonGrayLabel.text.StartsWith(LocalizationTool.GetText("button_team_process")), 10, "the march");
+            game.Server.AdvanceExpeditionClock(8 * 3600000L);
             game.Require(() => Player.FamilyTeamState == FamilyTeamState.Finished && hero.State == HeroState.FamilyTeamFinished, 10, "the expedition over");
             game.Send(Page, "JoinFamilyTeamOnClick");
             game.Send(Page.familyTeamSummaryContent, "RewardOnClick");
@@ -430,6 +435,47 @@ namespace SLGSanGuo.Tests
             game.Require(() => ui.pageChapterList.activeSelf, 10, "the chapters");
             game.Send(ui, "PageChapterButtonCloseOnClick");
             game.Require(() => !ui.IsVisible && UISystem.Instance.armyGroupUI.IsVisible, 10, "the army page");
+        }
+
+        [Fact]
+        public void J33_AnotherPlayersTroopIsJoinedThroughAnEmptySlotOfItsRow()
+        {
+            FactionBattleUI ui = OpenFactionBattle();
+            game.Send(ui, "JoinAButtonOnClick");
+            game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
+            game.Require(() => FactionBattleUI.FBMyInfo.factionId == FactionID.Faction1, 10, "the faction joined");
+            using (SecondPlayer leader = new SecondPlayer(game.Server, "troop-leader"))
+            {
+                Assert.Equal(200, Code(leader.Request("game.factionHandler.joinBattle", new JsonObject { ["faction"] = 1 })));
+                Assert.Equal(200, Code(leader.Request("game.factionHandler.teamCreate", new JsonObject { ["siteID"] = 101, ["freeJoin"] = 1 })));
+
+                // our site's troops: his row, its second slot empty; tapped, the join confirmed
+                game.Send(ui, "EnterMapButtonOnClick");
+                game.Require(() => ui.pageMap.activeSelf && Cell(ui, 101) != null && Cell(ui, 101).cityNameLabel != null, 10, "the map");
+                game.Send(Cell(ui, 101).cityNameLabel.GetComponent<UIEventTrigger>(), "OnClick");
+                game.Require(() => ui.siteDetailPage.gameObject.activeInHierarchy, 10, "our site");
+                game.Send(ui.siteDetailPage, "TabMyTroopOnClick");
+                Func<FactionBattleTeamItem> row = () => ui.siteDetailPage.troopList.GetComponentsInChildren<FactionBattleTeamItem>().FirstOrDefault(r => r.TeamData.members[0].uid == leader.Uid.ToString());
+                game.Require(() => row() != null && row().teamMemberItemList.Count == 5, 10, "his troop");
+                game.Send(row().teamMemberItemList[1].GetComponent<UIButton>(), "OnClick");
+                game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
+                game.Require(() => row() != null && row().teamMemberItemList[1].playerNameLabel.text == Player.PlayerName, 10, "the troop joined");
+                JsonObject teams = leader.Request("game.factionHandler.siteTeams", new JsonObject { ["siteID"] = 101, ["faction"] = 1, ["page"] = 0 });
+                Assert.Contains(teams["teamList"][0]["member"].AsArray(), m => (string)m["uid"] == Player.UID.ToString());
+                game.Send(UISystem.Instance.commonDlg, "CloseButtonOnClick");
+                game.Send(ui.siteDetailPage, "ButtonCloseOnClick");
+            }
+
+            // on to the next battle's join phase (pushed through the reward phase), for the other tests
+            JsonNode battle = ServerTables.Rows("Faction/FactionBattleDatas.unity3d", "FactionBattleDatas")[0];
+            const long hour = 3600000L;
+            long cycles = (int)battle["Cycles"] * ((int)battle["OperateHours"] + (int)battle["FightHours"] + (int)battle["RestHours"]) * hour;
+            game.Server.AdvanceFactionClock((long)ui.GetCurrentPhaseLeftTime().TotalMilliseconds + 60000 + cycles);
+            game.Require(() => FactionBattleUI.CurrentPhase == FactionBattlePhase.Reward, 10, "the reward phase");
+            game.Server.AdvanceFactionClock((int)battle["RewardHours"] * hour);
+            game.Require(() => FactionBattleUI.CurrentPhase == FactionBattlePhase.Join, 10, "the next battle");
+            game.Send(ui, "PageMapButtonCloseOnClick");
+            game.Send(ui, "PageChapterButtonCloseOnClick");
         }
 
         /// <summary>YuanBao beyond a new player's come from a recharge: one of 98 from the recharge page, paid by the test's own call.</summary>
