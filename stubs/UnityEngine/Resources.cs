@@ -147,7 +147,7 @@ namespace UnityEngine
         /// <summary>
         /// The events the inspector wired on the prefab, "path Comp.list=Target.Method" in prefabs.txt (or "path/Child/Sub …"
         /// on that named child): the object's Comp (a button) gets in its list (onClick) a delegate to Method of its
-        /// component Target (the row's handler).
+        /// component Target (the row's handler), on the object or above it.
         /// </summary>
         static void WireEvents(GameObject go, string path)
         {
@@ -159,7 +159,8 @@ namespace UnityEngine
                 foreach (string step in line.Key.Substring(path.Length, space - path.Length).Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries)) on = on.Find(step);
                 string[] member = line.Key.Substring(space + 1).Trim().Split('.'), call = line.Value.Split('.');
                 Component source = on.GetComponent(TypeFinder.Find(member[0], typeof(Component)));
-                Component target = on.GetComponent(TypeFinder.Find(call[0], typeof(Component)));
+                Component target = null;
+                for (Transform t = on; target == null && t != null; t = t.parent) target = t.GetComponent(TypeFinder.Find(call[0], typeof(Component)));
                 FieldInfo list = source.GetType().GetField(member[1]);
                 ((IList)list.GetValue(source)).Add(Activator.CreateInstance(list.FieldType.GetGenericArguments()[0], target, call[1]));
             }

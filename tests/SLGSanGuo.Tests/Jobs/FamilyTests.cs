@@ -199,7 +199,7 @@ namespace SLGSanGuo.Tests
             game.Require(() => (int)game.ServerPlayer.Player["diamond"] == before - 100 && Player.YuanBao == before - 100, 10, "the packet sent");
             game.Send(UISystem.Instance.commonDlg, "CloseButtonOnClick");   // the "sent" dialog tapped away: the list asked again
             game.Require(() => packets.GetComponentsInChildren<MoneyPacketGiverItem>().Length > 0, 10, "the packet listed");
-            game.Send(packets.GetComponentsInChildren<MoneyPacketGiverItem>()[0], "ReceiveButtonOnClick");
+            game.Send(packets.GetComponentsInChildren<MoneyPacketGiverItem>()[0].receiveButton.GetComponent<UIButton>(), "OnClick");
             game.Require(() => Player.YuanBao > before - 100, 10, "a share received");
             Assert.Equal((int)game.ServerPlayer.Player["diamond"], Player.YuanBao);
         }
@@ -229,7 +229,7 @@ namespace SLGSanGuo.Tests
             game.Send(Page, "RankOnClick");
             game.Require(() => packet() != null && packet().receiveButton.activeSelf, 10, "guanyu's packet");
             int before = Player.YuanBao, taken = packet().MoneyPacketGiver.receivedMoneyPacketCount;
-            game.Send(packet(), "ReceiveButtonOnClick");
+            game.Send(packet().receiveButton.GetComponent<UIButton>(), "OnClick");   // the row's receive button
             game.Require(() => Player.YuanBao > before, 10, "a share received");
             Assert.Equal("You got " + (Player.YuanBao - before) + " YuanBao!", UISystem.Instance.commonDlg.contentLabel.text);
             Assert.Equal((int)game.ServerPlayer.Player["diamond"], Player.YuanBao);
