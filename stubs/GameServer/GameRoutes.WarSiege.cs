@@ -119,7 +119,8 @@ namespace GameServer
 
         /// <summary>
         /// The idle players (no account: they never log in) of the family holding the city keep a troop of their armies at
-        /// its gates, one gate after another, arrived; placed once a cycle while troops may be sent.
+        /// its gates, one gate after another, arrived, of the power the client shows (SocialPower, as a sender's troop); placed
+        /// once a cycle while troops may be sent.
         /// </summary>
         private void WarIdleTroops(JsonObject city)
         {
@@ -139,7 +140,7 @@ namespace GameServer
                 ((JsonArray)city["troops"]).Add(new JsonObject
                 {
                     ["troopid"] = warNextTroopId++, ["uid"] = uid, ["teamid"] = f.Id, ["gate"] = gate++ % 4 + 1, ["side"] = 2,
-                    ["power"] = WarPower(WarSide(armys, null), 0), ["armys"] = armys, ["tArrive"] = WarNow(),
+                    ["power"] = (int)SocialPower(server.Players.FindPlayer(uid)), ["armys"] = armys, ["tArrive"] = WarNow(),
                 });
             }
         }

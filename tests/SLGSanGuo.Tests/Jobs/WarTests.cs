@@ -233,6 +233,13 @@ namespace SLGSanGuo.Tests
             game.Send(UISystem.Instance.exchangeUI.GetComponentsInChildren<ActivityExchangeItem>().First(i => i.nameLabel.text == "Gold for a token"), "ExchangeOnClick");
             game.Require(() => GameSystem.Props[PropId.MovingAccelerationProp].PropCount == orders + 1, 5, "the march order");
             FromCity();
+            // guanyu's power in the fighting ranking: his troop at the gate shows the same
+            game.Send(UISystem.Instance.cityUI, "ButtonPlayerInfoOnClick");
+            game.Send(UISystem.Instance.playerInfoUI, "ButtonRankingOnClick");
+            Func<RechargeActivityRankItem> guanyuRow = () => UISystem.Instance.rankingUI.GetComponentsInChildren<RechargeActivityRankItem>().FirstOrDefault(i => i.nameLabel.text == "guanyu");
+            game.Require(() => guanyuRow() != null, 5, "guanyu ranked");
+            string guanyuPower = guanyuRow().payLabel.text;
+            FromCity();
 
             StateCityItem city = WorldMapCity();
             Assert.Equal(AttackCityState.DeclareAndSendArmy, UISystem.Instance.attackCityUI.AttackCityState);
@@ -268,6 +275,7 @@ namespace SLGSanGuo.Tests
             // the gate's troops: mine marching, guanyu's arrived; a march order brings mine ten minutes (PropDatas 1002) nearer
             AttackCityArmyItem[] troops = GateTroops(siege, t => t.Length == 2);
             AttackCityArmyItem mine = troops.Single(i => i.PeerUid == Player.UID), guard = troops.Single(i => i.PlayerName == "guanyu");
+            Assert.Equal(guanyuPower, guard.fightForceLabel.text);
             long arrive = mine.ArriveTimeStamp;
             Assert.False(mine.CheckArrived());
             game.Send(mine, "SelectButtonOnClick");
