@@ -134,6 +134,31 @@ namespace SLGSanGuo.Tests
                 game.Require(() => MemberRow(peer.Uid) == null && !Player.Family.ContainsPlayer(peer.Uid), 10, "the kick");
                 Assert.Equal(4101, Code(peer.Request("game.teamHandler.info", new JsonObject { ["chattime"] = -1 })));
                 Assert.Contains(peer.Pushes, p => (string)p["event"] == "teamKick");
+
+                // he founds a family, I leave mine for his; kicked while reading its shop, I see the family list only
+                Assert.Equal(200, Code(peer.Request("game.teamHandler.create", new JsonObject { ["name"] = "Peers" })));
+                game.Send(Page, "ButtonDismissOnClick");
+                game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
+                game.Require(() => Player.Family == null, 10, "out of the family");
+                UISystem.Instance.cityUI.ButtonFamilyOnClick();
+                Func<FamilyItem> his = () => Page.familyItemTable.GetComponentsInChildren<FamilyItem>().FirstOrDefault(i => i.Family.Name == "Peers");
+                game.Require(() => his() != null, 10, "his family");
+                game.Frames(10);   // the list is asked for twice
+                game.Send(his().GetComponent<UIEventTrigger>(), "OnClick");
+                game.Send(Page, "ButtonJoinFamilyOnClick");
+                game.Require(() => Player.Family != null && Page.inFamilyContent.activeSelf, 10, "his family joined");
+                game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
+                game.Send(Page, "ShopTabOnClick");
+                game.Require(() => Page.familyShopContent.gameObject.activeInHierarchy, 10, "the shop");
+                Assert.Equal(200, Code(peer.Request("game.teamHandler.kick", new JsonObject { ["peerid"] = Player.UID })));
+                game.Require(() => Player.FamilyId == 0 && Page.familyListObject.activeSelf, 10, "kicked");
+                Assert.DoesNotContain("familyShopContent", StartScene.Screen());
+                game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");   // and back in, as the tests after expect
+                game.Frames(10);
+                game.Send(his().GetComponent<UIEventTrigger>(), "OnClick");
+                game.Send(Page, "ButtonJoinFamilyOnClick");
+                game.Require(() => Player.FamilyId != 0 && Page.inFamilyContent.activeSelf, 10, "his family again");
+                game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
             }
         }
 
