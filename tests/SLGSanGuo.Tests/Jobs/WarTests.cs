@@ -328,6 +328,7 @@ namespace SLGSanGuo.Tests
             WorldMapUI map = UISystem.Instance.worldMapUI;
             game.Send(UISystem.Instance.cityUI, "ButtonWorldMapOnClick");
             game.Require(() => map.IsVisible && Player.OpendACCityId.Count == 3, 10, "the siege cycle");
+            if (map.citiesObj.activeSelf) game.Send(map, "CloseButtonOnClick");   // the cities it showed last: back to the states
             game.Send(map.stateItems[0].GetComponent<UIEventListener>(), "OnClick");   // a tap on the first state
             game.Require(() => map.citiesObj.activeSelf && map.stateCityItems[1].cityNo == 2, 10, "the state's cities");
             return map.stateCityItems[1];
