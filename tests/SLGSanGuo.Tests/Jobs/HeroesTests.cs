@@ -575,6 +575,7 @@ namespace SLGSanGuo.Tests
             Assert.Equal(1, ServerInt(((JsonArray)P.Data["soldierEvolve"]).First(e => (int)e["sid"] == 1001)["elv"]));
             Assert.Equal(100 - cost, Player.YuanBao);
             Assert.DoesNotContain("Researching:", StartScene.Screen());   // no research under way
+            Assert.Contains("finishedButtonContent: \"Researched\"", StartScene.Screen());   // the research's row shows it done
         }
 
         #endregion
