@@ -62,24 +62,43 @@ namespace SLGSanGuo.Tests
             return (int)reply["code"];
         }
 
-        [Fact]
-        public void J27_ANewPlayerFindsTheWorldsFamiliesJoinsOneAndLeavesIt()
+        /// <summary>Out of the family by its button (the owner dismisses it, a member leaves), the dialog answered yes.</summary>
+        void LeaveFamily()
         {
-            OpenFamily();
-            game.Send(Page, "ButtonDismissOnClick");   // the owner dismisses his family
+            game.Send(Page, "ButtonDismissOnClick");
             game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
             game.Require(() => Player.Family == null && (int)game.ServerPlayer.Player["teamid"] == 0, 10, "out of the family");
+        }
 
-            // the idle players' families are listed; a row tapped, then the join button
-            UISystem.Instance.cityUI.ButtonFamilyOnClick();
-            game.Require(() => Page.familyItemTable.GetComponentsInChildren<FamilyItem>().Any(i => i.Family.Name == "Tiger Guard"), 10, "the families");
+        /// <summary>The row of the family of that name in the family list, once the list has settled.</summary>
+        FamilyItem FamilyRow(string name)
+        {
+            Func<FamilyItem> row = () => Page.familyItemTable.GetComponentsInChildren<FamilyItem>().FirstOrDefault(i => i.Family.Name == name);
+            game.Require(() => row() != null, 10, "the families");
             game.Frames(10);   // the list is asked for twice: the family lost, then the page shown
-            Assert.Contains("nameLabel: \"Level 1  Peach Garden\"", StartScene.Screen());
-            FamilyItem row = Page.familyItemTable.GetComponentsInChildren<FamilyItem>().First(i => i.Family.Name == "Tiger Guard");
+            return row();
+        }
+
+        /// <summary>The family joined from its row: the row tapped, then the join button; the dialog answered.</summary>
+        void JoinFamily(FamilyItem row)
+        {
             game.Send(row.GetComponent<UIEventTrigger>(), "OnClick");
             game.Send(Page, "ButtonJoinFamilyOnClick");
             game.Require(() => Player.Family != null && Page.inFamilyContent.activeSelf, 10, "the family joined");
             game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
+        }
+
+        [Fact]
+        public void J27_ANewPlayerFindsTheWorldsFamiliesJoinsOneAndLeavesIt()
+        {
+            OpenFamily();
+            LeaveFamily();   // the owner dismisses his family
+
+            // the idle players' families are listed; a row tapped, then the join button
+            UISystem.Instance.cityUI.ButtonFamilyOnClick();
+            FamilyItem row = FamilyRow("Tiger Guard");
+            Assert.Contains("nameLabel: \"Level 1  Peach Garden\"", StartScene.Screen());
+            JoinFamily(row);
             Assert.Equal(row.Family.ID, (int)game.ServerPlayer.Player["teamid"]);
             Assert.Equal(FamilyRole.Member, Player.FamilyRole);
             Assert.Contains("Tiger Guard", Page.inFamilyContentTitleLabel.text);
@@ -94,9 +113,7 @@ namespace SLGSanGuo.Tests
             game.Send(profile, "ButtonCloseOnClick");
 
             // a plain member leaves through the same button
-            game.Send(Page, "ButtonDismissOnClick");
-            game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
-            game.Require(() => Player.Family == null && (int)game.ServerPlayer.Player["teamid"] == 0, 10, "the family left");
+            LeaveFamily();
         }
 
         [Fact]
@@ -105,9 +122,7 @@ namespace SLGSanGuo.Tests
             OpenFamily();
             if (Player.FamilyRole != FamilyRole.Owner)
             {
-                game.Send(Page, "ButtonDismissOnClick");
-                game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
-                game.Require(() => Player.Family == null, 10, "out of the family");
+                LeaveFamily();
                 OpenFamily();
             }
             using (SecondPlayer peer = new SecondPlayer(game.Server, "family-peer"))
@@ -137,28 +152,16 @@ namespace SLGSanGuo.Tests
 
                 // he founds a family, I leave mine for his; kicked while reading its shop, I see the family list only
                 Assert.Equal(200, Code(peer.Request("game.teamHandler.create", new JsonObject { ["name"] = "Peers" })));
-                game.Send(Page, "ButtonDismissOnClick");
-                game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
-                game.Require(() => Player.Family == null, 10, "out of the family");
+                LeaveFamily();
                 UISystem.Instance.cityUI.ButtonFamilyOnClick();
-                Func<FamilyItem> his = () => Page.familyItemTable.GetComponentsInChildren<FamilyItem>().FirstOrDefault(i => i.Family.Name == "Peers");
-                game.Require(() => his() != null, 10, "his family");
-                game.Frames(10);   // the list is asked for twice
-                game.Send(his().GetComponent<UIEventTrigger>(), "OnClick");
-                game.Send(Page, "ButtonJoinFamilyOnClick");
-                game.Require(() => Player.Family != null && Page.inFamilyContent.activeSelf, 10, "his family joined");
-                game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
+                JoinFamily(FamilyRow("Peers"));
                 game.Send(Page, "ShopTabOnClick");
                 game.Require(() => Page.familyShopContent.gameObject.activeInHierarchy, 10, "the shop");
                 Assert.Equal(200, Code(peer.Request("game.teamHandler.kick", new JsonObject { ["peerid"] = Player.UID })));
                 game.Require(() => Player.FamilyId == 0 && Page.familyListObject.activeSelf, 10, "kicked");
                 Assert.DoesNotContain("familyShopContent", StartScene.Screen());
                 game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");   // and back in, as the tests after expect
-                game.Frames(10);
-                game.Send(his().GetComponent<UIEventTrigger>(), "OnClick");
-                game.Send(Page, "ButtonJoinFamilyOnClick");
-                game.Require(() => Player.FamilyId != 0 && Page.inFamilyContent.activeSelf, 10, "his family again");
-                game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
+                JoinFamily(FamilyRow("Peers"));
             }
         }
 
@@ -168,9 +171,7 @@ namespace SLGSanGuo.Tests
             if (Player.Family != null)   // out of the family the tests before left, to found one
             {
                 OpenFamily();
-                game.Send(Page, "ButtonDismissOnClick");
-                game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
-                game.Require(() => Player.Family == null, 10, "out of the family");
+                LeaveFamily();
             }
             EnsureYuanBao(Constant.CREATE_FAMILY_COST);
             lock (game.Server.Players) game.ServerPlayer.Daily["teamCheckin"] = 0;   // a new day's check-in, as enterGame brings it
@@ -237,17 +238,10 @@ namespace SLGSanGuo.Tests
             game.Require(() => Page.IsVisible, 10, "the family page");
             if (Player.Family != null)
             {
-                game.Send(Page, "ButtonDismissOnClick");
-                game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
-                game.Require(() => Player.Family == null, 10, "out of the family");
+                LeaveFamily();
                 UISystem.Instance.cityUI.ButtonFamilyOnClick();
             }
-            game.Require(() => Page.familyItemTable.GetComponentsInChildren<FamilyItem>().Any(i => i.Family.Name == "Peach Garden"), 10, "the families");
-            game.Frames(10);   // the list is asked for twice
-            game.Send(Page.familyItemTable.GetComponentsInChildren<FamilyItem>().First(i => i.Family.Name == "Peach Garden").GetComponent<UIEventTrigger>(), "OnClick");
-            game.Send(Page, "ButtonJoinFamilyOnClick");
-            game.Require(() => Player.Family != null && Page.inFamilyContent.activeSelf, 10, "the family joined");
-            game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
+            JoinFamily(FamilyRow("Peach Garden"));
 
             // the owner's packet (he is VIP 3): a share of what is left, then no second one
             Func<MoneyPacketGiverItem> packet = () => Page.familyMoneyPacketContent.GetComponentsInChildren<MoneyPacketGiverItem>().FirstOrDefault(i => i.nameLabel.text == "guanyu");
@@ -265,9 +259,7 @@ namespace SLGSanGuo.Tests
             Assert.False(packet().receiveButton.activeSelf);
             Assert.True(packet().receivedObject.activeSelf);
 
-            game.Send(Page, "ButtonDismissOnClick");   // a plain member leaves
-            game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
-            game.Require(() => Player.Family == null, 10, "the family left");
+            LeaveFamily();   // a plain member leaves
         }
 
         [Fact]
