@@ -159,8 +159,9 @@ namespace UnityEngine
                 foreach (string step in line.Key.Substring(path.Length, space - path.Length).Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries)) on = on.Find(step);
                 string[] member = line.Key.Substring(space + 1).Trim().Split('.'), call = line.Value.Split('.');
                 Component source = on.GetComponent(TypeFinder.Find(member[0], typeof(Component)));
+                Type targetType = TypeFinder.Find(call[0], typeof(Component));
                 Component target = null;
-                for (Transform t = on; target == null && t != null; t = t.parent) target = t.GetComponent(TypeFinder.Find(call[0], typeof(Component)));
+                for (Transform t = on; target == null && t != null; t = t.parent) target = t.GetComponent(targetType);
                 FieldInfo list = source.GetType().GetField(member[1]);
                 ((IList)list.GetValue(source)).Add(Activator.CreateInstance(list.FieldType.GetGenericArguments()[0], target, call[1]));
             }
