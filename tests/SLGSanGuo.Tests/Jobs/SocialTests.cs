@@ -77,7 +77,7 @@ namespace SLGSanGuo.Tests
             Assert.Equal("Build the farm", taskUI.taskDescLabel.text);
             Assert.Equal(TaskActionButton.State.Submit, taskUI.actionButton.TaskState);
 
-            game.Send(taskUI, "ActionButtonOnClick");
+            StartScene.Click("UISystem/TaskUI/detailObject/actionButton");
             game.Require(() => taskUI.TaskDict.ContainsKey(1002) && !taskUI.TaskDict.ContainsKey(1001), 5, "task 1001 handed in, 1002 pushed");
             Assert.Equal(gold + 200, game.ServerPlayer.Resource(1000));
             Assert.Equal(gold + 200, GameSystem.Resources[ResourceId.Gold].ResourceCount);
@@ -93,7 +93,7 @@ namespace SLGSanGuo.Tests
             game.Require(() => taskUI.TaskDict.ContainsKey(1003), 5, "task 1003 listed");
             int gold = game.ServerPlayer.Resource(1000), prop = GameSystem.Props[(PropId)1002].PropCount;
             game.Send(taskUI.GetComponentsInChildren<TaskItem>().First(i => i.Task == taskUI.TaskDict[1003]), "ItemOnClick");
-            game.Send(taskUI, "ActionButtonOnClick");
+            StartScene.Click("UISystem/TaskUI/detailObject/actionButton");
             game.Require(() => !taskUI.TaskDict.ContainsKey(1003), 5, "task 1003 handed in");
             Assert.Equal(gold - 100, game.ServerPlayer.Resource(1000));
             Assert.Equal(gold - 100, GameSystem.Resources[ResourceId.Gold].ResourceCount);
@@ -192,7 +192,7 @@ namespace SLGSanGuo.Tests
             Assert.Equal(diamond + 10, Player.YuanBao);
 
             UISystem.CloseRewardDialog();
-            game.Send(activityUI, "ButtonDailyTaskBoxOnClick");
+            StartScene.Click("UISystem/ActivityUI/dailyTaskBoxButton");
             game.Require(() => StartScene.Screen().Contains("\"daily jobs not finished\""), 5, "the box refused");
             Assert.Equal(0, N(daily["jobBoxRecv"]));
             Assert.Equal(diamond + 10, ServerDiamond);
@@ -209,7 +209,7 @@ namespace SLGSanGuo.Tests
             game.Require(() => activityUI.IsVisible && activityUI.buyGrowFundButton.activeSelf, 5, "the grow fund");
             ActivityItem[] levels = activityUI.GetComponentsInChildren<ActivityItem>().Where(i => i.GrowFundData != null).ToArray();
             Assert.Equal(new[] { "Grow fund: city level 1", "Grow fund: city level 2", "Grow fund: city level 3" }, levels.Select(i => i.titleLabel.text));
-            game.Send(activityUI, "ButtonBuyGrowFundOnClick");
+            StartScene.Click("UISystem/ActivityUI/buyGrowFundButton");
             game.Require(() => StartScene.Screen().Contains("\"The grow fund needs VIP 3.\""), 5, "refused below VIP 3");
             Assert.Null(game.ServerPlayer.Player["buyGrowFund"]);
 
@@ -222,7 +222,7 @@ namespace SLGSanGuo.Tests
             FromCity();
             game.Send(UISystem.Instance.cityUI, "ButtonGrowFundOnClick");
             game.Require(() => activityUI.IsVisible, 5, "the grow fund");
-            game.Send(activityUI, "ButtonBuyGrowFundOnClick");
+            StartScene.Click("UISystem/ActivityUI/buyGrowFundButton");
             game.Require(() => Player.BoughtGrowFund && Activity.ActivityStatus[(ActivityId)1006][0].state == ActivityState.Finish, 5, "bought");
             Assert.Equal(diamond - 500, ServerDiamond);
             Assert.Equal(diamond - 500, Player.YuanBao);

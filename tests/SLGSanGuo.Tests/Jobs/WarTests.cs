@@ -251,7 +251,7 @@ namespace SLGSanGuo.Tests
             Assert.Equal(2, CitySummary.Instance.cityId);
             Assert.Equal("1", siege.eastGateLabel.text);   // guanyu's troop
 
-            game.Send(siege, "ButtonDeclareWarOnClick");
+            StartScene.Click("UISystem/AttackCityUI/buttonDeclareWar");
             game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
             game.Require(() => siege.buttonSendTroops.activeSelf && siege.declareFamilyLabel.text.Contains(Player.Family.Name), 10, "the war declared");
             Assert.Equal(2, Player.Family.DeclareWarCityId);
