@@ -486,10 +486,22 @@ namespace SLGSanGuo.Tests
             Assert.Equal(24000, N(game.ServerPlayer.Player["headIcon"]));
             Assert.False(info.headIconChoosingObject.activeSelf);
 
+            // a militia recruited (J13): the profile's power moves with the ranking's
+            Soldier militia = GameSystem.Soldiers[SoldierId.MinBing];
+            string shown = info.playerInfoContent.fightInfoLabel.text;
+            game.Send(UISystem.Instance.mainUI, "ButtonArmyOnClick");
+            game.Send(UISystem.Instance.armyGroupUI.ArmyItemList.First(i => i.Soldier == militia).GetComponent<UIEventListener>(), "OnClick");
+            game.Send(militia.InvadeSoldierStorage.ArmyInfoItem.adjustNumberControl, "IncreaseButtonOnClick");
+            game.Send(UISystem.Instance.saveDialog, "YesButtonOnClick");
+            game.Require(() => UISystem.Instance.armyInfoUI.changedSoldierDict.Count == 0, 5, "the recruit");
+            Assert.NotEqual(shown, info.playerInfoContent.fightInfoLabel.text);
+            FromCity();
+            game.Send(UISystem.Instance.cityUI, "ButtonPlayerInfoOnClick");
             game.Send(info, "ButtonRankingOnClick");
             // ranked by the power the client computes (Player.RenewTotalFightingPower: its armies in battle positions)
             long power = GameSystem.newNormalPkSoldiers.Keys.Sum(id => (long)GameSystem.Soldiers[id].InvadeSoldierStorage.FightingPower);
             game.Require(() => StartScene.Screen().Contains("selfRankItem/payLabel: \"" + power + "\""), 5, "fighting ranking " + power);
+            Assert.Equal(power.ToString(), info.playerInfoContent.fightInfoLabel.text);
             game.Send(UISystem.Instance.rankingUI, "ButtonBuildingRankOnClick");
             game.Require(() => StartScene.Screen().Contains("selfRankItem/payLabel: \"" + levels + "\""), 5, "building ranking");
             Assert.Contains("RankingUI/titleLabel: \"Building ranking\"", StartScene.Screen());

@@ -330,6 +330,8 @@ public class GameSystem : MonoBehaviour {
             Soldier soldier = new Soldier((SoldierId)data.ID, false);
             soldiers.Add(soldier.Id, soldier);
             soldier.Event_PopulationCountChanged += PopulationCountChanged;
+            soldier.InvadeSoldierStorage.Event_FightingPower_Changed += Player.RenewTotalFightingPower;
+            soldier.InvadeSoldierStorage.Event_Heros_Changed += Player.RenewTotalFightingPower;
         }
 		
 		Hero.InitHeroTrainDatas();
