@@ -303,8 +303,8 @@ namespace SLGSanGuo.Tests
             game.Require(() => { if (battle.IsVisible) game.Send(battle, "ButtonCloseOnClick"); return !battle.IsVisible; }, 60, "the pre-fight played");
             Assert.Equal(won, battle.winObject.activeSelf);
             Assert.Contains("Round 1:", battle.battleMessageLabel.text);
-            game.Send(WorldMapCity(), "ItemOnClick");
-            game.Require(() => siege.IsVisible, 10, "the siege page");
+            Assert.Equal("guanyu", battle.enemyNameLabel.text);   // the defender named; closed, back to the siege page
+            Assert.True(siege.IsVisible);
             Assert.Equal(won ? Player.PlayerName : "guanyu", GateTroops(siege, t => t.Length == 1)[0].PlayerName);
 
             // the siege clock past the war: the server settles the city, the push refreshes the family's cities

@@ -209,6 +209,10 @@ public class BattleUI : BaseUI
             return;
         }
         battleType = type;
+        if (type == BattleType.PreAttackCity)
+        {
+            enemyNameLabel.text = UISystem.Instance.preBattleUI.PreAttackCityTarget;
+        }
         fightData = data;
         BattleManager.battleResult = Convert.ToInt32(data["result"]);
         JsonArray rounds = data["rounds"] as JsonArray;
@@ -399,6 +403,11 @@ public class BattleUI : BaseUI
         {
             // 邮件里战报的回放: 回到邮件
             UISystem.Instance.mailUI.SetPageVisible(true);
+        }
+        else if (battleType == BattleType.PreAttackCity && UISystem.Instance.attackCityUI.IsVisible)
+        {
+            // 攻城预战: 回到攻城界面(战后 PreAttackCityDetailContent 切到了预备军页, 这里回到概况与城门)
+            UISystem.Instance.attackCityUI.ShowPage(UISystem.Instance.attackCityUI.ChosenCityNo);
         }
         else if (UISystem.PopPageStopAt(UISystem.Instance.mainUI))
         {
