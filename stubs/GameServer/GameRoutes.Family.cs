@@ -19,7 +19,7 @@ namespace GameServer
             public readonly JsonArray Chat = new JsonArray(), Log = new JsonArray(), Enemies = new JsonArray();
             public readonly Dictionary<int, JsonObject> Pets = new Dictionary<int, JsonObject>();
             public readonly List<JsonObject> Packets = new List<JsonObject>();
-            public readonly List<JsonObject> Forms = new List<JsonObject>();          // expedition members {uid, heroid, formid, tCreate, rewarded}
+            public readonly List<JsonObject> Forms = new List<JsonObject>();          // expedition members {uid, heroid, formid, tCreate, formpower once set out}
             public readonly Dictionary<int, FightGroup> FightGroups = new Dictionary<int, FightGroup>(); // groupid → team
         }
 
@@ -740,6 +740,17 @@ namespace GameServer
             return now < start ? 0 : now < start + FormHours * 3600000L ? 1 : 2;
         }
 
+        /// <summary>The power of m's team; once it has set out, kept on each member's form, so a member's collecting leaves the
+        /// others' report and reward counting the whole team that marched.</summary>
+        private int FormPower(FamilyState f, JsonObject m, long now)
+        {
+            if (m["formpower"] != null) return FamI(m["formpower"]);
+            List<JsonObject> team = f.Forms.Where(x => FamL(x["formid"]) == FamL(m["formid"])).ToList();
+            int power = team.Sum(x => HeroPower(HeroesKit.Hero(server.Players.FindPlayer(FamI(x["uid"])), FamI(x["heroid"])) ?? new JsonObject()));
+            if (FormStatus(m, now) != 0) team.ForEach(x => x["formpower"] = power);
+            return power;
+        }
+
         private static int HeroPower(JsonObject hero)
         {
             return FamI(hero["herolv"]) * 100 + FamI(hero["sForce"]) + FamI(hero["sLeader"]) + FamI(hero["sWisdom"]);
@@ -802,14 +813,12 @@ namespace GameServer
             {
                 PlayerState mp = server.Players.FindPlayer(FamI(m["uid"]));
                 JsonObject hero = HeroesKit.Hero(mp, FamI(m["heroid"])) ?? new JsonObject { ["heroid"] = m["heroid"].DeepClone(), ["herolv"] = 1 };
-                int formPower = f.Forms.Where(x => FamL(x["formid"]) == FamL(m["formid"]))
-                    .Sum(x => HeroPower(HeroesKit.Hero(server.Players.FindPlayer(FamI(x["uid"])), FamI(x["heroid"])) ?? new JsonObject()));
                 JsonObject item = (JsonObject)hero.DeepClone();
                 item["uid"] = m["uid"].DeepClone();
                 item["nick"] = mp.Player["nick"]?.DeepClone();
                 item["status"] = FormStatus(m, now);
                 item["formid"] = m["formid"].DeepClone();
-                item["formpower"] = formPower;
+                item["formpower"] = FormPower(f, m, now);
                 item["heropower"] = HeroPower(hero);
                 list.Add(item);
             }
@@ -826,8 +835,7 @@ namespace GameServer
             if (f == null) return FamNoFamily();
             JsonObject m = f.Forms.FirstOrDefault(x => FamI(x["uid"]) == p.Uid);
             if (m == null || FormStatus(m, FormNow()) != 2) return Fail(4125, "expedition not finished");
-            int score = f.Forms.Where(x => FamL(x["formid"]) == FamL(m["formid"]))
-                .Sum(x => HeroPower(HeroesKit.Hero(server.Players.FindPlayer(FamI(x["uid"])), FamI(x["heroid"])) ?? new JsonObject()));
+            int score = FormPower(f, m, FormNow());
             var items = new List<int[]>();
             foreach (JsonNode row in ServerTables.Rows("Family/TeamRewardDatas.unity3d", "TeamRewardDatas"))
             {

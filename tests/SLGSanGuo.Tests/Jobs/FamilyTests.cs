@@ -394,6 +394,11 @@ namespace SLGSanGuo.Tests
             game.Require(() => GameSystem.MyFamilyTeamStorage.CurrentHero == hero && hero.State == HeroState.FamilyTeamIdle, 10, "the hero signed up");
             Assert.Equal(3, (int)game.ServerPlayer.Data["heros"].AsArray().First(h => (int)h["heroid"] == (int)hero.Id)["busy"]);   // held by the server
             game.Require(() => Page.familyTeamTable.GetComponentsInChildren<FamilyTeamMemberItem>().Any(m => m.playerNameLabel.text == Player.PlayerName), 10, "the team's row with its member");
+            using SecondPlayer peer = new SecondPlayer(game.Server, "expedition-peer");   // a second member, his hero at level 10 (power 1000)
+            Assert.Equal(200, Code(peer.Request("game.teamHandler.join", new JsonObject { ["teamid"] = Player.Family.ID })));
+            lock (game.Server.Players) game.Server.Players.FindPlayer(peer.Uid).Row("heros", "heroid", 4000)["herolv"] = 10;
+            JsonNode formId = peer.Request("game.teamHandler.groupData", new JsonObject())["data"].AsArray().First(m => (int)m["uid"] == Player.UID)["formid"].DeepClone();
+            Assert.Equal(200, Code(peer.Request("game.teamHandler.groupSignup", new JsonObject { ["teamid"] = Player.Family.ID, ["heroid"] = 4000, ["formid"] = formId })));
 
             // the expedition clock past the set-out hour: the team marches (pushed: teamGroup), the page redrawn; then the
             // eight hours away
@@ -402,10 +407,13 @@ namespace SLGSanGuo.Tests
             game.Require(() => Player.FamilyTeamState == FamilyTeamState.Process && Page.buttonGrayLabel.text.StartsWith(LocalizationTool.GetText("button_team_process")), 10, "the march");
             game.Server.AdvanceExpeditionClock(8 * 3600000L);
             game.Require(() => Player.FamilyTeamState == FamilyTeamState.Finished && hero.State == HeroState.FamilyTeamFinished, 10, "the expedition over");
+            Assert.Equal(200, Code(peer.Request("game.teamHandler.groupReward", new JsonObject())));   // he collects first, once
+            Assert.Equal(4125, Code(peer.Request("game.teamHandler.groupReward", new JsonObject())));
+            Assert.Equal(200, Code(peer.Request("game.teamHandler.exit", new JsonObject())));
             game.Send(Page, "JoinFamilyTeamOnClick");
             game.Send(Page.familyTeamSummaryContent, "RewardOnClick");
             game.Require(() => GameSystem.MyFamilyTeamStorage.CurrentHero == null && hero.State == HeroState.Free, 10, "the reward received");
-            Assert.True(game.ServerPlayer.Resource(4006) > coins);
+            Assert.Equal(coins + 50, game.ServerPlayer.Resource(4006));   // the whole team's score: TeamRewardDatas 1000 up
             Assert.Equal(game.ServerPlayer.Resource(4006), GameSystem.Resources[(ResourceId)4006].ResourceCount);
             Assert.Equal(0, (int)game.ServerPlayer.Data["heros"].AsArray().First(h => (int)h["heroid"] == (int)hero.Id)["busy"]);
             game.Send(UISystem.Instance.rewardDlg, "CloseButtonOnClick");   // a tap on the reward dialog
