@@ -146,8 +146,8 @@ namespace GameServer
 
         private int FbTeamPower(FbTeam t)
         {
-            int power = t.Members.Sum(u => Fb().Power[u]);
-            return power + power * (Fb().Buff[t.Faction] + t.Inspire) / 100;
+            int power = t.Members.Sum(u => fb.Power[u]);   // fb, not Fb(): called while Fb() settles the fights
+            return power + power * (fb.Buff[t.Faction] + t.Inspire) / 100;
         }
 
         private JsonArray FbBag(FbTeam t)

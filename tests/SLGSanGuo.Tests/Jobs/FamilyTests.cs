@@ -467,13 +467,13 @@ namespace SLGSanGuo.Tests
             game.Require(() => FactionBattleUI.FBMyInfo.siteID == 4, 10, "the team sent");   // the map's cell of site 105
             Assert.Equal("nameLabelBG_2", Cell(ui, 105).cityNameBG.spriteName);                  // the enemy's, until the fight
 
-            // into the fight (OperateHours on): the teams at 105 fight then; the rest phase after FightHours
+            // one advance across two fight phases, to the second cycle's rest: the teams at 105 fight in the first, each once
             const long hour = 3600000L;
-            game.Server.AdvanceFactionClock((int)row["OperateHours"] * hour);
-            game.Require(() => FactionBattleUI.CurrentPhase == FactionBattlePhase.Fight, 10, "the fight phase");
-            game.Server.AdvanceFactionClock((int)row["FightHours"] * hour);
+            long day = ((int)row["OperateHours"] + (int)row["FightHours"] + (int)row["RestHours"]) * hour;
+            long across = day + ((int)row["OperateHours"] + (int)row["FightHours"]) * hour;
+            game.Server.AdvanceFactionClock(across);
             game.Require(() => FactionBattleUI.CurrentPhase == FactionBattlePhase.Rest, 10, "the rest phase");
-            moved += ((int)row["OperateHours"] + (int)row["FightHours"]) * hour;
+            moved += across;
 
             // my team's fights: one against each idle owner's team at 105 (the greater power wins, the attacker on equal)
             game.Send(ui, "MyPKLogButtonOnClick");
@@ -493,7 +493,7 @@ namespace SLGSanGuo.Tests
             Assert.Contains("the battle is not over", UISystem.Instance.commonDlg.contentLabel.text);
             Assert.Equal(medals, game.ServerPlayer.Resource(4007));
             game.Send(UISystem.Instance.commonDlg, "CloseButtonOnClick");
-            long step = ((int)row["RestHours"] + ((int)row["Cycles"] - 1) * ((int)row["OperateHours"] + (int)row["FightHours"] + (int)row["RestHours"])) * hour;
+            long step = (int)row["RestHours"] * hour + ((int)row["Cycles"] - 2) * day;
             game.Server.AdvanceFactionClock(step);
             moved += step;
             game.Require(() => FactionBattleUI.CurrentPhase == FactionBattlePhase.Reward && !ui.rankPageBar.activeSelf, 10, "the reward phase");
