@@ -28,7 +28,7 @@ namespace UnityEngine
             if (Engine.LogWriter != null)
             {
                 string prefix = type == LogType.Log ? "" : type + ": ";
-                Engine.LogWriter.WriteLine(prefix + text + (type == LogType.Exception ? Environment.NewLine + stackTrace : ""));
+                lock (Engine.LogWriter) Engine.LogWriter.WriteLine(prefix + text + (type == LogType.Exception ? Environment.NewLine + stackTrace : ""));
             }
             Application.LogCallback callback = Application.logCallback;
             if (callback == null) return;
@@ -38,7 +38,7 @@ namespace UnityEngine
             }
             catch (Exception ex)
             {
-                if (Engine.LogWriter != null) Engine.LogWriter.WriteLine("Exception in log callback: " + ex);
+                if (Engine.LogWriter != null) lock (Engine.LogWriter) Engine.LogWriter.WriteLine("Exception in log callback: " + ex);
             }
         }
     }
