@@ -408,6 +408,10 @@ namespace GameServer
                 ["sub"] = new JsonObject
                 {
                     ["subNick"] = nick, ["subLevel"] = level, ["taxlv"] = level, ["taxTime"] = Now(), ["taxResID"] = resIds[n % resIds.Length],
+                    ["headIcon"] = 20000 + lord, ["power"] = SocialPower(new PlayerState { Data = new JsonObject   // his ranking's power, as a player's
+                    {
+                        ["player"] = new JsonObject { ["cityLevel"] = level }, ["army"] = army["armys"].DeepClone(), ["heros"] = army["heros"].DeepClone(),
+                    } }),
                 },
                 ["heros"] = army["heros"].DeepClone(), ["armys"] = army["armys"].DeepClone(), ["ress"] = ress,
                 ["buildings"] = new JsonArray

@@ -30,7 +30,6 @@ namespace GameServer
             sub["robberTime"] = Now();
             sub["robberNum"] = 0;
             sub["taxNum"] = 0;
-            sub["headIcon"] = 0;
             subs.Add(sub);
             p.Player["subNum"] = subs.Count;
         }
@@ -157,7 +156,7 @@ namespace GameServer
         private JsonObject WarPlayerDetail(GameSession session, JsonObject body)
         {
             int uid = Int(body, "uid");
-            JsonObject info;
+            JsonObject info, sub = null;
             int houseLevel = 1;
             PlayerState other = server.Players.FindPlayer(uid);
             if (other != null)
@@ -173,11 +172,11 @@ namespace GameServer
             }
             else
             {
-                JsonObject sub = WarFind(SocialList(session.Player.Data, "subs"), "subID", uid);
+                sub = WarFind(SocialList(session.Player.Data, "subs"), "subID", uid);
                 if (sub == null) return Fail(4001, "no such player");
                 info = new JsonObject
                 {
-                    ["nick"] = (string)sub["subNick"], ["cityLevel"] = WarI(sub["subLevel"]), ["headIcon"] = 0,
+                    ["nick"] = (string)sub["subNick"], ["cityLevel"] = WarI(sub["subLevel"]), ["headIcon"] = WarI(sub["headIcon"]),
                     ["cityNO"] = WarI(session.Player.Player["cityNO"]), ["vip"] = 0, ["subNum"] = 0, ["teamid"] = 0, ["teamName"] = string.Empty,
                 };
             }
@@ -185,7 +184,7 @@ namespace GameServer
             reply["uid"] = uid;
             reply["player"] = info;
             reply["houseLevel"] = houseLevel;
-            reply["rank"] = other != null ? SocialRanks(other) : new JsonArray();
+            reply["rank"] = other != null ? SocialRanks(other) : new JsonArray(new JsonObject { ["rtype"] = 1, ["rnow"] = 0, ["rval"] = WarD(sub["power"]) });
             return reply;
         }
 
