@@ -394,6 +394,11 @@ namespace SLGSanGuo.Tests
             game.Require(() => GameSystem.MyFamilyTeamStorage.CurrentHero == hero && hero.State == HeroState.FamilyTeamIdle, 10, "the hero signed up");
             Assert.Equal(3, (int)game.ServerPlayer.Data["heros"].AsArray().First(h => (int)h["heroid"] == (int)hero.Id)["busy"]);   // held by the server
             game.Require(() => Page.familyTeamTable.GetComponentsInChildren<FamilyTeamMemberItem>().Any(m => m.playerNameLabel.text == Player.PlayerName), 10, "the team's row with its member");
+            using SecondPlayer peer = new SecondPlayer(game.Server, "expedition-peer");   // a second member, his hero at level 10 (power 1000)
+            Assert.Equal(200, Code(peer.Request("game.teamHandler.join", new JsonObject { ["teamid"] = Player.Family.ID })));
+            lock (game.Server.Players) game.Server.Players.FindPlayer(peer.Uid).Row("heros", "heroid", 4000)["herolv"] = 10;
+            JsonNode formId = peer.Request("game.teamHandler.groupData", new JsonObject())["data"].AsArray().First(m => (int)m["uid"] == Player.UID)["formid"].DeepClone();
+            Assert.Equal(200, Code(peer.Request("game.teamHandler.groupSignup", new JsonObject { ["teamid"] = Player.Family.ID, ["heroid"] = 4000, ["formid"] = formId })));
 
             // the expedition clock past the set-out hour: the team marches (pushed: teamGroup), the page redrawn; then the
             // eight hours away
@@ -402,10 +407,13 @@ namespace SLGSanGuo.Tests
             game.Require(() => Player.FamilyTeamState == FamilyTeamState.Process && Page.buttonGrayLabel.text.StartsWith(LocalizationTool.GetText("button_team_process")), 10, "the march");
             game.Server.AdvanceExpeditionClock(8 * 3600000L);
             game.Require(() => Player.FamilyTeamState == FamilyTeamState.Finished && hero.State == HeroState.FamilyTeamFinished, 10, "the expedition over");
+            Assert.Equal(200, Code(peer.Request("game.teamHandler.groupReward", new JsonObject())));   // he collects first, once
+            Assert.Equal(4125, Code(peer.Request("game.teamHandler.groupReward", new JsonObject())));
+            Assert.Equal(200, Code(peer.Request("game.teamHandler.exit", new JsonObject())));
             game.Send(Page, "JoinFamilyTeamOnClick");
             game.Send(Page.familyTeamSummaryContent, "RewardOnClick");
             game.Require(() => GameSystem.MyFamilyTeamStorage.CurrentHero == null && hero.State == HeroState.Free, 10, "the reward received");
-            Assert.True(game.ServerPlayer.Resource(4006) > coins);
+            Assert.Equal(coins + 50, game.ServerPlayer.Resource(4006));   // the whole team's score: TeamRewardDatas 1000 up
             Assert.Equal(game.ServerPlayer.Resource(4006), GameSystem.Resources[(ResourceId)4006].ResourceCount);
             Assert.Equal(0, (int)game.ServerPlayer.Data["heros"].AsArray().First(h => (int)h["heroid"] == (int)hero.Id)["busy"]);
             game.Send(UISystem.Instance.rewardDlg, "CloseButtonOnClick");   // a tap on the reward dialog
@@ -459,13 +467,13 @@ namespace SLGSanGuo.Tests
             game.Require(() => FactionBattleUI.FBMyInfo.siteID == 4, 10, "the team sent");   // the map's cell of site 105
             Assert.Equal("nameLabelBG_2", Cell(ui, 105).cityNameBG.spriteName);                  // the enemy's, until the fight
 
-            // into the fight (OperateHours on): the teams at 105 fight then; the rest phase after FightHours
+            // one advance across two fight phases, to the second cycle's rest: the teams at 105 fight in the first, each once
             const long hour = 3600000L;
-            game.Server.AdvanceFactionClock((int)row["OperateHours"] * hour);
-            game.Require(() => FactionBattleUI.CurrentPhase == FactionBattlePhase.Fight, 10, "the fight phase");
-            game.Server.AdvanceFactionClock((int)row["FightHours"] * hour);
+            long day = ((int)row["OperateHours"] + (int)row["FightHours"] + (int)row["RestHours"]) * hour;
+            long across = day + ((int)row["OperateHours"] + (int)row["FightHours"]) * hour;
+            game.Server.AdvanceFactionClock(across);
             game.Require(() => FactionBattleUI.CurrentPhase == FactionBattlePhase.Rest, 10, "the rest phase");
-            moved += ((int)row["OperateHours"] + (int)row["FightHours"]) * hour;
+            moved += across;
 
             // my team's fights: one against each idle owner's team at 105 (the greater power wins, the attacker on equal)
             game.Send(ui, "MyPKLogButtonOnClick");
@@ -485,7 +493,7 @@ namespace SLGSanGuo.Tests
             Assert.Contains("the battle is not over", UISystem.Instance.commonDlg.contentLabel.text);
             Assert.Equal(medals, game.ServerPlayer.Resource(4007));
             game.Send(UISystem.Instance.commonDlg, "CloseButtonOnClick");
-            long step = ((int)row["RestHours"] + ((int)row["Cycles"] - 1) * ((int)row["OperateHours"] + (int)row["FightHours"] + (int)row["RestHours"])) * hour;
+            long step = (int)row["RestHours"] * hour + ((int)row["Cycles"] - 2) * day;
             game.Server.AdvanceFactionClock(step);
             moved += step;
             game.Require(() => FactionBattleUI.CurrentPhase == FactionBattlePhase.Reward && !ui.rankPageBar.activeSelf, 10, "the reward phase");
