@@ -111,6 +111,8 @@ namespace SLGSanGuo.Tests
             game.Send(page, "TaxOnClick");
             game.Frames(5);
             Assert.Equal(gold + tax, Server(p => p.Resource(1000)));
+            StartScene.Click("UISystem/VassalsUI/vassalScrollView/vassalsGrid/0");   // the row's tap: the lord's profile
+            game.Require(() => UISystem.Instance.playerInfoUI.IsVisible && StartScene.Screen().Contains("Zhang Fei"), 10, "the lord's profile");
             Server(p => { ((JsonArray)p.Data["subs"]).Clear(); return 0; });
         }
 
