@@ -62,7 +62,7 @@ namespace SLGSanGuo.Tests
             if (UISystem.CurrentPage != UISystem.Instance.buildingUI) game.Send(UISystem.Instance.mainUI, "ButtonBuildingOnClick");
             game.Require(() => UISystem.CurrentPage == UISystem.Instance.buildingUI, 5, "the building page");
             QuickBuildingItem quick = UISystem.Instance.buildingUI.quickBuildingGrid.GetComponentsInChildren<QuickBuildingItem>().First(q => q.Building.Id == id);
-            game.Send(quick, "QuickBuildingItemOnClick");
+            StartScene.Click("UISystem/BuildingUI/quickBuildingGrid/" + quick.name);   // the row's tap
             game.Frames(2);
         }
 

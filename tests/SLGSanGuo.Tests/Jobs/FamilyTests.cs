@@ -201,7 +201,7 @@ namespace SLGSanGuo.Tests
             game.Require(() => Page.familyShopContent.GetComponentsInChildren<FamilyShopItem>().Any(i => !i.IsSold), 10, "the shop shelves");
             FamilyShopItem item = Page.familyShopContent.GetComponentsInChildren<FamilyShopItem>().First(i => !i.IsSold);
             int coins = game.ServerPlayer.Resource((int)ResourceId.FamilyCoin);
-            game.Send(item, "ButtonBuyOnClick");
+            StartScene.Click("UISystem/FamilyUI/inFamilyContent/tabContent/familyShopContent/grid/" + item.name + "/buyButton");
             game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
             game.Require(() => item.IsSold, 10, "the goods sold");
             Assert.Equal(coins - item.FamilyShopData.price, game.ServerPlayer.Resource((int)ResourceId.FamilyCoin));
@@ -428,7 +428,7 @@ namespace SLGSanGuo.Tests
             game.Send(UISystem.Instance.armyGroupUI, "ButtonFactionBattleOnClick");
             FactionBattleUI ui = UISystem.Instance.factionBattleUI;
             game.Require(() => ui.IsVisible && ui.chapterList.GetComponentsInChildren<FactionBattleChapterItem>().Length > 0, 10, "the faction battle page");
-            game.Send(ui.chapterList.GetComponentsInChildren<FactionBattleChapterItem>()[0], "ItemOnClick");
+            StartScene.Click("UISystem/FactionBattleUI/chapterList/FactionBattleChapterItem");   // the first chapter's tap
             game.Require(() => ui.pageJoinBattle.activeSelf, 10, "the battle's join page");
             return ui;
         }

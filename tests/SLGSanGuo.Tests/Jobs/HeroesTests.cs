@@ -187,7 +187,7 @@ namespace SLGSanGuo.Tests
 
             HeroDetailItem detail = OpenHeroDetail(hero);
             Assert.Equal("20/10", detail.soulSummaryLabel.text);
-            game.Send(detail, "ButtonEvolveOnClick");
+            StartScene.Click("UISystem/HeroDetailUI/grid/HeroDetailItem/evolveButtonScale");   // the summon button
             game.Send(UISystem.Instance.goldCostDialog, "YesButtonOnClick");
 
             game.Require(() => hero.Gained, 5, "the summon reply");
@@ -473,7 +473,7 @@ namespace SLGSanGuo.Tests
             GiveResource(ResourceId.Food, Math.Max(GameSystem.GetResourceCount(ResourceId.Food), 100));
             int before = ServerInt(Army(SoldierId.MinBing)["num"]);
             Assert.True(militia.MaxSoldierCount - before > 3);
-            game.Send(item, "ButtonAutoAddSoldierOnClick");
+            StartScene.Click("UISystem/ArmyInfoUI/grid/" + item.name + "/autoAddSoldierButton");
             AutoAddSoldierDialog dialog = UISystem.Instance.armyInfoUI.autoAddSoldierDialog;
             Assert.Equal(3, dialog.CanAddSoldierCount);
 
@@ -561,7 +561,7 @@ namespace SLGSanGuo.Tests
             game.Require(() => page.IsVisible, 5, "the academy page");
             ArmyAcademyResearchItem item = page.GetComponentsInChildren<ArmyAcademyResearchItem>(true).First(i => Field<ArmyAcademyResearch>(i, "mArmyAcademyResearch") == research);
 
-            game.Send(item, "ButtonResearchOnClick");
+            StartScene.Click("UISystem/ArmyAcademyUI/scrollView/wrapContent/ArmyAcademyResearchItem/researchButton");
 
             game.Require(() => research.IsResearching, 5, "the research start reply");
             Assert.Equal(500, P.Resource((int)ResourceId.Gold));

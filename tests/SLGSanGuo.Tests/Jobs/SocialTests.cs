@@ -214,7 +214,7 @@ namespace SLGSanGuo.Tests
             Assert.Null(game.ServerPlayer.Player["buyGrowFund"]);
 
             // VIP 3 from a recharge of 98, paid
-            game.Send(OpenRechargePage().itemList[2], "ItemOnClick");
+            StartScene.Click("UISystem/RechargeUI/" + OpenRechargePage().itemList[2].name);   // the order row's tap
             Pay(1003);
             game.Require(() => Player.Vip == 3, 5, "VIP 3");
             long diamond = ServerDiamond;

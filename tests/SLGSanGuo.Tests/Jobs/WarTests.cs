@@ -128,7 +128,7 @@ namespace SLGSanGuo.Tests
             Assert.True(item != null, string.Join(";", market.itemList.ConvertAll(i => i.ItemId + "/" + i.ItemType + "/" + i.MoneyResourceId + "/" + i.MoneyResourceAmount + "/" + i.IsSold)) + " gold " + R(1000));
             int gold = R(1000), goods = R(item.ItemId), price = item.MoneyResourceAmount;
 
-            game.Send(item, "ItemOnClick");
+            StartScene.Click("UISystem/MarketUI/normalObj/itemList_" + market.itemList.IndexOf(item));   // the shelf's tap
             game.Require(() => item.IsSold, 10, "the purchase");
 
             Assert.Equal(gold - price, R(1000));
@@ -265,7 +265,7 @@ namespace SLGSanGuo.Tests
             if (!GameSystem.newAttackCityPkSoldiers.ContainsKey(SoldierId.MinBing)) game.Send(row.battlePosButton.GetComponent<UIEventListener>(), "OnClick");
             Assert.True(row.battlePosMark.activeSelf);
             game.Send(row.GetComponent<UIEventListener>(), "OnClick");
-            game.Send(minBing.AttackCityPreparedSoldierStorage.ArmyInfoItem, "ButtonChooseHeroOnClick");
+            StartScene.Click("UISystem/ArmyInfoUI/fromAttackCityGrid/1001/chooseHeroButton");   // the army row's hero button
             game.Send(UISystem.Instance.heroChoosingUI, "ConfirmDispatchSelectedHeros");
             game.Require(() => GameSystem.attackCityPkSoldiers.ContainsKey(SoldierId.MinBing), 10, "the siege troop");
             Assert.Equal(minBing.PopulationCount, Server(p => (int)p.Data["preTroop"][0]["num"]));
