@@ -293,6 +293,11 @@ namespace UnityPlayer
                 {
                     target = go.GetComponents<MonoBehaviour>().First(c => c.GetType().GetMethod(value) != null);
                     handler = target.GetType().GetMethod(value);
+                    if (handler.GetParameters().Length == 0)   // the row's own handler, as its button's delegate: a copy (Instantiate) calls its own
+                    {
+                        (go.GetComponent<UIButton>() ?? go.AddComponent<UIButton>()).onClick.Add(new EventDelegate((MonoBehaviour)target, value));
+                        return;
+                    }
                 }
                 if (handler.GetParameters().Length == 0)
                 {

@@ -152,7 +152,7 @@ namespace SLGSanGuo.Tests
             ExclusiveShopItem cardRow = page.grid.GetComponentsInChildren<ExclusiveShopItem>()[0];
             Assert.Equal(1, cardRow.TraderData.ID);   // TraderDatas 1: 2 sweep cards for 10 diamonds
 
-            game.Send(cardRow, "ItemOnClick");
+            StartScene.Click("UISystem/ExclusiveShopUI/grid/shopItemPrefab");   // the first row
             game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
 
             game.Require(() => Player.TraderBuyCount == 1, 5, "the purchase");
