@@ -192,6 +192,14 @@ namespace SLGSanGuo.Tests
             game.Require(() => secret.IsVisible, 5, "the secret shop");
             Assert.Equal(1, secret.grid.GetComponentsInChildren<SecretShopItem>()[0].SecretShopData.ID);   // SecretShopDatas 1: 20 medals for 15 diamonds
             Assert.Equal((10 - Player.SecretShopBuyCount) + "/10", secret.buyCountLabel.text);
+
+            Server(p => { p.Player["diamond"] = 100; return 0; });
+            Player.YuanBao = 100;
+            int bought = Player.SecretShopBuyCount;
+            StartScene.Click("UISystem/SecretShopUI/grid/shopItemPrefab");   // the first row
+            game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
+            game.Require(() => Player.SecretShopBuyCount == bought + 1, 5, "the purchase");
+            Assert.Equal(85, P("diamond"));
         }
 
         [Fact]
