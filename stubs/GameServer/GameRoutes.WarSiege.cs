@@ -132,15 +132,16 @@ namespace GameServer
             foreach (int uid in f.Roles.Keys)
             {
                 if (server.Players.FindAccountByUid(uid) != null || WarFind((JsonArray)city["troops"], "uid", uid) != null) continue;
+                PlayerState idle = server.Players.FindPlayer(uid);
                 var armys = new JsonArray();
-                foreach (JsonNode a in (JsonArray)server.Players.FindPlayer(uid).Data["army"])
+                foreach (JsonNode a in (JsonArray)idle.Data["army"])
                 {
                     if (WarI(a["pos"]) > 0 && WarI(a["num"]) > 0) armys.Add(new JsonObject { ["sid"] = WarI(a["sid"]), ["num"] = WarI(a["num"]), ["pos"] = WarI(a["pos"]), ["trainLv"] = WarI(a["trainLv"]) });
                 }
                 ((JsonArray)city["troops"]).Add(new JsonObject
                 {
                     ["troopid"] = warNextTroopId++, ["uid"] = uid, ["teamid"] = f.Id, ["gate"] = gate++ % 4 + 1, ["side"] = 2,
-                    ["power"] = (int)SocialPower(server.Players.FindPlayer(uid)), ["armys"] = armys, ["tArrive"] = WarNow(),
+                    ["power"] = (int)SocialPower(idle), ["armys"] = armys, ["tArrive"] = WarNow(),
                 });
             }
         }

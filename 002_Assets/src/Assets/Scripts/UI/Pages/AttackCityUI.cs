@@ -109,7 +109,6 @@ public class AttackCityUI : BaseUI
     {
         UISystem.Instance.attackCityUI = this;
         pageGameObject.SetActive(false);
-        speedUpDialog.pageGameObject.SetActive(false);
         preAttackCityDetailContent.Init();
         preAttackCityDetailContent.gameObject.SetActive(false);
     }
