@@ -247,9 +247,17 @@ namespace SLGSanGuo.Tests
         public void J06_TheWorkshopWritesAWarBookOfGoldAndWheat()
         {
             FromCity();
-            Stock((ResourceId.Gold, 30), (ResourceId.Wheat, 10));
+            Stock((ResourceId.Gold, 30), (ResourceId.Wheat, 10), (ResourceId.Stone, 2));
             game.Send(UISystem.Instance.mainUI, "ButtonWorkshopOnClick");
+            // a brick not saved is dropped by a tab switch, and its save dialog with it
+            game.Send(UISystem.Instance.workshopUI, "TabProduceEquipmentOnClick");
+            EquipmentItem brick = UISystem.Instance.workshopUI.produceEquipmentGrid.GetComponentsInChildren<EquipmentItem>().First(e => (int)e.Equipment.Id == 1006);
+            int bricks = brick.Equipment.ResourceCount;
+            game.Send(brick.adjustNumberControl, "IncreaseButtonOnClick");
+            game.Require(() => UISystem.Instance.saveDialog.IsVisible && brick.Equipment.ResourceCount == bricks + 1, 2, "the brick's save dialog");
             game.Send(UISystem.Instance.workshopUI, "TabProduceBookOnClick");
+            game.Require(() => !StartScene.Screen().Contains("saveDialog"), 2, "the save dialog gone after the switch");
+            Assert.Equal(bricks, brick.Equipment.ResourceCount);
             EquipmentItem book = UISystem.Instance.workshopUI.produceBookGrid.GetComponentsInChildren<EquipmentItem>().First(e => (int)e.Equipment.Id == 3001);
             PlayerState p = game.ServerPlayer;
             int books = p.Resource(3001), gold = p.Resource((int)ResourceId.Gold), wheat = p.Resource((int)ResourceId.Wheat);
@@ -296,7 +304,8 @@ namespace SLGSanGuo.Tests
             game.Require(() => Player.PlayerName == name && !input.IsVisible, 5, "the new name");
             Assert.Equal(name, (string)game.ServerPlayer.Player["nick"]);
             Assert.Equal(0, CityRules.PropCount(game.ServerPlayer, (int)PropId.RenamingProp));
-            Assert.Equal("0", card.countLabel.text);
+            game.Frames(2);
+            Assert.DoesNotContain("stockPropGrid/" + (60000 + (int)PropId.RenamingProp), StartScene.Screen());   // the last card used: its row gone
         }
 
         [Fact]

@@ -303,6 +303,7 @@ public class WorkShopUI : BaseUI
         recycledPropResourceItemList.Add (whichItem);
         mExistedStockResourceDict.Remove (whichItem.Resource.Id);
         whichItem.Resource = null;
+        MarkAsPropItemsChanged ();
 	}
 
 	public void MarkAsPropItemsChanged ()
@@ -481,6 +482,7 @@ public class WorkShopUI : BaseUI
 		SoundSystem.Instance.PlayUISFX (sfxClipName.sfx_button_press);
 		WorkShop.Instance.CancelProduceEquip ();
 		ResetEquipments ();
+		UpdateSaveDialogStateForEquip ();
 	}
 
 	public void CloseButtonOnClick ()

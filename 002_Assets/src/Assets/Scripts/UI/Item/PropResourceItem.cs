@@ -37,6 +37,10 @@ public class PropResourceItem : MonoBehaviour
     private void OnCountChanged(Resource whichResource)
     {
         countLabel.text = whichResource.ResourceCount.ToString();
+        if (whichResource.ResourceCount <= 0)
+        {
+            UISystem.Instance.workshopUI.RecyclePropResourceItem(this);
+        }
     }
 
     public void ItemOnClick()
