@@ -366,6 +366,15 @@ namespace SLGSanGuo.Tests
             JsonNode saved = ((JsonArray)P.Data["lineups"]).First(l => (int)l["lineid"] == 0)["data"]["groups"].AsArray().First(g => (int)g["sid"] == 1001);
             Assert.Equal(new[] { 4000 }, saved["heros"].AsArray().Select(h => (int)h).ToArray());
 
+            // the second lineup's tab: its (empty) lineup shown, only its tab pressed; then back to the first
+            StartScene.Click("UISystem/HeroGroupUI/buttonGrid/HeroGroupButtonItem#2");
+            string screen = StartScene.Screen();
+            Assert.Contains("buttonGrid/HeroGroupButtonItem#2/button/pressedObject/pressedLabel: \"Lineup 2\"", screen);
+            Assert.Single(screen.Split('\n'), l => l.Contains("HeroGroupButtonItem") && l.Contains("/pressedLabel:"));
+            Assert.DoesNotContain("groupGrid/HeroGroupItem/memberItemList_0/heroNameLabel", screen);
+            StartScene.Click("UISystem/HeroGroupUI/buttonGrid/HeroGroupButtonItem");
+            Assert.Contains("groupGrid/HeroGroupItem/memberItemList_0/heroNameLabel: \"Guan Yu\"", StartScene.Screen());
+
             game.Send(page, "ButtonApplyOnClick");
 
             game.Require(() => militia.InvadeSoldierStorage.Heros.Contains(hero), 5, "the lineup's dispatch");

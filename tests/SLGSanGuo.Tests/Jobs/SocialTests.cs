@@ -74,7 +74,7 @@ namespace SLGSanGuo.Tests
             game.Require(() => taskUI.IsVisible && taskUI.TaskDict.ContainsKey(1001), 5, "task 1001 listed");
             int gold = game.ServerPlayer.Resource(1000);
             game.Send(taskUI.GetComponentsInChildren<TaskItem>().First(i => i.Task == taskUI.TaskDict[1001]), "ItemOnClick");
-            Assert.Equal("Build the farm", taskUI.taskDescLabel.text);
+            Assert.Equal("Build the House to level 1", taskUI.taskDescLabel.text);
             Assert.Equal(TaskActionButton.State.Submit, taskUI.actionButton.TaskState);
 
             StartScene.Click("UISystem/TaskUI/detailObject/actionButton");
