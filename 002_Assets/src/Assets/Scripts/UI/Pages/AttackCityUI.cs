@@ -253,10 +253,9 @@ public class AttackCityUI : BaseUI
             && attackCityState == AttackCityState.DeclareAndSendArmy);
         buttonSendTroops.SetActive(chosenCityNo > 0 && (declared || IsDefenceSide)
             && attackCityState == AttackCityState.DeclareAndSendArmy);
-        if (attackCityState == AttackCityState.PreWar || attackCityState == AttackCityState.InWar)
-        {
-            buttonRecallArmy.SetActive(false);
-        }
+        // 回城: 本城有我的部队(城市概况的 nRecall), 准备和战斗阶段除外
+        buttonRecallArmy.SetActive(CitySummary.Instance.cityId == chosenCityNo && CitySummary.Instance.nRecall > 0
+            && attackCityState != AttackCityState.PreWar && attackCityState != AttackCityState.InWar);
         RefreshLeftTime();
     }
 
