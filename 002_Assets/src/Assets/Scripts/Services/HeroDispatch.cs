@@ -96,7 +96,8 @@ public static class HeroDispatch
                 DispatchTaskChain chain = new DispatchTaskChain();
                 chain.AddDispatchTask(new SingleAttackCitySoldierDispatchTask(new Dictionary<SoldierId, List<Hero>> { { (SoldierId)storage.Id, heroes } }));
                 bool saved = false;
-                Action onSaved = () => saved = true;
+                // 存入武将后攻城页才算战力(SetAtkCityArmysFinish), 并如 HeroChoosingUI.DispatchSuccess 关掉保存框
+                Action onSaved = () => { saved = true; storage.SetHerosToList(heroes); UISystem.Instance.saveDialog.Show(false); };
                 UISystem.Instance.attackCityUI.Event_SetPreTroopFinish += onSaved;
                 chain.Run(failed =>
                 {

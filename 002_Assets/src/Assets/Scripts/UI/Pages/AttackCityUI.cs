@@ -417,11 +417,11 @@ public class AttackCityUI : BaseUI
             {
                 GameSystem.attackCityPkSoldiers.Add(pair.Key, pair.Value);
             }
-            armyFightForceLabel.text = PreparedFightForce().ToString();
             if (Event_SetPreTroopFinish != null)
             {
                 Event_SetPreTroopFinish();
             }
+            armyFightForceLabel.text = PreparedFightForce().ToString();   // 派驻的武将已存入(HeroDispatch)
         }
     }
     #endregion
