@@ -767,7 +767,7 @@ namespace GameServer
             JsonObject hero = HeroesKit.Hero(p, heroId);
             if (hero == null) return Fail(500, "no such hero");
             if (FamI(hero["busy"]) != 0) return Fail(4121, "hero busy");
-            if (f.Forms.Any(m => FamI(m["uid"]) == p.Uid)) return Fail(4122, "already in a team");
+            if (f.Forms.Any(m => FamI(m["uid"]) == p.Uid && m["collected"] == null)) return Fail(4122, "already in a team");
             long now = FormNow(), created = now;
             if (formId != 0)
             {
@@ -791,7 +791,7 @@ namespace GameServer
             PlayerState p = session.Player;
             FamilyState f = MyFamily(session);
             if (f == null) return FamNoFamily();
-            JsonObject m = f.Forms.FirstOrDefault(x => FamI(x["uid"]) == p.Uid && FamI(x["heroid"]) == Int(body, "heroid"));
+            JsonObject m = f.Forms.FirstOrDefault(x => FamI(x["uid"]) == p.Uid && FamI(x["heroid"]) == Int(body, "heroid") && x["collected"] == null);
             if (m == null) return Fail(500, "not in a team");
             if (FormStatus(m, FormNow()) == 1) return Fail(4123, "team has set out");
             f.Forms.Remove(m);
@@ -811,6 +811,8 @@ namespace GameServer
             var list = new JsonArray();
             foreach (JsonObject m in f.Forms)
             {
+                // a member who has collected is listed to his team's others until they collect too
+                if (m["collected"] != null && !f.Forms.Any(x => FamI(x["uid"]) == session.Player.Uid && x["collected"] == null && FamL(x["formid"]) == FamL(m["formid"]))) continue;
                 PlayerState mp = server.Players.FindPlayer(FamI(m["uid"]));
                 JsonObject hero = HeroesKit.Hero(mp, FamI(m["heroid"])) ?? new JsonObject { ["heroid"] = m["heroid"].DeepClone(), ["herolv"] = 1 };
                 JsonObject item = (JsonObject)hero.DeepClone();
@@ -833,7 +835,7 @@ namespace GameServer
             PlayerState p = session.Player;
             FamilyState f = MyFamily(session);
             if (f == null) return FamNoFamily();
-            JsonObject m = f.Forms.FirstOrDefault(x => FamI(x["uid"]) == p.Uid);
+            JsonObject m = f.Forms.FirstOrDefault(x => FamI(x["uid"]) == p.Uid && x["collected"] == null);
             if (m == null || FormStatus(m, FormNow()) != 2) return Fail(4125, "expedition not finished");
             int score = FormPower(f, m, FormNow());
             var items = new List<int[]>();
@@ -842,7 +844,8 @@ namespace GameServer
                 string[] range = row["Score"].ToString().Split(',');
                 if (score >= int.Parse(range[0]) && score <= int.Parse(range[1])) items.Add(new[] { 1, FamI(row["Loot"]), FamI(row["RewardNum"]) });
             }
-            f.Forms.Remove(m);
+            m["collected"] = 1;   // kept for the others' report; the team goes once each has collected
+            if (f.Forms.All(x => FamL(x["formid"]) != FamL(m["formid"]) || x["collected"] != null)) f.Forms.RemoveAll(x => FamL(x["formid"]) == FamL(m["formid"]));
             JsonObject hero = HeroesKit.Hero(p, FamI(m["heroid"]));
             if (hero != null) hero["busy"] = 0;
             JsonObject reply = Ok();
