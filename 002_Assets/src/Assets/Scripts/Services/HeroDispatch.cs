@@ -102,7 +102,8 @@ public static class HeroDispatch
                 chain.Run(failed =>
                 {
                     UISystem.Instance.attackCityUI.Event_SetPreTroopFinish -= onSaved;
-                    reply(new JsonObject { { "code", saved ? NetworkManager.CODE_OK : 500 } });
+                    if (!saved) dispatchFailList.AddRange(heroes);   // saved: onSaved stored the heroes
+                    oneDone();
                 });
             }
             else if (storage.HeroStorageType == HeroStorageType.familyTeam)
