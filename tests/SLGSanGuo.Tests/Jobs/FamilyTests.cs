@@ -278,6 +278,23 @@ namespace SLGSanGuo.Tests
             game.Require(() => pet.Level == level + 1, 10, "the pet's level");
             Assert.True(game.ServerPlayer.Resource((int)ResourceId.Wood) < wood);
             Assert.Equal(game.ServerPlayer.Resource((int)ResourceId.Wood), GameSystem.Resources[ResourceId.Wood].ResourceCount);
+
+            // fed on to level 5 (Constant.FAMILY_PET_UNLOCK_HALO_LEVEL), the pet shows in the city: the family map holds it
+            lock (game.Server.Players) game.ServerPlayer.ChangeResource((int)ResourceId.Wood, 1500);
+            GameSystem.ChangeResourceCount(ResourceId.Wood, 1500);
+            while (pet.Level < Constant.FAMILY_PET_UNLOCK_HALO_LEVEL)
+            {
+                level = pet.Level;
+                game.Send(Page.familyPetTowerContent.detailPage, "FeedPetForLevelOnClick");
+                game.Send(dialog.adjustNumberControl, "MaxButtonOnClick");
+                game.Send(dialog, "FeedOnClick");
+                game.Require(() => pet.Level > level, 10, "the pet's level");
+            }
+            if (Player.PetIdShowed == pet.PetId) game.Send(Page.familyPetTowerContent.detailPage, "ShowInSceneOnClick");   // shown before: off first
+            game.Send(Page.familyPetTowerContent.detailPage, "ShowInSceneOnClick");
+            UnityEngine.Transform root = Page.familyMapContent.idlePetRootTransform;
+            game.Require(() => root.parent.gameObject.activeSelf && root.childCount == 1 && root.GetChild(0).gameObject.activeSelf, 10, "the pet on the family map");
+            Assert.Equal(pet.PetId, Player.PetIdShowed);
         }
 
         [Fact]
