@@ -182,11 +182,12 @@ namespace SLGSanGuo.Tests
             Assert.Equal(20, HeroesSouls(hero.Id));
             Assert.True(shown.IsVisible);
             Assert.Equal(hero.NameText, shown.heroNameLabel.text);
-            Assert.Equal("Received 20 " + hero.HeroSoul.NameText, shown.gainLabel.text);
+            Assert.Equal("Received " + hero.HeroSoul.NameText + " x20", shown.gainLabel.text);
             game.Send(shown, "CloseOnClick");
 
             HeroDetailItem detail = OpenHeroDetail(hero);
             Assert.Equal("20/10", detail.soulSummaryLabel.text);
+            Assert.DoesNotContain("upgradeButtonScale", StartScene.Screen());   // a hero not gained shows only the summon
             StartScene.Click("UISystem/HeroDetailUI/grid/HeroDetailItem/evolveButtonScale");   // the summon button
             game.Send(UISystem.Instance.goldCostDialog, "YesButtonOnClick");
 

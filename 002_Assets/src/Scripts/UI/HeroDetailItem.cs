@@ -560,7 +560,7 @@ public class HeroDetailItem : MonoBehaviour
     #region 库存狗玉
     private void RefreshGouYUCount()
     {
-        gouyuSumLabel.text = LocalizationTool.GetText("stock") + GameSystem.GetResourceCount(ResourceId.GouYu);
+        gouyuSumLabel.text = string.Format("{0}: {1}", LocalizationTool.GetText("stock"), GameSystem.GetResourceCount(ResourceId.GouYu));
     }
     #endregion
     #region 武魂系统
