@@ -118,9 +118,9 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The idle players (no account: they never log in) of the family holding the city keep a troop of their armies at
-        /// its gates, one gate after another, arrived, of the power the client shows (SocialPower, as a sender's troop); placed
-        /// once a cycle while troops may be sent.
+        /// The idle players (no account: they never log in) of the family holding the city keep a troop of their armies (with
+        /// the heroes leading them) at its gates, one gate after another, arrived, of the power the client shows (SocialPower,
+        /// as a sender's troop); placed once a cycle while troops may be sent.
         /// </summary>
         private void WarIdleTroops(JsonObject city)
         {
@@ -138,10 +138,15 @@ namespace GameServer
                 {
                     if (WarI(a["pos"]) > 0 && WarI(a["num"]) > 0) armys.Add(new JsonObject { ["sid"] = WarI(a["sid"]), ["num"] = WarI(a["num"]), ["pos"] = WarI(a["pos"]), ["trainLv"] = WarI(a["trainLv"]) });
                 }
+                var heros = new JsonArray();
+                foreach (JsonNode h in (JsonArray)idle.Data["heros"])
+                {
+                    if (WarFind(armys, "sid", WarI(h["armyid"])) != null) heros.Add(h.DeepClone());
+                }
                 ((JsonArray)city["troops"]).Add(new JsonObject
                 {
                     ["troopid"] = warNextTroopId++, ["uid"] = uid, ["teamid"] = f.Id, ["gate"] = gate++ % 4 + 1, ["side"] = 2,
-                    ["power"] = (int)SocialPower(idle), ["armys"] = armys, ["tArrive"] = WarNow(),
+                    ["power"] = (int)SocialPower(idle), ["armys"] = armys, ["heros"] = heros, ["tArrive"] = WarNow(),
                 });
             }
         }
@@ -171,7 +176,8 @@ namespace GameServer
             {
                 if (WarI(t["teamid"]) == owner && owner > 0) foreach (JsonNode a in (JsonArray)t["armys"]) defArmys.Add(a.DeepClone());
             }
-            if (defArmys.Count == 0)
+            bool garrison = defArmys.Count == 0;
+            if (garrison)
             {
                 JsonObject npc = ServerTables.Row("NPCCityDatas.unity3d", "NPCCityDatas", "ID", cityId);
                 int sid = npc != null && WarSoldierRow(WarI(npc["SpecialSoldier"])) != null ? WarI(npc["SpecialSoldier"]) : 1001;
@@ -180,12 +186,7 @@ namespace GameServer
             int round = 0;
             foreach (JsonNode team in (JsonArray)city["attackTeams"])
             {
-                var atkArmys = new List<JsonNode>();
-                foreach (JsonNode t in troops)
-                {
-                    if (WarI(t["teamid"]) == WarI(team["teamid"])) foreach (JsonNode a in (JsonArray)t["armys"]) atkArmys.Add(a.DeepClone());
-                }
-                JsonObject fight = WarFight(WarSide(atkArmys, null), WarSide(defArmys, null));
+                JsonObject fight = WarFight(WarGateSide(troops, WarI(team["teamid"])), garrison ? WarSide(defArmys, null) : WarGateSide(troops, owner));
                 bool won = WarI(fight["result"]) == 1;
                 logs.Add(new JsonObject
                 {
@@ -203,6 +204,18 @@ namespace GameServer
             city["winside"] = WarI(city["teamid"]) != owner ? 1 : 2;
             ((JsonArray)city["attackTeams"]).Clear();
             troops.Clear();
+        }
+
+        /// <summary>A family's troops at the city, each troop's armies led by its own heroes (WarSide), by battle position.</summary>
+        private static List<WarUnit> WarGateSide(JsonArray troops, int teamid)
+        {
+            var units = new List<WarUnit>();
+            foreach (JsonNode t in troops)
+            {
+                if (WarI(t["teamid"]) == teamid) units.AddRange(WarSide((JsonArray)t["armys"], (JsonArray)t["heros"]));
+            }
+            units.Sort((x, y) => x.Pos.CompareTo(y.Pos));
+            return units;
         }
 
         #endregion
@@ -361,15 +374,23 @@ namespace GameServer
                 if (WarI(t["uid"]) == p.Uid) return Fail(500, "troop already sent");
             }
             var armys = new JsonArray();
+            var heros = new JsonArray();
             foreach (JsonNode t in pre)
             {
                 JsonObject own = WarFind((JsonArray)p.Data["army"], "sid", WarI(t["sid"]));
                 armys.Add(new JsonObject { ["sid"] = WarI(t["sid"]), ["num"] = WarI(t["num"]), ["pos"] = WarI(t["pos"]), ["trainLv"] = WarI(own?["trainLv"]) });
+                foreach (JsonNode id in (JsonArray)t["heros"])
+                {
+                    // the hero as he is now, leading the army he was saved on
+                    JsonObject led = (JsonObject)WarFind((JsonArray)p.Data["heros"], "heroid", WarI(id)).DeepClone();
+                    led["armyid"] = WarI(t["sid"]);
+                    heros.Add(led);
+                }
             }
             ((JsonArray)city["troops"]).Add(new JsonObject
             {
                 ["troopid"] = warNextTroopId++, ["uid"] = p.Uid, ["teamid"] = teamid, ["gate"] = gate, ["side"] = defender ? 2 : 1, ["power"] = Int(body, "power"),
-                ["armys"] = armys, ["tArrive"] = WarNow() + WarMarchSpan,
+                ["armys"] = armys, ["heros"] = heros, ["tArrive"] = WarNow() + WarMarchSpan,
             });
             return Ok();
         }
@@ -421,7 +442,7 @@ namespace GameServer
 
         /// <summary>
         /// A pre-fight before the war: my arrived troop against an arrived troop of the other side at the same gate, fought
-        /// from both troops' armies; the winner keeps what is left of its troop, the loser's troop leaves the gate. Counts
+        /// from both troops' armies and heroes; the winner keeps what is left of its troop, the loser's troop leaves the gate. Counts
         /// against the day's pre-fights (nSiegePK). The reply: {battleInfo:{result, rounds}, reward, nSiegePK, wintroopid,
         /// wintroop:[{sid, num, pos, trainLv, heros}]}.
         /// </summary>
@@ -437,7 +458,7 @@ namespace GameServer
                 return Fail(500, "no such troops at the gate");
             if (WarD(atk["tArrive"]) > WarNow() || WarD(def["tArrive"]) > WarNow()) return Fail(500, "troop not arrived");
             if (fights >= WarPreFightsADay) return Fail(500, "no pre-fights left today");
-            List<WarUnit> atkUnits = WarSide((JsonArray)atk["armys"], null), defUnits = WarSide((JsonArray)def["armys"], null);
+            List<WarUnit> atkUnits = WarSide((JsonArray)atk["armys"], (JsonArray)atk["heros"]), defUnits = WarSide((JsonArray)def["armys"], (JsonArray)def["heros"]);
             JsonObject battle = WarFight(atkUnits, defUnits);
             bool won = WarI(battle["result"]) == 1;
             JsonObject winner = won ? atk : def;
@@ -449,6 +470,10 @@ namespace GameServer
             {
                 JsonObject army = (JsonObject)a.DeepClone();
                 army["heros"] = new JsonArray();
+                foreach (JsonNode h in (JsonArray)winner["heros"])
+                {
+                    if (WarI(h["armyid"]) == WarI(a["sid"])) ((JsonArray)army["heros"]).Add(h.DeepClone());
+                }
                 wintroop.Add(army);
             }
             JsonObject reply = Ok();
