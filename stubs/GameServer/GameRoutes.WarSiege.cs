@@ -10,6 +10,7 @@
 // troops at the gates.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -172,11 +173,7 @@ namespace GameServer
             logs.Clear();
             int owner = WarI(city["teamid"]);
             var defArmys = new List<JsonNode>();
-            foreach (JsonNode t in troops)
-            {
-                if (WarI(t["teamid"]) == owner && owner > 0) foreach (JsonNode a in (JsonArray)t["armys"]) defArmys.Add(a.DeepClone());
-            }
-            bool garrison = defArmys.Count == 0;
+            bool garrison = owner <= 0 || !troops.Any(t => WarI(t["teamid"]) == owner && ((JsonArray)t["armys"]).Count > 0);
             if (garrison)
             {
                 JsonObject npc = ServerTables.Row("NPCCityDatas.unity3d", "NPCCityDatas", "ID", cityId);
