@@ -157,7 +157,7 @@ namespace GameServer
                     Sid = WarI(a["sid"]), Pos = pos, Num = num,
                     Atk = (int)(WarI(row["Attack" + suffix]) * train), Def = (int)(WarI(row["Defense" + suffix]) * train), Hp = WarI(row["HP" + suffix]),
                 };
-                // 武将统率: 每位武将按 (统率+武力)/100 加成其所带军队的攻防
+                // 武将统率: 每位武将按 (统率+武力+等级)/400 加成其所带军队的攻防
                 if (heros != null)
                 {
                     foreach (JsonNode h in heros)

@@ -4,8 +4,9 @@
 //     segment carrying the component(s) named on the line "path=Type1,Type2" of Resources/prefabs.txt, else the
 //     component named by the last segment (plus the requested component type), filled as a scene object would be,
 //     with the events wired on lines "path Comp.list=Target.Method" (a button's onClick calling the row's handler; on
-//     "path/Child/Sub Comp.list=…" the named child's); a line "path/Child/Sub=Type" gives the prefab that named child
-//     (what code finds with transform.Find), carrying Type; then what Engine.PrefabMade adds (the player's scene data);
+//     "path/Child/Sub Comp.list=…" the named child's), a text set on "path Comp.spriteName=Name" (art's placeholder);
+//     a line "path/Child/Sub=Type" gives the prefab that named child (what code finds with transform.Find), carrying
+//     Type; then what Engine.PrefabMade adds (the player's scene data);
 //     Engine.RegisterPrefab(path, go) overrides;
 //   - a TextAsset: the text of Resources/<path>.txt (or .json, .bytes, or the exact name);
 //   - any other type: Resources/<path>.json filled into it when present (see AssetBundle), else a blank placeholder
@@ -147,7 +148,8 @@ namespace UnityEngine
         /// <summary>
         /// The events the inspector wired on the prefab, "path Comp.list=Target.Method" in prefabs.txt (or "path/Child/Sub …"
         /// on that named child): the object's Comp (a button) gets in its list (onClick) a delegate to Method of its
-        /// component Target (the row's handler), on the object or above it.
+        /// component Target (the row's handler), on the object or above it; "path Comp.text=Value" sets Comp's text
+        /// property (a placeholder sprite's name).
         /// </summary>
         static void WireEvents(GameObject go, string path)
         {
@@ -159,6 +161,8 @@ namespace UnityEngine
                 foreach (string step in line.Key.Substring(path.Length, space - path.Length).Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries)) on = on.Find(step);
                 string[] member = line.Key.Substring(space + 1).Trim().Split('.'), call = line.Value.Split('.');
                 Component source = on.GetComponent(TypeFinder.Find(member[0], typeof(Component)));
+                PropertyInfo text = source.GetType().GetProperty(member[1], typeof(string));
+                if (text != null) { text.SetValue(source, line.Value.Trim()); continue; }
                 Type targetType = TypeFinder.Find(call[0], typeof(Component));
                 Component target = null;
                 for (Transform t = on; target == null && t != null; t = t.parent) target = t.GetComponent(targetType);

@@ -340,16 +340,22 @@ namespace UnityPlayer
                 && (string.Equals(t.Name, page, StringComparison.OrdinalIgnoreCase) || string.Equals(t.Name, page + "UI", StringComparison.OrdinalIgnoreCase)));
         }
 
-        /// <summary>A UI scene: a root named like the start UISystem object, holding the page object with its class.</summary>
+        /// <summary>
+        /// A UI scene: a root named like the start UISystem object, holding the page object with its class. As in a Unity
+        /// scene, the page's objects stand with scene.txt's lines before they wake (Awake/OnEnable).
+        /// </summary>
         static GameObject LoadPageScene(string scene)
         {
             GameObject root = new GameObject(uiSystemObject != null ? uiSystemObject.name : "UISystem");
             Type page = PageType(scene);
             if (page != null)
             {
-                GameObject go = Engine.CreateSceneObject(page.Name, page);
+                GameObject go = new GameObject(page.Name);
+                go.SetActive(false);
                 go.transform.SetParent(root.transform, false);
+                Engine.Fill(go.AddComponent(page));
                 AddSceneComponents(go);
+                go.SetActive(true);
                 foreach (FixedDialog dialog in go.GetComponentsInChildren<FixedDialog>(true)) dialog.pageGameObject.SetActive(false);
             }
             return root;

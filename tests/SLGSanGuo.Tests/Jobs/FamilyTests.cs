@@ -293,7 +293,7 @@ namespace SLGSanGuo.Tests
             if (Player.PetIdShowed == pet.PetId) game.Send(Page.familyPetTowerContent.detailPage, "ShowInSceneOnClick");   // shown before: off first
             game.Send(Page.familyPetTowerContent.detailPage, "ShowInSceneOnClick");
             UnityEngine.Transform root = Page.familyMapContent.idlePetRootTransform;
-            game.Require(() => root.parent.gameObject.activeSelf && root.childCount == 1 && root.GetChild(0).gameObject.activeSelf, 10, "the pet on the family map");
+            game.Require(() => root.childCount == 1 && root.GetChild(0).gameObject.activeInHierarchy, 10, "the pet on the family map");
             Assert.Equal(pet.PetId, Player.PetIdShowed);
         }
 

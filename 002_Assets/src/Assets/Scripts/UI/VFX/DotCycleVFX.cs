@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class DotCycleVFX : MonoBehaviour
 {
-    public UILabel label;
+    private UILabel label;   // the label it sits on (Awake)
     public float interval = 0.5f;
     public int maxDotCount = 3;
 
