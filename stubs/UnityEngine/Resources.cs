@@ -148,8 +148,8 @@ namespace UnityEngine
         /// <summary>
         /// The events the inspector wired on the prefab, "path Comp.list=Target.Method" in prefabs.txt (or "path/Child/Sub …"
         /// on that named child): the object's Comp (a button) gets in its list (onClick) a delegate to Method of its
-        /// component Target (the row's handler), on the object or above it; "path Comp.text=Value" sets Comp's text
-        /// property (a placeholder sprite's name).
+        /// component Target (the row's handler), on the object or above it; "path Comp.member=Value" sets Comp's
+        /// string property (a placeholder's spriteName).
         /// </summary>
         static void WireEvents(GameObject go, string path)
         {
