@@ -22,6 +22,7 @@ namespace SLGSanGuo.DataClass
 
         public void OnAfterDeserialize()
         {
+            cellData.Clear();
             foreach (FactionMapCellData data in list)
             {
                 data.Arrange();
