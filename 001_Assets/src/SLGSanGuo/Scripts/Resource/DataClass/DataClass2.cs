@@ -312,6 +312,8 @@ public class TargetData
 	public int RewardGift;
 	public void Arrange()
 	{
+		TargetList.Clear();
+		TargetValueList.Clear();
 		TargetList.Add(Target1);
 		TargetList.Add(Target2);
 		TargetList.Add(Target3);
