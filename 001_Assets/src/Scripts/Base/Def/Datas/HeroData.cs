@@ -73,6 +73,15 @@ namespace SLGSanGuo.DataClass
                 if (Skill_2_2 != 0) { SkillList[2].Add(Skill_2_2); LogicSkillList[2].Add(index); } index++;
                 if (Skill_2_3 != 0) { SkillList[2].Add(Skill_2_3); LogicSkillList[2].Add(index); } index++;
                 if (Skill_2_4 != 0) { SkillList[2].Add(Skill_2_4); LogicSkillList[2].Add(index); }
+
+                index = 0;
+
+                SkillList.Add(3, new List<int>(4));
+                LogicSkillList.Add(3, new List<int>(4));
+
+                if (Skill_3_1 != 0) { SkillList[3].Add(Skill_3_1); LogicSkillList[3].Add(index); } index++;
+                if (Skill_3_2 != 0) { SkillList[3].Add(Skill_3_2); LogicSkillList[3].Add(index); } index++;
+                if (Skill_3_3 != 0) { SkillList[3].Add(Skill_3_3); LogicSkillList[3].Add(index); }
             }
         }
 
