@@ -22,7 +22,8 @@ namespace SLGSanGuo.DataClass
             {
                 if (dict.ContainsKey(cb.ID))
                     Debug.LogWarning(">>>>>>>>> " + cb.ID);
-                dict.Add(cb.ID, cb);
+                else
+                    dict.Add(cb.ID, cb);
             }
         }
     }
