@@ -69,7 +69,7 @@ namespace SLGSanGuo.DataClass
 					NeedBuildingList.Add(new Pair<int, int>(NeedBuilding3, NeedBuildingLevel3));
 				}
 
-				string[] UnlockResourceStrArray = UnlockResource.Split(',');
+				string[] UnlockResourceStrArray = UnlockResource.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 				UnlockResourceArray = new int[UnlockResourceStrArray.Length];
 				int index = 0;
 				foreach (var resource in UnlockResourceStrArray)
@@ -78,7 +78,7 @@ namespace SLGSanGuo.DataClass
 					index++;
 				}
 
-				string[] UnlockSoldierStrArray = UnlockSoldier.Split(',');
+				string[] UnlockSoldierStrArray = UnlockSoldier.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 				UnlockSoldierArray = new int[UnlockSoldierStrArray.Length];
 				index = 0;
 				foreach (var soldier in UnlockSoldierStrArray)
@@ -87,7 +87,7 @@ namespace SLGSanGuo.DataClass
 					index++;
 				}
 
-				string[] UnlockBuildingStrArray = UnlockBuilding.Split(',');
+				string[] UnlockBuildingStrArray = UnlockBuilding.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 				UnlockBuildingArray = new int[UnlockBuildingStrArray.Length];
 				index = 0;
 				foreach (var building in UnlockBuildingStrArray)
