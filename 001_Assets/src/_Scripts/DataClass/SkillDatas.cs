@@ -23,7 +23,7 @@ namespace SLGSanGuo.DataClass
 			foreach (var item in list)
 			{
 				dict.Add(item.ID, item);
-				string[] SoldierRestrictionStrArray = item.SoldierRestriction.Split(',');
+				string[] SoldierRestrictionStrArray = item.SoldierRestriction.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 				item.SoldierRestrictionArray = new int[SoldierRestrictionStrArray.Length];
 				int index = 0;
 				foreach (var SoldierRestriction in SoldierRestrictionStrArray)
@@ -32,7 +32,7 @@ namespace SLGSanGuo.DataClass
 					index++;
 				}
 
-				string[] BuildingRestrictionStrArray = item.BuildingRestriction.Split(',');
+				string[] BuildingRestrictionStrArray = item.BuildingRestriction.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 				item.BuildingRestrictionArray = new int[BuildingRestrictionStrArray.Length];
 				index = 0;
 				foreach (var BuildingRestriction in BuildingRestrictionStrArray)
