@@ -30,8 +30,8 @@ public class TaskHeadIconForScaleItem : MonoBehaviour {
 	{
 		this.Init();
 		
-		int width = 0;
-		int height = 0;
+		int width = 1;
+		int height = 1;
 		UIWidget widget;
 		if(atlas!=null)
 		{
