@@ -34,7 +34,7 @@ public class TaskItem : MonoBehaviour {
 				UISystem.Instance.taskUI.Event_CurrentTaskChanged += UpdateSelectedState;
 			}
 			
-			UpdateAll();
+			if(this.task!=null) UpdateAll();
 		}
 	}
 	
