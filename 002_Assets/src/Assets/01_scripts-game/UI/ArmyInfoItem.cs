@@ -180,6 +180,7 @@ public class ArmyInfoItem : MonoBehaviour
 
 			InitAdjustNumberControl();
 
+			Event_AdjustFactorChanged -= AdjustFactorChanged;
 			Event_AdjustFactorChanged += AdjustFactorChanged;
 
 			UpdateAll();
@@ -194,6 +195,11 @@ public class ArmyInfoItem : MonoBehaviour
 	void Start()
 	{
 		resNotEnoughText.gameObject.SetActive(false);
+	}
+
+	void OnDestroy()
+	{
+		Event_AdjustFactorChanged -= AdjustFactorChanged;
 	}
 
 	void Update()
