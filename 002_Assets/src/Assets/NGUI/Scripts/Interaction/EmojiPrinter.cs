@@ -57,7 +57,7 @@ public class EmojiPrinter
 		{
 			for(int i = 0; i < childSprites.Length; i++)
 			{
-				if(!childSprites[i].gameObject.activeSelf)
+				if(!childSprites[i].gameObject.activeSelf && childSprites[i].name == "_emoji")
 				{
 					return childSprites[i];
 				}
