@@ -71,4 +71,12 @@ public class CityLevelUpBuildingItem : MonoBehaviour
         Refresh();
     }
 
+    void OnDestroy()
+    {
+        if (building != null)
+        {
+            building.Event_LevelChanged -= BuildingLevelChanged;
+        }
+    }
+
 }
