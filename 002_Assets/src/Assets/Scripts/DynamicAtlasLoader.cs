@@ -172,6 +172,7 @@ public class DynamicAtlasLoader
 	public void CancelProvideAtlas(GameObjectWithDynamicSprites whichObject)
 	{		
 		mObjectsUseingAtlasDict.Remove(whichObject.gameObject);
+		mObjectWaitForAtlasList.Remove(whichObject);
 		
 		if(mObjectsUseingAtlasDict.Count <= 0 && mEnableDynamicLoad)
 		{			
