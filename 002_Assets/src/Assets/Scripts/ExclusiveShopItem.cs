@@ -52,6 +52,14 @@ public class ExclusiveShopItem : MonoBehaviour
         UpdateCostLabelColor();
     }
 
+    void OnDestroy()
+    {
+        if (mTraderData != null)
+        {
+            GameSystem.Resources[ResourceId.Diamond].Event_CountChanged -= UpdateCostLabelColor;
+        }
+    }
+
     void UpdateCostLabelColor(Resource whichResource)
     {
         UpdateCostLabelColor();
