@@ -938,7 +938,7 @@ public class GameSystem : MonoBehaviour {
     private void OnCustomApplicationResume(string paused)
     {
         Debug.Log("OnCustomApplicationResume:" + paused.ToString());
-        OnApplicationPause(paused.Equals("resume"));
+        OnApplicationPause(false);
     }
 
     private void HandleUnityLog(string logString, string stackTrace, LogType type)
