@@ -373,7 +373,7 @@ public class WorkShopUI : BaseUI
 			if(v.Value.ResearchList != null) {
 				for(var i = 0; i < v.Value.ResearchList.Count; i++) {
 					if (v.Value.ResearchList[i].AcademyData.Warbook != 0) {
-						mBookIdToArmyResearchDict.Add ((ResourceId)v.Value.ResearchList[i].AcademyData.Warbook, v.Value.ResearchList[i]);
+						mBookIdToArmyResearchDict[(ResourceId)v.Value.ResearchList[i].AcademyData.Warbook] = v.Value.ResearchList[i];
 					}
 				}
 			}
