@@ -309,8 +309,10 @@ public class AdjustNumberControl : MonoBehaviour {
 		//Upper Limit Check.
 		for(int i=0;i<outputAdjustUnitList.Count;++i){
 			if(outputAdjustUnitList[i].getUpperLimit!=null){
+				bool isUpperLimitReached=false;
 				if(willTransformAmount>((outputAdjustUnitList[i].getUpperLimit(outputAdjustUnitList[i].unitObject)-outputAdjustUnitList[i].getCurrentAmount(outputAdjustUnitList[i].unitObject))/outputAdjustUnitList[i].rate)){
 					willTransformAmount=(outputAdjustUnitList[i].getUpperLimit(outputAdjustUnitList[i].unitObject)-outputAdjustUnitList[i].getCurrentAmount(outputAdjustUnitList[i].unitObject))/outputAdjustUnitList[i].rate;
+					isUpperLimitReached=true;
 				}
 				
 				if(willTransformAmount<=0){
@@ -330,11 +332,13 @@ public class AdjustNumberControl : MonoBehaviour {
 					Event_Alert(alertMsg,outputAdjustUnitList[i].unitObject);
 					return;
 				}
+				if(isUpperLimitReached==true){
 					if(isPositive==true){
 							alertMsg=AlertMsg.OutputReachUpperLimitButTransformed;
 					}else{
 							alertMsg=AlertMsg.InputReachUpperLimitButTransformed;
 					}
+				}
 				
 			}
 		}
