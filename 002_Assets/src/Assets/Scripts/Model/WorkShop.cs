@@ -28,6 +28,8 @@ public class WorkShop
 
     private Dictionary<ResourceId, int> uploadingEquips;
 
+    private int uploadGeneration;
+
     public void InitEventRegister()
     {
         GameSystem.Instance.Event_ReenterGame_Finished -= ClearNewEquips;
@@ -75,7 +77,13 @@ public class WorkShop
         { return; }
         uploadingEquips = new Dictionary<ResourceId, int>(newEquips);
         newEquips.Clear();
-        NetworkManager.MakeEquipment(uploadingEquips, HandleMakeEquipmentFinish);
+        Dictionary<ResourceId, int> batch = uploadingEquips;
+        int generation = uploadGeneration;
+        NetworkManager.MakeEquipment(uploadingEquips, d =>
+        {
+            uploadingEquips = generation == uploadGeneration ? batch : null;
+            HandleMakeEquipmentFinish(d);
+        });
     }
 
     private void HandleMakeEquipmentFinish(JsonObject data)
@@ -84,14 +92,23 @@ public class WorkShop
         Debug.Log(string.Format("WorkShop::HandleMakeEquipmentFinish --------------- with code:{0} data:{1}", code, data));
         if (NetworkManager.CODE_OK == code)
         {
+            List<ResourceId> synced = new List<ResourceId>();
             foreach (JsonObject equip in data["equipments"] as JsonArray)
-            { GameSystem.SetResourceCount((ResourceId)Convert.ToInt32(equip["eid"]), Convert.ToInt32(equip["num"])); }
+            {
+                ResourceId eid = (ResourceId)Convert.ToInt32(equip["eid"]);
+                GameSystem.SetResourceCount(eid, Convert.ToInt32(equip["num"]));
+                synced.Add(eid);
+            }
             object newResources = null;
             if (data.TryGetValue("newResources", out newResources))
             {
                 foreach (KeyValuePair<string, object> newRes in newResources as JsonObject)
-                { GameSystem.SetResourceCount((ResourceId)Convert.ToInt32(newRes.Key), Convert.ToInt32(newRes.Value)); }
+                {
+                    GameSystem.SetResourceCount((ResourceId)Convert.ToInt32(newRes.Key), Convert.ToInt32(newRes.Value));
+                    synced.Add((ResourceId)Convert.ToInt32(newRes.Key));
+                }
             }
+            ResumeChangeAfterResourceSync(synced);
         }
         else if (uploadingEquips != null)
         {
@@ -131,5 +148,6 @@ public class WorkShop
     {
         newEquips.Clear();
         uploadingEquips = null;
+        uploadGeneration++;
     }
 }
