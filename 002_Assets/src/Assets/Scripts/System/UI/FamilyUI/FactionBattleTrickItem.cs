@@ -98,7 +98,7 @@ public class FactionBattleTrickItem : MonoBehaviour
             unitA.unitObject = this;
             unitA.getCurrentAmount = (obj) =>
             {
-                return GameSystem.Props[(PropId)trickPropId].PropCount;
+                return GameSystem.Props[(PropId)trickPropId].PropCount - trickTempNumber;
             };
             unitA.getLowerLimit = (obj) =>
             {
