@@ -197,7 +197,7 @@ public class ArmyAcademyResearchItem : MonoBehaviour {
 				//resource check
 				for(int i=0;i<mArmyAcademyResearch.AcademyData.ConsumeResourceList.Count;++i){
 					ResourceId resourceId=(ResourceId)mArmyAcademyResearch.AcademyData.ConsumeResourceList[i].d1;
-					int requireAmount=(int)mArmyAcademyResearch.AcademyData.ConsumeResourceList[i].d2;
+					int requireAmount=Mathf.Max(0,Mathf.CeilToInt(mArmyAcademyResearch.AcademyData.ConsumeResourceList[i].d2*(1f-GameSystem.Buildings[BuildingId.ArmyAcademy].HeroImpact/1000F)));
 					
 					if(GameSystem.Resources.ContainsKey(resourceId)){
 				
