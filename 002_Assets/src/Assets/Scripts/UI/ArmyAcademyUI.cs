@@ -341,6 +341,8 @@ public class ArmyAcademyUI : BaseUI
             currentResearchContent.SetActive(true);
             noResearchContent.SetActive(false);
             UpdateBottom();
+            UpdateFunc -= UpdateSlider;
+            UpdateFunc -= UpdateCostLabel;
             UpdateFunc += UpdateSlider;
             UpdateFunc += UpdateCostLabel;
         }
@@ -351,9 +353,9 @@ public class ArmyAcademyUI : BaseUI
     {
         if (CurrentResearch != null)
         {
+            UpdateBottom();
             currentResearchContent.SetActive(false);
             noResearchContent.SetActive(true);
-            UpdateBottom();
             UpdateFunc -= UpdateSlider;
             UpdateFunc -= UpdateCostLabel;
         }
