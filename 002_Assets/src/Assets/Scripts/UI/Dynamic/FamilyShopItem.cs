@@ -62,6 +62,10 @@ public class FamilyShopItem : MonoBehaviour
 			Resource resource2 = GameSystem.Resources[ResourceId.FamilyCoin];
 			resource2.Event_CountChanged = (Action<Resource>)Delegate.Combine(resource2.Event_CountChanged, new Action<Resource>(UpdateCostLabelColor));
 		}
+		if (mFamilyShopData == null)
+		{
+			return;
+		}
 		soldCoverObject.SetActive(!mFamilyShopData.canBuy);
 		cutCoverObject.SetActive(mFamilyShopData.isCut);
 		mItemData = null;
