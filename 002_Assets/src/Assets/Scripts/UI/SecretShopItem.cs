@@ -134,6 +134,14 @@ public class SecretShopItem : MonoBehaviour
         mItemData.ShowInfoDialog();
     }
 
+    void OnDestroy()
+    {
+        if (mSecretShopData != null)
+        {
+            GameSystem.Resources[ResourceId.Diamond].Event_CountChanged -= UpdateCostLabelColor;
+        }
+    }
+
     void UpdateCostLabelColor(Resource whichResource)
     {
         UpdateCostLabelColor();
