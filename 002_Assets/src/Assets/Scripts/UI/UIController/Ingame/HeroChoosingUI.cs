@@ -296,7 +296,7 @@ public class HeroChoosingUI : BaseUI
         selectedHeroChoosingIntermediates.Clear();
 
         // 2. 除开已经被指定去其它SoldierStorage里面去(Soldier有可能正在pk，有可能正在攻城，耿次无法主动去删除它里面的英雄 )
-        for (int index = 0; index < allHeroChoosingIntermediateList.Count && index < whichStorage.MaxHeroCount; index++)
+        for (int index = 0; index < allHeroChoosingIntermediateList.Count && selectedHeroChoosingIntermediates.Count < whichStorage.MaxHeroCount; index++)
         {
             // 英雄还没有被分配去执行一些SoldierStorage, 或者建筑物一类的HeroStorage
             // 这是最理想的情况，优先为这些英雄进行分配
