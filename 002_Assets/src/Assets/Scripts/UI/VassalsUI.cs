@@ -805,6 +805,10 @@ public class VassalsUI : BaseUI
 				}
 			}
 		}
+		else
+		{
+			KickFinish();
+		}
 	}
 
 	private IEnumerator DelayKickNext()
@@ -823,6 +827,10 @@ public class VassalsUI : BaseUI
 			kickingVassal.playerInfo.Reset();
 			kickingVassal.playerInfo.Parse(data);
 			KickNext();
+		}
+		else
+		{
+			KickFinish();
 		}
 	}
 	#endregion
