@@ -8,6 +8,7 @@ using SimpleJson;
 public class CityContent : MonoBehaviour
 {
     private int[] resCollectCounts = new int[3] { 0, 0, 0 };
+    private int[] manualSentCounts = new int[3] { 0, 0, 0 };
     private int[] crazyCollectCounts = new int[3] { 0, 0, 0 };
     private float[] coolDownTimers = new float[3] { 0.0f, 0.0f, 0.0f };
     private ResourceId[] resIdArray = new ResourceId[3] { ResourceId.Wood, ResourceId.Wheat, ResourceId.Stone };
@@ -322,7 +323,8 @@ public class CityContent : MonoBehaviour
         }
         if (shouldSync)
         {
-            NetworkManager.ResourceCollect(resIdIntArray, resCollectCounts, false, HandleManualResourceCollectFinish);
+            Array.Copy(resCollectCounts, manualSentCounts, resCollectCounts.Length);
+            NetworkManager.ResourceCollect(resIdIntArray, manualSentCounts, false, HandleManualResourceCollectFinish);
         }
     }
 
@@ -430,9 +432,10 @@ public class CityContent : MonoBehaviour
             JsonArray newNumArray = data["newNums"] as JsonArray;
             for (int i = 0; i < resCollectCounts.Length; i++)
             {
-                resCollectCounts[i] = 0;
+                resCollectCounts[i] = Math.Max(0, resCollectCounts[i] - manualSentCounts[i]);
+                manualSentCounts[i] = 0;
                 int newNum = Convert.ToInt32(newNumArray[i]);
-                GameSystem.SetResourceCount(resIdArray[i], newNum);
+                GameSystem.SetResourceCount(resIdArray[i], newNum + resCollectCounts[i]);
             }
         }
     }
