@@ -119,6 +119,11 @@ public class CityDetailItem : MonoBehaviour
         AttachSound();
     }
 
+    void OnDestroy()
+    {
+        DataObject = null;
+    }
+
     private void AttachSound()
     {
         UIEventTrigger eventTrigger = GetComponent<UIEventTrigger>();
