@@ -282,7 +282,7 @@ public class BattleManager
 				break;
 			case FightType.SoldierToHero:
 				string strEnemyHeroDesc = string.Format("{0}({1})", enemyBattleHero[(HeroId)defenceId].NameText,
-					string.Format(LocalizationTool.GetText("level_"), iAmAttacker ? GetEnemyHeroLevel(roundData.DSID, (HeroId)defenceId) : GetOurHeroLevel(roundData.DSID, (HeroId)defenceId)));
+					string.Format(LocalizationTool.GetText("level_"), iAmAttacker ? GetEnemyHeroLevel(roundData.DSID, (HeroId)defenceId) : GetEnemyHeroLevel(roundData.ASID, (HeroId)defenceId)));
 				strBuilder.Append(string.Format("{0}{1}\n",
 					string.Format(str_cross_fight_desc, GetBattleMySoldier((SoldierId)attackId).NameText, string.Empty, strEnemyHeroDesc, str_fight_type),
 					string.Format(str_soldier_to_hero,
