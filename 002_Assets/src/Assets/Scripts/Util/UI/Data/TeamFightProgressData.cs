@@ -31,7 +31,7 @@ public class TeamFightProgressData {
 			totalHour += 24;
 		}
 		long passedTimeStamp = GameSystem.GetCurrentServerTimeLong() - teamStartTimeStamp;
-		retData.needShowResult = (passedTimeStamp / (totalHour * 3600 * 1000) >= (float)(retData.roundId) / Constant.FAMILY_FIGHT_TEAM_MAX_LOG);
+		retData.needShowResult = ((float)passedTimeStamp / (totalHour * 3600 * 1000) >= (float)(retData.roundId) / Constant.FAMILY_FIGHT_TEAM_MAX_LOG);
 		retData.complete = true;
 		return retData;
 	}
