@@ -8,6 +8,8 @@ public class TutorialIndicator : MonoBehaviour {
 
 	private bool alreayPanel;
 
+	private bool panelPrepared;
+
 	private int originPanelDepth;
 
 	void Awake ()
@@ -29,6 +31,7 @@ public class TutorialIndicator : MonoBehaviour {
 	{
 		activeSetByOtherPlace = true;
 		gameObject.SetActive(true);
+		panelPrepared = true;
 		
 		if( highlightItem != null )
 		{
@@ -66,7 +69,7 @@ public class TutorialIndicator : MonoBehaviour {
 			if(alreayPanel) {
 				
 				panel.depth = originPanelDepth;
-			} else {
+			} else if(panelPrepared) {
 				
 				DestroyImmediate(panel);			
 			}
