@@ -198,6 +198,8 @@ public class MarketUI : BaseUI
         {
             refreshButtonScale.StopScale();
             IsFreeToRefresh = false;
+            RefreshRandomShopItemsByMoney();
+            return;
         }
         if (GameSystem.Resources[ResourceId.Diamond].ResourceCount >= Constant.YUAN_BAO_COST_OF_REFRESH_SHOP)
         {
