@@ -2090,7 +2090,7 @@ public class FamilyUI : BaseUI
                 {
                     Player.FamilyTeamState = m.familyTeamState;
                     // clear exist
-                    if (GameSystem.MyFamilyTeamStorage.CurrentHero.Id != h.Id)
+                    if (GameSystem.MyFamilyTeamStorage.CurrentHero == null || GameSystem.MyFamilyTeamStorage.CurrentHero.Id != h.Id)
                     {
                         GameSystem.MyFamilyTeamStorage.RemoveHero(GameSystem.MyFamilyTeamStorage.CurrentHero);
                         GameSystem.MyFamilyTeamStorage.AddHero(GameSystem.Heros[h.Id]);
