@@ -86,7 +86,7 @@ public class ParticleToParentExtend : MonoBehaviour
 		}
 		else
 		{
-			for(int i = 0; i < mRenders.Length; i++)
+			for(int i = 0; mRenders != null && i < mRenders.Length; i++)
 			{
 				mRenders[i].material.SetVector("_Offset", mParentTransform.position);
 				
