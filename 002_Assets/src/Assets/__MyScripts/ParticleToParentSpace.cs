@@ -59,7 +59,7 @@ public class ParticleToParentSpace : MonoBehaviour
 			Debug.LogError("ParticleToParentSpace : cannot find ParticleSystem");
 		}
 		
-		isNeedToClip = enableClipToParentPanel;
+		isNeedToClip = false;
 		
 		lastWorldPosition = mParentTransform.position;
 		
@@ -140,7 +140,7 @@ public class ParticleToParentSpace : MonoBehaviour
 				
 				Vector3 p = mParticleArray[i].position;
 			
-				if(mParticleSystem.simulationSpace == ParticleSystemSimulationSpace.World)
+				if(mParticleSystem.simulationSpace == ParticleSystemSimulationSpace.Local)
 				{	
 					p = transform.TransformPoint(mParticleArray[i].position);
 				}
