@@ -203,7 +203,6 @@ public class ArtResManager : MonoBehaviour
             loadPath = bundlePath;
             isLoadFromLocal = false;
         }
-		loadPath = bundlePath;                 
 
         if (firstLoadingWWWDict.ContainsKey(loadPath))
         {
@@ -390,6 +389,10 @@ public class ArtResManager : MonoBehaviour
 
             cityLevelAssetBundle = AssetBundle.CreateFromFile(bundlePath);
             CityLevelBundleLoaded(string.Empty, path, cityLevelAssetBundle);
+        }
+        else if (loadedCityLevelTexture != null)
+        {
+            uiTexture.mainTexture = loadedCityLevelTexture;
         }
     }
     public static void LoadFamilyCityTexture(UITexture pTexture)
