@@ -133,11 +133,11 @@ public class AttackCityStorage : IHeroStorage
 
         if (mHeroList.Count > 0)
         {
-            Event_Hero_Changed(mHeroList[mHeroList.Count-1]);
+            if (Event_Hero_Changed != null) Event_Hero_Changed(mHeroList[mHeroList.Count-1]);
         }
         else
         {
-            Event_Hero_Changed(null);
+            if (Event_Hero_Changed != null) Event_Hero_Changed(null);
         }
     }
     public int Sort(Hero a, Hero b)
