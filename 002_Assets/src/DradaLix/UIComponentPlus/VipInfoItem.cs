@@ -34,8 +34,10 @@ public class VipInfoItem : MonoBehaviour {
 	public void Init(int vipLevel)
 	{
 		vipData = DataManager.GetVipData(vipLevel);
+		if(vipGift != null) vipGift.Event_Gained -= UpdateButton;
 		vipGift = Player.VipGiftDict[vipLevel];
 		
+		Player.Instance.Event_VipLevelChanged -= UpdateButton;
 		vipGift.Event_Gained += UpdateButton;
 		Player.Instance.Event_VipLevelChanged += UpdateButton;
 		
@@ -47,6 +49,12 @@ public class VipInfoItem : MonoBehaviour {
 	private void Start()
 	{
 		textScrollView.ResetPosition();
+	}
+	
+	private void OnDestroy()
+	{
+		if(vipGift != null) vipGift.Event_Gained -= UpdateButton;
+		if(vipGift != null) Player.Instance.Event_VipLevelChanged -= UpdateButton;
 	}
 	
 	private void UpdateAll()
