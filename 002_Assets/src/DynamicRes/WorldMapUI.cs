@@ -185,6 +185,10 @@ public class WorldMapUI : BaseUI,IDynamicUIRes {
             {
                 stateItem.IsMyLocateState = true;
             }
+            if (openedStateIds.Contains(stateItem.stateId))
+            {
+                stateItem.IsOpenState = true;
+            }
             if (stateItem.stateId == warStateId && UISystem.Instance.attackCityUI.AttackCityState != AttackCityState.Result)
             {
                 stateItem.IsMyDeclareState = true;
