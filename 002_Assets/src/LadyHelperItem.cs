@@ -97,6 +97,7 @@ public class LadyHelperItem : MonoBehaviour
         tipLabel.text = wordsTemp[RandomTool.IntRange(min, max)];
         timerForSayDuration = 6f;
 
+        UpdateFunc -= RenewDurationTimer;
         UpdateFunc += RenewDurationTimer;
     }
 
