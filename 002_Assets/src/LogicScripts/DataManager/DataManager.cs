@@ -1555,14 +1555,16 @@ public class DataManager
     }
 
     private static TroopshipDatas factionTroopShipDatas;
+    private static int factionTroopShipId;
     /// <summary>
     /// 黑山军军粮车运粮车刷血指定地点坐标的数据
     /// </summary>
     public static TroopshipDatas FactionBattleVictualerShipDatas(int id)
     {
-        if (factionTroopShipDatas == null)
+        if (factionTroopShipDatas == null || factionTroopShipId != id)
         {
             factionTroopShipDatas = AssetManager.LoadData("Faction/TroopshipData_" + id + ".unity3d", "TroopshipData_" + id) as TroopshipDatas;
+            factionTroopShipId = id;
         }
         return factionTroopShipDatas;
     }
@@ -1573,7 +1575,7 @@ public class DataManager
     /// </summary>
     public static TroopshipData FactionBattleVictualerShipData(int battleId, int ID)
     {
-        if (factionTroopShipDatas == null)
+        if (factionTroopShipDatas == null || factionTroopShipId != battleId)
         {
             FactionBattleVictualerShipDatas(battleId);
         }
