@@ -1153,11 +1153,11 @@ public class Player {
         int code = Convert.ToInt32(data["code"]);
         Debug.Log(string.Format("RefreshAPFinish --------------- with code:{0} data:{1}", code, data));
         
+        Instance.isRefreshing = false;
         if (NetworkManager.CODE_OK == code)
         {
             Player.APFloat = Convert.ToSingle(data["lastAPValue"]);
             Player.APLastSyncTimes = Convert.ToInt64(data["lastAPTime"]);
-            Instance.isRefreshing = false;
             GameSystem.GameStartServerTime = Convert.ToInt64(data["serverTime"]);
             GameSystem.GameStartLocalTime = DateTime.Now;
         }
@@ -1517,7 +1517,9 @@ public class Player {
         if (currentEffect != null)
         {
             currentEffect.leftCount = leftCount;
-            if (lastActiveTime + Constant.FAMILY_PET_HALO_DURATION * 3600 * 1000L >
+            if (lastActiveTime > 0)
+                currentEffect.lastActiveTime = lastActiveTime;
+            if (currentEffect.lastActiveTime + Constant.FAMILY_PET_HALO_DURATION * 3600 * 1000L <
                 GameSystem.GetCurrentServerTimeLong()) 
             {
                 Instance.mPetHaloEffectList.RemoveAt(index);
