@@ -30,6 +30,11 @@ public class TaskItemComponent : MonoBehaviour {
 		Task_Old.Instance.OnTaskRead += OnRead;
 	}
 	
+	void OnDestroy ()
+	{
+		Task_Old.Instance.OnTaskRead -= OnRead;
+	}
+	
 	void Awake ()
 	{
 		
