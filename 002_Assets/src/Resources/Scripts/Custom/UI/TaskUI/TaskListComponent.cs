@@ -140,6 +140,7 @@ public class TaskListComponent : MonoBehaviour {
 			this.focusTaskInstance = null;
 		}
 		this.taskList.Remove(taskInstance);
+		this.wrapContent.minIndex = -(Mathf.Max(this.taskList.Count,1)-1);
 		UpdateUI();
 		this.SelectItem(0);
 	}
