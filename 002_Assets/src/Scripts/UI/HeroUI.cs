@@ -194,6 +194,14 @@ public class HeroUI : BaseUI
                         item.gameObject.SetActive(true);
                         item.gameObject.transform.parent = grid.gameObject.transform;
                     }
+                    else if (inActiveHeroItemList.Count > 0)
+                    {
+                        item = inActiveHeroItemList[inActiveHeroItemList.Count - 1];
+                        inActiveHeroItemList.RemoveAt(inActiveHeroItemList.Count - 1);
+                        item.gameObject.SetActive(true);
+                        item.gameObject.transform.parent = grid.gameObject.transform;
+                        heroItemList.Add(item);
+                    }
                     else
                     {
                         GameObject nguiObject = NGUITools.AddChild(grid.gameObject, heroItemPrefab);
