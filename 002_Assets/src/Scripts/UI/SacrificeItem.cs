@@ -20,6 +20,7 @@ public class SacrificeItem : MonoBehaviour
         if (!mInited)
         {
             BindEvent();
+            mInited = true;
         }
         if (mHero != null)
         {
@@ -39,9 +40,7 @@ public class SacrificeItem : MonoBehaviour
 
     void BindEvent()
     {
-        GameSystem.Buildings[BuildingId.Altar].Event_LevelChanged += (Building b) => {
-                UpdateState();
-        };
+        GameSystem.Buildings[BuildingId.Altar].Event_LevelChanged += OnAltarLevelChanged;
 
         mHeroInAltarList.AddRange(GameSystem.Buildings[BuildingId.Altar].Heros);
         for (int i = 0; i < mHeroInAltarList.Count; i++)
@@ -50,7 +49,10 @@ public class SacrificeItem : MonoBehaviour
             mHeroInAltarList[i].Event_LevelChanged += OnHeroStateChanged;
         }
 
-        GameSystem.Buildings[BuildingId.Altar].Event_Heros_Changed += (Hero h) => {
+        GameSystem.Buildings[BuildingId.Altar].Event_Heros_Changed += OnAltarHerosChanged;
+    }
+    void OnAltarHerosChanged(Hero h)
+    {
                 UpdateState();
 
 
@@ -66,7 +68,23 @@ public class SacrificeItem : MonoBehaviour
                     mHeroInAltarList[i].Event_ELevelChanged += OnHeroStateChanged;
                     mHeroInAltarList[i].Event_LevelChanged += OnHeroStateChanged;
                 }
-        };
+    }
+    void OnAltarLevelChanged(Building b)
+    {
+        UpdateState();
+    }
+    void OnDestroy()
+    {
+        if (!mInited)
+            return;
+        GameSystem.Buildings[BuildingId.Altar].Event_LevelChanged -= OnAltarLevelChanged;
+        GameSystem.Buildings[BuildingId.Altar].Event_Heros_Changed -= OnAltarHerosChanged;
+        for (int i = 0; i < mHeroInAltarList.Count; i++)
+        {
+            mHeroInAltarList[i].Event_ELevelChanged -= OnHeroStateChanged;
+            mHeroInAltarList[i].Event_LevelChanged -= OnHeroStateChanged;
+        }
+        mHeroInAltarList.Clear();
     }
     void OnHeroStateChanged(Hero h)
     {
