@@ -67,6 +67,7 @@ public class FamilyTeamMemberSummaryItem : MonoBehaviour {
 			parms.Prop("Alpha", 1);
 			parms.Delay(delay);
 			parms.OnComplete(delegate () {
+				if (familyTeamMember == null || familyTeamMember.playerHero == null) return;
 				//第二技能是光芒
 				if (familyTeamMember.playerHero.heroSkillList.Count > 2) {
 					heroHighlightObject2.SetActive(true);
