@@ -279,8 +279,15 @@ public class RechargeActivity2UI : BaseUI , IDynamicUIRes {
     {
 		this.AssetBundle = recieveBundle;
 		
-        this.activityAtlas = (this.assetBundle.Load("Activity", typeof(GameObject)) as GameObject).GetComponent<UIAtlas>();
-		this.SetSpriteAtlas(this.activityAtlas);
+		if(this.assetBundle != null)
+		{
+			this.activityAtlas = (this.assetBundle.Load("Activity", typeof(GameObject)) as GameObject).GetComponent<UIAtlas>();
+			this.SetSpriteAtlas(this.activityAtlas);
+		}
+		else
+		{
+			Debug.LogWarning(string.Format("BundleRequestFinished --------------- with error:{0}", error));
+		}
 		
         AfterLoadAtlas();
     }
