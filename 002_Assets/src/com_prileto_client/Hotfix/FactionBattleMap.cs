@@ -576,7 +576,7 @@ public class FactionBattleMap : MonoBehaviour
             if (mapCells[rowIndex, columnIndex - 1].TerrainId == FactionTerrainID.FerryCrossing || mapCells[rowIndex, columnIndex - 1].TerrainId == FactionTerrainID.Lake || mapCells[rowIndex, columnIndex - 1].TerrainId == FactionTerrainID.Ship)
                 directionFlag[3] = 1;
         }
-        else if (rowIndex == 0 && columnIndex < arrayColumn)
+        else if (rowIndex == 0 && columnIndex < arrayColumn - 1 && columnIndex > 0)
         {
             if (mapCells[rowIndex, columnIndex + 1].TerrainId == FactionTerrainID.FerryCrossing || mapCells[rowIndex, columnIndex + 1].TerrainId == FactionTerrainID.Lake || mapCells[rowIndex, columnIndex + 1].TerrainId == FactionTerrainID.Ship)
                 directionFlag[1] = 1;
@@ -587,7 +587,7 @@ public class FactionBattleMap : MonoBehaviour
             if (mapCells[rowIndex, columnIndex - 1].TerrainId == FactionTerrainID.FerryCrossing || mapCells[rowIndex, columnIndex - 1].TerrainId == FactionTerrainID.Lake || mapCells[rowIndex, columnIndex - 1].TerrainId == FactionTerrainID.Ship)
                 directionFlag[3] = 1;
         }
-        else if (rowIndex < arrayRow && columnIndex == 0)
+        else if (rowIndex < arrayRow - 1 && rowIndex > 0 && columnIndex == 0)
         {
             if (mapCells[rowIndex - 1, columnIndex].TerrainId == FactionTerrainID.FerryCrossing || mapCells[rowIndex - 1, columnIndex].TerrainId == FactionTerrainID.Lake || mapCells[rowIndex - 1, columnIndex].TerrainId == FactionTerrainID.Ship)
                 directionFlag[0] = 1;
@@ -598,7 +598,7 @@ public class FactionBattleMap : MonoBehaviour
             if (mapCells[rowIndex + 1, columnIndex].TerrainId == FactionTerrainID.FerryCrossing || mapCells[rowIndex + 1, columnIndex].TerrainId == FactionTerrainID.Lake || mapCells[rowIndex + 1, columnIndex].TerrainId == FactionTerrainID.Ship)
                 directionFlag[2] = 1;
         }
-        else if (rowIndex == arrayRow - 1 && columnIndex >= 0)
+        else if (rowIndex == arrayRow - 1 && columnIndex > 0 && columnIndex < arrayColumn - 1)
         {
             if (mapCells[rowIndex - 1, columnIndex].TerrainId == FactionTerrainID.FerryCrossing || mapCells[rowIndex - 1, columnIndex].TerrainId == FactionTerrainID.Lake || mapCells[rowIndex - 1, columnIndex].TerrainId == FactionTerrainID.Ship)
                 directionFlag[0] = 1;
@@ -609,7 +609,7 @@ public class FactionBattleMap : MonoBehaviour
             if (mapCells[rowIndex, columnIndex - 1].TerrainId == FactionTerrainID.FerryCrossing || mapCells[rowIndex, columnIndex - 1].TerrainId == FactionTerrainID.Lake || mapCells[rowIndex, columnIndex - 1].TerrainId == FactionTerrainID.Ship)
                 directionFlag[3] = 1;
         }
-        else if (columnIndex == arrayColumn - 1 && rowIndex >= 0)
+        else if (columnIndex == arrayColumn - 1 && rowIndex > 0 && rowIndex < arrayRow - 1)
         {
             if (mapCells[rowIndex - 1, columnIndex].TerrainId == FactionTerrainID.FerryCrossing || mapCells[rowIndex - 1, columnIndex].TerrainId == FactionTerrainID.Lake || mapCells[rowIndex - 1, columnIndex].TerrainId == FactionTerrainID.Ship)
                 directionFlag[0] = 1;
@@ -717,6 +717,7 @@ public class FactionBattleMap : MonoBehaviour
         {
             if (row >= 0 && column >= 0 && row < arrayRow && column < arrayColumn && !mapCells[row, column].hasJudged)
             {
+                mapCells[row, column].hasJudged = true;
                 if (mapCells[row, column].terrainType == 1)  // strongHold
                 {
                     if (row != FactionBattleUI.FBMyInfo.sitePosX || column != FactionBattleUI.FBMyInfo.sitePosY)
@@ -1177,6 +1178,13 @@ public class FactionBattleMap : MonoBehaviour
     }
     public void GetTargetCell(int row, int column)
     {
+        for (int r = 0; r < arrayRow; r++)
+        {
+            for (int c = 0; c < arrayColumn; c++)
+            {
+                mapCells[r, c].hasJudged = false;
+            }
+        }
         GetCity(row, column, 0, true);
         for (int index = 0; index < canMoveToCityList.Count; index++)
         {
