@@ -676,7 +676,7 @@ public class SoldierSkillDatas : ScriptableObject, ISerializationCallbackReceive
 		foreach(var item in list)
 		{
 			dict.Add(item.ID,item);
-			var soldierRestrictionArray = item.SoldierRestriction.Split(',');
+			var soldierRestrictionArray = item.SoldierRestriction.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 			item.SoldierRestrictionArray = new int[soldierRestrictionArray.Length];
 			int index = 0;
 			foreach(var s in soldierRestrictionArray)
@@ -685,7 +685,7 @@ public class SoldierSkillDatas : ScriptableObject, ISerializationCallbackReceive
 				index++;
 			}
 			
-			var BuildingRestrictionArray = item.BuildingRestriction.Split(',');
+			var BuildingRestrictionArray = item.BuildingRestriction.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 			item.BuildingRestrictionArray = new int[BuildingRestrictionArray.Length];
 			index = 0;
 			foreach(var s in BuildingRestrictionArray)
