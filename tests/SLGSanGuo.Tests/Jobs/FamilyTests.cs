@@ -336,6 +336,10 @@ namespace SLGSanGuo.Tests
             int groupId = int.Parse(teamRow.name.Substring("Team_".Length));
             game.Send(teamRow, "OnClick");
             game.Require(() => content.teamInfoContent.activeSelf && content.quitButton.activeSelf, 10, "my team");
+            // mid-fight (45 to 105 minutes after the start): the rounds fought so far show their results already
+            game.Server.AdvanceExpeditionClock(105 * 60000L);
+            game.Send(content, "ShowTeamLogOnClick");
+            game.Require(() => content.logGrid.GetComponentsInChildren<TeamFightProgressItem>().Any(i => i.viewContent.activeSelf), 10, "the rounds fought so far");
             game.Server.AdvanceExpeditionClock(3 * 3600000L);
             game.Send(content, "ShowTeamLogOnClick");
             game.Require(() => content.logGrid.GetComponentsInChildren<TeamFightProgressItem>().Any(i => i.viewContent.activeSelf), 10, "the fights' results");
