@@ -81,6 +81,11 @@ public class TaskItem : MonoBehaviour {
 		}
 	}
 	
+	void OnDestroy()
+	{
+		Task = null;
+	}
+	
 	public void ItemOnClick ()
 	{
 		SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_button_press);
