@@ -107,6 +107,7 @@ public class GirlHelperItem : MonoBehaviour
         tipLabel.text = whichWords[(int)RandomTool.IntRange(from, to)];
         timerForSayDuration = 6f;
 
+        UpdateFunc -= RenewDurationTimer;
         UpdateFunc += RenewDurationTimer;
     }
 
