@@ -124,6 +124,7 @@ public class GayHelperItem : MonoBehaviour {
         this.tipLabel.text = currentList[RandomTool.IntRange(begin, end)];
 
         this.timerForSayDuration = 6f;
+        this.UpdateFunc -= this.RenewDurationTimer;
         this.UpdateFunc += this.RenewDurationTimer;
     }
 
