@@ -451,9 +451,9 @@ public class CityContent : MonoBehaviour
             JsonArray newNumArray = data["newNums"] as JsonArray;
             for (int i = 0; i < resCollectCounts.Length; i++)
             {
-                resCollectCounts[i] = 0;
+                resCollectCounts[i] = Math.Max(0, resCollectCounts[i] - (crazyCollectCounts[i] - 100));
                 int newNum = Convert.ToInt32(newNumArray[i]);
-                GameSystem.SetResourceCount(resIdArray[i], newNum);
+                GameSystem.SetResourceCount(resIdArray[i], newNum + resCollectCounts[i]);
                 UISystem.DisplayResourceChanged(GameSystem.Resources[resIdArray[i]], crazyCollectCounts[i]);
             }
         }
