@@ -572,8 +572,11 @@ public class GiftBagUI : BaseUI,IDynamicUIRes
     void BundleRequestFinished(string error, string text, AssetBundle recieveBundle)
     {
         AssetBundle = recieveBundle;
-        activityAtlas = (AssetBundle.Load("LessUsed", typeof(GameObject)) as GameObject).GetComponent<UIAtlas>();
-        SetSpriteAtlas(activityAtlas);
+        if (AssetBundle != null)
+        {
+            activityAtlas = (AssetBundle.Load("LessUsed", typeof(GameObject)) as GameObject).GetComponent<UIAtlas>();
+            SetSpriteAtlas(activityAtlas);
+        }
         AfterLoadAtlas();
     }
 
