@@ -252,6 +252,7 @@ namespace SLGSanGuo.Tests
             FromCity();
 
             StateCityItem city = WorldMapCity();
+            Assert.True(UISystem.Instance.worldMapUI.stateItems.All(s => s.IsOpenState));   // its 3 cities, all open to sieges, lie in both states
             Assert.Equal(AttackCityState.DeclareAndSendArmy, UISystem.Instance.attackCityUI.AttackCityState);
             Assert.Equal(2, city.cityNo);
             Assert.Equal("Peach Garden", city.cityLordLabel.text);
