@@ -1,8 +1,9 @@
-// Stand-in for the game's game server: the shops. Market (6 shelves of city goods, new every 3 hours or for 20
-// diamonds, VipDatas.ShopRefreshPlus paid refreshes a day), medal shop (the arena's, paid in medals), trader
-// (TraderDatas, diamonds, 10 buys a day) and secret shop (SecretShopDatas, the same rules). Shelves: "shop"/"medalShop".
+// Stand-in for the game's game server: the shops. Market (6 shelves of city goods, new every 3 hours, free once all
+// are sold, or for 20 diamonds, VipDatas.ShopRefreshPlus paid refreshes a day), medal shop (the arena's, paid in
+// medals), trader (TraderDatas, diamonds, 10 buys a day) and secret shop (SecretShopDatas, the same rules). Shelves: "shop"/"medalShop".
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -92,10 +93,13 @@ namespace GameServer
         private JsonObject WarShopRefresh(GameSession session, JsonObject body)
         {
             PlayerState p = session.Player;
-            if (WarI(p.Daily["nShopRefresh"]) >= WarI(WarVip(p)["ShopRefreshPlus"])) return Fail(500, "no refresh count left");
-            if (!WarChange(p, 4001, -WarRefreshCost)) return WarPayFail(4001);
-            p.Daily["nShopRefresh"] = WarI(p.Daily["nShopRefresh"]) + 1;
             JsonObject shop = WarMarket(p, "shop", 1000);
+            if (((JsonArray)shop["shelves"]).Any(s => (bool)s["canBuy"]))   // a shop sold out refreshes free
+            {
+                if (WarI(p.Daily["nShopRefresh"]) >= WarI(WarVip(p)["ShopRefreshPlus"])) return Fail(500, "no refresh count left");
+                if (!WarChange(p, 4001, -WarRefreshCost)) return WarPayFail(4001);
+                p.Daily["nShopRefresh"] = WarI(p.Daily["nShopRefresh"]) + 1;
+            }
             WarRenew(p, shop, 1000);
             JsonObject reply = Ok();
             reply["shop"] = shop["shelves"].DeepClone();
