@@ -17,7 +17,7 @@ namespace GameServer
 {
     public partial class GameRoutes
     {
-        private const long WarSendSpan = 24 * 3600 * 1000L, WarPrepareSpan = 3600 * 1000L, WarWarSpan = 30 * 60 * 1000L, WarResultSpan = 3600 * 1000L;
+        private const long WarSendSpan = 24 * 3600 * 1000L, WarPrepareSpan = 3600 * 1000L, WarPhaseSpan = 30 * 60 * 1000L, WarResultSpan = 3600 * 1000L;
         private const int WarGarrisonPerGate = 50, WarServerId = 1;
         private const long WarMarchSpan = 30 * 60 * 1000L;
         private const int WarIdleCityId = 2, WarPreFightsADay = 3, WarEffectMarch = 8;   // Constant.MAX_PRE_ATTACK_CITY_FIGHT_COUNT; Prop.EFFECT_MARCH
@@ -56,7 +56,7 @@ namespace GameServer
 
         private long WarCycleStart()
         {
-            long span = WarSendSpan + WarPrepareSpan + WarWarSpan + WarResultSpan;
+            long span = WarSendSpan + WarPrepareSpan + WarPhaseSpan + WarResultSpan;
             long cycle = (WarNow() - warStart) / span;
             return warStart + cycle * span;
         }
@@ -67,7 +67,7 @@ namespace GameServer
             long start = WarCycleStart(), t = WarNow() - start;
             if (t < WarSendSpan) return 1;
             if (t < WarSendSpan + WarPrepareSpan) return 2;
-            if (t < WarSendSpan + WarPrepareSpan + WarWarSpan) return 3;
+            if (t < WarSendSpan + WarPrepareSpan + WarPhaseSpan) return 3;
             if (warResolvedCycle != start)
             {
                 warResolvedCycle = start;
