@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
-using CR = GameServer.CityRules;
 
 namespace GameServer
 {
@@ -23,16 +22,16 @@ namespace GameServer
         private JsonObject ResourceSync(GameSession session, JsonObject body)
         {
             PlayerState p = session.Player;
-            CR.Produce(p, Now());
+            CityRules.Produce(p, Now());
             JsonObject reply = Ok();
             reply["lastSync"] = p.Player["lastSync"].DeepClone();
             var rids = new List<int>();
-            foreach (JsonNode r in (JsonArray)p.Data["resource"]) rids.Add(CR.Int(r["rid"]));
-            reply["res"] = CR.ResList(p, rids);
+            foreach (JsonNode r in (JsonArray)p.Data["resource"]) rids.Add(CityRules.Int(r["rid"]));
+            reply["res"] = CityRules.ResList(p, rids);
             var workers = new JsonArray();
             foreach (JsonNode w in (JsonArray)p.Data["worker"])
             {
-                workers.Add(new JsonObject { ["wid"] = CR.Int(w["wid"]), ["hungry"] = CR.Int(w["hungry"]) });
+                workers.Add(new JsonObject { ["wid"] = CityRules.Int(w["wid"]), ["hungry"] = CityRules.Int(w["hungry"]) });
             }
             reply["worker"] = workers;
             return reply;
@@ -44,23 +43,23 @@ namespace GameServer
         {
             PlayerState p = session.Player;
             int bid = Int(body, "bid");
-            JsonObject b = CR.Building(p, bid);
-            int level = CR.Int(b["Level"]);
-            JsonObject row = CR.BuildingLevelRow(bid, level);
-            if (row == null || CR.BuildingLevelRow(bid, level + 1) == null) return Fail(500, "building is at its top level");
+            JsonObject b = CityRules.Building(p, bid);
+            int level = CityRules.Int(b["Level"]);
+            JsonObject row = CityRules.BuildingLevelRow(bid, level);
+            if (row == null || CityRules.BuildingLevelRow(bid, level + 1) == null) return Fail(500, "building is at its top level");
             foreach (JsonNode other in (JsonArray)p.Data["building"])
             {
-                if ((long)CR.Num(other["tBegin"]) > 0) return Fail(500, "another building is under construction");
+                if ((long)CityRules.Num(other["tBegin"]) > 0) return Fail(500, "another building is under construction");
             }
             if (level == 0 && !CityBuildingUnlocked(p, bid)) return Fail(500, "building not unlocked");
-            int need = CR.Int(row["NeedBuilding"]);
-            if (need != 0 && CR.Level(p, need) < CR.Int(row["NeedBuildingLevel"])) return Fail(500, "required building level not reached");
-            List<KeyValuePair<int, int>> costs = CR.Costs(row);
+            int need = CityRules.Int(row["NeedBuilding"]);
+            if (need != 0 && CityRules.Level(p, need) < CityRules.Int(row["NeedBuildingLevel"])) return Fail(500, "required building level not reached");
+            List<KeyValuePair<int, int>> costs = CityRules.Costs(row);
             foreach (var c in costs)
             {
                 if (p.Resource(c.Key) < c.Value) return c.Key == 1000 ? Fail(4065, "gold not enough") : Fail(500, "resource not enough");
             }
-            CR.Produce(p, Now());
+            CityRules.Produce(p, Now());
             var rids = new List<int>();
             foreach (var c in costs)
             {
@@ -69,9 +68,9 @@ namespace GameServer
             }
             long now = Now();
             b["tBegin"] = now;
-            b["CD"] = CR.Int(row["CD"]);
+            b["CD"] = CityRules.Int(row["CD"]);
             JsonObject reply = Ok();
-            reply["res"] = CR.ResList(p, rids);
+            reply["res"] = CityRules.ResList(p, rids);
             reply["tBegin"] = now;
             return reply;
         }
@@ -81,34 +80,34 @@ namespace GameServer
         private JsonObject BuildingFinishCD(GameSession session, JsonObject body)
         {
             PlayerState p = session.Player;
-            JsonObject b = CR.Building(p, Int(body, "bid"));
-            long begin = (long)CR.Num(b["tBegin"]), now = Now();
+            JsonObject b = CityRules.Building(p, Int(body, "bid"));
+            long begin = (long)CityRules.Num(b["tBegin"]), now = Now();
             JsonObject reply = Ok();
             if (begin > 0)
             {
-                long end = begin + CR.Int(CR.BuildingLevelRow(CR.Int(b["bid"]), CR.Int(b["Level"]))?["CD"]) * 60000L;
+                long end = begin + CityRules.Int(CityRules.BuildingLevelRow(CityRules.Int(b["bid"]), CityRules.Int(b["Level"]))?["CD"]) * 60000L;
                 int left = (int)Math.Max(0, (end - now + 999) / 1000);
                 if (Int(body, "isInstant") == 1)
                 {
                     int cost = (left + 59) / 60;
-                    if (CR.Diamond(p) < cost) return Fail(4051, "diamond not enough");
-                    CR.SetDiamond(p, CR.Diamond(p) - cost);
+                    if (CityRules.Diamond(p) < cost) return Fail(4051, "diamond not enough");
+                    CityRules.SetDiamond(p, CityRules.Diamond(p) - cost);
                 }
                 else if (left > 0)
                 {
                     reply["leftTime"] = left;
                     return reply;
                 }
-                CR.Produce(p, now);
-                b["Level"] = CR.Int(b["Level"]) + 1;
+                CityRules.Produce(p, now);
+                b["Level"] = CityRules.Int(b["Level"]) + 1;
                 b["tBegin"] = 0L;
                 b["CD"] = 0;
-                Broadcast(3, p, CR.Int(b["bid"]).ToString(), CR.Int(b["Level"]));
+                Broadcast(3, p, CityRules.Int(b["bid"]).ToString(), CityRules.Int(b["Level"]));
             }
             reply["leftTime"] = 0;
-            reply["diamond"] = CR.Diamond(p);
-            reply["Level"] = CR.Int(b["Level"]);
-            reply["exSpeed"] = CR.Int(b["exSpeed"]);
+            reply["diamond"] = CityRules.Diamond(p);
+            reply["Level"] = CityRules.Int(b["Level"]);
+            reply["exSpeed"] = CityRules.Int(b["exSpeed"]);
             return reply;
         }
 
@@ -122,21 +121,21 @@ namespace GameServer
             int delta = 0;
             foreach (JsonNode o in people)
             {
-                int wid = CR.Int(o["wid"]), num = CR.Int(o["num"]), bid = CR.BuildingOfWorker(wid);
-                JsonObject row = bid == 0 || wid == 1001 ? null : CR.BuildingLevelRow(bid, CR.Level(p, bid));
-                if (row == null || num < 0 || num > CR.Int(row["WorkerLimit"])) return Fail(500, "worker limit");
-                delta += num - CR.Int(p.Row("worker", "wid", wid)["num"]);
+                int wid = CityRules.Int(o["wid"]), num = CityRules.Int(o["num"]), bid = CityRules.BuildingOfWorker(wid);
+                JsonObject row = bid == 0 || wid == 1001 ? null : CityRules.BuildingLevelRow(bid, CityRules.Level(p, bid));
+                if (row == null || num < 0 || num > CityRules.Int(row["WorkerLimit"])) return Fail(500, "worker limit");
+                delta += num - CityRules.Int(p.Row("worker", "wid", wid)["num"]);
             }
             if (p.Resource(1001) < delta) return Fail(500, "civilian not enough");
-            CR.Produce(p, Now());
+            CityRules.Produce(p, Now());
             p.ChangeResource(1001, -delta);
             var changed = new JsonArray();
             foreach (JsonNode o in people)
             {
-                JsonObject w = p.Row("worker", "wid", CR.Int(o["wid"]));
-                w["num"] = CR.Int(o["num"]);
-                w["hungry"] = Math.Min(CR.Int(w["hungry"]), CR.Int(o["num"]));
-                changed.Add(new JsonObject { ["wid"] = CR.Int(o["wid"]), ["num"] = CR.Int(o["num"]) });
+                JsonObject w = p.Row("worker", "wid", CityRules.Int(o["wid"]));
+                w["num"] = CityRules.Int(o["num"]);
+                w["hungry"] = Math.Min(CityRules.Int(w["hungry"]), CityRules.Int(o["num"]));
+                changed.Add(new JsonObject { ["wid"] = CityRules.Int(o["wid"]), ["num"] = CityRules.Int(o["num"]) });
             }
             JsonObject reply = Ok();
             reply["lastSync"] = p.Player["lastSync"].DeepClone();
@@ -154,10 +153,10 @@ namespace GameServer
 
         private static bool CityBuildingUnlocked(PlayerState p, int bid)
         {
-            int cityLevel = CR.Int(p.Player["cityLevel"]);
+            int cityLevel = CityRules.Int(p.Player["cityLevel"]);
             foreach (JsonNode row in ServerTables.Rows("CityLevelDatas.unity3d", "CityLevelDatas"))
             {
-                if (CR.Int(row["Level"]) > cityLevel) continue;
+                if (CityRules.Int(row["Level"]) > cityLevel) continue;
                 if (Array.IndexOf(((string)row["UnlockBuilding"] ?? "").Split(','), bid.ToString()) >= 0) return true;
             }
             return false;
@@ -174,12 +173,12 @@ namespace GameServer
             PlayerState p = session.Player;
             JsonArray rids = body["rids"] as JsonArray, nums = body["nums"] as JsonArray;
             if (rids == null || nums == null || rids.Count != nums.Count) return Fail(500, "bad collect");
-            CR.Produce(p, Now());
-            int limit = CR.StoreLimit(p);
+            CityRules.Produce(p, Now());
+            int limit = CityRules.StoreLimit(p);
             var newNums = new JsonArray();
             for (int i = 0; i < rids.Count; i++)
             {
-                int rid = CR.Int(rids[i]), num = CR.Int(nums[i]);
+                int rid = CityRules.Int(rids[i]), num = CityRules.Int(nums[i]);
                 if (Array.IndexOf(CollectableRes, rid) < 0 || num < 0) return Fail(500, "bad collect");
                 int now = p.Resource(rid);
                 p.Row("resource", "rid", rid)["num"] = Math.Max(now, (int)Math.Min((long)now + num, limit));
@@ -198,28 +197,28 @@ namespace GameServer
         {
             PlayerState p = session.Player;
             JsonObject player = p.Player, daily = p.Daily;
-            if (CR.Int(daily["strollNum"]) >= StrollDailyTimes + StrollBuyTimes * CR.Int(daily["strollBuy"])) return Fail(500, "no strolls left today");
+            if (CityRules.Int(daily["strollNum"]) >= StrollDailyTimes + StrollBuyTimes * CityRules.Int(daily["strollBuy"])) return Fail(500, "no strolls left today");
             RefreshAP(session, body);
-            double ap = CR.Num(player["apValue"]);
+            double ap = CityRules.Num(player["apValue"]);
             if (ap < StrollAP) return Fail(4010, "AP not enough");
-            int cityLevel = CR.Int(player["cityLevel"]);
-            JsonObject ev = CR.PickWeighted(ServerTables.Rows("EventDatas.unity3d", "EventDatas"), "Weight", r => CR.Int(r["CityLevel"]) <= cityLevel);
+            int cityLevel = CityRules.Int(player["cityLevel"]);
+            JsonObject ev = CityRules.PickWeighted(ServerTables.Rows("EventDatas.unity3d", "EventDatas"), "Weight", r => CityRules.Int(r["CityLevel"]) <= cityLevel);
             if (ev == null) return Fail(500, "no event");
             player["apValue"] = ap - StrollAP;
-            daily["strollNum"] = CR.Int(daily["strollNum"]) + 1;
-            player["strollTimes"] = CR.Int(player["strollTimes"]) + 1;
+            daily["strollNum"] = CityRules.Int(daily["strollNum"]) + 1;
+            player["strollTimes"] = CityRules.Int(player["strollTimes"]) + 1;
             JsonObject reply = Ok();
             reply["ap"] = ap - StrollAP;
-            reply["strollTimes"] = CR.Int(player["strollTimes"]);
-            reply["eventID"] = CR.Int(ev["ID"]);
-            switch (CR.Int(ev["Event"]))
+            reply["strollTimes"] = CityRules.Int(player["strollTimes"]);
+            reply["eventID"] = CityRules.Int(ev["ID"]);
+            switch (CityRules.Int(ev["Event"]))
             {
                 case 1:
-                    JsonObject res = CR.PickWeighted(ServerTables.Rows("ResourceDatas.unity3d", "ResourceDatas"), "PickupWeight", r => CR.Int(r["CityLevel"]) <= cityLevel);
-                    int num = res == null ? 0 : CR.Roll((string)res["PickupNum"]);
+                    JsonObject res = CityRules.PickWeighted(ServerTables.Rows("ResourceDatas.unity3d", "ResourceDatas"), "PickupWeight", r => CityRules.Int(r["CityLevel"]) <= cityLevel);
+                    int num = res == null ? 0 : CityRules.Roll((string)res["PickupNum"]);
                     if (num <= 0) break;
-                    p.ChangeResource(CR.Int(res["ID"]), num);
-                    reply["reward"] = CR.Reward(1, CR.Int(res["ID"]), num);
+                    p.ChangeResource(CityRules.Int(res["ID"]), num);
+                    reply["reward"] = CityRules.Reward(1, CityRules.Int(res["ID"]), num);
                     break;
                 case 2:
                     // the travelling merchant brings new market shelves, and the secret shop opens (mysticShopTime)
@@ -243,12 +242,12 @@ namespace GameServer
         private JsonObject BuyStrollCount(GameSession session, JsonObject body)
         {
             PlayerState p = session.Player;
-            if (CR.Diamond(p) < StrollBuyPrice) return Fail(4051, "diamond not enough");
-            CR.SetDiamond(p, CR.Diamond(p) - StrollBuyPrice);
-            p.Daily["strollBuy"] = CR.Int(p.Daily["strollBuy"]) + 1;
+            if (CityRules.Diamond(p) < StrollBuyPrice) return Fail(4051, "diamond not enough");
+            CityRules.SetDiamond(p, CityRules.Diamond(p) - StrollBuyPrice);
+            p.Daily["strollBuy"] = CityRules.Int(p.Daily["strollBuy"]) + 1;
             JsonObject reply = Ok();
-            reply["diamond"] = CR.Diamond(p);
-            reply["strollTimes"] = CR.Int(p.Player["strollTimes"]);
+            reply["diamond"] = CityRules.Diamond(p);
+            reply["strollTimes"] = CityRules.Int(p.Player["strollTimes"]);
             return reply;
         }
 
@@ -261,19 +260,19 @@ namespace GameServer
         private JsonObject CityLevelUp(GameSession session, JsonObject body)
         {
             PlayerState p = session.Player;
-            int level = CR.Int(p.Player["cityLevel"]);
-            JsonObject row = CR.CityLevelRow(level), next = CR.CityLevelRow(level + 1);
+            int level = CityRules.Int(p.Player["cityLevel"]);
+            JsonObject row = CityRules.CityLevelRow(level), next = CityRules.CityLevelRow(level + 1);
             if (row == null || next == null) return Fail(500, "city is at its top level");
             for (int i = 1; i <= 3; i++)
             {
-                int need = CR.Int(row["NeedBuilding" + i]);
-                if (need != 0 && CR.Level(p, need) < CR.Int(row["NeedBuildingLevel" + i])) return Fail(500, "city_levelup_condition_not_fit");
+                int need = CityRules.Int(row["NeedBuilding" + i]);
+                if (need != 0 && CityRules.Level(p, need) < CityRules.Int(row["NeedBuildingLevel" + i])) return Fail(500, "city_levelup_condition_not_fit");
             }
             p.Player["cityLevel"] = level + 1;
-            p.Player["class"] = CR.Int(next["Class"]);
+            p.Player["class"] = CityRules.Int(next["Class"]);
             JsonObject upper = p.Data["upper"] as JsonObject;
             JsonObject reply = Ok();
-            reply["class"] = CR.Int(next["Class"]);
+            reply["class"] = CityRules.Int(next["Class"]);
             reply["cityLevel"] = level + 1;
             reply["upper"] = upper != null ? upper.DeepClone() : new JsonObject { ["upperID"] = 0, ["upperNick"] = "", ["upperClass"] = 0 };
             reply["newSoldier"] = (string)next["UnlockSoldier"] ?? "0";
@@ -301,17 +300,17 @@ namespace GameServer
             var need = new Dictionary<int, int>();
             foreach (JsonNode e in equips)
             {
-                JsonObject res = CR.ResourceRow(CR.Int(e["eid"]));
-                int num = CR.Int(e["num"]), type = CR.Int(res?["ResourceType"]);
-                if (res == null || num <= 0 || (type != 2 && type != 6) || !CityEquipUnlocked(p, CR.Int(e["eid"]))) return Fail(500, "cannot make that");
-                foreach (var c in CR.Costs(res))
+                JsonObject res = CityRules.ResourceRow(CityRules.Int(e["eid"]));
+                int num = CityRules.Int(e["num"]), type = CityRules.Int(res?["ResourceType"]);
+                if (res == null || num <= 0 || (type != 2 && type != 6) || !CityEquipUnlocked(p, CityRules.Int(e["eid"]))) return Fail(500, "cannot make that");
+                foreach (var c in CityRules.Costs(res))
                 {
                     int had;
                     need.TryGetValue(c.Key, out had);
                     need[c.Key] = had + c.Value * num;
                 }
             }
-            CR.Produce(p, Now());
+            CityRules.Produce(p, Now());
             foreach (var n in need)
             {
                 if (p.Resource(n.Key) < n.Value) return Fail(500, "resource not enough");
@@ -325,8 +324,8 @@ namespace GameServer
             var made = new JsonArray();
             foreach (JsonNode e in equips)
             {
-                p.ChangeResource(CR.Int(e["eid"]), CR.Int(e["num"]));
-                made.Add(new JsonObject { ["eid"] = CR.Int(e["eid"]), ["num"] = p.Resource(CR.Int(e["eid"])) });
+                p.ChangeResource(CityRules.Int(e["eid"]), CityRules.Int(e["num"]));
+                made.Add(new JsonObject { ["eid"] = CityRules.Int(e["eid"]), ["num"] = p.Resource(CityRules.Int(e["eid"])) });
             }
             JsonObject reply = Ok();
             reply["equipments"] = made;
@@ -337,12 +336,12 @@ namespace GameServer
         /// <summary>Equipment is unlocked by the city level naming it (CityLevelDatas.UnlockResource); others by their own CityLevel.</summary>
         private static bool CityEquipUnlocked(PlayerState p, int eid)
         {
-            int cityLevel = CR.Int(p.Player["cityLevel"]);
+            int cityLevel = CityRules.Int(p.Player["cityLevel"]);
             foreach (JsonNode row in ServerTables.Rows("CityLevelDatas.unity3d", "CityLevelDatas"))
             {
-                if (Array.IndexOf(((string)row["UnlockResource"] ?? "").Split(','), eid.ToString()) >= 0) return CR.Int(row["Level"]) <= cityLevel;
+                if (Array.IndexOf(((string)row["UnlockResource"] ?? "").Split(','), eid.ToString()) >= 0) return CityRules.Int(row["Level"]) <= cityLevel;
             }
-            return CR.Int(CR.ResourceRow(eid)["CityLevel"]) <= cityLevel;
+            return CityRules.Int(CityRules.ResourceRow(eid)["CityLevel"]) <= cityLevel;
         }
 
         #endregion

@@ -1,7 +1,6 @@
 // Stand-in for the game's game server: buying action points, naming the lord, and using props (survey §4 J19).
 using System;
 using System.Text.Json.Nodes;
-using CR = GameServer.CityRules;
 
 namespace GameServer
 {
@@ -21,20 +20,20 @@ namespace GameServer
         private JsonObject RestoreAP(GameSession session, JsonObject body)
         {
             PlayerState p = session.Player;
-            int times = CR.Int(p.Daily["apBuyTimes"]);
-            JsonObject vip = ServerTables.Row("VipDatas.unity3d", "VipDatas", "VIP", CR.Int(p.Player["vip"]));
-            if (times >= ApBuyDailyTimes + CR.Int(vip?["ApBuyPlus"])) return Fail(4003, "no more buys today");
+            int times = CityRules.Int(p.Daily["apBuyTimes"]);
+            JsonObject vip = ServerTables.Row("VipDatas.unity3d", "VipDatas", "VIP", CityRules.Int(p.Player["vip"]));
+            if (times >= ApBuyDailyTimes + CityRules.Int(vip?["ApBuyPlus"])) return Fail(4003, "no more buys today");
             int cost = (times + 1) * ApBuyPrice;
-            if (CR.Diamond(p) < cost) return Fail(4051, "diamond not enough");
+            if (CityRules.Diamond(p) < cost) return Fail(4051, "diamond not enough");
             RefreshAP(session, body);
-            CR.SetDiamond(p, CR.Diamond(p) - cost);
+            CityRules.SetDiamond(p, CityRules.Diamond(p) - cost);
             p.Daily["apBuyTimes"] = times + 1;
-            p.Player["apValue"] = CR.Num(p.Player["apValue"]) + ApBuyAmount;
+            p.Player["apValue"] = CityRules.Num(p.Player["apValue"]) + ApBuyAmount;
             JsonObject reply = Ok();
-            reply["newAPValue"] = CR.Num(p.Player["apValue"]);
-            reply["newAPTime"] = (long)CR.Num(p.Player["apTime"]);
+            reply["newAPValue"] = CityRules.Num(p.Player["apValue"]);
+            reply["newAPTime"] = (long)CityRules.Num(p.Player["apTime"]);
             reply["buyTimes"] = times + 1;
-            reply["newDiamond"] = CR.Diamond(p);
+            reply["newDiamond"] = CityRules.Diamond(p);
             return reply;
         }
 
@@ -43,7 +42,7 @@ namespace GameServer
         private JsonObject Rename(GameSession session, JsonObject body)
         {
             PlayerState p = session.Player;
-            if (CR.Int(p.Player["renameNum"]) > 0) return Fail(500, "a rename card is needed");
+            if (CityRules.Int(p.Player["renameNum"]) > 0) return Fail(500, "a rename card is needed");
             return SetNick(p, (string)body["name"]) ?? Ok();
         }
 
@@ -51,7 +50,7 @@ namespace GameServer
         private JsonObject RandomName(GameSession session, JsonObject body)
         {
             JsonObject reply = Ok();
-            reply["name"] = NickFamilies[CR.Rand.Next(NickFamilies.Length)] + " " + NickGivens[CR.Rand.Next(NickGivens.Length)];
+            reply["name"] = NickFamilies[CityRules.Rand.Next(NickFamilies.Length)] + " " + NickGivens[CityRules.Rand.Next(NickGivens.Length)];
             return reply;
         }
 
@@ -61,7 +60,7 @@ namespace GameServer
             nick = (nick ?? "").Trim();
             if (nick.Length == 0 || nick.Length > NickMaxLength) return Fail(7020, "name not allowed");
             p.Player["nick"] = nick;
-            p.Player["renameNum"] = CR.Int(p.Player["renameNum"]) + 1;
+            p.Player["renameNum"] = CityRules.Int(p.Player["renameNum"]) + 1;
             return null;
         }
 
@@ -73,18 +72,18 @@ namespace GameServer
         private static JsonObject TakeProp(PlayerState p, JsonObject body, int effect, out JsonObject row, out int useNum)
         {
             int pid = Int(body, "propID");
-            useNum = body["useNum"] == null ? 1 : CR.Int(body["useNum"]);
-            row = CR.PropRow(pid);
-            if (row == null || CR.Int(row["Effect"]) != effect || useNum <= 0) return Fail(4050, "invalid prop");
-            if (CR.PropCount(p, pid) < useNum) return Fail(4057, "prop not enough");
-            CR.SetPropCount(p, pid, CR.PropCount(p, pid) - useNum);
+            useNum = body["useNum"] == null ? 1 : CityRules.Int(body["useNum"]);
+            row = CityRules.PropRow(pid);
+            if (row == null || CityRules.Int(row["Effect"]) != effect || useNum <= 0) return Fail(4050, "invalid prop");
+            if (CityRules.PropCount(p, pid) < useNum) return Fail(4057, "prop not enough");
+            CityRules.SetPropCount(p, pid, CityRules.PropCount(p, pid) - useNum);
             return null;
         }
 
         private static JsonObject PropReply(PlayerState p, JsonObject body)
         {
             JsonObject reply = Ok();
-            reply["propNum"] = CR.PropCount(p, Int(body, "propID"));
+            reply["propNum"] = CityRules.PropCount(p, Int(body, "propID"));
             return reply;
         }
 
@@ -97,10 +96,10 @@ namespace GameServer
             JsonObject refused = TakeProp(p, body, 1, out row, out useNum);
             if (refused != null) return refused;
             RefreshAP(session, body);
-            int ap = CR.Int(row["Value"]) * useNum;
-            p.Player["apValue"] = CR.Num(p.Player["apValue"]) + ap;
+            int ap = CityRules.Int(row["Value"]) * useNum;
+            p.Player["apValue"] = CityRules.Num(p.Player["apValue"]) + ap;
             JsonObject reply = PropReply(p, body);
-            reply["reward"] = CR.Reward(5, 0, ap);
+            reply["reward"] = CityRules.Reward(5, 0, ap);
             return reply;
         }
 
@@ -112,9 +111,9 @@ namespace GameServer
             JsonObject row; int useNum;
             JsonObject refused = TakeProp(p, body, 2, out row, out useNum);
             if (refused != null) return refused;
-            p.ChangeResource(1001, CR.Int(row["Value"]) * useNum);
+            p.ChangeResource(1001, CityRules.Int(row["Value"]) * useNum);
             JsonObject reply = PropReply(p, body);
-            reply["res"] = CR.ResList(p, new[] { 1001 });
+            reply["res"] = CityRules.ResList(p, new[] { 1001 });
             return reply;
         }
 
@@ -126,9 +125,9 @@ namespace GameServer
             JsonObject row; int useNum;
             JsonObject refused = TakeProp(p, body, 3, out row, out useNum);
             if (refused != null) return refused;
-            JsonObject vip = ServerTables.Row("VipDatas.unity3d", "VipDatas", "VIP", CR.Int(p.Player["vip"]));
-            long from = Math.Max(Now(), (long)CR.Num(p.Player["outPkTime"]));
-            long end = from + (CR.Int(row["Value"]) + CR.Int(vip?["ProtectHourPlus"])) * useNum * 3600000L;
+            JsonObject vip = ServerTables.Row("VipDatas.unity3d", "VipDatas", "VIP", CityRules.Int(p.Player["vip"]));
+            long from = Math.Max(Now(), (long)CityRules.Num(p.Player["outPkTime"]));
+            long end = from + (CityRules.Int(row["Value"]) + CityRules.Int(vip?["ProtectHourPlus"])) * useNum * 3600000L;
             p.Player["outPkTime"] = end;
             JsonObject reply = PropReply(p, body);
             reply["outPkTime"] = end;
@@ -140,17 +139,17 @@ namespace GameServer
         private JsonObject OpenResBox(GameSession session, JsonObject body)
         {
             PlayerState p = session.Player;
-            int cityLevel = CR.Int(p.Player["cityLevel"]);
-            JsonObject res = CR.PickWeighted(ServerTables.Rows("ResourceDatas.unity3d", "ResourceDatas"), "PickupWeight", r => CR.Int(r["CityLevel"]) <= cityLevel);
+            int cityLevel = CityRules.Int(p.Player["cityLevel"]);
+            JsonObject res = CityRules.PickWeighted(ServerTables.Rows("ResourceDatas.unity3d", "ResourceDatas"), "PickupWeight", r => CityRules.Int(r["CityLevel"]) <= cityLevel);
             if (res == null) return Fail(500, "empty box");
             body["useNum"] = 1;
             JsonObject row; int useNum;
             JsonObject refused = TakeProp(p, body, 5, out row, out useNum);
             if (refused != null) return refused;
-            int num = Math.Max(1, CR.Roll((string)res["PickupNum"])) * Math.Max(1, CR.Int(row["Value"]));
-            p.ChangeResource(CR.Int(res["ID"]), num);
+            int num = Math.Max(1, CityRules.Roll((string)res["PickupNum"])) * Math.Max(1, CityRules.Int(row["Value"]));
+            p.ChangeResource(CityRules.Int(res["ID"]), num);
             JsonObject reply = PropReply(p, body);
-            reply["reward"] = CR.Reward(1, CR.Int(res["ID"]), num);
+            reply["reward"] = CityRules.Reward(1, CityRules.Int(res["ID"]), num);
             return reply;
         }
 
@@ -167,7 +166,7 @@ namespace GameServer
             if (refused != null) return refused;
             SetNick(p, nick);
             JsonObject reply = Ok();
-            reply["num"] = CR.PropCount(p, Int(body, "propID"));
+            reply["num"] = CityRules.PropCount(p, Int(body, "propID"));
             return reply;
         }
 
@@ -177,7 +176,7 @@ namespace GameServer
         {
             PlayerState p = session.Player;
             int cityID = Int(body, "cityID");
-            if (ServerTables.Row("NPCCityDatas.unity3d", "NPCCityDatas", "ID", cityID) == null || cityID == CR.Int(p.Player["cityNO"]))
+            if (ServerTables.Row("NPCCityDatas.unity3d", "NPCCityDatas", "ID", cityID) == null || cityID == CityRules.Int(p.Player["cityNO"]))
                 return Fail(500, "cannot move there");
             JsonObject row; int useNum;
             body["useNum"] = 1;
