@@ -126,9 +126,9 @@ namespace GameServer
                 if (row == null || num < 0 || num > CityRules.Int(row["WorkerLimit"])) return Fail(500, "worker limit");
                 delta += num - CityRules.Int(p.Row("worker", "wid", wid)["num"]);
             }
-            if (p.Resource(1001) < delta) return Fail(500, "civilian not enough");
+            if (p.Resource(Civilian) < delta) return Fail(500, "civilian not enough");
             CityRules.Produce(p, Now());
-            p.ChangeResource(1001, -delta);
+            p.ChangeResource(Civilian, -delta);
             var changed = new JsonArray();
             foreach (JsonNode o in people)
             {
@@ -140,7 +140,7 @@ namespace GameServer
             JsonObject reply = Ok();
             reply["lastSync"] = p.Player["lastSync"].DeepClone();
             reply["people"] = changed;
-            reply["civilian"] = p.Resource(1001);
+            reply["civilian"] = p.Resource(Civilian);
             return reply;
         }
 

@@ -111,9 +111,9 @@ namespace GameServer
             JsonObject row; int useNum;
             JsonObject refused = TakeProp(p, body, 2, out row, out useNum);
             if (refused != null) return refused;
-            p.ChangeResource(1001, CityRules.Int(row["Value"]) * useNum);
+            p.ChangeResource(Civilian, CityRules.Int(row["Value"]) * useNum);
             JsonObject reply = PropReply(p, body);
-            reply["res"] = CityRules.ResList(p, new[] { 1001 });
+            reply["res"] = CityRules.ResList(p, new[] { Civilian });
             return reply;
         }
 
