@@ -328,7 +328,7 @@ namespace GameServer
                 case 1001: return ServerTables.Rows("Activity/OnlineRewardDatas.unity3d", "OnlineRewardDatas");
                 case LoginRewardActivity: return ServerTables.Rows("Activity/LoginRewardDatas.unity3d", "LoginRewardDatas");
                 case 1005: return ServerTables.Rows("Activity/CityLevelUpRewardDatas.unity3d", "CityLevelUpRewardDatas");
-                case 1006: return ServerTables.Rows("Activity/GrowFundDatas.unity3d", "GrowFundDatas");
+                case GrowFundActivity: return ServerTables.Rows("Activity/GrowFundDatas.unity3d", "GrowFundDatas");
                 case 1007: return ServerTables.Rows("Activity/HeroLevelRewardDatas.unity3d", "HeroLevelRewardDatas");
                 case 1008: return ServerTables.Rows("Activity/DailyJobDatas.unity3d", "DailyJobDatas");
             }
@@ -347,7 +347,7 @@ namespace GameServer
         /// reward, else ID.</summary>
         private static long SocialRowKey(int actid, JsonNode row)
         {
-            return SocialNum(actid == 1005 || actid == 1006 ? row["Level"] : actid == 1008 ? row["JobId"] : actid == LoginRewardActivity ? row["Day"] : row["ID"]);
+            return SocialNum(actid == 1005 || actid == GrowFundActivity ? row["Level"] : actid == 1008 ? row["JobId"] : actid == LoginRewardActivity ? row["Day"] : row["ID"]);
         }
 
         /// <summary>ActivityState of a reward row: 0 wait, 1 can be received, 2 received.</summary>
