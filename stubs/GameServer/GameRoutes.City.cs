@@ -200,7 +200,7 @@ namespace GameServer
             if (CityRules.Int(daily["strollNum"]) >= StrollDailyTimes + StrollBuyTimes * CityRules.Int(daily["strollBuy"])) return Fail(500, "no strolls left today");
             RefreshAP(session, body);
             double ap = CityRules.Num(player["apValue"]);
-            if (ap < StrollAP) return Fail(4010, "AP not enough");
+            if (ap < StrollAP) return Fail(WarCodeApShort, "AP not enough");
             int cityLevel = CityRules.Int(player["cityLevel"]);
             JsonObject ev = CityRules.PickWeighted(ServerTables.Rows("EventDatas.unity3d", "EventDatas"), "Weight", r => CityRules.Int(r["CityLevel"]) <= cityLevel);
             if (ev == null) return Fail(500, "no event");

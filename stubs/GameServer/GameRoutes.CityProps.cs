@@ -22,7 +22,7 @@ namespace GameServer
             PlayerState p = session.Player;
             int times = CityRules.Int(p.Daily["apBuyTimes"]);
             JsonObject vip = ServerTables.Row("VipDatas.unity3d", "VipDatas", "VIP", CityRules.Int(p.Player["vip"]));
-            if (times >= ApBuyDailyTimes + CityRules.Int(vip?["ApBuyPlus"])) return Fail(4003, "no more buys today");
+            if (times >= ApBuyDailyTimes + CityRules.Int(vip?["ApBuyPlus"])) return Fail(CodeVipLimit, "no more buys today");
             int cost = (times + 1) * ApBuyPrice;
             if (CityRules.Diamond(p) < cost) return Fail(4051, "diamond not enough");
             RefreshAP(session, body);

@@ -173,7 +173,7 @@ namespace GameServer
             else
             {
                 sub = WarFind(SocialList(session.Player.Data, "subs"), "subID", uid);
-                if (sub == null) return Fail(4001, "no such player");
+                if (sub == null) return Fail(CodeNoPlayer, "no such player");
                 info = new JsonObject
                 {
                     ["nick"] = (string)sub["subNick"], ["cityLevel"] = WarI(sub["subLevel"]), ["headIcon"] = WarI(sub["headIcon"]),
