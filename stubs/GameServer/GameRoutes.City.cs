@@ -1,4 +1,4 @@
-// Stand-in for the game's game server: the city's routes (survey §4 J02-J06): production over time, collecting,
+// Stand-in for the game's game server: the city's routes: production over time, collecting,
 // strolling, building upgrades and their speed-up, the city level, workers and the workshop; the broadcasts of the
 // city's and the buildings' new levels.
 using System;

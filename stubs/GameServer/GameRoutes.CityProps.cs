@@ -1,4 +1,4 @@
-// Stand-in for the game's game server: buying action points, naming the lord, and using props (survey §4 J19).
+// Stand-in for the game's game server: buying action points, naming the lord, and using props.
 using System;
 using System.Text.Json.Nodes;
 

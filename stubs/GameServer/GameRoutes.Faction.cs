@@ -1,5 +1,5 @@
 // Stand-in for the game's game server: the faction battle routes, game.factionHandler.* and game.wfactionHandler.*
-// (the world battle is a room of the same shape), and the faction shop (game.shopHandler.faction*) (J33).
+// (the world battle is a room of the same shape), and the faction shop (game.shopHandler.faction*).
 // One battle, server-wide: sites from FactionMapCellData_{id} (Side = the faction holding it), terrain from
 // FactionMapData_{id}/FactionTerrainDatas; teams move along a route, and when a cycle's fight phase begins they fight the
 // enemy teams at the site they reached. The idle families' owners sign up for the second faction.

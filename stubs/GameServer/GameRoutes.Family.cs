@@ -1,4 +1,4 @@
-// Stand-in for the game's game server: the family (guild) routes, game.teamHandler.* (J27-J31). Families are shared
+// Stand-in for the game's game server: the family (guild) routes, game.teamHandler.*. Families are shared
 // between players, so they live server-wide here (under the lock GameService takes); members reference player uids.
 using System;
 using System.Collections.Generic;
@@ -108,7 +108,7 @@ namespace GameServer
 
         #endregion
 
-        #region J27 family: create, join, manage, chat, check-in, log
+        #region Family: create, join, manage, chat, check-in, log
 
         [Route("game.teamHandler.create")]
         private JsonObject FamilyCreate(GameSession session, JsonObject body)
@@ -449,7 +449,7 @@ namespace GameServer
 
         #endregion
 
-        #region J28 family shop
+        #region Family shop
 
         /// <summary>The player's shop of the day: six goods drawn by weight from FamilyMarketDatas.</summary>
         private JsonArray FamShop(PlayerState p, bool redraw)
@@ -518,7 +518,7 @@ namespace GameServer
 
         #endregion
 
-        #region J29 money packets
+        #region Money packets
 
         [Route("game.teamHandler.moneyPacketSend")]
         private JsonObject MoneyPacketSend(GameSession session, JsonObject body)
@@ -616,7 +616,7 @@ namespace GameServer
 
         #endregion
 
-        #region J30 family pets
+        #region Family pets
 
         private JsonObject FamPet(FamilyState f, int petId)
         {
@@ -701,7 +701,7 @@ namespace GameServer
 
         #endregion
 
-        #region J31 family team expeditions
+        #region Family team expeditions
 
         private const int FormSize = 5;
         private const long FormHours = 8;   // Constant.FAMILY_TEAM_DURATION_HOURS
@@ -855,7 +855,7 @@ namespace GameServer
 
         #endregion
 
-        #region J31 family fight teams
+        #region Family fight teams
 
         private const int FightGroupSize = 5;
         private const int FightRoundCount = 10;   // Constant.FAMILY_FIGHT_TEAM_MAX_LOG

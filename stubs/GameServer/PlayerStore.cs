@@ -12,7 +12,7 @@ namespace GameServer
         public int Uid;
     }
 
-    /// <summary>A player's state, in the JSON shapes that enterGame hands the client (survey §2.3).</summary>
+    /// <summary>A player's state, in the JSON shapes that enterGame hands the client.</summary>
     public class PlayerState
     {
         public int Uid;

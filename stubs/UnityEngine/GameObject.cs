@@ -191,7 +191,7 @@ namespace UnityEngine
 
         /// <summary>
         /// Sets the alpha of every widget below this object (each component with a writable float "alpha").
-        /// Not a Unity API: the game calls it on GameObject (CityContent), the inventory puts it here.
+        /// Not a Unity API: the game calls it on GameObject (CityContent), so the stand-in GameObject has it.
         /// </summary>
         public void SetAlphaRecursively(float alpha)
         {
