@@ -427,7 +427,7 @@ public class Soldier : Population
 	public virtual void CheckSoldierSkill() {
 	    usedSkillIdList.Clear();
 		for (int i=0; i<researchList.Count; ++i) {
-			if ((int)researchList[i].ResearchType == 2 
+			if (researchList[i].ResearchType == ArmyAcademyResearchType.elevelUpgrade 
 				&& researchList[i].SoldierTransfer == ELevel
 				&& ownedSkillIdList.Contains(researchList[i].TargetSoldierSkillId))
 			{	// Push the soldier ids that are valid.
