@@ -53,8 +53,11 @@ public class VipInfoItem : MonoBehaviour {
 	
 	private void OnDestroy()
 	{
-		if(vipGift != null) vipGift.Event_Gained -= UpdateButton;
-		if(vipGift != null) Player.Instance.Event_VipLevelChanged -= UpdateButton;
+		if(vipGift != null)
+		{
+			vipGift.Event_Gained -= UpdateButton;
+			Player.Instance.Event_VipLevelChanged -= UpdateButton;
+		}
 	}
 	
 	private void UpdateAll()
