@@ -82,7 +82,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J02_CollectedWoodAndTheBuildingsProduceAreSavedEachMinute()
+        public void CollectedWoodAndTheBuildingsProduceAreSavedEachMinute()
         {
             FromCity();
             int strolls = Player.StrollCount;
@@ -115,7 +115,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J02_TheMinutesSyncAskedWithinItsLastSecondCountsTheMinuteAndTheTapsOnce()
+        public void TheMinutesSyncAskedWithinItsLastSecondCountsTheMinuteAndTheTapsOnce()
         {
             FromCity();
             CityContent city = UISystem.Instance.cityUI.cityContent;
@@ -143,7 +143,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J03_AWaitingBuildingStartsOnceTheOneInConstructionIsSpedUp()
+        public void AWaitingBuildingStartsOnceTheOneInConstructionIsSpedUp()
         {
             FromCity();
             Stock((ResourceId.Wood, 200), (ResourceId.Stone, 100));
@@ -172,7 +172,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J04_TheCityLevelNeedsItsBuildingsThenRisesForAllToSee()
+        public void TheCityLevelNeedsItsBuildingsThenRisesForAllToSee()
         {
             FromCity();
             CityContent city = UISystem.Instance.cityUI.cityContent;
@@ -214,7 +214,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J05_AWorkerMoreOnTheFieldTakesACivilian()
+        public void AWorkerMoreOnTheFieldTakesACivilian()
         {
             FromCity();
             game.Send(UISystem.Instance.mainUI, "ButtonPopulationOnClick");
@@ -230,7 +230,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J05_TheFieldsNewLevelShowsInTheWheatRate()
+        public void TheFieldsNewLevelShowsInTheWheatRate()
         {
             FromCity();
             Stock((ResourceId.Wood, 400), (ResourceId.Stone, 200));
@@ -244,7 +244,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J06_TheWorkshopWritesAWarBookOfGoldAndWheat()
+        public void TheWorkshopWritesAWarBookOfGoldAndWheat()
         {
             FromCity();
             Stock((ResourceId.Gold, 30), (ResourceId.Wheat, 10), (ResourceId.Stone, 2));
@@ -287,7 +287,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J19_TheRenameCardUsedInTheWorkshopRenamesTheLord()
+        public void TheRenameCardUsedInTheWorkshopRenamesTheLord()
         {
             FromCity();
             GiveProp((int)PropId.RenamingProp);
@@ -309,7 +309,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J19_TheTransferOrderMovesTheCityToTheOnePickedOnTheWorldMap()
+        public void TheTransferOrderMovesTheCityToTheOnePickedOnTheWorldMap()
         {
             FromCity();
             GiveProp(1007);   // a transfer order (Effect 7)

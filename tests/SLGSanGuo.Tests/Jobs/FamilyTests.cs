@@ -89,7 +89,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J27_ANewPlayerFindsTheWorldsFamiliesJoinsOneAndLeavesIt()
+        public void ANewPlayerFindsTheWorldsFamiliesJoinsOneAndLeavesIt()
         {
             OpenFamily();
             LeaveFamily();   // the owner dismisses his family
@@ -117,7 +117,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J27_ASecondPlayerJoinsIsAppointedViceOwnerAndKickedThroughHisProfile()
+        public void ASecondPlayerJoinsIsAppointedViceOwnerAndKickedThroughHisProfile()
         {
             OpenFamily();
             if (Player.FamilyRole != FamilyRole.Owner)
@@ -231,7 +231,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J29_APlayerWhoJoinsPeachGardenTakesAShareOfItsOwnersRedPacketOnce()
+        public void APlayerWhoJoinsPeachGardenTakesAShareOfItsOwnersRedPacketOnce()
         {
             game.BackToCity();
             UISystem.Instance.cityUI.ButtonFamilyOnClick();
@@ -298,7 +298,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J31_AFightTeamOfTheChosenArmyFightsTheOtherFamiliesAndItsLogShowsTheResultsThenTheReward()
+        public void AFightTeamOfTheChosenArmyFightsTheOtherFamiliesAndItsLogShowsTheResultsThenTheReward()
         {
             OpenFamily();
             game.Send(Page, "FamilyFightTeamTabOnClick");
@@ -394,7 +394,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J31_AHeroChosenForTheExpeditionIsSignedUpAndBringsTheRewardWhenTheClockHasMoved()
+        public void AHeroChosenForTheExpeditionIsSignedUpAndBringsTheRewardWhenTheClockHasMoved()
         {
             OpenFamily();
             game.Send(Page, "FamilyTeamTabOnClick");
@@ -455,7 +455,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J33_AFactionBattleFromSignUpThroughTheFightToTheRankReward()
+        public void AFactionBattleFromSignUpThroughTheFightToTheRankReward()
         {
             EnsureYuanBao(Constant.factionTroopCreatePrice);
             int militia = Militia(60);
@@ -537,7 +537,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J33_AnotherPlayersTroopIsJoinedThroughAnEmptySlotOfItsRow()
+        public void AnotherPlayersTroopIsJoinedThroughAnEmptySlotOfItsRow()
         {
             FactionBattleUI ui = OpenFactionBattle();
             game.Send(ui, "JoinAButtonOnClick");

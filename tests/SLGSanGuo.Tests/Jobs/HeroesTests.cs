@@ -110,7 +110,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J07_LevelingUpAHeroSpendsGouYuAndRaisesItsLevel()
+        public void LevelingUpAHeroSpendsGouYuAndRaisesItsLevel()
         {
             game.BackToCity();
             Hero hero = GameSystem.Heros[HeroId.GuanYu];
@@ -130,7 +130,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J07_LevelUpWithoutEnoughGouYuIsRefusedNamingGouYu()
+        public void LevelUpWithoutEnoughGouYuIsRefusedNamingGouYu()
         {
             game.BackToCity();
             Hero hero = GameSystem.Heros[HeroId.GuanYu];
@@ -153,7 +153,7 @@ namespace SLGSanGuo.Tests
         /// <summary>Task 1004's reward is a soul chest (and GouYu); used from the workshop's stock it gives 20 souls of a hero
         /// not yet gained (shown in the soul reward dialog), enough to summon it.</summary>
         [Fact]
-        public void J07_SoulsFromTheTasksChestSummonAHero()
+        public void SoulsFromTheTasksChestSummonAHero()
         {
             game.BackToCity();
             const int chest = 1008;
@@ -203,7 +203,7 @@ namespace SLGSanGuo.Tests
         #region J08 assign heroes
 
         [Fact]
-        public void J08_AHeroChosenForABuildingServesThereAndRaisesItsOutput()
+        public void AHeroChosenForABuildingServesThereAndRaisesItsOutput()
         {
             game.BackToCity();
             Building house = GameSystem.Buildings[BuildingId.House];
@@ -229,7 +229,7 @@ namespace SLGSanGuo.Tests
         #region J09 hero training, J10 altar
 
         [Fact]
-        public void J09_TrainingAHeroSpendsTheCostAndShowsTheTrainedValue()
+        public void TrainingAHeroSpendsTheCostAndShowsTheTrainedValue()
         {
             game.BackToCity();
             GiveBuilding(BuildingId.HeroTrainHouse, 1);
@@ -254,7 +254,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J09_TheHeroHallAndTheAltarOpenOnlyOnceBuilt()
+        public void TheHeroHallAndTheAltarOpenOnlyOnceBuilt()
         {
             game.BackToCity();
             int house = GameSystem.Buildings[BuildingId.HeroTrainHouse].Level, altar = GameSystem.Buildings[BuildingId.Altar].Level;
@@ -282,7 +282,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J10_SacrificingSoulsAtTheAltarUsesTenSoulsAndShowsTheRest()
+        public void SacrificingSoulsAtTheAltarUsesTenSoulsAndShowsTheRest()
         {
             game.BackToCity();
             GiveBuilding(BuildingId.Altar, 1);
@@ -315,7 +315,7 @@ namespace SLGSanGuo.Tests
         #region J11 hero souls
 
         [Fact]
-        public void J11_ResolvingSoulsFromTheStocksSoulRowTurnsThemIntoSoulEssence()
+        public void ResolvingSoulsFromTheStocksSoulRowTurnsThemIntoSoulEssence()
         {
             game.BackToCity();
             GiveSouls(HeroId.CaoCao, 6);
@@ -347,7 +347,7 @@ namespace SLGSanGuo.Tests
         #region J12 lineups, J13 armies
 
         [Fact]
-        public void J12_ALineupIsSavedAndDispatchesItsHeroes()
+        public void ALineupIsSavedAndDispatchesItsHeroes()
         {
             game.BackToCity();
             Hero hero = GameSystem.Heros[HeroId.GuanYu];
@@ -409,7 +409,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J13_TheHalberdierTheCityUnlocksIsRecruitedAndTheBattlePositionsSetByTaps()
+        public void TheHalberdierTheCityUnlocksIsRecruitedAndTheBattlePositionsSetByTaps()
         {
             game.BackToCity();
             int level = City.CityLevel, house = GameSystem.Buildings[BuildingId.House].Level, field = GameSystem.Buildings[BuildingId.Field].Level;
@@ -471,7 +471,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J13_AutoAddOffersNoMoreSoldiersThanTheFreeCivilians()
+        public void AutoAddOffersNoMoreSoldiersThanTheFreeCivilians()
         {
             game.BackToCity();
             Soldier militia = GameSystem.Soldiers[SoldierId.MinBing];
@@ -498,7 +498,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J13_TheHouseAddsCiviliansAtTheNextResourceSync()
+        public void TheHouseAddsCiviliansAtTheNextResourceSync()
         {
             game.BackToCity();
             Building house = GameSystem.Buildings[BuildingId.House];
@@ -522,7 +522,7 @@ namespace SLGSanGuo.Tests
         #region J14 army training, J15 academy
 
         [Fact]
-        public void J14_TrainingAnArmyFinishedNowForDiamondsRaisesItsLevel()
+        public void TrainingAnArmyFinishedNowForDiamondsRaisesItsLevel()
         {
             game.BackToCity();
             Soldier militia = GameSystem.Soldiers[SoldierId.MinBing];
@@ -556,7 +556,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J15_AcademyResearchEvolvesAnArmy()
+        public void AcademyResearchEvolvesAnArmy()
         {
             game.BackToCity();
             Soldier militia = GameSystem.Soldiers[SoldierId.MinBing];

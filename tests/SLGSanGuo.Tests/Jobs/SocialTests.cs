@@ -66,7 +66,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J20_AFinishedTaskIsHandedInForItsRewardAndTheNextTaskArrives()
+        public void AFinishedTaskIsHandedInForItsRewardAndTheNextTaskArrives()
         {
             FromCity();
             game.Send(UISystem.Instance.cityUI, "ButtonTaskOnClick");
@@ -85,7 +85,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J20_AResourceTaskTakesTheResourcesHandedIn()
+        public void AResourceTaskTakesTheResourcesHandedIn()
         {
             FromCity();
             game.Send(UISystem.Instance.cityUI, "ButtonTaskOnClick");
@@ -101,7 +101,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J21_GuideTargetsReachedGiveTheirGiftOnce()
+        public void GuideTargetsReachedGiveTheirGiftOnce()
         {
             FromCity();
             game.Send(Object.FindObjectOfType<CityContent>(), "ButtonGuideTargetOnClick");
@@ -121,7 +121,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J22_TheCityLevelRewardIsReceivedFromTheActivityPage()
+        public void TheCityLevelRewardIsReceivedFromTheActivityPage()
         {
             FromCity();
             game.Send(UISystem.Instance.cityUI, "ButtonActivityOnClick");
@@ -142,7 +142,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J22_TheLoginRewardOfTheFirstDayIsReceivedTheNextDaysWait()
+        public void TheLoginRewardOfTheFirstDayIsReceivedTheNextDaysWait()
         {
             FromCity();
             game.Send(UISystem.Instance.cityUI, "ButtonActivityOnClick");
@@ -161,7 +161,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J22_ADailyJobIsAdvancedByItsActAndItsRewardTakenTheBoxOnlyWhenAllAre()
+        public void ADailyJobIsAdvancedByItsActAndItsRewardTakenTheBoxOnlyWhenAllAre()
         {
             FromCity();
             JsonObject daily = game.ServerPlayer.Daily;
@@ -199,7 +199,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J22_TheGrowFundIsBoughtOnlyFromItsVipLevelThenPaysAtEachCityLevel()
+        public void TheGrowFundIsBoughtOnlyFromItsVipLevelThenPaysAtEachCityLevel()
         {
             FromCity();
             Assert.True(ServerVip < 3);
@@ -237,7 +237,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J23_ARechargeGivesNothingUntilPaidThenYuanBaoVipAndTheVipGift()
+        public void ARechargeGivesNothingUntilPaidThenYuanBaoVipAndTheVipGift()
         {
             RechargeUI rechargeUI = OpenRechargePage();
             long diamond = ServerDiamond, vipExp = N(game.ServerPlayer.Player["vipExp"]);
@@ -267,7 +267,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J22_AnExchangeTakesItsSourcesAndGivesItsReward()
+        public void AnExchangeTakesItsSourcesAndGivesItsReward()
         {
             FromCity();
             game.Send(UISystem.Instance.cityUI, "ButtonExchangeOnClick");
@@ -286,7 +286,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J23_TheRechargeActivitiesCountOnlyPaidOrders()
+        public void TheRechargeActivitiesCountOnlyPaidOrders()
         {
             RechargeUI rechargeUI = OpenRechargePage();
             game.Send(rechargeUI.itemList[0], "ItemOnClick");   // 1001: 6 yuan, not paid yet
@@ -308,7 +308,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J23_TheMonthCardPaysItsYuanBaoOnceADayOnlyOncePaid()
+        public void TheMonthCardPaysItsYuanBaoOnceADayOnlyOncePaid()
         {
             FromCity();
             game.Send(UISystem.Instance.cityUI, "ButtonMonthCardOnClick");
@@ -333,7 +333,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J23_TheGiftBagIsReceivedOnceItsOrderIsPaid()
+        public void TheGiftBagIsReceivedOnceItsOrderIsPaid()
         {
             FromCity();
             Assert.True(UISystem.Instance.cityUI.giftBagButton.activeSelf);
@@ -355,7 +355,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J24_ABattleReportMailIsReadAndReplayedAfterAnInvasion()
+        public void ABattleReportMailIsReadAndReplayedAfterAnInvasion()
         {
             FromCity();
             game.Send(UISystem.Instance.mainUI, "ButtonArmyOnClick");
@@ -404,7 +404,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J24_ACdkeyIsExchangedOnceAndRefusedTheSecondTime()
+        public void ACdkeyIsExchangedOnceAndRefusedTheSecondTime()
         {
             FromCity();
             game.Send(UISystem.Instance.cityUI, "ButtonMailOnClick");
@@ -427,7 +427,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J25_WorldChatIsSentAndAPrivateChatDoesNotReachWhoBlacklistedTheSender()
+        public void WorldChatIsSentAndAPrivateChatDoesNotReachWhoBlacklistedTheSender()
         {
             FromCity();
             game.Send(UISystem.Instance.cityUI, "ButtonWorldChatOnClick");
@@ -466,7 +466,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J26_MyProfileTakesTheHeadIconOfAnOwnedHeroAndRanksThePlayer()
+        public void MyProfileTakesTheHeadIconOfAnOwnedHeroAndRanksThePlayer()
         {
             FromCity();
             game.Send(UISystem.Instance.cityUI, "ButtonPlayerInfoOnClick");
