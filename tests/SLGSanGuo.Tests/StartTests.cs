@@ -5,7 +5,7 @@ using Xunit;
 
 namespace SLGSanGuo.Tests
 {
-    // J01: launch, log in, pick a server, enter the city. The program itself (stubs/UnityPlayer, its own process, so that
+    // Launch, log in, pick a server, enter the city. The program itself (stubs/UnityPlayer, its own process, so that
     // its scene is its own) is typed to as the README says, against the stand-in servers started here.
     public class StartTests
     {

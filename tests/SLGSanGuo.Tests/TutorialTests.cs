@@ -8,7 +8,7 @@ using Xunit;
 
 namespace SLGSanGuo.Tests
 {
-    // J21: the tutorial, for a new player of a stand-in server started with its setting --tutorial. The program runs as its
+    // The tutorial, for a new player of a stand-in server started with its setting --tutorial. The program runs as its
     // own process (PlayerProcess) and is typed to as README "Run" says; each step's taps are the ones its dialog and
     // indicator point at, and the server records each step the game reports.
     public class TutorialTests

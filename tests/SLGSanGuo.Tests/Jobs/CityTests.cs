@@ -9,7 +9,7 @@ using Xunit;
 
 namespace SLGSanGuo.Tests
 {
-    // J02-J06, J19: the city screen, buildings, the city level, workers, the workshop and props, through the pages'
+    // The city screen, buildings, the city level, workers, the workshop and props, through the pages'
     // own handlers against the stand-in server.
     [Collection("Game"), CleanLog]
     public class CityTests
@@ -192,7 +192,7 @@ namespace SLGSanGuo.Tests
             game.Require(() => UISystem.Instance.cityLevelUpUI.IsVisible, 5, "the level-up page");
             Assert.Contains("cityLevelLabel: \"Town\"", StartScene.Screen());
 
-            // J02: the server broadcasts it; the bar shows it after the broadcasts before it
+            // the server broadcasts it; the bar shows it after the broadcasts before it
             UILabel bar = UISystem.Instance.broadcastLabel;
             Assert.True(Waited(() => bar.gameObject.activeInHierarchy && bar.text.Contains("Town[-]"), 90), "the broadcast\n" + StartScene.Screen());
             Assert.Contains("broadcastLabel: \"" + bar.text + "\"", StartScene.Screen());
@@ -204,7 +204,7 @@ namespace SLGSanGuo.Tests
             game.Require(() => StartScene.Screen().Contains("Your buildings are not high enough"), 2, "the refusal");
             game.Send(UISystem.Instance.commonDlg, "CloseButtonOnClick");
             Assert.Equal(2, (int)game.ServerPlayer.Player["cityLevel"]);
-            // J03: what the Town unlocks is not built yet: the tower offers its build
+            // what the Town unlocks is not built yet: the tower offers its build
             FromCity();
             Stock((ResourceId.Wood, 50), (ResourceId.Stone, 25));
             PickBuilding(BuildingId.Tower);

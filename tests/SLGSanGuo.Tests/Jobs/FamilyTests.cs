@@ -11,7 +11,7 @@ using Xunit;
 
 namespace SLGSanGuo.Tests
 {
-    // J27-J31, J33: the family page (FamilyUI and its tabs) and the faction battle page, against the stand-in server.
+    // The family page (FamilyUI and its tabs) and the faction battle page, against the stand-in server.
     [Collection("Game"), CleanLog]
     public class FamilyTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace SLGSanGuo.Tests
 {
-    /// <summary>Jobs J07-J15: heroes (roster, dispatch, training, altar, souls, lineups) and armies (soldiers, training, academy).</summary>
+    /// <summary>Heroes (roster, dispatch, training, altar, souls, lineups) and armies (soldiers, training, academy).</summary>
     [Collection("Game"), CleanLog]
     public class HeroesTests
     {
@@ -96,7 +96,7 @@ namespace SLGSanGuo.Tests
 
         #endregion
 
-        #region J07 hero roster
+        #region hero roster
 
         /// <summary>The hero's detail page, as a tap on its row in the roster's tab of its quality (C, B, A, S).</summary>
         HeroDetailItem OpenHeroDetail(Hero hero)
@@ -200,7 +200,7 @@ namespace SLGSanGuo.Tests
 
         #endregion
 
-        #region J08 assign heroes
+        #region heroes assigned to buildings
 
         [Fact]
         public void AHeroChosenForABuildingServesThereAndRaisesItsOutput()
@@ -226,7 +226,7 @@ namespace SLGSanGuo.Tests
 
         #endregion
 
-        #region J09 hero training, J10 altar
+        #region hero training, altar
 
         [Fact]
         public void TrainingAHeroSpendsTheCostAndShowsTheTrainedValue()
@@ -312,7 +312,7 @@ namespace SLGSanGuo.Tests
 
         #endregion
 
-        #region J11 hero souls
+        #region hero souls
 
         [Fact]
         public void ResolvingSoulsFromTheStocksSoulRowTurnsThemIntoSoulEssence()
@@ -344,7 +344,7 @@ namespace SLGSanGuo.Tests
 
         #endregion
 
-        #region J12 lineups, J13 armies
+        #region lineups, armies
 
         [Fact]
         public void ALineupIsSavedAndDispatchesItsHeroes()
@@ -382,7 +382,7 @@ namespace SLGSanGuo.Tests
             Assert.Equal(1001, ServerInt(HeroRow(HeroId.GuanYu)["armyid"]));
         }
 
-        /// <summary>The city at level 2 through its level-up button, the buildings it needs given (what J03 builds).</summary>
+        /// <summary>The city at level 2 through its level-up button, the buildings it needs given, not built.</summary>
         void CityAtLevelTwo()
         {
             if (City.CityLevel >= 2) return;
@@ -420,7 +420,7 @@ namespace SLGSanGuo.Tests
             }
             finally
             {
-                // the city's own jobs (J03, J04) start from a level-1 city: what this test raised goes back
+                // the city's own tests (CityTests) start from a level-1 city: what this test raised goes back
                 if (level < 2)
                 {
                     GiveBuilding(BuildingId.House, house);
@@ -519,7 +519,7 @@ namespace SLGSanGuo.Tests
 
         #endregion
 
-        #region J14 army training, J15 academy
+        #region army training, academy
 
         [Fact]
         public void TrainingAnArmyFinishedNowForDiamondsRaisesItsLevel()

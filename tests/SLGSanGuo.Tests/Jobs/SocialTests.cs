@@ -8,7 +8,7 @@ using Xunit;
 
 namespace SLGSanGuo.Tests
 {
-    // J20-J26: story tasks, guide targets, activities, recharge and VIP, mail, chat, profile and ranking: each page opened
+    // Story tasks, guide targets, activities, recharge and VIP, mail, chat, profile and ranking: each page opened
     // by the city's button for it, billing paid only by the test's own MarkOrderPaid.
     [Collection("Game"), CleanLog]
     public class SocialTests
@@ -486,7 +486,7 @@ namespace SLGSanGuo.Tests
             Assert.Equal(24000, N(game.ServerPlayer.Player["headIcon"]));
             Assert.False(info.headIconChoosingObject.activeSelf);
 
-            // a militia recruited (J13): the profile's power moves with the ranking's
+            // a militia recruited: the profile's power moves with the ranking's
             Soldier militia = GameSystem.Soldiers[SoldierId.MinBing];
             string shown = info.playerInfoContent.fightInfoLabel.text;
             game.Send(UISystem.Instance.mainUI, "ButtonArmyOnClick");

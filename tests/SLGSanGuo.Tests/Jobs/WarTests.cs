@@ -8,7 +8,7 @@ using Xunit;
 
 namespace SLGSanGuo.Tests
 {
-    // J16 robbers, J17 vassals and taxes, J18 shops, J32 siege, J34 arena — opened from the city as a player does, through
+    // Robbers, vassals and taxes, shops, the siege, the arena — opened from the city as a player does, through
     // the pages' own handlers, against the stand-in server's battles, computer-made opponents and shops.
     [Collection("Game"), CleanLog]
     public class WarTests
@@ -353,7 +353,7 @@ namespace SLGSanGuo.Tests
             return siege.gateArmyGrid.GetComponentsInChildren<AttackCityArmyItem>();
         }
 
-        /// <summary>Makes a family on the family page, as J27 does.</summary>
+        /// <summary>Makes a family on the family page.</summary>
         void JoinAFamily()
         {
             FamilyUI page = UISystem.Instance.familyUI;
