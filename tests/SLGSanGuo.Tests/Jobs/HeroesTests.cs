@@ -494,7 +494,7 @@ namespace SLGSanGuo.Tests
             Assert.Equal(0, P.Resource((int)ResourceId.Civilian));
             Assert.Equal(0, GameSystem.GetResourceCount(ResourceId.Civilian));
             game.Send(UISystem.Instance.armyInfoUI, "ButtonCloseOnClick");   // the page closed: the food rate counts them
-            GiveResource(ResourceId.Civilian, civiliansBefore);   // the civilians the other jobs had
+            GiveResource(ResourceId.Civilian, civiliansBefore);   // the civilians the other tests had
         }
 
         [Fact]
