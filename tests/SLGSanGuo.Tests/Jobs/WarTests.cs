@@ -22,9 +22,9 @@ namespace SLGSanGuo.Tests
             lock (game.Server.Players) return read(game.ServerPlayer);
         }
 
-        int R(int rid) { return Server(p => p.Resource(rid)); }
+        int ServerResource(int rid) { return Server(p => p.Resource(rid)); }
 
-        int P(string key) { return Server(p => (int)p.Player[key]); }
+        int ServerPlayerInt(string key) { return Server(p => (int)p.Player[key]); }
 
         void FromCity()
         {
@@ -52,7 +52,7 @@ namespace SLGSanGuo.Tests
             PreBattleUI pre = UISystem.Instance.preBattleUI;
             game.Require(() => pre.IsVisible && PreBattleUI.currentRobberItem != null, 10, "the robber page");
             Robber robber = PreBattleUI.currentRobberItem.Robber;
-            int wins = P("nRobberWin"), gold = R(1000);
+            int wins = ServerPlayerInt("nRobberWin"), gold = ServerResource(1000);
 
             game.Send(pre, "ButtonAttackOnClick");
             Assert.True(UISystem.Instance.battleUI.IsVisible);
@@ -60,9 +60,9 @@ namespace SLGSanGuo.Tests
 
             Assert.True(UISystem.Instance.battleUI.winObject.activeSelf);
             Assert.Equal(1, BattleManager.battleResult);
-            Assert.Equal(wins + 1, P("nRobberWin"));
-            Assert.Equal(gold + robber.ress[0].ResourceCount, R(1000));
-            Assert.Equal(R(1000), GameSystem.Resources[ResourceId.Gold].ResourceCount);
+            Assert.Equal(wins + 1, ServerPlayerInt("nRobberWin"));
+            Assert.Equal(gold + robber.ress[0].ResourceCount, ServerResource(1000));
+            Assert.Equal(ServerResource(1000), GameSystem.Resources[ResourceId.Gold].ResourceCount);
             Assert.Contains("Round 1:" + GameSystem.Soldiers[SoldierId.MinBing].NameText + " vs ", UISystem.Instance.battleUI.battleMessageLabel.text);
             Assert.Equal(BattleManager.strBuilder.ToString(), UISystem.Instance.battleUI.battleMessageLabel.text);   // the last round's fights too
             // the battle cost soldiers: the server took them, the army page shows what is left
@@ -124,17 +124,17 @@ namespace SLGSanGuo.Tests
             MarketUI market = UISystem.Instance.marketUI;
             game.Require(() => market.IsVisible && market.itemList[0].ItemId != 0, 10, "the market's shelves");
             MarketItem item = market.itemList.Find(i => !i.IsSold && i.MoneyResourceId == ResourceId.Gold && i.ItemType == ItemType.Resource
-                && i.MoneyResourceAmount <= R(1000));
-            Assert.True(item != null, string.Join(";", market.itemList.ConvertAll(i => i.ItemId + "/" + i.ItemType + "/" + i.MoneyResourceId + "/" + i.MoneyResourceAmount + "/" + i.IsSold)) + " gold " + R(1000));
-            int gold = R(1000), goods = R(item.ItemId), price = item.MoneyResourceAmount;
+                && i.MoneyResourceAmount <= ServerResource(1000));
+            Assert.True(item != null, string.Join(";", market.itemList.ConvertAll(i => i.ItemId + "/" + i.ItemType + "/" + i.MoneyResourceId + "/" + i.MoneyResourceAmount + "/" + i.IsSold)) + " gold " + ServerResource(1000));
+            int gold = ServerResource(1000), goods = ServerResource(item.ItemId), price = item.MoneyResourceAmount;
 
             StartScene.Click("UISystem/MarketUI/normalObj/itemList_" + market.itemList.IndexOf(item));   // the shelf's tap
             game.Require(() => item.IsSold, 10, "the purchase");
 
-            Assert.Equal(gold - price, R(1000));
-            Assert.Equal(goods + item.SellingResourceAmount, R(item.ItemId));
-            Assert.Equal(R(1000), GameSystem.Resources[ResourceId.Gold].ResourceCount);
-            Assert.Equal(R(item.ItemId), GameSystem.Resources[(ResourceId)item.ItemId].ResourceCount);
+            Assert.Equal(gold - price, ServerResource(1000));
+            Assert.Equal(goods + item.SellingResourceAmount, ServerResource(item.ItemId));
+            Assert.Equal(ServerResource(1000), GameSystem.Resources[ResourceId.Gold].ResourceCount);
+            Assert.Equal(ServerResource(item.ItemId), GameSystem.Resources[(ResourceId)item.ItemId].ResourceCount);
             Assert.True(item.soldMark.activeSelf);
         }
 
@@ -145,7 +145,7 @@ namespace SLGSanGuo.Tests
             Server(p => { p.Player["diamond"] = 100; p.Daily["nTraderBuy"] = 0; return 0; });
             Player.YuanBao = 100;
             Player.TraderBuyCount = 0;
-            int cards = R(4004);
+            int cards = ServerResource(4004);
             game.Send(UISystem.Instance.cityUI, "ButtonExclusiveShopOnClick");
             ExclusiveShopUI page = UISystem.Instance.exclusiveShopUI;
             game.Require(() => page.IsVisible, 5, "the trader");
@@ -156,9 +156,9 @@ namespace SLGSanGuo.Tests
             game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
 
             game.Require(() => Player.TraderBuyCount == 1, 5, "the purchase");
-            Assert.Equal(90, P("diamond"));
+            Assert.Equal(90, ServerPlayerInt("diamond"));
             Assert.Equal(90, Player.YuanBao);
-            Assert.Equal(cards + 2, R(4004));
+            Assert.Equal(cards + 2, ServerResource(4004));
             Assert.Equal("9/10", page.buyCountLabel.text);
             if (UISystem.Instance.rewardDlg.IsVisible) game.Send(UISystem.Instance.rewardDlg, "ConfirmButtonOnClick");
         }
@@ -199,7 +199,7 @@ namespace SLGSanGuo.Tests
             StartScene.Click("UISystem/SecretShopUI/grid/shopItemPrefab");   // the first row
             game.Send(UISystem.Instance.commonDlg, "YesButtonOnClick");
             game.Require(() => Player.SecretShopBuyCount == bought + 1, 5, "the purchase");
-            Assert.Equal(85, P("diamond"));
+            Assert.Equal(85, ServerPlayerInt("diamond"));
         }
 
         [Fact]
@@ -210,7 +210,7 @@ namespace SLGSanGuo.Tests
             game.Send(UISystem.Instance.cityUI, "ButtonTournamentOnClick");
             game.Require(() => arena.IsVisible && arena.grid.GetComponentsInChildren<TournamentPlayerItem>().Length == 3, 10, "the rivals");
             TournamentPlayerItem rival = arena.grid.GetComponentsInChildren<TournamentPlayerItem>()[0];
-            int medals = R(4005);
+            int medals = ServerResource(4005);
 
             game.Send(rival, "OnClick");
             game.Require(() => UISystem.Instance.battleUI.IsVisible && arena.FightCount == 1, 10, "the arena fight");
@@ -227,8 +227,8 @@ namespace SLGSanGuo.Tests
             Assert.True(arena.IsVisible);   // back in the arena
             game.Send(arena, "ButtonBoxOnClick");
             game.Require(() => arena.BoxReceive == 1, 10, "the box");
-            Assert.Equal(medals + 10, R(4005));
-            Assert.Equal(R(4005), GameSystem.Resources[ResourceId.Medal].ResourceCount);
+            Assert.Equal(medals + 10, ServerResource(4005));
+            Assert.Equal(ServerResource(4005), GameSystem.Resources[ResourceId.Medal].ResourceCount);
         }
 
         [Fact]
