@@ -45,14 +45,14 @@ namespace SLGSanGuo.Tests
             FromCity();
             // given: 60 militia in a battle position (what recruiting would have left), enough for a robber of city level 2
             Soldier militia = GameSystem.Soldiers[SoldierId.MinBing];
-            Server(p => { p.Row("army", "sid", 1001)["num"] = 60; p.Player["apValue"] = 50.0; return 0; });
+            Server(p => { p.Row("army", "sid", (int)SoldierId.MinBing)["num"] = 60; p.Player["apValue"] = 50.0; return 0; });
             militia.PopulationCount = 60;
             game.Send(UISystem.Instance.mainUI, "ButtonArmyOnClick");
             game.Send(UISystem.Instance.armyGroupUI, "ButtonAttackRobberOnClick");
             PreBattleUI pre = UISystem.Instance.preBattleUI;
             game.Require(() => pre.IsVisible && PreBattleUI.currentRobberItem != null, 10, "the robber page");
             Robber robber = PreBattleUI.currentRobberItem.Robber;
-            int wins = ServerPlayerInt("nRobberWin"), gold = ServerResource(1000);
+            int wins = ServerPlayerInt("nRobberWin"), gold = ServerResource((int)ResourceId.Gold);
 
             game.Send(pre, "ButtonAttackOnClick");
             Assert.True(UISystem.Instance.battleUI.IsVisible);
@@ -61,12 +61,12 @@ namespace SLGSanGuo.Tests
             Assert.True(UISystem.Instance.battleUI.winObject.activeSelf);
             Assert.Equal(1, BattleManager.battleResult);
             Assert.Equal(wins + 1, ServerPlayerInt("nRobberWin"));
-            Assert.Equal(gold + robber.ress[0].ResourceCount, ServerResource(1000));
-            Assert.Equal(ServerResource(1000), GameSystem.Resources[ResourceId.Gold].ResourceCount);
+            Assert.Equal(gold + robber.ress[0].ResourceCount, ServerResource((int)ResourceId.Gold));
+            Assert.Equal(ServerResource((int)ResourceId.Gold), GameSystem.Resources[ResourceId.Gold].ResourceCount);
             Assert.Contains("Round 1:" + GameSystem.Soldiers[SoldierId.MinBing].NameText + " vs ", UISystem.Instance.battleUI.battleMessageLabel.text);
             Assert.Equal(BattleManager.strBuilder.ToString(), UISystem.Instance.battleUI.battleMessageLabel.text);   // the last round's fights too
             // the battle cost soldiers: the server took them, the army page shows what is left
-            int left = Server(p => (int)p.Row("army", "sid", 1001)["num"]);
+            int left = Server(p => (int)p.Row("army", "sid", (int)SoldierId.MinBing)["num"]);
             Assert.InRange(left, 1, 59);
             game.Send(UISystem.Instance.battleUI, "ButtonCloseOnClick");
             FromCity();
@@ -86,10 +86,10 @@ namespace SLGSanGuo.Tests
                 p.Player["levyTime"] = 0;
                 ((JsonArray)(p.Data["subs"] ??= new JsonArray())).Add(new JsonObject
                 {
-                ["subID"] = 1077, ["subNick"] = "Zhang Fei", ["subLevel"] = 1, ["tbid"] = 1, ["taxTime"] = fiveSecondsAgo, ["taxResID"] = 1000,
+                ["subID"] = 1077, ["subNick"] = "Zhang Fei", ["subLevel"] = 1, ["tbid"] = 1, ["taxTime"] = fiveSecondsAgo, ["taxResID"] = (int)ResourceId.Gold,
                 ["taxlv"] = 1, ["robberNum"] = 0, ["robberTime"] = fiveSecondsAgo, ["taxNum"] = 0, ["headIcon"] = 0,
                 });
-                return p.Resource(1000);
+                return p.Resource((int)ResourceId.Gold);
             });
 
             game.Send(UISystem.Instance.cityUI, "ButtonVassalsOnClick");
@@ -105,12 +105,12 @@ namespace SLGSanGuo.Tests
 
             int tax = Server(p => (int)p.Data["subs"][0]["taxNum"]);
             Assert.InRange(tax, 3600 / 60 * 5, 3600 / 60 * 9);   // five seconds and what the steps took, at 60 a second
-            Assert.Equal(gold + tax, Server(p => p.Resource(1000)));
+            Assert.Equal(gold + tax, Server(p => p.Resource((int)ResourceId.Gold)));
             Assert.Equal(gold + tax, GameSystem.Resources[ResourceId.Gold].ResourceCount);
             // the next tax only after an hour: the server refuses it too
             game.Send(page, "TaxOnClick");
             game.Frames(5);
-            Assert.Equal(gold + tax, Server(p => p.Resource(1000)));
+            Assert.Equal(gold + tax, Server(p => p.Resource((int)ResourceId.Gold)));
             StartScene.Click("UISystem/VassalsUI/vassalScrollView/vassalsGrid/0");   // the row's tap: the lord's profile
             game.Require(() => UISystem.Instance.playerInfoUI.IsVisible && StartScene.Screen().Contains("Zhang Fei"), 10, "the lord's profile");
             Server(p => { ((JsonArray)p.Data["subs"]).Clear(); return 0; });
@@ -124,16 +124,16 @@ namespace SLGSanGuo.Tests
             MarketUI market = UISystem.Instance.marketUI;
             game.Require(() => market.IsVisible && market.itemList[0].ItemId != 0, 10, "the market's shelves");
             MarketItem item = market.itemList.Find(i => !i.IsSold && i.MoneyResourceId == ResourceId.Gold && i.ItemType == ItemType.Resource
-                && i.MoneyResourceAmount <= ServerResource(1000));
-            Assert.True(item != null, string.Join(";", market.itemList.ConvertAll(i => i.ItemId + "/" + i.ItemType + "/" + i.MoneyResourceId + "/" + i.MoneyResourceAmount + "/" + i.IsSold)) + " gold " + ServerResource(1000));
-            int gold = ServerResource(1000), goods = ServerResource(item.ItemId), price = item.MoneyResourceAmount;
+                && i.MoneyResourceAmount <= ServerResource((int)ResourceId.Gold));
+            Assert.True(item != null, string.Join(";", market.itemList.ConvertAll(i => i.ItemId + "/" + i.ItemType + "/" + i.MoneyResourceId + "/" + i.MoneyResourceAmount + "/" + i.IsSold)) + " gold " + ServerResource((int)ResourceId.Gold));
+            int gold = ServerResource((int)ResourceId.Gold), goods = ServerResource(item.ItemId), price = item.MoneyResourceAmount;
 
             StartScene.Click("UISystem/MarketUI/normalObj/itemList_" + market.itemList.IndexOf(item));   // the shelf's tap
             game.Require(() => item.IsSold, 10, "the purchase");
 
-            Assert.Equal(gold - price, ServerResource(1000));
+            Assert.Equal(gold - price, ServerResource((int)ResourceId.Gold));
             Assert.Equal(goods + item.SellingResourceAmount, ServerResource(item.ItemId));
-            Assert.Equal(ServerResource(1000), GameSystem.Resources[ResourceId.Gold].ResourceCount);
+            Assert.Equal(ServerResource((int)ResourceId.Gold), GameSystem.Resources[ResourceId.Gold].ResourceCount);
             Assert.Equal(ServerResource(item.ItemId), GameSystem.Resources[(ResourceId)item.ItemId].ResourceCount);
             Assert.True(item.soldMark.activeSelf);
         }
@@ -145,7 +145,7 @@ namespace SLGSanGuo.Tests
             Server(p => { p.Player["diamond"] = 100; p.Daily["nTraderBuy"] = 0; return 0; });
             Player.YuanBao = 100;
             Player.TraderBuyCount = 0;
-            int cards = ServerResource(4004);
+            int cards = ServerResource((int)ResourceId.SweepCard);
             game.Send(UISystem.Instance.cityUI, "ButtonExclusiveShopOnClick");
             ExclusiveShopUI page = UISystem.Instance.exclusiveShopUI;
             game.Require(() => page.IsVisible, 5, "the trader");
@@ -158,7 +158,7 @@ namespace SLGSanGuo.Tests
             game.Require(() => Player.TraderBuyCount == 1, 5, "the purchase");
             Assert.Equal(90, ServerPlayerInt("diamond"));
             Assert.Equal(90, Player.YuanBao);
-            Assert.Equal(cards + 2, ServerResource(4004));
+            Assert.Equal(cards + 2, ServerResource((int)ResourceId.SweepCard));
             Assert.Equal("9/10", page.buyCountLabel.text);
             if (UISystem.Instance.rewardDlg.IsVisible) game.Send(UISystem.Instance.rewardDlg, "ConfirmButtonOnClick");
         }
@@ -210,7 +210,7 @@ namespace SLGSanGuo.Tests
             game.Send(UISystem.Instance.cityUI, "ButtonTournamentOnClick");
             game.Require(() => arena.IsVisible && arena.grid.GetComponentsInChildren<TournamentPlayerItem>().Length == 3, 10, "the rivals");
             TournamentPlayerItem rival = arena.grid.GetComponentsInChildren<TournamentPlayerItem>()[0];
-            int medals = ServerResource(4005);
+            int medals = ServerResource((int)ResourceId.Medal);
 
             game.Send(rival, "OnClick");
             game.Require(() => UISystem.Instance.battleUI.IsVisible && arena.FightCount == 1, 10, "the arena fight");
@@ -227,8 +227,8 @@ namespace SLGSanGuo.Tests
             Assert.True(arena.IsVisible);   // back in the arena
             game.Send(arena, "ButtonBoxOnClick");
             game.Require(() => arena.BoxReceive == 1, 10, "the box");
-            Assert.Equal(medals + 10, ServerResource(4005));
-            Assert.Equal(ServerResource(4005), GameSystem.Resources[ResourceId.Medal].ResourceCount);
+            Assert.Equal(medals + 10, ServerResource((int)ResourceId.Medal));
+            Assert.Equal(ServerResource((int)ResourceId.Medal), GameSystem.Resources[ResourceId.Medal].ResourceCount);
         }
 
         [Fact]
@@ -294,7 +294,7 @@ namespace SLGSanGuo.Tests
             game.Require(() => mine.ArriveTimeStamp < arrive, 10, "the march order used");
             Assert.Equal(arrive - 600 * 1000L, mine.ArriveTimeStamp);
             Assert.Equal(orders, GameSystem.Props[PropId.MovingAccelerationProp].PropCount);
-            Assert.Equal(orders, Server(p => (int)p.Row("prop", "pid", 1002)["num"]));
+            Assert.Equal(orders, Server(p => (int)p.Row("prop", "pid", (int)PropId.MovingAccelerationProp)["num"]));
 
             // arrived twenty minutes on: a tap on guanyu's troop, my troop picked, the pre-fight; the loser's troop leaves the gate
             game.Server.AdvanceSiegeClock(20 * 60 * 1000L);
