@@ -72,14 +72,14 @@ namespace SLGSanGuo.Tests
             game.Send(UISystem.Instance.cityUI, "ButtonTaskOnClick");
             TaskUI taskUI = UISystem.Instance.taskUI;
             game.Require(() => taskUI.IsVisible && taskUI.TaskDict.ContainsKey(1001), 5, "task 1001 listed");
-            int gold = game.ServerPlayer.Resource(1000);
+            int gold = game.ServerPlayer.Resource((int)ResourceId.Gold);
             game.Send(taskUI.GetComponentsInChildren<TaskItem>().First(i => i.Task == taskUI.TaskDict[1001]), "ItemOnClick");
             Assert.Equal("Build the House to level 1", taskUI.taskDescLabel.text);
             Assert.Equal(TaskActionButton.State.Submit, taskUI.actionButton.TaskState);
 
             StartScene.Click("UISystem/TaskUI/detailObject/actionButton");
             game.Require(() => taskUI.TaskDict.ContainsKey(1002) && !taskUI.TaskDict.ContainsKey(1001), 5, "task 1001 handed in, 1002 pushed");
-            Assert.Equal(gold + 200, game.ServerPlayer.Resource(1000));
+            Assert.Equal(gold + 200, game.ServerPlayer.Resource((int)ResourceId.Gold));
             Assert.Equal(gold + 200, GameSystem.Resources[ResourceId.Gold].ResourceCount);
             Assert.Contains("rewardDlg/itemList/GiftBagItem/moneyNumberLabel: \"200\"", StartScene.Screen());
         }
@@ -91,13 +91,13 @@ namespace SLGSanGuo.Tests
             game.Send(UISystem.Instance.cityUI, "ButtonTaskOnClick");
             TaskUI taskUI = UISystem.Instance.taskUI;
             game.Require(() => taskUI.TaskDict.ContainsKey(1003), 5, "task 1003 listed");
-            int gold = game.ServerPlayer.Resource(1000), prop = GameSystem.Props[(PropId)1002].PropCount;
+            int gold = game.ServerPlayer.Resource((int)ResourceId.Gold), prop = GameSystem.Props[PropId.MovingAccelerationProp].PropCount;
             game.Send(taskUI.GetComponentsInChildren<TaskItem>().First(i => i.Task == taskUI.TaskDict[1003]), "ItemOnClick");
             StartScene.Click("UISystem/TaskUI/detailObject/actionButton");
             game.Require(() => !taskUI.TaskDict.ContainsKey(1003), 5, "task 1003 handed in");
-            Assert.Equal(gold - 100, game.ServerPlayer.Resource(1000));
+            Assert.Equal(gold - 100, game.ServerPlayer.Resource((int)ResourceId.Gold));
             Assert.Equal(gold - 100, GameSystem.Resources[ResourceId.Gold].ResourceCount);
-            Assert.Equal(prop + 1, GameSystem.Props[(PropId)1002].PropCount);
+            Assert.Equal(prop + 1, GameSystem.Props[PropId.MovingAccelerationProp].PropCount);
         }
 
         [Fact]
@@ -130,13 +130,13 @@ namespace SLGSanGuo.Tests
             game.Send(cityLevel, "ItemOnClick");
             game.Require(() => Activity.ActivityStatus[(ActivityId)1005][0].state == ActivityState.Finish, 5, "city level 1 reward ready");
             Assert.Equal(ActivityState.Wait, Activity.ActivityStatus[(ActivityId)1005][1].state);
-            int gold = game.ServerPlayer.Resource(1000);
+            int gold = game.ServerPlayer.Resource((int)ResourceId.Gold);
             long diamond = ServerDiamond;
 
             ActivityItem first = activityUI.GetComponentsInChildren<ActivityItem>().First(i => i.ItemId == 0);
             game.Send(first, "OnClick");
             game.Require(() => Activity.ActivityStatus[(ActivityId)1005][0].state == ActivityState.Received, 5, "reward received");
-            Assert.Equal(gold + 100, game.ServerPlayer.Resource(1000));
+            Assert.Equal(gold + 100, game.ServerPlayer.Resource((int)ResourceId.Gold));
             Assert.Equal(diamond + 10, ServerDiamond);
             Assert.Equal(diamond + 10, Player.YuanBao);
         }
@@ -152,11 +152,11 @@ namespace SLGSanGuo.Tests
             Assert.Equal(ActivityState.Wait, Activity.ActivityStatus[(ActivityId)1002][1].state);
             ActivityItem day1 = activityUI.GetComponentsInChildren<ActivityItem>().First(i => i.LoginRewardData != null && i.LoginRewardData.Day == 1);
             Assert.Equal("Day 1", day1.titleLabel.text);
-            int gold = game.ServerPlayer.Resource(1000);
+            int gold = game.ServerPlayer.Resource((int)ResourceId.Gold);
 
             game.Send(day1, "OnClick");
             game.Require(() => Activity.ActivityStatus[(ActivityId)1002][0].state == ActivityState.Received, 5, "day 1 received");
-            Assert.Equal(gold + 200, game.ServerPlayer.Resource(1000));
+            Assert.Equal(gold + 200, game.ServerPlayer.Resource((int)ResourceId.Gold));
             Assert.Equal(gold + 200, GameSystem.Resources[ResourceId.Gold].ResourceCount);
         }
 
@@ -259,10 +259,10 @@ namespace SLGSanGuo.Tests
             UISystem.CloseDialog();
             game.Send(rechargeUI, "VipInfoOnClick");
             VipInfoItem vip1 = UISystem.Instance.vipUI.GetComponentsInChildren<VipInfoItem>().First(i => i.VipLevel == 1);
-            int prop = GameSystem.Props[(PropId)1001].PropCount;
+            int prop = GameSystem.Props[PropId.RenamingProp].PropCount;
             game.Send(vip1, "ButtonRewardOnlick");
             game.Require(() => Player.VipGiftDict[1].Gained, 5, "VIP 1 gift gained");
-            Assert.Equal(prop + 1, GameSystem.Props[(PropId)1001].PropCount);
+            Assert.Equal(prop + 1, GameSystem.Props[PropId.RenamingProp].PropCount);
             Assert.Equal(diamond + 310, ServerDiamond);
         }
 
@@ -274,15 +274,15 @@ namespace SLGSanGuo.Tests
             ExchangeUI exchangeUI = UISystem.Instance.exchangeUI;
             game.Require(() => exchangeUI.IsVisible && exchangeUI.GetComponentsInChildren<ActivityExchangeItem>().Length == 2, 5, "the exchange offers");
             ActivityExchangeItem first = exchangeUI.GetComponentsInChildren<ActivityExchangeItem>().First(i => i.nameLabel.text == "Gold for a token");
-            int gold = game.ServerPlayer.Resource(1000), token = GameSystem.Props[(PropId)1002].PropCount;
+            int gold = game.ServerPlayer.Resource((int)ResourceId.Gold), token = GameSystem.Props[PropId.MovingAccelerationProp].PropCount;
             string done = first.exchangeCountLabel.text;
 
             game.Send(first, "ExchangeOnClick");
             game.Require(() => first.exchangeCountLabel.text != done, 5, "the exchange done");
-            Assert.Equal(gold - 100, game.ServerPlayer.Resource(1000));
+            Assert.Equal(gold - 100, game.ServerPlayer.Resource((int)ResourceId.Gold));
             Assert.Equal(gold - 100, GameSystem.Resources[ResourceId.Gold].ResourceCount);
-            Assert.Equal(token + 1, GameSystem.Props[(PropId)1002].PropCount);
-            Assert.Equal(token + 1, N(game.ServerPlayer.Row("prop", "pid", 1002)["num"]));
+            Assert.Equal(token + 1, GameSystem.Props[PropId.MovingAccelerationProp].PropCount);
+            Assert.Equal(token + 1, N(game.ServerPlayer.Row("prop", "pid", (int)PropId.MovingAccelerationProp)["num"]));
         }
 
         [Fact]
@@ -478,7 +478,7 @@ namespace SLGSanGuo.Tests
 
             game.Send(info, "ButtonChangeIconOnClick");
             HeadIconItem[] icons = info.headIconGrid.GetComponentsInChildren<HeadIconItem>();
-            Assert.Contains(icons, i => i.HeadIconId == 2 * 10000 + 4000);
+            Assert.Contains(icons, i => i.HeadIconId == HeadIconChoosingUI.HEAD_ICON_TYPE_HERO * 10000 + (int)HeroId.GuanYu);
             HeroId notGained = GameSystem.Heros.First(h => !h.Value.Gained).Key;
             Assert.DoesNotContain(icons, i => i.HeadIconId == 2 * 10000 + (int)notGained);
             game.Send(icons.First(i => i.HeadIconId == 24000), "ButtonOnClick");
