@@ -219,9 +219,9 @@ namespace SLGSanGuo.Tests
 
             game.Require(() => house.Heros.Contains(hero), 5, "the dispatch reply");
             Assert.Equal(house, hero.IHeroStorage);
-            Assert.Equal(1001, ServerInt(HeroRow(HeroId.GuanYu)["bid"]));
+            Assert.Equal((int)BuildingId.House, ServerInt(HeroRow(HeroId.GuanYu)["bid"]));
             Assert.Equal(hero.FinalWisdom, house.HeroImpact);   // the stat the picker showed for a building
-            Assert.Equal(house.HeroImpact, ServerInt(CityRules.Building(P, 1001)["exSpeed"]));
+            Assert.Equal(house.HeroImpact, ServerInt(CityRules.Building(P, (int)BuildingId.House)["exSpeed"]));
         }
 
         #endregion
@@ -364,8 +364,8 @@ namespace SLGSanGuo.Tests
             game.Send(UISystem.Instance.saveDialog, "YesButtonOnClick");
 
             game.Require(() => { lock (game.Server.Players) return P.Data["lineups"] is JsonArray lineups && lineups.Count > 0; }, 5, "the saved lineup");
-            JsonNode saved = ((JsonArray)P.Data["lineups"]).First(l => (int)l["lineid"] == 0)["data"]["groups"].AsArray().First(g => (int)g["sid"] == 1001);
-            Assert.Equal(new[] { 4000 }, saved["heros"].AsArray().Select(h => (int)h).ToArray());
+            JsonNode saved = ((JsonArray)P.Data["lineups"]).First(l => (int)l["lineid"] == 0)["data"]["groups"].AsArray().First(g => (int)g["sid"] == (int)SoldierId.MinBing);
+            Assert.Equal(new[] { (int)HeroId.GuanYu }, saved["heros"].AsArray().Select(h => (int)h).ToArray());
 
             // the second lineup's tab: its (empty) lineup shown, only its tab pressed; then back to the first
             StartScene.Click("UISystem/HeroGroupUI/buttonGrid/HeroGroupButtonItem#2");
@@ -379,7 +379,7 @@ namespace SLGSanGuo.Tests
             game.Send(page, "ButtonApplyOnClick");
 
             game.Require(() => militia.InvadeSoldierStorage.Heros.Contains(hero), 5, "the lineup's dispatch");
-            Assert.Equal(1001, ServerInt(HeroRow(HeroId.GuanYu)["armyid"]));
+            Assert.Equal((int)SoldierId.MinBing, ServerInt(HeroRow(HeroId.GuanYu)["armyid"]));
         }
 
         /// <summary>The city at level 2 through its level-up button, the buildings it needs given, not built.</summary>
@@ -582,7 +582,7 @@ namespace SLGSanGuo.Tests
 
             game.Require(() => militia.ELevel == 1, 5, "the research finish reply");
             Assert.Equal(ArmyAcademyResearchType.finished, research.State);
-            Assert.Equal(1, ServerInt(((JsonArray)P.Data["soldierEvolve"]).First(e => (int)e["sid"] == 1001)["elv"]));
+            Assert.Equal(1, ServerInt(((JsonArray)P.Data["soldierEvolve"]).First(e => (int)e["sid"] == (int)SoldierId.MinBing)["elv"]));
             Assert.Equal(100 - cost, Player.YuanBao);
             Assert.DoesNotContain("Researching:", StartScene.Screen());   // no research under way
             Assert.Contains("finishedButtonContent: \"Researched\"", StartScene.Screen());   // the research's row shows it done
