@@ -318,13 +318,13 @@ namespace SLGSanGuo.Tests
                 game.Require(() => !soldiers.IsVisible, 10, "the militia chosen");
                 game.Send(dialog, "ChangeHeroOnClick");
                 HeroChoosingUI chooser = UISystem.Instance.heroChoosingUI;
-                game.Require(() => chooser.IsVisible && ChoosingItem(GameSystem.Heros[(HeroId)4000]) != null, 10, "the hero chooser");
-                game.Send(ChoosingItem(GameSystem.Heros[(HeroId)4000]), "TokenOnClick");
+                game.Require(() => chooser.IsVisible && ChoosingItem(GameSystem.Heros[HeroId.GuanYu]) != null, 10, "the hero chooser");
+                game.Send(ChoosingItem(GameSystem.Heros[HeroId.GuanYu]), "TokenOnClick");
                 game.Require(() => UISystem.Instance.saveDialog.IsVisible, 10, "the choice to confirm");
                 game.Send(UISystem.Instance.saveDialog, "YesButtonOnClick");
                 game.Send(dialog, "ConfirmOnClick");
                 game.Require(() => game.ServerPlayer.Data["fightGroup"] != null, 10, "the team joined");
-                Assert.Equal(4000, (int)game.ServerPlayer.Data["fightGroup"]["heroids"][0]);
+                Assert.Equal((int)HeroId.GuanYu, (int)game.ServerPlayer.Data["fightGroup"]["heroids"][0]);
             }
             Assert.True((int)game.ServerPlayer.Data["fightGroup"]["power"] > 0);   // from the player's army and hero
             Militia(militia);
@@ -383,7 +383,7 @@ namespace SLGSanGuo.Tests
         int Militia(int num)
         {
             int before = GameSystem.Soldiers[SoldierId.MinBing].PopulationCount;
-            lock (game.Server.Players) game.ServerPlayer.Row("army", "sid", 1001)["num"] = num;
+            lock (game.Server.Players) game.ServerPlayer.Row("army", "sid", (int)SoldierId.MinBing)["num"] = num;
             GameSystem.Soldiers[SoldierId.MinBing].PopulationCount = num;
             return before;
         }
@@ -417,13 +417,13 @@ namespace SLGSanGuo.Tests
             game.Require(() => Page.familyTeamTable.GetComponentsInChildren<FamilyTeamMemberItem>().Any(m => m.playerNameLabel.text == Player.PlayerName), 10, "the team's row with its member");
             using SecondPlayer peer = new SecondPlayer(game.Server, "expedition-peer");   // a second member, his hero at level 10 (power 1000)
             Assert.Equal(200, Code(peer.Request("game.teamHandler.join", new JsonObject { ["teamid"] = Player.Family.ID })));
-            lock (game.Server.Players) game.Server.Players.FindPlayer(peer.Uid).Row("heros", "heroid", 4000)["herolv"] = 10;
+            lock (game.Server.Players) game.Server.Players.FindPlayer(peer.Uid).Row("heros", "heroid", (int)HeroId.GuanYu)["herolv"] = 10;
             JsonNode formId = peer.Request("game.teamHandler.groupData", new JsonObject())["data"].AsArray().First(m => (int)m["uid"] == Player.UID)["formid"].DeepClone();
-            Assert.Equal(200, Code(peer.Request("game.teamHandler.groupSignup", new JsonObject { ["teamid"] = Player.Family.ID, ["heroid"] = 4000, ["formid"] = formId })));
+            Assert.Equal(200, Code(peer.Request("game.teamHandler.groupSignup", new JsonObject { ["teamid"] = Player.Family.ID, ["heroid"] = (int)HeroId.GuanYu, ["formid"] = formId })));
 
             // the expedition clock past the set-out hour: the team marches (pushed: teamGroup), the page redrawn; then the
             // eight hours away
-            int coins = game.ServerPlayer.Resource(4006);
+            int coins = game.ServerPlayer.Resource((int)ResourceId.FamilyCoin);
             game.Server.AdvanceExpeditionClock(3600000L);
             game.Require(() => Player.FamilyTeamState == FamilyTeamState.Process && Page.buttonGrayLabel.text.StartsWith(LocalizationTool.GetText("button_team_process")), 10, "the march");
             game.Server.AdvanceExpeditionClock(8 * 3600000L);
@@ -434,8 +434,8 @@ namespace SLGSanGuo.Tests
             game.Send(Page, "JoinFamilyTeamOnClick");
             game.Send(Page.familyTeamSummaryContent, "RewardOnClick");
             game.Require(() => GameSystem.MyFamilyTeamStorage.CurrentHero == null && hero.State == HeroState.Free, 10, "the reward received");
-            Assert.Equal(coins + 50, game.ServerPlayer.Resource(4006));   // the whole team's score: TeamRewardDatas 1000 up
-            Assert.Equal(game.ServerPlayer.Resource(4006), GameSystem.Resources[(ResourceId)4006].ResourceCount);
+            Assert.Equal(coins + 50, game.ServerPlayer.Resource((int)ResourceId.FamilyCoin));   // the whole team's score: TeamRewardDatas 1000 up
+            Assert.Equal(game.ServerPlayer.Resource((int)ResourceId.FamilyCoin), GameSystem.Resources[ResourceId.FamilyCoin].ResourceCount);
             Assert.Equal(0, (int)game.ServerPlayer.Data["heros"].AsArray().First(h => (int)h["heroid"] == (int)hero.Id)["busy"]);
             game.Send(UISystem.Instance.rewardDlg, "CloseButtonOnClick");   // a tap on the reward dialog
         }
@@ -508,11 +508,11 @@ namespace SLGSanGuo.Tests
             // the reward only once the battle is over (its cycles, then the reward phase): the ranking's reward button
             game.Send(ui, "RankButtonOnClick");
             game.Require(() => UISystem.Instance.rankingUI.IsVisible && ui.rankPageBar.activeSelf, 10, "the ranking");
-            int medals = game.ServerPlayer.Resource(4007);
+            int medals = game.ServerPlayer.Resource((int)ResourceId.FactionBattleMedal);
             game.Send(ui.rankRewardButtonState.GetComponent<UIEventListener>(), "OnClick");   // the ranking bar's reward button
             game.Require(() => UISystem.Instance.commonDlg.IsVisible, 10, "the refusal");   // before the reward phase
             Assert.Contains("the battle is not over", UISystem.Instance.commonDlg.contentLabel.text);
-            Assert.Equal(medals, game.ServerPlayer.Resource(4007));
+            Assert.Equal(medals, game.ServerPlayer.Resource((int)ResourceId.FactionBattleMedal));
             game.Send(UISystem.Instance.commonDlg, "CloseButtonOnClick");
             long step = (int)row["RestHours"] * hour + ((int)row["Cycles"] - 2) * day;
             game.Server.AdvanceFactionClock(step);
@@ -520,7 +520,7 @@ namespace SLGSanGuo.Tests
             game.Require(() => FactionBattleUI.CurrentPhase == FactionBattlePhase.Reward && !ui.rankPageBar.activeSelf, 10, "the reward phase");
             game.Send(ui, "RankButtonOnClick");   // the map refreshed for the phase, without the ranking's bar: opened again
             game.Send(ui.rankRewardButtonState.GetComponent<UIEventListener>(), "OnClick");   // the ranking bar's reward button
-            game.Require(() => game.ServerPlayer.Resource(4007) > medals && GameSystem.Resources[(ResourceId)4007].ResourceCount == game.ServerPlayer.Resource(4007), 10, "the rank reward");
+            game.Require(() => game.ServerPlayer.Resource((int)ResourceId.FactionBattleMedal) > medals && GameSystem.Resources[ResourceId.FactionBattleMedal].ResourceCount == game.ServerPlayer.Resource((int)ResourceId.FactionBattleMedal), 10, "the rank reward");
             game.Send(UISystem.Instance.rewardDlg, "CloseButtonOnClick");
 
             // on by the rest of the battle's hours: the next battle's join phase, for the other tests
