@@ -109,9 +109,9 @@ namespace SLGSanGuo.Tests
                     player.Send("send UISystem/MainUI ButtonCityOnClick");
                     Assert.True(player.WaitFor(s => s.Contains("UISystem/CityUI/") && !s.Contains(Dialog) && !s.Contains("IndicatorItem") && !s.Contains("UISystem/TaskUI/"), 10));
                     Assert.Equal("48", (string)state.Player["tutorial"]);
-                    Assert.Equal(10, (int)HeroRow("heros", "heroid", 4000)["herolv"]);
+                    Assert.Equal(10, (int)HeroRow("heros", "heroid", (int)HeroId.GuanYu)["herolv"]);
                     Assert.Equal(20, (int)HeroRow("worker", "wid", 1002)["num"]);
-                    Assert.Equal(10, state.Resource(1006));
+                    Assert.Equal(10, state.Resource((int)ResourceId.Brick));
                     player.Send("quit");
                 }
                 finally

@@ -251,7 +251,7 @@ namespace SLGSanGuo.Tests
             game.Send(UISystem.Instance.mainUI, "ButtonWorkshopOnClick");
             // a brick not saved is dropped by a tab switch, and its save dialog with it
             game.Send(UISystem.Instance.workshopUI, "TabProduceEquipmentOnClick");
-            EquipmentItem brick = UISystem.Instance.workshopUI.produceEquipmentGrid.GetComponentsInChildren<EquipmentItem>().First(e => (int)e.Equipment.Id == 1006);
+            EquipmentItem brick = UISystem.Instance.workshopUI.produceEquipmentGrid.GetComponentsInChildren<EquipmentItem>().First(e => e.Equipment.Id == ResourceId.Brick);
             int bricks = brick.Equipment.ResourceCount;
             game.Send(brick.adjustNumberControl, "IncreaseButtonOnClick");
             game.Require(() => UISystem.Instance.saveDialog.IsVisible && brick.Equipment.ResourceCount == bricks + 1, 2, "the brick's save dialog");
