@@ -47,7 +47,7 @@ namespace SLGSanGuo.Tests
                     string city = player.Screen();
                     Assert.DoesNotContain(Login, city);
                     PlayerState state = server.Players.FindPlayer(server.Players.FindAccount("zhaoyun").Uid);
-                    foreach (var res in new[] { (1002, "Wheat"), (1004, "Wood"), (1005, "Stone"), (1000, "Gold") })
+                    foreach (var res in new[] { ((int)ResourceId.Wheat, "Wheat"), ((int)ResourceId.Wood, "Wood"), ((int)ResourceId.Stone, "Stone"), ((int)ResourceId.Gold, "Gold") })
                     {
                         Assert.True(state.Resource(res.Item1) > 0);
                         Assert.Matches("StoreHouseResourceItem(#\\d)?/resName: \"" + res.Item2 + "\"\nUISystem/MainUI/expand/StoreHouseResourceItem(#\\d)?/count: \"" + state.Resource(res.Item1) + "\"", city);
