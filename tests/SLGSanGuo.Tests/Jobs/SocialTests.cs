@@ -16,19 +16,19 @@ namespace SLGSanGuo.Tests
         readonly GameFixture game;
         public SocialTests(GameFixture game) { this.game = game; }
 
-        static long N(JsonNode n)
+        static long ServerLong(JsonNode n)
         {
             return n == null ? 0 : (long)double.Parse(n.ToJsonString().Trim('"'), CultureInfo.InvariantCulture);
         }
 
         long ServerDiamond
         {
-            get { return N(game.ServerPlayer.Player["diamond"]); }
+            get { return ServerLong(game.ServerPlayer.Player["diamond"]); }
         }
 
         long ServerVip
         {
-            get { return N(game.ServerPlayer.Player["vip"]); }
+            get { return ServerLong(game.ServerPlayer.Player["vip"]); }
         }
 
         void FromCity()
@@ -165,7 +165,7 @@ namespace SLGSanGuo.Tests
         {
             FromCity();
             JsonObject daily = game.ServerPlayer.Daily;
-            long said = N(daily["jobs"]?["2"]);   // job 2: speak twice in the world chat
+            long said = ServerLong(daily["jobs"]?["2"]);   // job 2: speak twice in the world chat
             Assert.True(said < 2);
             game.Send(UISystem.Instance.cityUI, "ButtonWorldChatOnClick");
             WorldChatUI chat = UISystem.Instance.worldChatUI;
@@ -175,7 +175,7 @@ namespace SLGSanGuo.Tests
             {
                 chat.chatInput.value = "daily " + n;
                 game.Send(chat, "ButtonSendOnClick");
-                game.Require(() => N(daily["jobs"]["2"]) == n + 1, 5, "the job counted");
+                game.Require(() => ServerLong(daily["jobs"]["2"]) == n + 1, 5, "the job counted");
             }
 
             FromCity();
@@ -194,7 +194,7 @@ namespace SLGSanGuo.Tests
             UISystem.CloseRewardDialog();
             StartScene.Click("UISystem/ActivityUI/dailyTaskBoxButton");
             game.Require(() => StartScene.Screen().Contains("\"daily jobs not finished\""), 5, "the box refused");
-            Assert.Equal(0, N(daily["jobBoxRecv"]));
+            Assert.Equal(0, ServerLong(daily["jobBoxRecv"]));
             Assert.Equal(diamond + 10, ServerDiamond);
         }
 
@@ -240,7 +240,7 @@ namespace SLGSanGuo.Tests
         public void ARechargeGivesNothingUntilPaidThenYuanBaoVipAndTheVipGift()
         {
             RechargeUI rechargeUI = OpenRechargePage();
-            long diamond = ServerDiamond, vipExp = N(game.ServerPlayer.Player["vipExp"]);
+            long diamond = ServerDiamond, vipExp = ServerLong(game.ServerPlayer.Player["vipExp"]);
             int vip = Player.Vip;
             RechargeItem item = rechargeUI.itemList[1];   // 1002: 30 yuan, 300 YuanBao
             Assert.Equal(1002, item.RechargeId);
@@ -282,7 +282,7 @@ namespace SLGSanGuo.Tests
             Assert.Equal(gold - 100, game.ServerPlayer.Resource((int)ResourceId.Gold));
             Assert.Equal(gold - 100, GameSystem.Resources[ResourceId.Gold].ResourceCount);
             Assert.Equal(token + 1, GameSystem.Props[PropId.MovingAccelerationProp].PropCount);
-            Assert.Equal(token + 1, N(game.ServerPlayer.Row("prop", "pid", (int)PropId.MovingAccelerationProp)["num"]));
+            Assert.Equal(token + 1, ServerLong(game.ServerPlayer.Row("prop", "pid", (int)PropId.MovingAccelerationProp)["num"]));
         }
 
         [Fact]
@@ -379,15 +379,15 @@ namespace SLGSanGuo.Tests
             game.Send(UISystem.Instance.cityUI, "ButtonMailOnClick");
             MailUI mailUI = UISystem.Instance.mailUI;
             JsonNode sent = ((JsonArray)game.ServerPlayer.Data["mails"]).Last();
-            game.Require(() => mailUI.MailDataList.Exists(m => m.Id == N(sent["mid"])), 5, "the battle report listed");
-            MailItem item = mailUI.GetComponentsInChildren<MailItem>().First(i => i.MailData.Id == N(sent["mid"]));
+            game.Require(() => mailUI.MailDataList.Exists(m => m.Id == ServerLong(sent["mid"])), 5, "the battle report listed");
+            MailItem item = mailUI.GetComponentsInChildren<MailItem>().First(i => i.MailData.Id == ServerLong(sent["mid"]));
             Assert.Equal("Battle report", item.titleLabel.text);
             game.Send(item, "OnClick");
             game.Require(() => item.MailData.read && (bool)sent["read"], 5, "mail read");
             Assert.Equal("You invaded " + peer + (result == 1 ? ": victory." : ": defeat."), mailUI.detailContentLabel.text);
 
             int gold = GameSystem.Resources[ResourceId.Gold].ResourceCount;
-            double ap = N(game.ServerPlayer.Player["apValue"]);
+            double ap = ServerLong(game.ServerPlayer.Player["apValue"]);
             int[] mine = GameSystem.Soldiers.Values.Select(s => s.PopulationCount).ToArray();
             game.Send(mailUI, "ButtonPvpReplayOnClick");
             game.Require(() => battle.IsVisible && battle.myArmyGrid.GetComponentsInChildren<BattleArmyItem>().Select(i => i.countLabel.text).SequenceEqual(mineBegan), 5, "the replay starting from the fight's armies");
@@ -398,7 +398,7 @@ namespace SLGSanGuo.Tests
             Assert.Equal(mineLeft, battle.myArmyGrid.GetComponentsInChildren<BattleArmyItem>().Select(i => i.countLabel.text));
             Assert.Equal(mine, GameSystem.Soldiers.Values.Select(s => s.PopulationCount));
             Assert.Equal(gold, GameSystem.Resources[ResourceId.Gold].ResourceCount);
-            Assert.Equal(ap, N(game.ServerPlayer.Player["apValue"]));
+            Assert.Equal(ap, ServerLong(game.ServerPlayer.Player["apValue"]));
             game.Send(battle, "ButtonCloseOnClick");
             Assert.Same(mailUI, UISystem.CurrentPage);
         }
@@ -472,7 +472,7 @@ namespace SLGSanGuo.Tests
             game.Send(UISystem.Instance.cityUI, "ButtonPlayerInfoOnClick");
             PlayerInfoUI info = UISystem.Instance.playerInfoUI;
             game.Require(() => info.IsVisible && info.mineObject.activeSelf, 5, "my profile");
-            long levels = ((JsonArray)game.ServerPlayer.Data["building"]).Sum(b => N(b["Level"]));
+            long levels = ((JsonArray)game.ServerPlayer.Data["building"]).Sum(b => ServerLong(b["Level"]));
             Assert.Equal(levels.ToString(), info.playerInfoContent.buildingInfoLabel.text);
             Assert.Equal(Player.TotalFightingPower.ToString(), info.playerInfoContent.fightInfoLabel.text);
 
@@ -483,7 +483,7 @@ namespace SLGSanGuo.Tests
             Assert.DoesNotContain(icons, i => i.HeadIconId == 2 * 10000 + (int)notGained);
             game.Send(icons.First(i => i.HeadIconId == 24000), "ButtonOnClick");
             game.Require(() => Player.HeadIconId == 24000, 5, "head icon changed");
-            Assert.Equal(24000, N(game.ServerPlayer.Player["headIcon"]));
+            Assert.Equal(24000, ServerLong(game.ServerPlayer.Player["headIcon"]));
             Assert.False(info.headIconChoosingObject.activeSelf);
 
             // a militia recruited: the profile's power moves with the ranking's
