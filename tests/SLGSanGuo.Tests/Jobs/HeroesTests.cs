@@ -18,11 +18,11 @@ namespace SLGSanGuo.Tests
 
         #region given: the same state on the server and in the client (what earlier play would have left)
 
-        PlayerState P { get { return game.ServerPlayer; } }
+        PlayerState ServerPlayer { get { return game.ServerPlayer; } }
 
         void Server(Action<PlayerState> change)
         {
-            lock (game.Server.Players) change(P);
+            lock (game.Server.Players) change(ServerPlayer);
         }
 
         void GiveResource(ResourceId rid, int num)
@@ -68,12 +68,12 @@ namespace SLGSanGuo.Tests
 
         JsonObject HeroRow(HeroId id)
         {
-            return (JsonObject)((JsonArray)P.Data["heros"]).FirstOrDefault(r => (int)r["heroid"] == (int)id);
+            return (JsonObject)((JsonArray)ServerPlayer.Data["heros"]).FirstOrDefault(r => (int)r["heroid"] == (int)id);
         }
 
         JsonObject Army(SoldierId id)
         {
-            return (JsonObject)((JsonArray)P.Data["army"]).First(r => (int)r["sid"] == (int)id);
+            return (JsonObject)((JsonArray)ServerPlayer.Data["army"]).First(r => (int)r["sid"] == (int)id);
         }
 
         int ServerInt(JsonNode node)
@@ -125,7 +125,7 @@ namespace SLGSanGuo.Tests
             game.Require(() => hero.Level == 4, 5, "the level-up reply");
             Assert.Equal("Level 4", detail.levelLabel.text);
             Assert.Equal(4, ServerInt(HeroRow(HeroId.GuanYu)["herolv"]));
-            Assert.Equal(50 - cost, P.Resource((int)ResourceId.GouYu));
+            Assert.Equal(50 - cost, ServerPlayer.Resource((int)ResourceId.GouYu));
             Assert.Equal(50 - cost, GameSystem.GetResourceCount(ResourceId.GouYu));
         }
 
@@ -146,7 +146,7 @@ namespace SLGSanGuo.Tests
             game.Frames(10);
             Assert.Equal(3, hero.Level);
             Assert.Equal(3, ServerInt(HeroRow(HeroId.GuanYu)["herolv"]));
-            Assert.Equal(100000, P.Resource((int)ResourceId.Gold));
+            Assert.Equal(100000, ServerPlayer.Resource((int)ResourceId.Gold));
             game.Send(UISystem.Instance.commonDlg, "CloseButtonOnClick");
         }
 
@@ -161,11 +161,11 @@ namespace SLGSanGuo.Tests
             TaskUI tasks = UISystem.Instance.taskUI;
             game.Require(() => tasks.IsVisible && tasks.TaskDict.ContainsKey(1004), 5, "task 1004 listed");
             game.Send(tasks.taskGrid.GetComponentsInChildren<TaskItem>().First(i => i.Task.taskId == 1004), "ItemOnClick");
-            int gouyu = P.Resource((int)ResourceId.GouYu);
+            int gouyu = ServerPlayer.Resource((int)ResourceId.GouYu);
             game.Send(tasks, "ActionButtonOnClick");
             game.Require(() => GameSystem.Props[(PropId)chest].PropCount == 1, 5, "the chest rewarded");
-            Assert.Equal(1, ServerInt(P.Row("prop", "pid", chest)["num"]));
-            Assert.Equal(gouyu + 40, P.Resource((int)ResourceId.GouYu));
+            Assert.Equal(1, ServerInt(ServerPlayer.Row("prop", "pid", chest)["num"]));
+            Assert.Equal(gouyu + 40, ServerPlayer.Resource((int)ResourceId.GouYu));
             game.Send(UISystem.Instance.rewardDlg, "CloseButtonOnClick");
             var before = GameSystem.HeroSouls.ToDictionary(h => h.Key, h => h.Value.Count);
 
@@ -221,7 +221,7 @@ namespace SLGSanGuo.Tests
             Assert.Equal(house, hero.IHeroStorage);
             Assert.Equal((int)BuildingId.House, ServerInt(HeroRow(HeroId.GuanYu)["bid"]));
             Assert.Equal(hero.FinalWisdom, house.HeroImpact);   // the stat the picker showed for a building
-            Assert.Equal(house.HeroImpact, ServerInt(CityRules.Building(P, (int)BuildingId.House)["exSpeed"]));
+            Assert.Equal(house.HeroImpact, ServerInt(CityRules.Building(ServerPlayer, (int)BuildingId.House)["exSpeed"]));
         }
 
         #endregion
@@ -247,7 +247,7 @@ namespace SLGSanGuo.Tests
             game.Send(page, "ButtonUpgradeOnClick");
 
             game.Require(() => GameSystem.GetResourceCount(ResourceId.Gold) == 800, 5, "the training reply");
-            Assert.Equal(800, P.Resource((int)ResourceId.Gold));
+            Assert.Equal(800, ServerPlayer.Resource((int)ResourceId.Gold));
             int trained = ServerInt(HeroRow(HeroId.GuanYu)["sForce"]);
             Assert.Equal(trained, GameSystem.Heros[HeroId.GuanYu].TrainForce);
             Assert.Equal("+" + trained, page.changeForceLabel.text);
@@ -307,7 +307,7 @@ namespace SLGSanGuo.Tests
 
         int HeroesSouls(HeroId id)
         {
-            return ServerInt(((JsonArray)P.Data["heroSoul"]).First(r => (int)r["sid"] == (int)id)["num"]);
+            return ServerInt(((JsonArray)ServerPlayer.Data["heroSoul"]).First(r => (int)r["sid"] == (int)id)["num"]);
         }
 
         #endregion
@@ -337,7 +337,7 @@ namespace SLGSanGuo.Tests
 
             game.Require(() => GameSystem.HeroSouls[HeroId.CaoCao].Count == 2, 5, "the resolve reply");
             Assert.Equal(40, GameSystem.GetResourceCount(ResourceId.SoulEssence));
-            Assert.Equal(40, P.Resource((int)ResourceId.SoulEssence));
+            Assert.Equal(40, ServerPlayer.Resource((int)ResourceId.SoulEssence));
             Assert.Equal(2, HeroesSouls(HeroId.CaoCao));
             Assert.Equal("2", row.countLabel.text);
         }
@@ -363,8 +363,8 @@ namespace SLGSanGuo.Tests
 
             game.Send(UISystem.Instance.saveDialog, "YesButtonOnClick");
 
-            game.Require(() => { lock (game.Server.Players) return P.Data["lineups"] is JsonArray lineups && lineups.Count > 0; }, 5, "the saved lineup");
-            JsonNode saved = ((JsonArray)P.Data["lineups"]).First(l => (int)l["lineid"] == 0)["data"]["groups"].AsArray().First(g => (int)g["sid"] == (int)SoldierId.MinBing);
+            game.Require(() => { lock (game.Server.Players) return ServerPlayer.Data["lineups"] is JsonArray lineups && lineups.Count > 0; }, 5, "the saved lineup");
+            JsonNode saved = ((JsonArray)ServerPlayer.Data["lineups"]).First(l => (int)l["lineid"] == 0)["data"]["groups"].AsArray().First(g => (int)g["sid"] == (int)SoldierId.MinBing);
             Assert.Equal(new[] { (int)HeroId.GuanYu }, saved["heros"].AsArray().Select(h => (int)h).ToArray());
 
             // the second lineup's tab: its (empty) lineup shown, only its tab pressed; then back to the first
@@ -447,8 +447,8 @@ namespace SLGSanGuo.Tests
 
             game.Require(() => UISystem.Instance.armyInfoUI.changedSoldierDict.Count == 0, 5, "the soldier dispatch reply");
             Assert.Equal(before + 5, ServerInt(Army(SoldierId.JiBing)["num"]));
-            Assert.Equal(15, P.Resource((int)ResourceId.Civilian));
-            Assert.Equal(wood - 5, P.Resource((int)ResourceId.Wood));
+            Assert.Equal(15, ServerPlayer.Resource((int)ResourceId.Civilian));
+            Assert.Equal(wood - 5, ServerPlayer.Resource((int)ResourceId.Wood));
             Assert.Equal((before + 5).ToString(), item.soldierNumberLabel.text);
 
             // the shield bearers (no soldiers yet) out of battle by a tap on their row; a second tap can't put them back
@@ -491,7 +491,7 @@ namespace SLGSanGuo.Tests
 
             game.Require(() => militia.PopulationCount == before + 3, 5, "the auto-add reply");
             Assert.Equal(before + 3, ServerInt(Army(SoldierId.MinBing)["num"]));
-            Assert.Equal(0, P.Resource((int)ResourceId.Civilian));
+            Assert.Equal(0, ServerPlayer.Resource((int)ResourceId.Civilian));
             Assert.Equal(0, GameSystem.GetResourceCount(ResourceId.Civilian));
             game.Send(UISystem.Instance.armyInfoUI, "ButtonCloseOnClick");   // the page closed: the food rate counts them
             GiveResource(ResourceId.Civilian, civiliansBefore);   // the civilians the other tests had
@@ -511,7 +511,7 @@ namespace SLGSanGuo.Tests
             // the client syncs its resources once a minute (GameSystem.UpdateBuilding)
             game.Require(() => GameSystem.Workers[WorkerId.Civilian].PopulationCount > start, 70, "the next resource sync");
 
-            int civilians = P.Resource((int)ResourceId.Civilian);
+            int civilians = ServerPlayer.Resource((int)ResourceId.Civilian);
             Assert.InRange(civilians - start, house.BuildingLevelData.ProduceSpeed, 5);
             Assert.Equal(civilians, GameSystem.Workers[WorkerId.Civilian].PopulationCount);
             Assert.Equal(civilians.ToString(), item.civilianNumberLabel.text);
@@ -543,7 +543,7 @@ namespace SLGSanGuo.Tests
             game.Send(page, "ButtonUpgradeOnClick");
 
             game.Require(() => militia.IsTraining, 5, "the training start reply");
-            Assert.Equal(800, P.Resource((int)ResourceId.Gold));
+            Assert.Equal(800, ServerPlayer.Resource((int)ResourceId.Gold));
             Assert.Equal(400, GameSystem.GetResourceCount(ResourceId.Food));
             int cost = militia.InstantFinishDiamondCost;
 
@@ -551,7 +551,7 @@ namespace SLGSanGuo.Tests
 
             game.Require(() => militia.Level == 2 && !militia.IsTraining, 5, "the training finish reply");
             Assert.Equal(2, ServerInt(Army(SoldierId.MinBing)["trainLv"]));
-            Assert.Equal(100 - cost, CityRules.Diamond(P));
+            Assert.Equal(100 - cost, CityRules.Diamond(ServerPlayer));
             Assert.Equal(100 - cost, Player.YuanBao);
         }
 
@@ -574,7 +574,7 @@ namespace SLGSanGuo.Tests
             StartScene.Click("UISystem/ArmyAcademyUI/scrollView/wrapContent/ArmyAcademyResearchItem/researchButton");
 
             game.Require(() => research.IsResearching, 5, "the research start reply");
-            Assert.Equal(500, P.Resource((int)ResourceId.Gold));
+            Assert.Equal(500, ServerPlayer.Resource((int)ResourceId.Gold));
             Assert.Equal(research, page.CurrentResearch);
             int cost = research.InstantFinishDiamondCost;
 
@@ -582,7 +582,7 @@ namespace SLGSanGuo.Tests
 
             game.Require(() => militia.ELevel == 1, 5, "the research finish reply");
             Assert.Equal(ArmyAcademyResearchType.finished, research.State);
-            Assert.Equal(1, ServerInt(((JsonArray)P.Data["soldierEvolve"]).First(e => (int)e["sid"] == (int)SoldierId.MinBing)["elv"]));
+            Assert.Equal(1, ServerInt(((JsonArray)ServerPlayer.Data["soldierEvolve"]).First(e => (int)e["sid"] == (int)SoldierId.MinBing)["elv"]));
             Assert.Equal(100 - cost, Player.YuanBao);
             Assert.DoesNotContain("Researching:", StartScene.Screen());   // no research under way
             Assert.Contains("finishedButtonContent: \"Researched\"", StartScene.Screen());   // the research's row shows it done
