@@ -9,7 +9,7 @@ using Xunit;
 
 namespace SLGSanGuo.Tests
 {
-    // J02-J06, J19: the city screen, buildings, the city level, workers, the workshop and props, through the pages'
+    // The city screen, buildings, the city level, workers, the workshop and props, through the pages'
     // own handlers against the stand-in server.
     [Collection("Game"), CleanLog]
     public class CityTests
@@ -82,7 +82,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J02_CollectedWoodAndTheBuildingsProduceAreSavedEachMinute()
+        public void CollectedWoodAndTheBuildingsProduceAreSavedEachMinute()
         {
             FromCity();
             int strolls = Player.StrollCount;
@@ -115,7 +115,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J02_TheMinutesSyncAskedWithinItsLastSecondCountsTheMinuteAndTheTapsOnce()
+        public void TheMinutesSyncAskedWithinItsLastSecondCountsTheMinuteAndTheTapsOnce()
         {
             FromCity();
             CityContent city = UISystem.Instance.cityUI.cityContent;
@@ -143,7 +143,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J03_AWaitingBuildingStartsOnceTheOneInConstructionIsSpedUp()
+        public void AWaitingBuildingStartsOnceTheOneInConstructionIsSpedUp()
         {
             FromCity();
             Stock((ResourceId.Wood, 200), (ResourceId.Stone, 100));
@@ -172,7 +172,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J04_TheCityLevelNeedsItsBuildingsThenRisesForAllToSee()
+        public void TheCityLevelNeedsItsBuildingsThenRisesForAllToSee()
         {
             FromCity();
             CityContent city = UISystem.Instance.cityUI.cityContent;
@@ -192,7 +192,7 @@ namespace SLGSanGuo.Tests
             game.Require(() => UISystem.Instance.cityLevelUpUI.IsVisible, 5, "the level-up page");
             Assert.Contains("cityLevelLabel: \"Town\"", StartScene.Screen());
 
-            // J02: the server broadcasts it; the bar shows it after the broadcasts before it
+            // the server broadcasts it; the bar shows it after the broadcasts before it
             UILabel bar = UISystem.Instance.broadcastLabel;
             Assert.True(Waited(() => bar.gameObject.activeInHierarchy && bar.text.Contains("Town[-]"), 90), "the broadcast\n" + StartScene.Screen());
             Assert.Contains("broadcastLabel: \"" + bar.text + "\"", StartScene.Screen());
@@ -204,7 +204,7 @@ namespace SLGSanGuo.Tests
             game.Require(() => StartScene.Screen().Contains("Your buildings are not high enough"), 2, "the refusal");
             game.Send(UISystem.Instance.commonDlg, "CloseButtonOnClick");
             Assert.Equal(2, (int)game.ServerPlayer.Player["cityLevel"]);
-            // J03: what the Town unlocks is not built yet: the tower offers its build
+            // what the Town unlocks is not built yet: the tower offers its build
             FromCity();
             Stock((ResourceId.Wood, 50), (ResourceId.Stone, 25));
             PickBuilding(BuildingId.Tower);
@@ -214,7 +214,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J05_AWorkerMoreOnTheFieldTakesACivilian()
+        public void AWorkerMoreOnTheFieldTakesACivilian()
         {
             FromCity();
             game.Send(UISystem.Instance.mainUI, "ButtonPopulationOnClick");
@@ -230,7 +230,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J05_TheFieldsNewLevelShowsInTheWheatRate()
+        public void TheFieldsNewLevelShowsInTheWheatRate()
         {
             FromCity();
             Stock((ResourceId.Wood, 400), (ResourceId.Stone, 200));
@@ -244,14 +244,14 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J06_TheWorkshopWritesAWarBookOfGoldAndWheat()
+        public void TheWorkshopWritesAWarBookOfGoldAndWheat()
         {
             FromCity();
             Stock((ResourceId.Gold, 30), (ResourceId.Wheat, 10), (ResourceId.Stone, 2));
             game.Send(UISystem.Instance.mainUI, "ButtonWorkshopOnClick");
             // a brick not saved is dropped by a tab switch, and its save dialog with it
             game.Send(UISystem.Instance.workshopUI, "TabProduceEquipmentOnClick");
-            EquipmentItem brick = UISystem.Instance.workshopUI.produceEquipmentGrid.GetComponentsInChildren<EquipmentItem>().First(e => (int)e.Equipment.Id == 1006);
+            EquipmentItem brick = UISystem.Instance.workshopUI.produceEquipmentGrid.GetComponentsInChildren<EquipmentItem>().First(e => e.Equipment.Id == ResourceId.Brick);
             int bricks = brick.Equipment.ResourceCount;
             game.Send(brick.adjustNumberControl, "IncreaseButtonOnClick");
             game.Require(() => UISystem.Instance.saveDialog.IsVisible && brick.Equipment.ResourceCount == bricks + 1, 2, "the brick's save dialog");
@@ -287,7 +287,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J19_TheRenameCardUsedInTheWorkshopRenamesTheLord()
+        public void TheRenameCardUsedInTheWorkshopRenamesTheLord()
         {
             FromCity();
             GiveProp((int)PropId.RenamingProp);
@@ -309,7 +309,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J19_TheTransferOrderMovesTheCityToTheOnePickedOnTheWorldMap()
+        public void TheTransferOrderMovesTheCityToTheOnePickedOnTheWorldMap()
         {
             FromCity();
             GiveProp(1007);   // a transfer order (Effect 7)

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace SLGSanGuo.Tests
 {
-    /// <summary>Jobs J07-J15: heroes (roster, dispatch, training, altar, souls, lineups) and armies (soldiers, training, academy).</summary>
+    /// <summary>Heroes (roster, dispatch, training, altar, souls, lineups) and armies (soldiers, training, academy).</summary>
     [Collection("Game"), CleanLog]
     public class HeroesTests
     {
@@ -18,11 +18,11 @@ namespace SLGSanGuo.Tests
 
         #region given: the same state on the server and in the client (what earlier play would have left)
 
-        PlayerState P { get { return game.ServerPlayer; } }
+        PlayerState ServerPlayer { get { return game.ServerPlayer; } }
 
         void Server(Action<PlayerState> change)
         {
-            lock (game.Server.Players) change(P);
+            lock (game.Server.Players) change(ServerPlayer);
         }
 
         void GiveResource(ResourceId rid, int num)
@@ -68,12 +68,12 @@ namespace SLGSanGuo.Tests
 
         JsonObject HeroRow(HeroId id)
         {
-            return (JsonObject)((JsonArray)P.Data["heros"]).FirstOrDefault(r => (int)r["heroid"] == (int)id);
+            return (JsonObject)((JsonArray)ServerPlayer.Data["heros"]).FirstOrDefault(r => (int)r["heroid"] == (int)id);
         }
 
         JsonObject Army(SoldierId id)
         {
-            return (JsonObject)((JsonArray)P.Data["army"]).First(r => (int)r["sid"] == (int)id);
+            return (JsonObject)((JsonArray)ServerPlayer.Data["army"]).First(r => (int)r["sid"] == (int)id);
         }
 
         int ServerInt(JsonNode node)
@@ -96,7 +96,7 @@ namespace SLGSanGuo.Tests
 
         #endregion
 
-        #region J07 hero roster
+        #region hero roster
 
         /// <summary>The hero's detail page, as a tap on its row in the roster's tab of its quality (C, B, A, S).</summary>
         HeroDetailItem OpenHeroDetail(Hero hero)
@@ -110,7 +110,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J07_LevelingUpAHeroSpendsGouYuAndRaisesItsLevel()
+        public void LevelingUpAHeroSpendsGouYuAndRaisesItsLevel()
         {
             game.BackToCity();
             Hero hero = GameSystem.Heros[HeroId.GuanYu];
@@ -125,12 +125,12 @@ namespace SLGSanGuo.Tests
             game.Require(() => hero.Level == 4, 5, "the level-up reply");
             Assert.Equal("Level 4", detail.levelLabel.text);
             Assert.Equal(4, ServerInt(HeroRow(HeroId.GuanYu)["herolv"]));
-            Assert.Equal(50 - cost, P.Resource((int)ResourceId.GouYu));
+            Assert.Equal(50 - cost, ServerPlayer.Resource((int)ResourceId.GouYu));
             Assert.Equal(50 - cost, GameSystem.GetResourceCount(ResourceId.GouYu));
         }
 
         [Fact]
-        public void J07_LevelUpWithoutEnoughGouYuIsRefusedNamingGouYu()
+        public void LevelUpWithoutEnoughGouYuIsRefusedNamingGouYu()
         {
             game.BackToCity();
             Hero hero = GameSystem.Heros[HeroId.GuanYu];
@@ -146,14 +146,14 @@ namespace SLGSanGuo.Tests
             game.Frames(10);
             Assert.Equal(3, hero.Level);
             Assert.Equal(3, ServerInt(HeroRow(HeroId.GuanYu)["herolv"]));
-            Assert.Equal(100000, P.Resource((int)ResourceId.Gold));
+            Assert.Equal(100000, ServerPlayer.Resource((int)ResourceId.Gold));
             game.Send(UISystem.Instance.commonDlg, "CloseButtonOnClick");
         }
 
         /// <summary>Task 1004's reward is a soul chest (and GouYu); used from the workshop's stock it gives 20 souls of a hero
         /// not yet gained (shown in the soul reward dialog), enough to summon it.</summary>
         [Fact]
-        public void J07_SoulsFromTheTasksChestSummonAHero()
+        public void SoulsFromTheTasksChestSummonAHero()
         {
             game.BackToCity();
             const int chest = 1008;
@@ -161,11 +161,11 @@ namespace SLGSanGuo.Tests
             TaskUI tasks = UISystem.Instance.taskUI;
             game.Require(() => tasks.IsVisible && tasks.TaskDict.ContainsKey(1004), 5, "task 1004 listed");
             game.Send(tasks.taskGrid.GetComponentsInChildren<TaskItem>().First(i => i.Task.taskId == 1004), "ItemOnClick");
-            int gouyu = P.Resource((int)ResourceId.GouYu);
+            int gouyu = ServerPlayer.Resource((int)ResourceId.GouYu);
             game.Send(tasks, "ActionButtonOnClick");
             game.Require(() => GameSystem.Props[(PropId)chest].PropCount == 1, 5, "the chest rewarded");
-            Assert.Equal(1, ServerInt(P.Row("prop", "pid", chest)["num"]));
-            Assert.Equal(gouyu + 40, P.Resource((int)ResourceId.GouYu));
+            Assert.Equal(1, ServerInt(ServerPlayer.Row("prop", "pid", chest)["num"]));
+            Assert.Equal(gouyu + 40, ServerPlayer.Resource((int)ResourceId.GouYu));
             game.Send(UISystem.Instance.rewardDlg, "CloseButtonOnClick");
             var before = GameSystem.HeroSouls.ToDictionary(h => h.Key, h => h.Value.Count);
 
@@ -200,10 +200,10 @@ namespace SLGSanGuo.Tests
 
         #endregion
 
-        #region J08 assign heroes
+        #region heroes assigned to buildings
 
         [Fact]
-        public void J08_AHeroChosenForABuildingServesThereAndRaisesItsOutput()
+        public void AHeroChosenForABuildingServesThereAndRaisesItsOutput()
         {
             game.BackToCity();
             Building house = GameSystem.Buildings[BuildingId.House];
@@ -219,17 +219,17 @@ namespace SLGSanGuo.Tests
 
             game.Require(() => house.Heros.Contains(hero), 5, "the dispatch reply");
             Assert.Equal(house, hero.IHeroStorage);
-            Assert.Equal(1001, ServerInt(HeroRow(HeroId.GuanYu)["bid"]));
+            Assert.Equal((int)BuildingId.House, ServerInt(HeroRow(HeroId.GuanYu)["bid"]));
             Assert.Equal(hero.FinalWisdom, house.HeroImpact);   // the stat the picker showed for a building
-            Assert.Equal(house.HeroImpact, ServerInt(CityRules.Building(P, 1001)["exSpeed"]));
+            Assert.Equal(house.HeroImpact, ServerInt(CityRules.Building(ServerPlayer, (int)BuildingId.House)["exSpeed"]));
         }
 
         #endregion
 
-        #region J09 hero training, J10 altar
+        #region hero training, altar
 
         [Fact]
-        public void J09_TrainingAHeroSpendsTheCostAndShowsTheTrainedValue()
+        public void TrainingAHeroSpendsTheCostAndShowsTheTrainedValue()
         {
             game.BackToCity();
             GiveBuilding(BuildingId.HeroTrainHouse, 1);
@@ -247,14 +247,14 @@ namespace SLGSanGuo.Tests
             game.Send(page, "ButtonUpgradeOnClick");
 
             game.Require(() => GameSystem.GetResourceCount(ResourceId.Gold) == 800, 5, "the training reply");
-            Assert.Equal(800, P.Resource((int)ResourceId.Gold));
+            Assert.Equal(800, ServerPlayer.Resource((int)ResourceId.Gold));
             int trained = ServerInt(HeroRow(HeroId.GuanYu)["sForce"]);
             Assert.Equal(trained, GameSystem.Heros[HeroId.GuanYu].TrainForce);
             Assert.Equal("+" + trained, page.changeForceLabel.text);
         }
 
         [Fact]
-        public void J09_TheHeroHallAndTheAltarOpenOnlyOnceBuilt()
+        public void TheHeroHallAndTheAltarOpenOnlyOnceBuilt()
         {
             game.BackToCity();
             int house = GameSystem.Buildings[BuildingId.HeroTrainHouse].Level, altar = GameSystem.Buildings[BuildingId.Altar].Level;
@@ -282,7 +282,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J10_SacrificingSoulsAtTheAltarUsesTenSoulsAndShowsTheRest()
+        public void SacrificingSoulsAtTheAltarUsesTenSoulsAndShowsTheRest()
         {
             game.BackToCity();
             GiveBuilding(BuildingId.Altar, 1);
@@ -307,15 +307,15 @@ namespace SLGSanGuo.Tests
 
         int HeroesSouls(HeroId id)
         {
-            return ServerInt(((JsonArray)P.Data["heroSoul"]).First(r => (int)r["sid"] == (int)id)["num"]);
+            return ServerInt(((JsonArray)ServerPlayer.Data["heroSoul"]).First(r => (int)r["sid"] == (int)id)["num"]);
         }
 
         #endregion
 
-        #region J11 hero souls
+        #region hero souls
 
         [Fact]
-        public void J11_ResolvingSoulsFromTheStocksSoulRowTurnsThemIntoSoulEssence()
+        public void ResolvingSoulsFromTheStocksSoulRowTurnsThemIntoSoulEssence()
         {
             game.BackToCity();
             GiveSouls(HeroId.CaoCao, 6);
@@ -337,17 +337,17 @@ namespace SLGSanGuo.Tests
 
             game.Require(() => GameSystem.HeroSouls[HeroId.CaoCao].Count == 2, 5, "the resolve reply");
             Assert.Equal(40, GameSystem.GetResourceCount(ResourceId.SoulEssence));
-            Assert.Equal(40, P.Resource((int)ResourceId.SoulEssence));
+            Assert.Equal(40, ServerPlayer.Resource((int)ResourceId.SoulEssence));
             Assert.Equal(2, HeroesSouls(HeroId.CaoCao));
             Assert.Equal("2", row.countLabel.text);
         }
 
         #endregion
 
-        #region J12 lineups, J13 armies
+        #region lineups, armies
 
         [Fact]
-        public void J12_ALineupIsSavedAndDispatchesItsHeroes()
+        public void ALineupIsSavedAndDispatchesItsHeroes()
         {
             game.BackToCity();
             Hero hero = GameSystem.Heros[HeroId.GuanYu];
@@ -363,9 +363,9 @@ namespace SLGSanGuo.Tests
 
             game.Send(UISystem.Instance.saveDialog, "YesButtonOnClick");
 
-            game.Require(() => { lock (game.Server.Players) return P.Data["lineups"] is JsonArray lineups && lineups.Count > 0; }, 5, "the saved lineup");
-            JsonNode saved = ((JsonArray)P.Data["lineups"]).First(l => (int)l["lineid"] == 0)["data"]["groups"].AsArray().First(g => (int)g["sid"] == 1001);
-            Assert.Equal(new[] { 4000 }, saved["heros"].AsArray().Select(h => (int)h).ToArray());
+            game.Require(() => { lock (game.Server.Players) return ServerPlayer.Data["lineups"] is JsonArray lineups && lineups.Count > 0; }, 5, "the saved lineup");
+            JsonNode saved = ((JsonArray)ServerPlayer.Data["lineups"]).First(l => (int)l["lineid"] == 0)["data"]["groups"].AsArray().First(g => (int)g["sid"] == (int)SoldierId.MinBing);
+            Assert.Equal(new[] { (int)HeroId.GuanYu }, saved["heros"].AsArray().Select(h => (int)h).ToArray());
 
             // the second lineup's tab: its (empty) lineup shown, only its tab pressed; then back to the first
             StartScene.Click("UISystem/HeroGroupUI/buttonGrid/HeroGroupButtonItem#2");
@@ -379,10 +379,10 @@ namespace SLGSanGuo.Tests
             game.Send(page, "ButtonApplyOnClick");
 
             game.Require(() => militia.InvadeSoldierStorage.Heros.Contains(hero), 5, "the lineup's dispatch");
-            Assert.Equal(1001, ServerInt(HeroRow(HeroId.GuanYu)["armyid"]));
+            Assert.Equal((int)SoldierId.MinBing, ServerInt(HeroRow(HeroId.GuanYu)["armyid"]));
         }
 
-        /// <summary>The city at level 2 through its level-up button, the buildings it needs given (what J03 builds).</summary>
+        /// <summary>The city at level 2 through its level-up button, the buildings it needs given, not built.</summary>
         void CityAtLevelTwo()
         {
             if (City.CityLevel >= 2) return;
@@ -409,7 +409,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J13_TheHalberdierTheCityUnlocksIsRecruitedAndTheBattlePositionsSetByTaps()
+        public void TheHalberdierTheCityUnlocksIsRecruitedAndTheBattlePositionsSetByTaps()
         {
             game.BackToCity();
             int level = City.CityLevel, house = GameSystem.Buildings[BuildingId.House].Level, field = GameSystem.Buildings[BuildingId.Field].Level;
@@ -420,7 +420,7 @@ namespace SLGSanGuo.Tests
             }
             finally
             {
-                // the city's own jobs (J03, J04) start from a level-1 city: what this test raised goes back
+                // the city's own tests (CityTests) start from a level-1 city: what this test raised goes back
                 if (level < 2)
                 {
                     GiveBuilding(BuildingId.House, house);
@@ -447,8 +447,8 @@ namespace SLGSanGuo.Tests
 
             game.Require(() => UISystem.Instance.armyInfoUI.changedSoldierDict.Count == 0, 5, "the soldier dispatch reply");
             Assert.Equal(before + 5, ServerInt(Army(SoldierId.JiBing)["num"]));
-            Assert.Equal(15, P.Resource((int)ResourceId.Civilian));
-            Assert.Equal(wood - 5, P.Resource((int)ResourceId.Wood));
+            Assert.Equal(15, ServerPlayer.Resource((int)ResourceId.Civilian));
+            Assert.Equal(wood - 5, ServerPlayer.Resource((int)ResourceId.Wood));
             Assert.Equal((before + 5).ToString(), item.soldierNumberLabel.text);
 
             // the shield bearers (no soldiers yet) out of battle by a tap on their row; a second tap can't put them back
@@ -471,7 +471,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J13_AutoAddOffersNoMoreSoldiersThanTheFreeCivilians()
+        public void AutoAddOffersNoMoreSoldiersThanTheFreeCivilians()
         {
             game.BackToCity();
             Soldier militia = GameSystem.Soldiers[SoldierId.MinBing];
@@ -491,14 +491,14 @@ namespace SLGSanGuo.Tests
 
             game.Require(() => militia.PopulationCount == before + 3, 5, "the auto-add reply");
             Assert.Equal(before + 3, ServerInt(Army(SoldierId.MinBing)["num"]));
-            Assert.Equal(0, P.Resource((int)ResourceId.Civilian));
+            Assert.Equal(0, ServerPlayer.Resource((int)ResourceId.Civilian));
             Assert.Equal(0, GameSystem.GetResourceCount(ResourceId.Civilian));
             game.Send(UISystem.Instance.armyInfoUI, "ButtonCloseOnClick");   // the page closed: the food rate counts them
-            GiveResource(ResourceId.Civilian, civiliansBefore);   // the civilians the other jobs had
+            GiveResource(ResourceId.Civilian, civiliansBefore);   // the civilians the other tests had
         }
 
         [Fact]
-        public void J13_TheHouseAddsCiviliansAtTheNextResourceSync()
+        public void TheHouseAddsCiviliansAtTheNextResourceSync()
         {
             game.BackToCity();
             Building house = GameSystem.Buildings[BuildingId.House];
@@ -511,7 +511,7 @@ namespace SLGSanGuo.Tests
             // the client syncs its resources once a minute (GameSystem.UpdateBuilding)
             game.Require(() => GameSystem.Workers[WorkerId.Civilian].PopulationCount > start, 70, "the next resource sync");
 
-            int civilians = P.Resource((int)ResourceId.Civilian);
+            int civilians = ServerPlayer.Resource((int)ResourceId.Civilian);
             Assert.InRange(civilians - start, house.BuildingLevelData.ProduceSpeed, 5);
             Assert.Equal(civilians, GameSystem.Workers[WorkerId.Civilian].PopulationCount);
             Assert.Equal(civilians.ToString(), item.civilianNumberLabel.text);
@@ -519,10 +519,10 @@ namespace SLGSanGuo.Tests
 
         #endregion
 
-        #region J14 army training, J15 academy
+        #region army training, academy
 
         [Fact]
-        public void J14_TrainingAnArmyFinishedNowForDiamondsRaisesItsLevel()
+        public void TrainingAnArmyFinishedNowForDiamondsRaisesItsLevel()
         {
             game.BackToCity();
             Soldier militia = GameSystem.Soldiers[SoldierId.MinBing];
@@ -543,7 +543,7 @@ namespace SLGSanGuo.Tests
             game.Send(page, "ButtonUpgradeOnClick");
 
             game.Require(() => militia.IsTraining, 5, "the training start reply");
-            Assert.Equal(800, P.Resource((int)ResourceId.Gold));
+            Assert.Equal(800, ServerPlayer.Resource((int)ResourceId.Gold));
             Assert.Equal(400, GameSystem.GetResourceCount(ResourceId.Food));
             int cost = militia.InstantFinishDiamondCost;
 
@@ -551,12 +551,12 @@ namespace SLGSanGuo.Tests
 
             game.Require(() => militia.Level == 2 && !militia.IsTraining, 5, "the training finish reply");
             Assert.Equal(2, ServerInt(Army(SoldierId.MinBing)["trainLv"]));
-            Assert.Equal(100 - cost, CityRules.Diamond(P));
+            Assert.Equal(100 - cost, CityRules.Diamond(ServerPlayer));
             Assert.Equal(100 - cost, Player.YuanBao);
         }
 
         [Fact]
-        public void J15_AcademyResearchEvolvesAnArmy()
+        public void AcademyResearchEvolvesAnArmy()
         {
             game.BackToCity();
             Soldier militia = GameSystem.Soldiers[SoldierId.MinBing];
@@ -574,7 +574,7 @@ namespace SLGSanGuo.Tests
             StartScene.Click("UISystem/ArmyAcademyUI/scrollView/wrapContent/ArmyAcademyResearchItem/researchButton");
 
             game.Require(() => research.IsResearching, 5, "the research start reply");
-            Assert.Equal(500, P.Resource((int)ResourceId.Gold));
+            Assert.Equal(500, ServerPlayer.Resource((int)ResourceId.Gold));
             Assert.Equal(research, page.CurrentResearch);
             int cost = research.InstantFinishDiamondCost;
 
@@ -582,7 +582,7 @@ namespace SLGSanGuo.Tests
 
             game.Require(() => militia.ELevel == 1, 5, "the research finish reply");
             Assert.Equal(ArmyAcademyResearchType.finished, research.State);
-            Assert.Equal(1, ServerInt(((JsonArray)P.Data["soldierEvolve"]).First(e => (int)e["sid"] == 1001)["elv"]));
+            Assert.Equal(1, ServerInt(((JsonArray)ServerPlayer.Data["soldierEvolve"]).First(e => (int)e["sid"] == (int)SoldierId.MinBing)["elv"]));
             Assert.Equal(100 - cost, Player.YuanBao);
             Assert.DoesNotContain("Researching:", StartScene.Screen());   // no research under way
             Assert.Contains("finishedButtonContent: \"Researched\"", StartScene.Screen());   // the research's row shows it done

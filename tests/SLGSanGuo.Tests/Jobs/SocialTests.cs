@@ -8,7 +8,7 @@ using Xunit;
 
 namespace SLGSanGuo.Tests
 {
-    // J20-J26: story tasks, guide targets, activities, recharge and VIP, mail, chat, profile and ranking: each page opened
+    // Story tasks, guide targets, activities, recharge and VIP, mail, chat, profile and ranking: each page opened
     // by the city's button for it, billing paid only by the test's own MarkOrderPaid.
     [Collection("Game"), CleanLog]
     public class SocialTests
@@ -16,19 +16,19 @@ namespace SLGSanGuo.Tests
         readonly GameFixture game;
         public SocialTests(GameFixture game) { this.game = game; }
 
-        static long N(JsonNode n)
+        static long ServerLong(JsonNode n)
         {
             return n == null ? 0 : (long)double.Parse(n.ToJsonString().Trim('"'), CultureInfo.InvariantCulture);
         }
 
         long ServerDiamond
         {
-            get { return N(game.ServerPlayer.Player["diamond"]); }
+            get { return ServerLong(game.ServerPlayer.Player["diamond"]); }
         }
 
         long ServerVip
         {
-            get { return N(game.ServerPlayer.Player["vip"]); }
+            get { return ServerLong(game.ServerPlayer.Player["vip"]); }
         }
 
         void FromCity()
@@ -66,42 +66,42 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J20_AFinishedTaskIsHandedInForItsRewardAndTheNextTaskArrives()
+        public void AFinishedTaskIsHandedInForItsRewardAndTheNextTaskArrives()
         {
             FromCity();
             game.Send(UISystem.Instance.cityUI, "ButtonTaskOnClick");
             TaskUI taskUI = UISystem.Instance.taskUI;
             game.Require(() => taskUI.IsVisible && taskUI.TaskDict.ContainsKey(1001), 5, "task 1001 listed");
-            int gold = game.ServerPlayer.Resource(1000);
+            int gold = game.ServerPlayer.Resource((int)ResourceId.Gold);
             game.Send(taskUI.GetComponentsInChildren<TaskItem>().First(i => i.Task == taskUI.TaskDict[1001]), "ItemOnClick");
             Assert.Equal("Build the House to level 1", taskUI.taskDescLabel.text);
             Assert.Equal(TaskActionButton.State.Submit, taskUI.actionButton.TaskState);
 
             StartScene.Click("UISystem/TaskUI/detailObject/actionButton");
             game.Require(() => taskUI.TaskDict.ContainsKey(1002) && !taskUI.TaskDict.ContainsKey(1001), 5, "task 1001 handed in, 1002 pushed");
-            Assert.Equal(gold + 200, game.ServerPlayer.Resource(1000));
+            Assert.Equal(gold + 200, game.ServerPlayer.Resource((int)ResourceId.Gold));
             Assert.Equal(gold + 200, GameSystem.Resources[ResourceId.Gold].ResourceCount);
             Assert.Contains("rewardDlg/itemList/GiftBagItem/moneyNumberLabel: \"200\"", StartScene.Screen());
         }
 
         [Fact]
-        public void J20_AResourceTaskTakesTheResourcesHandedIn()
+        public void AResourceTaskTakesTheResourcesHandedIn()
         {
             FromCity();
             game.Send(UISystem.Instance.cityUI, "ButtonTaskOnClick");
             TaskUI taskUI = UISystem.Instance.taskUI;
             game.Require(() => taskUI.TaskDict.ContainsKey(1003), 5, "task 1003 listed");
-            int gold = game.ServerPlayer.Resource(1000), prop = GameSystem.Props[(PropId)1002].PropCount;
+            int gold = game.ServerPlayer.Resource((int)ResourceId.Gold), prop = GameSystem.Props[PropId.MovingAccelerationProp].PropCount;
             game.Send(taskUI.GetComponentsInChildren<TaskItem>().First(i => i.Task == taskUI.TaskDict[1003]), "ItemOnClick");
             StartScene.Click("UISystem/TaskUI/detailObject/actionButton");
             game.Require(() => !taskUI.TaskDict.ContainsKey(1003), 5, "task 1003 handed in");
-            Assert.Equal(gold - 100, game.ServerPlayer.Resource(1000));
+            Assert.Equal(gold - 100, game.ServerPlayer.Resource((int)ResourceId.Gold));
             Assert.Equal(gold - 100, GameSystem.Resources[ResourceId.Gold].ResourceCount);
-            Assert.Equal(prop + 1, GameSystem.Props[(PropId)1002].PropCount);
+            Assert.Equal(prop + 1, GameSystem.Props[PropId.MovingAccelerationProp].PropCount);
         }
 
         [Fact]
-        public void J21_GuideTargetsReachedGiveTheirGiftOnce()
+        public void GuideTargetsReachedGiveTheirGiftOnce()
         {
             FromCity();
             game.Send(Object.FindObjectOfType<CityContent>(), "ButtonGuideTargetOnClick");
@@ -121,7 +121,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J22_TheCityLevelRewardIsReceivedFromTheActivityPage()
+        public void TheCityLevelRewardIsReceivedFromTheActivityPage()
         {
             FromCity();
             game.Send(UISystem.Instance.cityUI, "ButtonActivityOnClick");
@@ -130,19 +130,19 @@ namespace SLGSanGuo.Tests
             game.Send(cityLevel, "ItemOnClick");
             game.Require(() => Activity.ActivityStatus[(ActivityId)1005][0].state == ActivityState.Finish, 5, "city level 1 reward ready");
             Assert.Equal(ActivityState.Wait, Activity.ActivityStatus[(ActivityId)1005][1].state);
-            int gold = game.ServerPlayer.Resource(1000);
+            int gold = game.ServerPlayer.Resource((int)ResourceId.Gold);
             long diamond = ServerDiamond;
 
             ActivityItem first = activityUI.GetComponentsInChildren<ActivityItem>().First(i => i.ItemId == 0);
             game.Send(first, "OnClick");
             game.Require(() => Activity.ActivityStatus[(ActivityId)1005][0].state == ActivityState.Received, 5, "reward received");
-            Assert.Equal(gold + 100, game.ServerPlayer.Resource(1000));
+            Assert.Equal(gold + 100, game.ServerPlayer.Resource((int)ResourceId.Gold));
             Assert.Equal(diamond + 10, ServerDiamond);
             Assert.Equal(diamond + 10, Player.YuanBao);
         }
 
         [Fact]
-        public void J22_TheLoginRewardOfTheFirstDayIsReceivedTheNextDaysWait()
+        public void TheLoginRewardOfTheFirstDayIsReceivedTheNextDaysWait()
         {
             FromCity();
             game.Send(UISystem.Instance.cityUI, "ButtonActivityOnClick");
@@ -152,20 +152,20 @@ namespace SLGSanGuo.Tests
             Assert.Equal(ActivityState.Wait, Activity.ActivityStatus[(ActivityId)1002][1].state);
             ActivityItem day1 = activityUI.GetComponentsInChildren<ActivityItem>().First(i => i.LoginRewardData != null && i.LoginRewardData.Day == 1);
             Assert.Equal("Day 1", day1.titleLabel.text);
-            int gold = game.ServerPlayer.Resource(1000);
+            int gold = game.ServerPlayer.Resource((int)ResourceId.Gold);
 
             game.Send(day1, "OnClick");
             game.Require(() => Activity.ActivityStatus[(ActivityId)1002][0].state == ActivityState.Received, 5, "day 1 received");
-            Assert.Equal(gold + 200, game.ServerPlayer.Resource(1000));
+            Assert.Equal(gold + 200, game.ServerPlayer.Resource((int)ResourceId.Gold));
             Assert.Equal(gold + 200, GameSystem.Resources[ResourceId.Gold].ResourceCount);
         }
 
         [Fact]
-        public void J22_ADailyJobIsAdvancedByItsActAndItsRewardTakenTheBoxOnlyWhenAllAre()
+        public void ADailyJobIsAdvancedByItsActAndItsRewardTakenTheBoxOnlyWhenAllAre()
         {
             FromCity();
             JsonObject daily = game.ServerPlayer.Daily;
-            long said = N(daily["jobs"]?["2"]);   // job 2: speak twice in the world chat
+            long said = ServerLong(daily["jobs"]?["2"]);   // job 2: speak twice in the world chat
             Assert.True(said < 2);
             game.Send(UISystem.Instance.cityUI, "ButtonWorldChatOnClick");
             WorldChatUI chat = UISystem.Instance.worldChatUI;
@@ -175,7 +175,7 @@ namespace SLGSanGuo.Tests
             {
                 chat.chatInput.value = "daily " + n;
                 game.Send(chat, "ButtonSendOnClick");
-                game.Require(() => N(daily["jobs"]["2"]) == n + 1, 5, "the job counted");
+                game.Require(() => ServerLong(daily["jobs"]["2"]) == n + 1, 5, "the job counted");
             }
 
             FromCity();
@@ -194,12 +194,12 @@ namespace SLGSanGuo.Tests
             UISystem.CloseRewardDialog();
             StartScene.Click("UISystem/ActivityUI/dailyTaskBoxButton");
             game.Require(() => StartScene.Screen().Contains("\"daily jobs not finished\""), 5, "the box refused");
-            Assert.Equal(0, N(daily["jobBoxRecv"]));
+            Assert.Equal(0, ServerLong(daily["jobBoxRecv"]));
             Assert.Equal(diamond + 10, ServerDiamond);
         }
 
         [Fact]
-        public void J22_TheGrowFundIsBoughtOnlyFromItsVipLevelThenPaysAtEachCityLevel()
+        public void TheGrowFundIsBoughtOnlyFromItsVipLevelThenPaysAtEachCityLevel()
         {
             FromCity();
             Assert.True(ServerVip < 3);
@@ -237,10 +237,10 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J23_ARechargeGivesNothingUntilPaidThenYuanBaoVipAndTheVipGift()
+        public void ARechargeGivesNothingUntilPaidThenYuanBaoVipAndTheVipGift()
         {
             RechargeUI rechargeUI = OpenRechargePage();
-            long diamond = ServerDiamond, vipExp = N(game.ServerPlayer.Player["vipExp"]);
+            long diamond = ServerDiamond, vipExp = ServerLong(game.ServerPlayer.Player["vipExp"]);
             int vip = Player.Vip;
             RechargeItem item = rechargeUI.itemList[1];   // 1002: 30 yuan, 300 YuanBao
             Assert.Equal(1002, item.RechargeId);
@@ -259,34 +259,34 @@ namespace SLGSanGuo.Tests
             UISystem.CloseDialog();
             game.Send(rechargeUI, "VipInfoOnClick");
             VipInfoItem vip1 = UISystem.Instance.vipUI.GetComponentsInChildren<VipInfoItem>().First(i => i.VipLevel == 1);
-            int prop = GameSystem.Props[(PropId)1001].PropCount;
+            int prop = GameSystem.Props[PropId.RenamingProp].PropCount;
             game.Send(vip1, "ButtonRewardOnlick");
             game.Require(() => Player.VipGiftDict[1].Gained, 5, "VIP 1 gift gained");
-            Assert.Equal(prop + 1, GameSystem.Props[(PropId)1001].PropCount);
+            Assert.Equal(prop + 1, GameSystem.Props[PropId.RenamingProp].PropCount);
             Assert.Equal(diamond + 310, ServerDiamond);
         }
 
         [Fact]
-        public void J22_AnExchangeTakesItsSourcesAndGivesItsReward()
+        public void AnExchangeTakesItsSourcesAndGivesItsReward()
         {
             FromCity();
             game.Send(UISystem.Instance.cityUI, "ButtonExchangeOnClick");
             ExchangeUI exchangeUI = UISystem.Instance.exchangeUI;
             game.Require(() => exchangeUI.IsVisible && exchangeUI.GetComponentsInChildren<ActivityExchangeItem>().Length == 2, 5, "the exchange offers");
             ActivityExchangeItem first = exchangeUI.GetComponentsInChildren<ActivityExchangeItem>().First(i => i.nameLabel.text == "Gold for a token");
-            int gold = game.ServerPlayer.Resource(1000), token = GameSystem.Props[(PropId)1002].PropCount;
+            int gold = game.ServerPlayer.Resource((int)ResourceId.Gold), token = GameSystem.Props[PropId.MovingAccelerationProp].PropCount;
             string done = first.exchangeCountLabel.text;
 
             game.Send(first, "ExchangeOnClick");
             game.Require(() => first.exchangeCountLabel.text != done, 5, "the exchange done");
-            Assert.Equal(gold - 100, game.ServerPlayer.Resource(1000));
+            Assert.Equal(gold - 100, game.ServerPlayer.Resource((int)ResourceId.Gold));
             Assert.Equal(gold - 100, GameSystem.Resources[ResourceId.Gold].ResourceCount);
-            Assert.Equal(token + 1, GameSystem.Props[(PropId)1002].PropCount);
-            Assert.Equal(token + 1, N(game.ServerPlayer.Row("prop", "pid", 1002)["num"]));
+            Assert.Equal(token + 1, GameSystem.Props[PropId.MovingAccelerationProp].PropCount);
+            Assert.Equal(token + 1, ServerLong(game.ServerPlayer.Row("prop", "pid", (int)PropId.MovingAccelerationProp)["num"]));
         }
 
         [Fact]
-        public void J23_TheRechargeActivitiesCountOnlyPaidOrders()
+        public void TheRechargeActivitiesCountOnlyPaidOrders()
         {
             RechargeUI rechargeUI = OpenRechargePage();
             game.Send(rechargeUI.itemList[0], "ItemOnClick");   // 1001: 6 yuan, not paid yet
@@ -308,7 +308,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J23_TheMonthCardPaysItsYuanBaoOnceADayOnlyOncePaid()
+        public void TheMonthCardPaysItsYuanBaoOnceADayOnlyOncePaid()
         {
             FromCity();
             game.Send(UISystem.Instance.cityUI, "ButtonMonthCardOnClick");
@@ -333,7 +333,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J23_TheGiftBagIsReceivedOnceItsOrderIsPaid()
+        public void TheGiftBagIsReceivedOnceItsOrderIsPaid()
         {
             FromCity();
             Assert.True(UISystem.Instance.cityUI.giftBagButton.activeSelf);
@@ -355,7 +355,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J24_ABattleReportMailIsReadAndReplayedAfterAnInvasion()
+        public void ABattleReportMailIsReadAndReplayedAfterAnInvasion()
         {
             FromCity();
             game.Send(UISystem.Instance.mainUI, "ButtonArmyOnClick");
@@ -379,15 +379,15 @@ namespace SLGSanGuo.Tests
             game.Send(UISystem.Instance.cityUI, "ButtonMailOnClick");
             MailUI mailUI = UISystem.Instance.mailUI;
             JsonNode sent = ((JsonArray)game.ServerPlayer.Data["mails"]).Last();
-            game.Require(() => mailUI.MailDataList.Exists(m => m.Id == N(sent["mid"])), 5, "the battle report listed");
-            MailItem item = mailUI.GetComponentsInChildren<MailItem>().First(i => i.MailData.Id == N(sent["mid"]));
+            game.Require(() => mailUI.MailDataList.Exists(m => m.Id == ServerLong(sent["mid"])), 5, "the battle report listed");
+            MailItem item = mailUI.GetComponentsInChildren<MailItem>().First(i => i.MailData.Id == ServerLong(sent["mid"]));
             Assert.Equal("Battle report", item.titleLabel.text);
             game.Send(item, "OnClick");
             game.Require(() => item.MailData.read && (bool)sent["read"], 5, "mail read");
             Assert.Equal("You invaded " + peer + (result == 1 ? ": victory." : ": defeat."), mailUI.detailContentLabel.text);
 
             int gold = GameSystem.Resources[ResourceId.Gold].ResourceCount;
-            double ap = N(game.ServerPlayer.Player["apValue"]);
+            double ap = ServerLong(game.ServerPlayer.Player["apValue"]);
             int[] mine = GameSystem.Soldiers.Values.Select(s => s.PopulationCount).ToArray();
             game.Send(mailUI, "ButtonPvpReplayOnClick");
             game.Require(() => battle.IsVisible && battle.myArmyGrid.GetComponentsInChildren<BattleArmyItem>().Select(i => i.countLabel.text).SequenceEqual(mineBegan), 5, "the replay starting from the fight's armies");
@@ -398,13 +398,13 @@ namespace SLGSanGuo.Tests
             Assert.Equal(mineLeft, battle.myArmyGrid.GetComponentsInChildren<BattleArmyItem>().Select(i => i.countLabel.text));
             Assert.Equal(mine, GameSystem.Soldiers.Values.Select(s => s.PopulationCount));
             Assert.Equal(gold, GameSystem.Resources[ResourceId.Gold].ResourceCount);
-            Assert.Equal(ap, N(game.ServerPlayer.Player["apValue"]));
+            Assert.Equal(ap, ServerLong(game.ServerPlayer.Player["apValue"]));
             game.Send(battle, "ButtonCloseOnClick");
             Assert.Same(mailUI, UISystem.CurrentPage);
         }
 
         [Fact]
-        public void J24_ACdkeyIsExchangedOnceAndRefusedTheSecondTime()
+        public void ACdkeyIsExchangedOnceAndRefusedTheSecondTime()
         {
             FromCity();
             game.Send(UISystem.Instance.cityUI, "ButtonMailOnClick");
@@ -427,7 +427,7 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J25_WorldChatIsSentAndAPrivateChatDoesNotReachWhoBlacklistedTheSender()
+        public void WorldChatIsSentAndAPrivateChatDoesNotReachWhoBlacklistedTheSender()
         {
             FromCity();
             game.Send(UISystem.Instance.cityUI, "ButtonWorldChatOnClick");
@@ -466,27 +466,27 @@ namespace SLGSanGuo.Tests
         }
 
         [Fact]
-        public void J26_MyProfileTakesTheHeadIconOfAnOwnedHeroAndRanksThePlayer()
+        public void MyProfileTakesTheHeadIconOfAnOwnedHeroAndRanksThePlayer()
         {
             FromCity();
             game.Send(UISystem.Instance.cityUI, "ButtonPlayerInfoOnClick");
             PlayerInfoUI info = UISystem.Instance.playerInfoUI;
             game.Require(() => info.IsVisible && info.mineObject.activeSelf, 5, "my profile");
-            long levels = ((JsonArray)game.ServerPlayer.Data["building"]).Sum(b => N(b["Level"]));
+            long levels = ((JsonArray)game.ServerPlayer.Data["building"]).Sum(b => ServerLong(b["Level"]));
             Assert.Equal(levels.ToString(), info.playerInfoContent.buildingInfoLabel.text);
             Assert.Equal(Player.TotalFightingPower.ToString(), info.playerInfoContent.fightInfoLabel.text);
 
             game.Send(info, "ButtonChangeIconOnClick");
             HeadIconItem[] icons = info.headIconGrid.GetComponentsInChildren<HeadIconItem>();
-            Assert.Contains(icons, i => i.HeadIconId == 2 * 10000 + 4000);
+            Assert.Contains(icons, i => i.HeadIconId == HeadIconChoosingUI.HEAD_ICON_TYPE_HERO * 10000 + (int)HeroId.GuanYu);
             HeroId notGained = GameSystem.Heros.First(h => !h.Value.Gained).Key;
             Assert.DoesNotContain(icons, i => i.HeadIconId == 2 * 10000 + (int)notGained);
             game.Send(icons.First(i => i.HeadIconId == 24000), "ButtonOnClick");
             game.Require(() => Player.HeadIconId == 24000, 5, "head icon changed");
-            Assert.Equal(24000, N(game.ServerPlayer.Player["headIcon"]));
+            Assert.Equal(24000, ServerLong(game.ServerPlayer.Player["headIcon"]));
             Assert.False(info.headIconChoosingObject.activeSelf);
 
-            // a militia recruited (J13): the profile's power moves with the ranking's
+            // a militia recruited: the profile's power moves with the ranking's
             Soldier militia = GameSystem.Soldiers[SoldierId.MinBing];
             string shown = info.playerInfoContent.fightInfoLabel.text;
             game.Send(UISystem.Instance.mainUI, "ButtonArmyOnClick");
