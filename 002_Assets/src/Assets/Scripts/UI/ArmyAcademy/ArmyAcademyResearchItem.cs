@@ -94,6 +94,14 @@ public class ArmyAcademyResearchItem : MonoBehaviour {
 		}
 	}
 	
+	private int GetCostAmount(int index){
+		int costAmount=Mathf.CeilToInt(mArmyAcademyResearch.AcademyData.ConsumeResourceList[index].d2*(1f-GameSystem.Buildings[BuildingId.ArmyAcademy].HeroImpact/1000F));
+		if(costAmount<0){
+			costAmount=0;
+		}
+		return costAmount;
+	}
+	
 	private void UpdateRequiredResource(){
 		if(mArmyAcademyResearch!=null&&mArmyAcademyResearch.AcademyData!=null){
 			for(int i=0;i<requiredResourceItemArray.Length;++i){
@@ -103,11 +111,7 @@ public class ArmyAcademyResearchItem : MonoBehaviour {
 					GameSystem.Resources.TryGetValue((ResourceId)mArmyAcademyResearch.AcademyData.ConsumeResourceList[i].d1,out res);
 					
 					requiredResourceItemArray[i].Resource=res;
-					int costAmount=Mathf.CeilToInt(mArmyAcademyResearch.AcademyData.ConsumeResourceList[i].d2*(1f-GameSystem.Buildings[BuildingId.ArmyAcademy].HeroImpact/1000F));
-					if(costAmount<0){
-						costAmount=0;
-					}
-					requiredResourceItemArray[i].RequiredAmount = costAmount;
+					requiredResourceItemArray[i].RequiredAmount = GetCostAmount(i);
 				}else{
 					break;
 				}
@@ -197,7 +201,7 @@ public class ArmyAcademyResearchItem : MonoBehaviour {
 				//resource check
 				for(int i=0;i<mArmyAcademyResearch.AcademyData.ConsumeResourceList.Count;++i){
 					ResourceId resourceId=(ResourceId)mArmyAcademyResearch.AcademyData.ConsumeResourceList[i].d1;
-					int requireAmount=Mathf.Max(0,Mathf.CeilToInt(mArmyAcademyResearch.AcademyData.ConsumeResourceList[i].d2*(1f-GameSystem.Buildings[BuildingId.ArmyAcademy].HeroImpact/1000F)));
+					int requireAmount=GetCostAmount(i);
 					
 					if(GameSystem.Resources.ContainsKey(resourceId)){
 				
