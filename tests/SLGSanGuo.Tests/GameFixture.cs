@@ -95,6 +95,15 @@ namespace SLGSanGuo.Tests
             }
         }
 
+        /// <summary>
+        /// The server's production clock restarted before each test: the minutes that passed between tests produce nothing,
+        /// and no minute falls due within a test's seconds (and lands on what it checks) unless the test moves the clock.
+        /// </summary>
+        public void RestartProductionClock()
+        {
+            lock (Server.Players) ServerPlayer.Player["lastSync"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        }
+
         public void MarkLog()
         {
             logMark = new FileInfo(Path.Combine(Home, "player.log")).Length;
@@ -125,7 +134,9 @@ namespace SLGSanGuo.Tests
     {
         public override void Before(MethodInfo methodUnderTest)
         {
-            if (GameFixture.Current != null) GameFixture.Current.MarkLog();
+            if (GameFixture.Current == null) return;
+            GameFixture.Current.MarkLog();
+            GameFixture.Current.RestartProductionClock();
         }
 
         public override void After(MethodInfo methodUnderTest)
