@@ -277,7 +277,7 @@ namespace SLGSanGuo.Tests
             game.Send(dialog, "FeedOnClick");
             game.Require(() => pet.Level == level + 1, 10, "the pet's level");
             Assert.True(game.ServerPlayer.Resource((int)ResourceId.Wood) < wood);
-            game.Require(() => GameSystem.Resources[ResourceId.Wood].ResourceCount == game.ServerPlayer.Resource((int)ResourceId.Wood), 5, "the saved wood shown");   // a minute's sync may be under way
+            Assert.Equal(game.ServerPlayer.Resource((int)ResourceId.Wood), GameSystem.Resources[ResourceId.Wood].ResourceCount);
 
             // fed on to level 5 (Constant.FAMILY_PET_UNLOCK_HALO_LEVEL), the pet shows in the city: the family map holds it
             lock (game.Server.Players) game.ServerPlayer.ChangeResource((int)ResourceId.Wood, 1500);

@@ -477,8 +477,7 @@ namespace SLGSanGuo.Tests
             Soldier militia = GameSystem.Soldiers[SoldierId.MinBing];
             int civiliansBefore = GameSystem.GetResourceCount(ResourceId.Civilian);
             ArmyInfoItem item = OpenArmy(militia);
-            // three civilians, given while no frame runs before the tap (no minute's sync in between), none pending on the server
-            Server(p => p.Player["lastSync"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
+            // three civilians, given while no frame runs before the tap (no minute's sync in between)
             GiveResource(ResourceId.Civilian, 3);
             GiveResource(ResourceId.Food, Math.Max(GameSystem.GetResourceCount(ResourceId.Food), 100));
             int before = ServerInt(Army(SoldierId.MinBing)["num"]);
