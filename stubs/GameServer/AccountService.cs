@@ -1,12 +1,16 @@
 // Stand-in for the game's account server: the HTTP commands of NetworkManager (slgRegister, slgLogin,
 // slgServerList, slgGetuid, slgQueryServer, getDataVersion, slgPayStart, slgPayCancel, slgRechargeData).
-// A plain HTTP/1.1 server over TCP, so that it also answers requests sent to it as a proxy
-// ("POST http://account.example:4001/slgLogin HTTP/1.1").
+// An HTTPS server reached as a proxy: the client's CONNECT (to the code's https://account.example:4001/) opens a
+// tunnel, TLS runs in it with the stand-in's certificate (account.example.crt/.key), then one HTTP/1.1 request.
+// A plain HTTP request gets 400, as a TLS-only server would refuse it.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Authentication;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.Json.Nodes;
 
@@ -22,13 +26,29 @@ namespace GameServer
             this.server = server;
         }
 
+        private static readonly X509Certificate2 Certificate = X509Certificate2.CreateFromPemFile(
+            Path.Combine(AppContext.BaseDirectory, "account.example.crt"), Path.Combine(AppContext.BaseDirectory, "account.example.key"));
+
         public void Serve(TcpClient client)
         {
             using (client)
-            using (NetworkStream stream = client.GetStream())
+            using (NetworkStream tunnel = client.GetStream())
+            using (SslStream stream = new SslStream(tunnel))
             {
                 try
                 {
+                    string connectLine = ReadLine(tunnel);
+                    if (connectLine == null) return;
+                    while (!string.IsNullOrEmpty(ReadLine(tunnel))) { }
+                    if (!connectLine.StartsWith("CONNECT ", StringComparison.Ordinal))
+                    {
+                        byte[] refusal = Encoding.ASCII.GetBytes("HTTP/1.1 400 Bad Request\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
+                        tunnel.Write(refusal, 0, refusal.Length);
+                        return;
+                    }
+                    byte[] established = Encoding.ASCII.GetBytes("HTTP/1.1 200 Connection established\r\n\r\n");
+                    tunnel.Write(established, 0, established.Length);
+                    stream.AuthenticateAsServer(Certificate);
                     string requestLine = ReadLine(stream);
                     if (string.IsNullOrEmpty(requestLine)) return;
                     int length = 0;
@@ -45,10 +65,7 @@ namespace GameServer
                         if (n <= 0) break;
                         read += n;
                     }
-                    string target = requestLine.Split(' ')[1];
-                    int schemeEnd = target.IndexOf("://", StringComparison.Ordinal);
-                    if (schemeEnd >= 0) target = target.Substring(target.IndexOf('/', schemeEnd + 3));
-                    string command = target.TrimStart('/');
+                    string command = requestLine.Split(' ')[1].TrimStart('/');
                     string query = string.Empty;
                     int q = command.IndexOf('?');
                     if (q >= 0) { query = command.Substring(q + 1); command = command.Substring(0, q); }
@@ -60,6 +77,7 @@ namespace GameServer
                     stream.Write(reply, 0, reply.Length);
                 }
                 catch (IOException) { }
+                catch (AuthenticationException) { }
             }
         }
 

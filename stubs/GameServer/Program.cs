@@ -18,7 +18,7 @@ namespace GameServer
             }
             bool tutorial = Array.IndexOf(args, "--tutorial") >= 0;
             var server = StandInServer.Start(httpPort, gamePort, tutorial);
-            Console.WriteLine("account server on http://127.0.0.1:{0}/, game server on 127.0.0.1:{1}", server.HttpPort, server.GamePort);
+            Console.WriteLine("account server on 127.0.0.1:{0} (https://account.example:4001/ through it as a proxy), game server on 127.0.0.1:{1}", server.HttpPort, server.GamePort);
             // the console: "advance <minutes>" moves the server's clocks on (siege, faction battle, family expeditions)
             string line;
             while ((line = Console.ReadLine()) != null)

@@ -1,4 +1,4 @@
-// Stand-in for the game's servers: the account server (HTTP) and the game server (JSON lines over TCP),
+// Stand-in for the game's servers: the account server (HTTPS) and the game server (JSON lines over TCP),
 // sharing the players kept in memory. Not the real server: each reply is computed from the request and that state.
 using System.Collections.Concurrent;
 using System.Net;

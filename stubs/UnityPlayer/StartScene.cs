@@ -1,6 +1,7 @@
 // Stand-in for the Unity player: what the player and the start scene file do. It sets the folders (the shipped Data
 // folder as dataPath/streamingAssetsPath, a copy of it as persistentDataPath, where PlayerPrefs live too), points the
-// HTTP proxy at the stand-in account server (the code's address http://account.example:4001/ reaches it), creates the
+// HTTP proxy at the stand-in account server (the code's address https://account.example:4001/ reaches it through it;
+// the device trusts the stand-in's certificate, account.example.crt, as its root), creates the
 // start scene's objects as the scene holds them (GameSystem, SceneManager, GameLaunchUI, the UI camera, UISystem with
 // the login page and dialogs, NetworkWaitingMask, GameManager), builds the 44 UI scenes the game loads additively,
 // runs frames, prints the screen as text and sends clicks and typed text to objects found by path.
@@ -10,7 +11,9 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Net.Security;
 using System.Reflection;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -54,10 +57,26 @@ namespace UnityPlayer
             WebProxy proxy = new WebProxy("http://" + accountServer);
             WebRequest.DefaultWebProxy = proxy;
             HttpClient.DefaultProxy = proxy;
+            ServicePointManager.ServerCertificateValidationCallback = TrustsStandInCertificate;
 
             Engine.FillField = FillField;
             Engine.LoadScene = LoadPageScene;
             Engine.PrefabMade = AddSceneComponents;
+        }
+
+        static readonly X509Certificate2 standInRoot = X509CertificateLoader.LoadCertificateFromFile(Path.Combine(AppContext.BaseDirectory, "account.example.crt"));
+
+        /// <summary>The device's certificate check, with the stand-in account server's certificate as its one trusted root.</summary>
+        public static bool TrustsStandInCertificate(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors errors)
+        {
+            if (errors != SslPolicyErrors.RemoteCertificateChainErrors) return errors == SslPolicyErrors.None;
+            using (X509Chain custom = new X509Chain())
+            {
+                custom.ChainPolicy.TrustMode = X509ChainTrustMode.CustomRootTrust;
+                custom.ChainPolicy.CustomTrustStore.Add(standInRoot);
+                custom.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
+                return custom.Build(new X509Certificate2(certificate));
+            }
         }
 
         static void CopyFolder(string from, string to)

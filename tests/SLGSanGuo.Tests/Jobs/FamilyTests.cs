@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Text.Json.Nodes;
@@ -613,9 +614,10 @@ namespace SLGSanGuo.Tests
             {
                 name += "-" + Guid.NewGuid().ToString("N").Substring(0, 6);
                 JsonNode uid;
-                using (HttpClient http = new HttpClient())
+                using (HttpClient http = new HttpClient(new HttpClientHandler { Proxy = new WebProxy("http://127.0.0.1:" + server.HttpPort),
+                    ServerCertificateCustomValidationCallback = StartScene.TrustsStandInCertificate }))
                 {
-                    Func<string, JsonNode> account = command => JsonNode.Parse(http.PostAsync("http://127.0.0.1:" + server.HttpPort + "/" + command,
+                    Func<string, JsonNode> account = command => JsonNode.Parse(http.PostAsync("https://account.example:4001/" + command,
                         new FormUrlEncodedContent(new Dictionary<string, string> { ["sdkuid"] = name, ["passwd"] = "x", ["serverid"] = "1" })).Result.Content.ReadAsStringAsync().Result);
                     account("slgRegister");
                     uid = account("slgGetuid");

@@ -92,7 +92,7 @@ public partial class NetworkManager
     private bool connectCallShowMask;
     private int retryCount;
     private static DateTime lastLocalTime;
-    private string serverAddress = "http://account.example:4001/{0}";
+    private string serverAddress = "https://account.example:4001/{0}";
     public bool neverEnterGame = true;
     private Dictionary<int, int> msgIdRecord = new Dictionary<int, int>(20);
     private Queue<CallBackItem> callbackQueue = new Queue<CallBackItem>(20);

@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 public class InitialUI : BaseUI
 {
-    private const string AccountServerAddress = "http://account.example:4001/{0}";
+    private const string AccountServerAddress = "https://account.example:4001/{0}";
     private const string KEY_ACCOUNT = "InitialUI_Account";
 
     public UITexture backgroundTexture;
