@@ -253,6 +253,10 @@ public class DynamicAtlasLoader
 				});
 			}
 		}
+		else if(asyncFinishCallback != null)
+		{
+			asyncFinishCallback();
+		}
     }
 
     private void BundleRequestFinished(string error, string text, UnityEngine.AssetBundle recieveBundle)
