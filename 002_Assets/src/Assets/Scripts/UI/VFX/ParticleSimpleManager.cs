@@ -26,13 +26,14 @@ public class ParticleSimpleManager : MonoBehaviour
 	
 	public static void MoveObjectToMe(Transform t)
 	{
+		bool active = t.gameObject.activeSelf;
 		t.gameObject.SetActive(false);
 		
 		t.parent = ParticleSimpleManager.Transform;
 		t.position = Vector3.zero;
 		instance.childTransformList.Add(t);
 		
-		t.gameObject.SetActive(true);
+		t.gameObject.SetActive(active);
 	}
 	
 	public static bool RemoveObjectFromList(Transform t)
